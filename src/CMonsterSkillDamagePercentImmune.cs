@@ -1,0 +1,17 @@
+/// <summary>
+/// No behaviour of its own; its presence on a monster is the marker.
+/// </summary>
+public class CMonsterSkillDamagePercentImmune : CMonsterSkill
+{
+    public CMonsterSkillDamagePercentImmune()
+    {
+    }
+
+    public override void Start()
+    {
+    }
+
+    public override void Update()
+    {
+    }
+}

@@ -1,0 +1,20 @@
+using UnityEngine;
+
+/// <summary>
+/// Carries no logic of its own.
+/// </summary>
+public class CMonsterSkillImpregnable : CMonsterSkill
+{
+	public CMonsterSkillImpregnable()
+	{
+
+	}
+
+	public override void Start()
+	{
+	}
+
+	public override void Update()
+	{
+	}
+}

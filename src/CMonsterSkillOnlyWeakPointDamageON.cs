@@ -1,0 +1,20 @@
+using UnityEngine;
+
+/// <summary>
+/// Carries no logic; its presence as a held skill is what the OFF skill removes.
+/// </summary>
+public class CMonsterSkillOnlyWeakPointDamageON : CMonsterSkill
+{
+	public CMonsterSkillOnlyWeakPointDamageON()
+	{
+	}
+
+	public override void Start()
+	{
+
+	}
+
+	public override void Update()
+	{
+	}
+}
