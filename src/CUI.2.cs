@@ -203,7 +203,7 @@ public partial class CUI : MonoBehaviour
 		// set both data values.
 		int count = (int)this.GetUIData2(((GameObject)data).name, UIButtonMessage.Trigger.OnClick);
 		CMapControl cmapControl = (CMapControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_START_INIT);
-		CMapControl.stMapInfo mapInfo = cmapControl.GetMapInfo(iMapIndex);
+		stMapInfo mapInfo = cmapControl.GetMapInfo(iMapIndex);
 		// Ten clears at once need hunter rank 16 or higher; the check runs before any try count or
 		// reset logic so the rank message always shows first.
 		if (count == 10 && CSingleton<CClient>.Instance.pUser.pUserInfo.sHunterRank < 16)
@@ -222,19 +222,19 @@ public partial class CUI : MonoBehaviour
 		// share one count per type through GetDayTypeTryCount. For the other types, a total
 		// allowance of zero (event bonus plus btTryCount) skips the limit entirely, so zero means
 		// no cap there, not no tries.
-		if ((mapInfo.eType == CMapControl.stMapInfo.e_Type.hard && iPlusCount + (int)mapInfo.btTryCount <= cmapControl.GetDayTryCount(mapInfo.iIndex)) || (mapInfo.eType != CMapControl.stMapInfo.e_Type.hard && iPlusCount + (int)mapInfo.btTryCount != 0 && iPlusCount + (int)mapInfo.btTryCount <= cmapControl.GetDayTypeTryCount(mapInfo.eType)))
+		if ((mapInfo.eType == stMapInfo.e_Type.hard && iPlusCount + (int)mapInfo.btTryCount <= cmapControl.GetDayTryCount(mapInfo.iIndex)) || (mapInfo.eType != stMapInfo.e_Type.hard && iPlusCount + (int)mapInfo.btTryCount != 0 && iPlusCount + (int)mapInfo.btTryCount <= cmapControl.GetDayTypeTryCount(mapInfo.eType)))
 		{
 			CShopControl cshopControl = (CShopControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_SHOP_CONTROL);
-			CShopControl.stShopItem shopItemInfo = cshopControl.GetShopItemInfo(706);
-			CShopControl.stShopItem shopItemInfo2 = cshopControl.GetShopItemInfo(2001);
+			stShopItem shopItemInfo = cshopControl.GetShopItemInfo(706);
+			stShopItem shopItemInfo2 = cshopControl.GetShopItemInfo(2001);
 			// The hard-stage reset allowance is the base daily limit of shop item 706 plus every
 			// extra reset bought through item 2001. While resets remain, the player is offered a
 			// reset; once they are used up, buying another extra reset comes next.
-			if (mapInfo.eType == CMapControl.stMapInfo.e_Type.hard && cmapControl.GetDayResetCount(mapInfo.iIndex) < (int)(shopItemInfo.btDailyLimit + CSingleton<CClient>.Instance.pUser.pUserInfo.pShopSaveInfo.btExchangeHardResetCount))
+			if (mapInfo.eType == stMapInfo.e_Type.hard && cmapControl.GetDayResetCount(mapInfo.iIndex) < (int)(shopItemInfo.btDailyLimit + CSingleton<CClient>.Instance.pUser.pUserInfo.pShopSaveInfo.btExchangeHardResetCount))
 			{
 				this.EH_btn_day_reset_check(iMapIndex);
 			}
-			else if (mapInfo.eType == CMapControl.stMapInfo.e_Type.hard && CSingleton<CClient>.Instance.pUser.pUserInfo.pShopSaveInfo.btExchangeHardResetCount < (int)shopItemInfo2.btDailyLimit)
+			else if (mapInfo.eType == stMapInfo.e_Type.hard && CSingleton<CClient>.Instance.pUser.pUserInfo.pShopSaveInfo.btExchangeHardResetCount < (int)shopItemInfo2.btDailyLimit)
 			{
 				this.EH_btn_BuyExChangeHardResetCount();
 			}
@@ -246,10 +246,10 @@ public partial class CUI : MonoBehaviour
 			}
 			return;
 		}
-		CMapControl.stClearMapInfo clearMap = cmapControl.GetClearMap(iMapIndex);
+		stClearMapInfo clearMap = cmapControl.GetClearMap(iMapIndex);
 		// Only stages with a three-star clear can be auto-cleared; a stage never cleared has no
 		// record and is refused the same way.
-		if (clearMap == null || clearMap.eMapResult < CMapControl.stClearMapInfo.e_MapResult.threeStar)
+		if (clearMap == null || clearMap.eMapResult < CUserInfo.e_MapResult.threeStar)
 		{
 			CSystemMessageControl cSystemMessageControl3 = (CSystemMessageControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_SYSTEM_MESSAGE_CONTROL);
 			CLanguageControl cLanguageControl3 = (CLanguageControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_LANG_CONTROL);
@@ -273,13 +273,13 @@ public partial class CUI : MonoBehaviour
 	public void EH_btn_BuyExChangeHardResetCount()
 	{
 		CShopControl cshopControl = (CShopControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_SHOP_CONTROL);
-		CShopControl.stShopItem shopItemInfo = cshopControl.GetShopItemInfo(2001);
+		stShopItem shopItemInfo = cshopControl.GetShopItemInfo(2001);
 		// An item index of 0 means item 2001 was not found in the shop data, so no popup is built.
 		if (shopItemInfo.iIndex == 0)
 		{
 			return;
 		}
-		CShopControl.cShopSaveInfo pShopSaveInfo = CSingleton<CClient>.Instance.pUser.pUserInfo.pShopSaveInfo;
+		cShopSaveInfo pShopSaveInfo = CSingleton<CClient>.Instance.pUser.pUserInfo.pShopSaveInfo;
 		// Each purchase costs one more base price than the last: with a base of 50, the first
 		// costs 50, the second 100 and the third 150, because the count already bought multiplies
 		// the base price.
@@ -344,7 +344,7 @@ public partial class CUI : MonoBehaviour
 		{
 		case CItem.e_Type.rune:
 		{
-			CItemControl.stRuneInfo runeInfo = citemControl.GetRuneInfo(iItemIndex);
+			stRuneInfo runeInfo = citemControl.GetRuneInfo(iItemIndex);
 			this.EditUISprite("sprite_rune_slot" + str, runeInfo.strIcon);
 			this.EditUISprite("sprite_item_grade" + str, "rarity_" + (byte)runeInfo.eGrade);
 			this.EditUILabelText("txt_item_name" + str, runeInfo.iCodeName);
@@ -356,7 +356,7 @@ public partial class CUI : MonoBehaviour
 		}
 		case CItem.e_Type.material:
 		{
-			CItemControl.stMaterialInfo materialInfo = citemControl.GetMaterialInfo(iItemIndex);
+			stMaterialInfo materialInfo = citemControl.GetMaterialInfo(iItemIndex);
 			this.EditUISprite("sprite_material_slot" + str, materialInfo.strIcon);
 			this.EditUILabelText("txt_item_name" + str, materialInfo.iCodeName);
 			this.EditUILabelText("txt_item_ex" + str, materialInfo.iCodeExplain);
@@ -366,7 +366,7 @@ public partial class CUI : MonoBehaviour
 		}
 		case CItem.e_Type.etc:
 		{
-			CItemControl.stEtcInfo etcInfo = citemControl.GetEtcInfo(iItemIndex);
+			stEtcInfo etcInfo = citemControl.GetEtcInfo(iItemIndex);
 			this.EditUISprite("sprite_etc_slot" + str, etcInfo.strIcon);
 			this.EditUILabelText("txt_item_name" + str, etcInfo.iCodeName);
 			this.EditUILabelText("txt_item_ex" + str, etcInfo.iCodeExplain);
@@ -383,7 +383,7 @@ public partial class CUI : MonoBehaviour
 		}
 		case CItem.e_Type.part:
 		{
-			CItemControl.stPartInfo partInfo = citemControl.GetPartInfo(iItemIndex);
+			stPartInfo partInfo = citemControl.GetPartInfo(iItemIndex);
 			this.EditUISprite("sprite_part_slot" + str, partInfo.strIcon);
 			this.EditUILabelText("txt_item_name" + str, partInfo.iCodeName);
 			this.EditUILabelText("txt_item_ex" + str, partInfo.iCodeExplain);
@@ -393,7 +393,7 @@ public partial class CUI : MonoBehaviour
 		}
 		case CItem.e_Type.relic:
 		{
-			CItemControl.stRelicInfo relicInfo = citemControl.GetRelicInfo(iItemIndex);
+			stRelicInfo relicInfo = citemControl.GetRelicInfo(iItemIndex);
 			this.EditUISprite("sprite_relic_slot" + str, relicInfo.strIcon);
 			this.EditUILabelText("txt_item_name" + str, relicInfo.iCodeName);
 			this.EditUILabelText("txt_item_ex" + str, relicInfo.iCodeExplain);
@@ -404,7 +404,7 @@ public partial class CUI : MonoBehaviour
 		}
 		case CItem.e_Type.character:
 		{
-			CItemControl.stItemChaInfo itemChaInfo = citemControl.GetItemChaInfo(iItemIndex);
+			stItemChaInfo itemChaInfo = citemControl.GetItemChaInfo(iItemIndex);
 			this.EditUISprite("sprite_char_slot" + str, itemChaInfo.strIcon);
 			this.EditUILabelText("txt_item_name" + str, itemChaInfo.iCodeName);
 			this.EditUILabelText("txt_item_ex" + str, itemChaInfo.iCodeExplain);
@@ -414,7 +414,7 @@ public partial class CUI : MonoBehaviour
 		}
 		case CItem.e_Type.group:
 		{
-			CItemControl.stGroupInfo groupInfo = citemControl.GetGroupInfo(iItemIndex);
+			stGroupInfo groupInfo = citemControl.GetGroupInfo(iItemIndex);
 			this.SetColor("sprite_slot_rarity" + str, cadvanceControl.GetMasteryColor(groupInfo.btGrade), false);
 			// A group item has no slot type of its own, so its icon goes to the first slot whose
 			// atlas holds that sprite name; if no atlas holds it, no icon shows.
@@ -466,12 +466,12 @@ public partial class CUI : MonoBehaviour
 		string str = "_item";
 		this.RemovePopupUI("popup_buy_item_Panel(Clone)" + str, true);
 		CShopControl cshopControl = (CShopControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_SHOP_CONTROL);
-		CShopControl.stShopItem shopItemInfo = cshopControl.GetShopItemInfo(iIndex);
+		stShopItem shopItemInfo = cshopControl.GetShopItemInfo(iIndex);
 		if (shopItemInfo.iIndex == 0)
 		{
 			return;
 		}
-		CShopControl.cShopSaveInfo pShopSaveInfo = CSingleton<CClient>.Instance.pUser.pUserInfo.pShopSaveInfo;
+		cShopSaveInfo pShopSaveInfo = CSingleton<CClient>.Instance.pUser.pUserInfo.pShopSaveInfo;
 		// The daily limit is checked again at confirm time, because the popup can stay open while
 		// the count changes elsewhere; without it a second confirm could buy past the limit.
 		if ((int)pShopSaveInfo.btExchangeHardResetCount >= (int)shopItemInfo.btDailyLimit)
@@ -495,8 +495,8 @@ public partial class CUI : MonoBehaviour
 		this.m_lstGachaIndex.Add(shopItemInfo.iItemIndex);
 		this.m_lstGachaCount.Add(shopItemInfo.iItemCount);
 		this.GachaEffectInvoke();
-		CSingleton<CClient>.Instance.pUser.pUserInfo.QuestProcess(CQuestControl.e_Action.buyItem, 1, 0L, iIndex, 0, 0, 0f, 0, 0, 0, false);
-		CSingleton<CClient>.Instance.pUser.pUserInfo.QuestProcess(CQuestControl.e_Action.useRuby, iPrice, 0L, 0, 0, 0, 0f, 0, 0, 0, false);
+		CSingleton<CClient>.Instance.pUser.pUserInfo.QuestProcess(CQuestControl.e_Action.buyItem, 1, 0, iIndex, 0, 0, 0, 0, 0, 0, false);
+		CSingleton<CClient>.Instance.pUser.pUserInfo.QuestProcess(CQuestControl.e_Action.useRuby, iPrice, 0, 0, 0, 0, 0, 0, 0, 0, false);
 		// The file is saved after the cash, count and quests are all updated, so one save covers
 		// the whole purchase.
 		CSingleton<CFileControl>.Instance.SaveFile(false, false);
@@ -507,7 +507,7 @@ public partial class CUI : MonoBehaviour
 	public void EH_btn_day_reset_check(int iIndex)
 	{
 		CShopControl cshopControl = (CShopControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_SHOP_CONTROL);
-		CShopControl.stShopItem shopItemInfo = cshopControl.GetShopItemInfo(706);
+		stShopItem shopItemInfo = cshopControl.GetShopItemInfo(706);
 		// Item 706 is the daily reset; when it is missing from the shop data, the confirm popup is
 		// not shown.
 		if (shopItemInfo.iIndex == 0)
@@ -516,7 +516,7 @@ public partial class CUI : MonoBehaviour
 		}
 		CLanguageControl cLanguageControl = (CLanguageControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_LANG_CONTROL);
 		CMapControl cmapControl = (CMapControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_START_INIT);
-		CShopControl.stShopItem shopItemInfo2 = cshopControl.GetShopItemInfo(706);
+		stShopItem shopItemInfo2 = cshopControl.GetShopItemInfo(706);
 		GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(ResourceSwitcher.Load("Prefabs/UI/popup_buy_item_Q_Panel"));
 		string str = "_item";
 		this.AddDynamicUI(gameObject.transform, "Anchor", str);
@@ -562,7 +562,7 @@ public partial class CUI : MonoBehaviour
 		// lack of cash.
 		this.RemovePopupUI();
 		CShopControl cshopControl = (CShopControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_SHOP_CONTROL);
-		CShopControl.stShopItem shopItemInfo = cshopControl.GetShopItemInfo(706);
+		stShopItem shopItemInfo = cshopControl.GetShopItemInfo(706);
 		if (shopItemInfo.iIndex == 0)
 		{
 			return;
@@ -573,7 +573,7 @@ public partial class CUI : MonoBehaviour
 			return;
 		}
 		CSingleton<CClient>.Instance.pUser.pUserInfo.iCash -= shopItemInfo.iPriceCash;
-		CSingleton<CClient>.Instance.pUser.pUserInfo.QuestProcess(CQuestControl.e_Action.useRuby, shopItemInfo.iPriceCash, 0L, 0, 0, 0, 0f, 0, 0, 0, false);
+		CSingleton<CClient>.Instance.pUser.pUserInfo.QuestProcess(CQuestControl.e_Action.useRuby, shopItemInfo.iPriceCash, 0, 0, 0, 0, 0, 0, 0, 0, false);
 		CMapControl cmapControl = (CMapControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_START_INIT);
 		// The try count is reset before the reset count is raised, and both happen before the save
 		// so the file holds both changes together.
@@ -608,4 +608,175 @@ public partial class CUI : MonoBehaviour
 		}
 		CSingleton<CClient>.Instance.TrackEvent("Shop", "BuyItem", shopItemInfo.iItemIndex.ToString(), string.Empty, 1L);
 	}
+
+	#region 화면 이동
+	private static readonly CChildUI.EChildID[] s_arShopTab = { CChildUI.EChildID.shopGacha, CChildUI.EChildID.shopGold, CChildUI.EChildID.shopCash, CChildUI.EChildID.shopHoner, CChildUI.EChildID.shopWinner, CChildUI.EChildID.shopChallenge };
+	private static readonly CChildUI.EChildID[] s_arBuyTab = { CChildUI.EChildID.buyPoint, CChildUI.EChildID.buyGold, CChildUI.EChildID.buyCash };
+
+	// 같은 팝업을 쓰는 탭끼리는 다른 탭의 자식 UI를 닫고 연다
+	private void GoTabChildUI(CChildUI.EChildID eChildID, CChildUI.EChildID[] arTab)
+	{
+		for (int i = 0; i < arTab.Length; i++)
+		{
+			if (arTab[i] != eChildID) this.DestroyChildUI(arTab[i]);
+		}
+		this.AddChildUI(eChildID);
+	}
+
+	public void EH_btn_GoShop()
+	{
+		switch (CSingleton<CGlobalUI>.Instance.eShopTab)
+		{
+		case CGlobalUI.e_ShopTab.gacha:		this.EH_btn_GoShopGacha();		break;
+		case CGlobalUI.e_ShopTab.cash:		this.EH_btn_GoShopCash();		break;
+		case CGlobalUI.e_ShopTab.honor:		this.EH_btn_GoShopHoner();		break;
+		case CGlobalUI.e_ShopTab.winner:	this.EH_btn_GoShopWinner();		break;
+		case CGlobalUI.e_ShopTab.challenge:	this.EH_btn_GoShopChallenge();	break;
+		default:							this.EH_btn_GoShopGold();		break;
+		}
+	}
+	public void EH_btn_GoShopGacha()		{ this.GoTabChildUI(CChildUI.EChildID.shopGacha, s_arShopTab); }
+	public void EH_btn_GoShopGold()			{ this.GoTabChildUI(CChildUI.EChildID.shopGold, s_arShopTab); }
+	public void EH_btn_GoShopCash()			{ this.GoTabChildUI(CChildUI.EChildID.shopCash, s_arShopTab); }
+	public void EH_btn_GoShopHoner()		{ this.GoTabChildUI(CChildUI.EChildID.shopHoner, s_arShopTab); }
+	public void EH_btn_GoShopWinner()		{ this.GoTabChildUI(CChildUI.EChildID.shopWinner, s_arShopTab); }
+	public void EH_btn_GoShopChallenge()	{ this.GoTabChildUI(CChildUI.EChildID.shopChallenge, s_arShopTab); }
+	public void EH_btn_GoBuyPoint()			{ this.GoTabChildUI(CChildUI.EChildID.buyPoint, s_arBuyTab); }
+	public void EH_btn_GoBuyGold()			{ this.GoTabChildUI(CChildUI.EChildID.buyGold, s_arBuyTab); }
+	public void EH_btn_GoBuyCash()			{ this.GoTabChildUI(CChildUI.EChildID.buyCash, s_arBuyTab); }
+
+	// 생명 부족 팝업의 확인: 팝업을 닫고 포인트 구매로
+	protected void EH_btn_GoShopLife()
+	{
+		this.RemovePopupUI();
+		this.EH_btn_GoBuyPoint();
+	}
+
+	public void EH_btn_GoKCoin(stShopPrice sShopPrice)
+	{
+		this.AddChildUI(CChildUI.EChildID.k_coin);
+		((CChildKCoinUI)this.GetChildUI(CChildUI.EChildID.k_coin)).SetShopPrice(sShopPrice);
+	}
+
+	public void EH_btn_GoSelectMission()	{ this.AddChildUI(CChildUI.EChildID.selectMission); }
+	public void EH_btn_GoPlayReady()		{ this.AddChildUI(CChildUI.EChildID.playReady); }
+	public void EH_btn_GoDungeon()			{ this.AddChildUI(CChildUI.EChildID.dungeon); }
+	public void EH_btn_GoTimeDungeon()		{ this.AddChildUI(CChildUI.EChildID.timeDungeon); }
+	public void EH_btn_GoDayOfWeek()		{ this.AddChildUI(CChildUI.EChildID.dayOfWeek); }
+	public void EH_btn_GoBoss()				{ this.AddChildUI(CChildUI.EChildID.boss); }
+	public void EH_btn_GoMirror()			{ this.AddChildUI(CChildUI.EChildID.mirror); }
+	public void EH_btn_GoChallengeList()	{ this.AddChildUI(CChildUI.EChildID.challengeList); }
+	public void EH_btn_GoChallengeReady()	{ this.AddChildUI(CChildUI.EChildID.challengeReady); }
+	public void EH_btn_GoPvp()				{ this.AddChildUI(CChildUI.EChildID.pvpmatch); }
+	public void EH_btn_GoPvpReady()			{ this.AddChildUI(CChildUI.EChildID.pvpReady); }
+	public void EH_btn_GoTournament()		{ this.AddChildUI(CChildUI.EChildID.tournament); }
+	public void EH_btn_GoInventory()		{ this.AddChildUI(CChildUI.EChildID.inventory); }
+	public void EH_btn_GoFormation()		{ this.AddChildUI(CChildUI.EChildID.formation); }
+	public void EH_btn_GoRankPoint()		{ this.AddChildUI(CChildUI.EChildID.rankPoint); }
+	public void EH_btn_GoSelectLanguage()	{ this.AddChildUI(CChildUI.EChildID.selectLanguage); }
+	public void EH_btn_GoCoreGacha()		{ this.AddChildUI(CChildUI.EChildID.coreGacha); }
+	public void EH_btn_GoEvent()			{ this.AddChildUI(CChildUI.EChildID.eventSpecial); }
+	public void EH_btn_GoResult()			{ this.AddChildUI(CChildUI.EChildID.result); }
+	// 무한 모드도 결과 화면은 같고, 결과 UI가 맵 종류를 보고 나눈다
+	public void EH_btn_GoResultMuhan()		{ this.AddChildUI(CChildUI.EChildID.result); }
+
+	// 상점/구매 팝업을 닫고 이벤트 화면으로
+	protected void EH_btn_GoEventCloseShop()
+	{
+		this.RemovePopupUI();
+		this.EH_btn_GoEvent();
+	}
+	protected void EH_btn_GoEventCloseBuy()
+	{
+		this.RemovePopupUI();
+		this.EH_btn_GoEvent();
+	}
+
+	// 경고 팝업의 "준비" 버튼
+	protected void EH_btn_GoPlayReadyScene()
+	{
+		this.RemovePopupUI();
+		this.EH_btn_GoPlayReady();
+	}
+
+	// 던전 목록 버튼: 버튼 데이터의 맵으로 도전 준비 화면을 연다
+	protected void EH_btn_PopChallengeReady(object data)
+	{
+		if (this.GetUIData(((GameObject)data).name, UIButtonMessage.Trigger.OnClick) == null)
+		{
+			return;
+		}
+		int iMap = (int)this.GetUIData(((GameObject)data).name, UIButtonMessage.Trigger.OnClick);
+		CSingleton<CClient>.Instance.pGameMode.iSelectMap = CSingleton<CGlobalUI>.Instance.iSelectMap = iMap;
+		this.EH_btn_GoChallengeReady();
+	}
+
+	public void EH_btn_GoMain()
+	{
+		this.StartCoroutine(this.LoadScene(CDefine.strSceneMain, 0f, null));
+	}
+
+	public void EH_btn_GoTitle()
+	{
+		this.StartCoroutine(this.LoadScene(CDefine.strSceneTitle, 0f, null));
+	}
+
+	public void EH_btn_GoSelectCharacter(object data)
+	{
+		this.StartCoroutine(this.LoadScene(CDefine.strSceneCharacter, 0f, null));
+	}
+
+	// 게임 플레이에서 메인으로: 유지하던 플레이 씬을 지우고 이동
+	public void EH_btn_PlayGoMain()
+	{
+		Time.timeScale = 1f;
+		CMapControl pMapControl = (CMapControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_START_INIT);
+		pMapControl.DestroyGamePlayScene();
+		this.StartCoroutine(this.LoadScene(CDefine.strSceneMain, 0f, null));
+	}
+
+	// 캐릭터 화면의 하위 메뉴(use_*)로 이동; 데이터2는 인벤토리로 돌아올 정보 "아이템|x|y|z|메뉴|캐릭터"
+	private void GoCharacterMenu(string strMenu, string strReturn)
+	{
+		CSingleton<CGlobalUI>.Instance.m_strGoSubMenu = strMenu;
+		if (!string.IsNullOrEmpty(strReturn))
+		{
+			string[] arValue = strReturn.Split('|');
+			if (arValue.Length >= 6)
+			{
+				CSingleton<CGlobalUI>.Instance.m_iInvenSelectItem = int.Parse(arValue[0]);
+				CSingleton<CGlobalUI>.Instance.m_v3InvenSelectItem = new Vector3(float.Parse(arValue[1]), float.Parse(arValue[2]), float.Parse(arValue[3]));
+				CSingleton<CGlobalUI>.Instance.m_eInvenMenuInvenSelectItem = (CChildInventoryUI.e_InvenMenu)byte.Parse(arValue[4]);
+				CSingleton<CGlobalUI>.Instance.iSelectMainUICharacter = int.Parse(arValue[5]);
+			}
+		}
+		if (this.m_strThisScene == CDefine.strSceneGamePlay)
+		{
+			Time.timeScale = 1f;
+			((CMapControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_START_INIT)).DestroyGamePlayScene();
+		}
+		this.StartCoroutine(this.LoadScene(CDefine.strSceneCharacter, 0f, null));
+	}
+
+	protected void EH_btn_GoItemUse(object data)
+	{
+		string strName = ((GameObject)data).name;
+		string strMenu = this.GetUIData(strName, UIButtonMessage.Trigger.OnClick) as string;
+		if (string.IsNullOrEmpty(strMenu))
+		{
+			return;
+		}
+		this.GoCharacterMenu(strMenu, this.GetUIData2(strName, UIButtonMessage.Trigger.OnClick) as string);
+	}
+
+	protected void EH_btn_GoInvenBow()
+	{
+		this.GoCharacterMenu("use_part_weapon", null);
+	}
+
+	protected void EH_btn_GoInvenArmor()
+	{
+		this.GoCharacterMenu("use_part_armor", null);
+	}
+	#endregion
 }

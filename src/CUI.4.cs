@@ -834,7 +834,7 @@ public partial class CUI : MonoBehaviour
         }
     }
 
-    public void ActiveParticle(string strUIName, bool bEnable, bool bChild = false)
+    public void ActiveParticle(string strUIName, bool bEnable = true, bool bChild = false)
     {
         if (!SetUI(strUIName))
         {
@@ -932,7 +932,7 @@ public partial class CUI : MonoBehaviour
         ((UIGrid)m_pComponent).Reposition();
     }
 
-    public void SetUIGridRepositionNow(string strUIName, bool bValue)
+    public void SetUIGridRepositionNow(string strUIName, bool bValue = true)
     {
         if (!SetUI(strUIName))
         {

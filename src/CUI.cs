@@ -10,15 +10,6 @@ using ICSharpCode.SharpZipLib.Core;
 
 public partial class CUI :MonoBehaviour 
 {
-	/// <summary>
-	/// none is -1 so that the valid entries start at 0.
-	/// </summary>
-	public enum e_Review
-	{
-		none = -1,
-		nickname,
-		weapon,
-	}
 	protected Dictionary<CChildUI.EChildID, CChildUI> m_dicChildUI = new Dictionary<CChildUI.EChildID, CChildUI>();
 	public void AddChildUI(CChildUI.EChildID eChildID)
 	{
@@ -89,7 +80,7 @@ public partial class CUI :MonoBehaviour
 	{
 		// NONE is never stored, so it returns at once. Any other ID is removed even when absent,
 		// which is a harmless no-op.
-		if(eChildID == CChildUI.EChildID.NONE) return;
+		if(eChildID == CChildUI.EChildID.none) return;
 		
 		if( m_dicChildUI.ContainsKey(eChildID) == true ) 
 		{
