@@ -1,0 +1,139 @@
+// Stand-in for the Unity engine (UnityEngine): Resources (views from Assets/Resources/<path>.txt built as prefabs) and TextAsset.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+
+namespace UnityEngine
+{
+	public class TextAsset : Object
+	{
+		byte[] m_bytes;
+		public TextAsset() : this("") { }
+		public TextAsset(string text) { m_bytes = Encoding.UTF8.GetBytes(text ?? ""); }
+		internal TextAsset(byte[] bytes, string name) { m_bytes = bytes; this.name = name; }
+		public string text => Encoding.UTF8.GetString(m_bytes).TrimStart('\uFEFF');
+		public byte[] bytes => m_bytes;
+		public override string ToString() => text;
+	}
+
+	public static class Resources
+	{
+		static readonly Dictionary<(string, Type), Object> s_cache = new Dictionary<(string, Type), Object>();
+		static readonly string[] s_textExts = { ".txt", ".xml", ".bytes", ".json", ".csv", ".html", ".htm", ".yaml", ".fnt" };
+		static string Dir => Path.Combine(EngineHost.RootPath, "Assets", "Resources");
+
+		internal static void ClearCache() => s_cache.Clear();
+
+		public static Object Load(string path) => Load(path, typeof(Object));
+		public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
+		public static Object Load(string path, Type systemTypeInstance)
+		{
+			if (path == null) return null;
+			Type type = systemTypeInstance ?? typeof(Object);
+			if (s_cache.TryGetValue((path, type), out var hit) && !Object.IsNull(hit)) return hit;
+			return s_cache[(path, type)] = Make(path, type);
+		}
+
+		static Object Make(string path, Type type)
+		{
+			string full = Path.Combine(Dir, path);
+			string leaf = path.Substring(path.LastIndexOf('/') + 1);
+			bool wantsObject = type == typeof(Object) || type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type);
+			if (wantsObject)
+			{
+				if (!s_cache.TryGetValue((path, typeof(GameObject)), out var go) || Object.IsNull(go))
+					s_cache[(path, typeof(GameObject))] = go = File.Exists(full + ".txt") ? BuildView(full + ".txt", leaf) : new GameObject(leaf, false);
+				var g = (GameObject)go;
+				if (!typeof(Component).IsAssignableFrom(type)) return g;
+				return g.GetComponent(type) ?? (type.IsAbstract ? null : g.AddComponent(type));
+			}
+			if (typeof(TextAsset).IsAssignableFrom(type))
+			{
+				string file = s_textExts.Select(e => full + e).FirstOrDefault(File.Exists);
+				return new TextAsset(file != null ? File.ReadAllBytes(file) : new byte[0], leaf);
+			}
+			if (type.IsAbstract) return null;
+			try
+			{
+				var o = (Object)Activator.CreateInstance(type, true);
+				o.name = leaf;
+				return o;
+			}
+			catch (MissingMethodException) { return null; }
+		}
+
+		public static Object[] LoadAll(string path) => LoadAll(path, typeof(Object));
+		public static T[] LoadAll<T>(string path) where T : Object => LoadAll(path, typeof(T)).OfType<T>().ToArray();
+		public static Object[] LoadAll(string path, Type systemTypeInstance)
+		{
+			string dir = Path.Combine(Dir, path);
+			if (!Directory.Exists(dir)) return new Object[0];
+			return Directory.GetFiles(dir).Where(f => !f.EndsWith(".meta")).OrderBy(f => f, StringComparer.Ordinal)
+				.Select(f => Load((path.Length > 0 ? path.TrimEnd('/') + "/" : "") + Path.GetFileNameWithoutExtension(f), systemTypeInstance))
+				.Where(o => o != null).ToArray();
+		}
+
+		public static AsyncOperation UnloadUnusedAssets() { var op = new AsyncOperation(); op.Complete(); return op; }
+		public static void UnloadAsset(Object assetToUnload) { }
+
+		// A VIEW: one object a line, two spaces of indentation a level, "!name" starts inactive, then component types and key=value settings.
+		static GameObject BuildView(string file, string viewName)
+		{
+			GameObject root = null;
+			var stack = new List<GameObject>();
+			int lineNo = 0;
+			foreach (var raw in File.ReadAllLines(file, Encoding.UTF8))
+			{
+				lineNo++;
+				string line = raw.TrimEnd();
+				string body = line.TrimStart(' ');
+				if (body.Length == 0 || body.StartsWith("#")) continue;
+				int level = (line.Length - body.Length) / 2;
+				var tokens = body.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
+				string name = tokens[0];
+				bool inactive = name.StartsWith("!");
+				if (inactive) name = name.Substring(1);
+				var go = new GameObject(name, false);
+				if (inactive) go.m_activeSelf = false;
+				if (root == null) { root = go; level = 0; }
+				else
+				{
+					level = Math.Max(1, Math.Min(level, stack.Count));
+					go.transform.SetParentRaw(stack[level - 1].transform, false);
+				}
+				if (stack.Count > level) stack.RemoveRange(level, stack.Count - level);
+				stack.Add(go);
+				object target = go;
+				for (int i = 1; i < tokens.Length; i++)
+				{
+					int eq = tokens[i].IndexOf('=');
+					if (eq > 0) { SetMember(target, tokens[i].Substring(0, eq), tokens[i].Substring(eq + 1), file, lineNo); continue; }
+					var type = EngineHost.FindType(tokens[i]);
+					if (type == null) { Debug.LogWarning("View " + file + ":" + lineNo + ": unknown component type " + tokens[i]); target = null; continue; }
+					target = go.GetComponent(type) is Transform tr ? tr : go.AddComponent(type);
+				}
+			}
+			return root ?? new GameObject(viewName, false);
+		}
+
+		static void SetMember(object target, string key, string value, string file, int lineNo)
+		{
+			if (target == null) return;
+			Type t = target.GetType();
+			const BindingFlags bf = BindingFlags.Instance | BindingFlags.Public | BindingFlags.FlattenHierarchy;
+			var f = t.GetField(key, bf);
+			var p = f == null ? t.GetProperty(key, bf) : null;
+			Type mt = f?.FieldType ?? (p != null && p.CanWrite ? p.PropertyType : null);
+			if (mt == null) { Debug.LogWarning("View " + file + ":" + lineNo + ": " + t.Name + " has no settable member " + key); return; }
+			object v;
+			if (mt == typeof(string)) v = key == "text" ? value.Replace('_', ' ') : value;
+			else if (mt.IsEnum) v = Enum.Parse(mt, value, true);
+			else v = Convert.ChangeType(value, mt, CultureInfo.InvariantCulture);
+			if (f != null) f.SetValue(target, v); else p.SetValue(target, v);
+		}
+	}
+}

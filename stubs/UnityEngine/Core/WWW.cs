@@ -1,0 +1,137 @@
+// Stand-in for the Unity engine (UnityEngine): WWW (real HTTP through HttpClient on a background task; file:// reads) and WWWForm.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Text;
+using System.Threading.Tasks;
+
+namespace UnityEngine
+{
+	public class WWW : CustomYieldInstruction, IDisposable
+	{
+		static readonly HttpClient s_client = new HttpClient(new HttpClientHandler { AutomaticDecompression = DecompressionMethods.None, UseCookies = false });
+		readonly string m_url;
+		volatile bool m_done;
+		byte[] m_bytes = new byte[0];
+		string m_error;
+		Dictionary<string, string> m_headers = new Dictionary<string, string>();
+
+		public WWW(string url) : this(url, (byte[])null, null) { }
+		public WWW(string url, WWWForm form) : this(url, form.data, form.headers) { }
+		public WWW(string url, byte[] postData) : this(url, postData, null) { }
+		public WWW(string url, byte[] postData, Dictionary<string, string> headers)
+		{
+			m_url = url;
+			if (url.StartsWith("file://", StringComparison.OrdinalIgnoreCase)) Task.Run(() => ReadFile());
+			else Task.Run(() => Fetch(postData, headers));
+		}
+
+		void ReadFile()
+		{
+			try
+			{
+				string path = Uri.UnescapeDataString(m_url.Substring(7));
+				if (path.Length > 2 && path[0] == '/' && path[2] == ':') path = path.Substring(1);
+				m_bytes = File.ReadAllBytes(path);
+			}
+			catch (Exception e) { m_error = "Couldn't open file " + m_url + ": " + e.Message; }
+			m_done = true;
+		}
+
+		async Task Fetch(byte[] postData, Dictionary<string, string> headers)
+		{
+			try
+			{
+				var req = new HttpRequestMessage(postData != null ? HttpMethod.Post : HttpMethod.Get, m_url);
+				if (postData != null) req.Content = new ByteArrayContent(postData);
+				if (headers != null)
+					foreach (var h in headers)
+					{
+						if (h.Key.StartsWith("Content-", StringComparison.OrdinalIgnoreCase) && req.Content != null) { req.Content.Headers.Remove(h.Key); req.Content.Headers.TryAddWithoutValidation(h.Key, h.Value); }
+						else req.Headers.TryAddWithoutValidation(h.Key, h.Value);
+					}
+				using (var resp = await s_client.SendAsync(req).ConfigureAwait(false))
+				{
+					var bytes = await resp.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
+					var hd = new Dictionary<string, string>();
+					hd["STATUS"] = "HTTP/" + resp.Version.ToString(2) + " " + (int)resp.StatusCode + " " + resp.ReasonPhrase;
+					foreach (var h in resp.Headers.Concat(resp.Content.Headers)) hd[h.Key.ToUpperInvariant()] = string.Join(", ", h.Value);
+					m_headers = hd;
+					m_bytes = bytes;
+					if ((int)resp.StatusCode >= 400) m_error = (int)resp.StatusCode + " " + resp.ReasonPhrase;
+				}
+			}
+			catch (Exception e) { m_error = (e.InnerException ?? e).Message; }
+			m_done = true;
+		}
+
+		public override bool keepWaiting => !m_done;
+		public bool isDone => m_done;
+		public string url => m_url;
+		public float progress => m_done ? 1f : 0f;
+		public float uploadProgress => m_done ? 1f : 0f;
+		public int bytesDownloaded => m_done ? m_bytes.Length : 0;
+		public string error => m_done ? m_error : null;
+		public byte[] bytes => m_done ? m_bytes : new byte[0];
+		public int size => bytes.Length;
+		public string text => m_done ? Encoding.UTF8.GetString(m_bytes).TrimStart('\uFEFF') : "";
+		public Dictionary<string, string> responseHeaders => m_done ? m_headers : new Dictionary<string, string>();
+		public void Dispose() { }
+
+		public static string EscapeURL(string s) => EscapeURL(s, Encoding.UTF8);
+		public static string EscapeURL(string s, Encoding e) => s == null ? null : WebUtility.UrlEncode(s);
+		public static string UnEscapeURL(string s) => UnEscapeURL(s, Encoding.UTF8);
+		public static string UnEscapeURL(string s, Encoding e) => s == null ? null : WebUtility.UrlDecode(s);
+	}
+
+	public class WWWForm
+	{
+		readonly List<(string name, byte[] data, string file, string mime)> m_fields = new List<(string, byte[], string, string)>();
+		bool m_multipart;
+		readonly string m_boundary = "----UnityFormBoundary" + Guid.NewGuid().ToString("N").Substring(0, 16);
+
+		public void AddField(string fieldName, string value) => AddField(fieldName, value, Encoding.UTF8);
+		public void AddField(string fieldName, string value, Encoding e) => m_fields.Add((fieldName, e.GetBytes(value ?? ""), null, null));
+		public void AddField(string fieldName, int i) => AddField(fieldName, i.ToString());
+		public void AddBinaryData(string fieldName, byte[] contents) => AddBinaryData(fieldName, contents, null, null);
+		public void AddBinaryData(string fieldName, byte[] contents, string fileName) => AddBinaryData(fieldName, contents, fileName, null);
+		public void AddBinaryData(string fieldName, byte[] contents, string fileName, string mimeType)
+		{
+			m_multipart = true;
+			m_fields.Add((fieldName, contents, fileName ?? fieldName + ".dat", mimeType ?? "application/octet-stream"));
+		}
+
+		public Dictionary<string, string> headers => new Dictionary<string, string>
+		{
+			["Content-Type"] = m_multipart ? "multipart/form-data; boundary=\"" + m_boundary + "\"" : "application/x-www-form-urlencoded"
+		};
+
+		public byte[] data
+		{
+			get
+			{
+				var ms = new MemoryStream();
+				void W(string s) { var b = Encoding.UTF8.GetBytes(s); ms.Write(b, 0, b.Length); }
+				if (!m_multipart)
+				{
+					W(string.Join("&", m_fields.Select(f => WebUtility.UrlEncode(f.name) + "=" + WebUtility.UrlEncode(Encoding.UTF8.GetString(f.data)))));
+					return ms.ToArray();
+				}
+				foreach (var f in m_fields)
+				{
+					W("--" + m_boundary + "\r\nContent-Disposition: form-data; name=\"" + f.name + "\"");
+					if (f.file != null) W("; filename=\"" + f.file + "\"\r\nContent-Type: " + f.mime);
+					else W("\r\nContent-Type: text/plain; charset=\"utf-8\"");
+					W("\r\n\r\n");
+					ms.Write(f.data, 0, f.data.Length);
+					W("\r\n");
+				}
+				W("--" + m_boundary + "--\r\n");
+				return ms.ToArray();
+			}
+		}
+	}
+}
