@@ -1,0 +1,44 @@
+// Replaces NGUI (the NGUI widget kit): UIInput, a text field shown by a label, with change and submit lists.
+using System.Collections.Generic;
+using UnityEngine;
+
+public class UIInput : MonoBehaviour
+{
+	public static UIInput current;
+
+	public UILabel label;
+	public int characterLimit = 0;
+
+	string mValue = "";
+	List<EventDelegate> mOnSubmit, mOnChange;
+	int mOnSubmitKey, mOnChangeKey;
+	public List<EventDelegate> onSubmit { get { return NGUITools.Own(this, ref mOnSubmit, ref mOnSubmitKey); } }
+	public List<EventDelegate> onChange { get { return NGUITools.Own(this, ref mOnChange, ref mOnChangeKey); } }
+
+	public string value
+	{
+		get { return mValue; }
+		set
+		{
+			string v = value ?? "";
+			if (characterLimit > 0 && v.Length > characterLimit) v = v.Substring(0, characterLimit);
+			if (mValue == v) return;
+			mValue = v;
+			if (label == null) label = GetComponentInChildren<UILabel>();
+			if (label != null) label.text = v;
+			UIInput before = current;
+			current = this;
+			EventDelegate.Execute(onChange);
+			current = before;
+		}
+	}
+
+	/// Sends the entered text to the submit list, as pressing Enter does.
+	public void Submit()
+	{
+		UIInput before = current;
+		current = this;
+		EventDelegate.Execute(onSubmit);
+		current = before;
+	}
+}
