@@ -247,9 +247,9 @@ public partial class CUI : MonoBehaviour
 			return;
 		}
 		stClearMapInfo clearMap = cmapControl.GetClearMap(iMapIndex);
-		// Only stages with a three-star clear can be auto-cleared; a stage never cleared has no
+		// Only stages cleared with rank S can be auto-cleared; a stage never cleared has no
 		// record and is refused the same way.
-		if (clearMap == null || clearMap.eMapResult < CUserInfo.e_MapResult.threeStar)
+		if (clearMap == null || clearMap.eMapResult < CUserInfo.e_MapResult.S)
 		{
 			CSystemMessageControl cSystemMessageControl3 = (CSystemMessageControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_SYSTEM_MESSAGE_CONTROL);
 			CLanguageControl cLanguageControl3 = (CLanguageControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_LANG_CONTROL);

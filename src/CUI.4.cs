@@ -1101,7 +1101,7 @@ public partial class CUI : MonoBehaviour
         return ((UIReuseGrid)m_pComponent).m_cellHeight;
     }
 
-    public void UIReuseGridAddItem(string strUIName, IReuseCellData ListData, bool Update)
+    public void UIReuseGridAddItem(string strUIName, IReuseCellData ListData, bool Update = true)
     {
         if (!SetUI(strUIName))
         {
@@ -1131,7 +1131,7 @@ public partial class CUI : MonoBehaviour
         ((UIReuseGrid)m_pComponent).RemoveItem(ListData, Update);
     }
 
-    public void UIReuseGridClearItem(string strUIName, bool Update)
+    public void UIReuseGridClearItem(string strUIName, bool Update = true)
     {
         if (!SetUI(strUIName))
         {

@@ -85,7 +85,7 @@ public partial class CUI : MonoBehaviour
 		return m_pUIButton.isEnabled;
 	}
 
-	public void SetUIButtonEnabled(string strUIName, bool bValue, bool bChild = false)
+	public void SetUIButtonEnabled(string strUIName, bool bValue = true, bool bChild = false)
 	{
 		if(false == SetUIButton(strUIName))
 		{

@@ -709,7 +709,7 @@ public partial class CUI : MonoBehaviour
 	#endregion
 
 	#region Effect
-	public void AddFadeUI(string strUIName, float fDelay, float fTime, bool bFadeIn, bool bAdd = false)
+	public void AddFadeUI(string strUIName, float fDelay, float fTime, bool bFadeIn = false, bool bAdd = false)
 	{
 		if(false == SetUI(strUIName)) return;
 		CFadeUI pFade = new CFadeUI();
@@ -726,7 +726,7 @@ public partial class CUI : MonoBehaviour
 		DeleteEffect(m_dicFadeUI, strUIName);
 	}
 
-	public void AddImpactUI(string strUIName, float fDelay, float fTime, float fScaleDifference = 1f, byte btImpactMode = 0, bool bStartWithActive = true, bool bAdd = false)
+	public void AddImpactUI(string strUIName, float fDelay = 0f, float fTime = 0.2f, float fScaleDifference = 1f, byte btImpactMode = 0, bool bStartWithActive = true, bool bAdd = false)
 	{
 		if(false == SetUI(strUIName)) return;
 		CImpactUI pImpact = new CImpactUI();
@@ -814,7 +814,7 @@ public partial class CUI : MonoBehaviour
 		DeleteEffect(m_dicUISpriteFillAmount, strUIName);
 	}
 
-	public void AddEditUILabelTextNumber(string strUIName, float fDelay, float fTime, double dStartValue, double dEndValue, double dPointDigits, string strAddHead, string strAddTail)
+	public void AddEditUILabelTextNumber(string strUIName, float fDelay, float fTime, double dStartValue, double dEndValue, double dPointDigits = 0, string strAddHead = "", string strAddTail = "")
 	{
 		if(false == SetUI(strUIName)) return;
 		CEditUILabelTextNumber pNumber = new CEditUILabelTextNumber();
@@ -1294,7 +1294,7 @@ public partial class CUI : MonoBehaviour
 		}
 	}
 
-	protected void OnApplicationPause(bool pauseStatus)
+	public void OnApplicationPause(bool pauseStatus)
 	{
 		if(pauseStatus)
 		{
