@@ -778,7 +778,7 @@ public partial class CUI : MonoBehaviour
 			null == GetUI("popup_set_reload02(Clone)"))
 		{
 			CVisualControl pVisualControl = (CVisualControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_VISUAL_CONTROL);
-			pVisualControl.Screenshot();
+			pVisualControl.Screenshot(0f);
 
 			CSoundControl pSoundControl = (CSoundControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_SOUND_CONTROL);
 			pSoundControl.Play("fx_camera");
