@@ -36,7 +36,7 @@ public partial class CUI : MonoBehaviour
 
 	private void InitUIPosZ(ref Dictionary<string, float> dicTemp, Component pComponent)
 	{
-		// 패널 단위로 처음 본 Z를 기록하고, 같은 패널의 위젯은 그 Z를 공유한다
+		// 이번 등록에서 패널마다 처음 본 Z를 기록한다
 		UIPanel pPanel = pComponent.GetComponentInParent<UIPanel>();
 		if(pPanel == null) return;
 		if(false == dicTemp.ContainsKey(pPanel.name))
