@@ -11,9 +11,7 @@ namespace UnityEngine
     public enum WrapMode { Once = 1, Loop = 2, PingPong = 4, Default = 0, ClampForever = 8, Clamp = 1 }
     public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
     public enum QueueMode { CompleteOthers = 0, PlayNow = 2 }
-    public enum AnimationBlendMode { Blend = 0, Additive = 1 }
     public enum AnimatorCullingMode { AlwaysAnimate = 0, CullUpdateTransforms = 1, CullCompletely = 2, BasedOnRenderers = 1 }
-    public enum AnimatorUpdateMode { Normal = 0, AnimatePhysics = 1, UnscaledTime = 2 }
 
     public class AnimationClip : Object
     {
@@ -32,11 +30,9 @@ namespace UnityEngine
         public float speed = 1f, weight, time;
         public int layer;
         public WrapMode wrapMode;
-        public AnimationBlendMode blendMode;
         public bool enabled { get => m_enabled; set => m_enabled = value; }
         public float length => clip != null ? clip.length : 0f;
         public float normalizedTime { get => length > 0f ? time / length : 0f; set => time = value * length; }
-        public float normalizedSpeed { get => length > 0f ? speed / length : 0f; set => speed = value * length; }
     }
 
     public class Animation : Behaviour, IEnumerable
@@ -51,7 +47,7 @@ namespace UnityEngine
         internal override void ResetForCopy(GameObject owner)
         {
             base.ResetForCopy(owner);
-            m_states = m_states.Select(s => new AnimationState(s.name, s.clip) { speed = s.speed, layer = s.layer, wrapMode = s.wrapMode, blendMode = s.blendMode }).ToList();
+            m_states = m_states.Select(s => new AnimationState(s.name, s.clip) { speed = s.speed, layer = s.layer, wrapMode = s.wrapMode }).ToList();
         }
 
         // A state is made on first use of a name; its clip keeps the length it was given (0 if none).
@@ -69,8 +65,6 @@ namespace UnityEngine
         public int GetClipCount() => m_states.Count;
         public AnimationClip GetClip(string name) => m_states.FirstOrDefault(x => x.name == name)?.clip;
         public void AddClip(AnimationClip c, string newName) { var s = State(newName); s.clip = c; }
-        public void RemoveClip(string name) => m_states.RemoveAll(x => x.name == name);
-        public void RemoveClip(AnimationClip c) => m_states.RemoveAll(x => x.clip == c);
         public IEnumerator GetEnumerator() => m_states.ToList().GetEnumerator();
 
         public bool isPlaying => m_states.Any(s => s.m_enabled);
@@ -99,17 +93,8 @@ namespace UnityEngine
             if (queue == QueueMode.PlayNow || !isPlaying) Play(name); else m_queue.Add(new KeyValuePair<string, float>(name, -1f));
             return s;
         }
-        public AnimationState CrossFadeQueued(string name) => PlayQueued(name);
-        public AnimationState CrossFadeQueued(string name, float fadeLength) => PlayQueued(name);
-        public AnimationState CrossFadeQueued(string name, float fadeLength, QueueMode queue) => PlayQueued(name, queue);
-        public void Blend(string name) { var s = State(name); s.m_enabled = true; }
-        public void Blend(string name, float targetWeight) { var s = State(name); s.m_enabled = true; s.weight = targetWeight; }
-        public void Blend(string name, float targetWeight, float fadeLength) => Blend(name, targetWeight);
         public void Stop() { foreach (var s in m_states) { s.m_enabled = false; s.time = 0f; } m_queue.Clear(); }
         public void Stop(string name) { foreach (var s in m_states) if (s.name == name) { s.m_enabled = false; s.time = 0f; } }
-        public void Rewind() { foreach (var s in m_states) s.time = 0f; }
-        public void Rewind(string name) { foreach (var s in m_states) if (s.name == name) s.time = 0f; }
-        public void Sample() { }
 
         internal override void OnEngineMessage(string message)
         {
@@ -164,9 +149,8 @@ namespace UnityEngine
         readonly Dictionary<string, string> m_names = new Dictionary<string, string>();
         public float speed = 1f;
         public AnimatorCullingMode cullingMode;
-        public AnimatorUpdateMode updateMode;
         public RuntimeAnimatorController runtimeAnimatorController;
-        public bool applyRootMotion, stabilizeFeet;
+        public bool applyRootMotion;
         // Length in seconds given to a state whose clip is not known.
         internal const float DefaultStateLength = 1f;
 
@@ -185,13 +169,10 @@ namespace UnityEngine
             return (int)~crc;
         }
 
-        public bool isInitialized => true;
-        public bool hasBoundPlayables => runtimeAnimatorController != null;
         public int layerCount => m_layers.Count;
         Layer L(int i) { while (m_layers.Count <= i) m_layers.Add(new Layer()); return m_layers[i]; }
         public float GetLayerWeight(int layer) => L(layer).weight;
         public void SetLayerWeight(int layer, float w) => L(layer).weight = w;
-        public string GetLayerName(int layer) => layer == 0 ? "Base Layer" : "Layer " + layer;
 
         object P(int id) => m_params.TryGetValue(id, out var v) ? v : null;
         public void SetBool(string name, bool v) => m_params[StringToHash(name)] = v;
@@ -237,9 +218,6 @@ namespace UnityEngine
         public void CrossFade(string stateName, float transitionDuration) => Play(stateName, -1, 0f);
         public void CrossFade(string stateName, float transitionDuration, int layer) => Play(stateName, layer, 0f);
         public void CrossFade(string stateName, float transitionDuration, int layer, float normalizedTime) => Play(stateName, layer, float.IsNegativeInfinity(normalizedTime) ? 0f : normalizedTime);
-        public void CrossFadeInFixedTime(string stateName, float transitionDuration) => Play(stateName, -1, 0f);
-        public void Rebind() { foreach (var l in m_layers) { l.state = null; l.time = 0f; } m_params.Clear(); }
-        public void Update(float deltaTime) => Advance(deltaTime);
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer)
         {
@@ -251,7 +229,6 @@ namespace UnityEngine
         public AnimatorStateInfo GetNextAnimatorStateInfo(int layer) => default(AnimatorStateInfo);
         public bool IsInTransition(int layer) => false;
 
-        void Advance(float dt) { foreach (var l in m_layers) if (l.state != null) l.time += dt * speed; }
-        internal override void EngineTick() => Advance(Time.deltaTime);
+        internal override void EngineTick() { foreach (var l in m_layers) if (l.state != null) l.time += Time.deltaTime * speed; }
     }
 }

@@ -28,15 +28,11 @@ namespace UnityEngine
         public int timeSamples { get => clip != null ? (int)(m_time * clip.frequency) : 0; set => m_time = clip != null ? (float)value / clip.frequency : 0f; }
 
         public void Play() { m_time = 0f; m_playing = true; m_paused = false; }
-        public void Play(ulong delay) => Play();
-        public void PlayDelayed(float delay) => Play();
         public void Stop() { m_playing = m_paused = false; m_time = 0f; }
         public void Pause() { if (m_playing) m_paused = true; }
         public void UnPause() => m_paused = false;
         public void PlayOneShot(AudioClip c) { }
         public void PlayOneShot(AudioClip c, float volumeScale) { }
-        public static void PlayClipAtPoint(AudioClip c, Vector3 position) { }
-        public static void PlayClipAtPoint(AudioClip c, Vector3 position, float volume) { }
 
         internal override void OnEngineMessage(string message)
         {

@@ -17,7 +17,6 @@ namespace UnityEngine
 
         public static Camera main => FindObjectsOfType<Camera>().Where(c => c.enabled && c.CompareTag("MainCamera")).OrderBy(c => c.depth).FirstOrDefault();
         public static Camera[] allCameras => FindObjectsOfType<Camera>().Where(c => c.enabled).ToArray();
-        public static int allCamerasCount => allCameras.Length;
 
         public Rect pixelRect => new Rect(rect.x * Screen.width, rect.y * Screen.height, rect.width * Screen.width, rect.height * Screen.height);
         public int pixelWidth => (int)pixelRect.width;

@@ -1,6 +1,4 @@
 // Stand-in for the Unity engine (UnityEngine): ParticleSystem, a timer of its play time (no particles are drawn).
-using System.Linq;
-
 namespace UnityEngine
 {
     public class ParticleSystem : Behaviour
@@ -14,9 +12,7 @@ namespace UnityEngine
         public bool isPlaying => m_playing && !m_paused;
         public bool isPaused => m_paused;
         public bool isStopped => !m_playing && !m_paused;
-        public bool isEmitting => m_playing && !m_stopping && enableEmission;
         public float time { get => m_time; set => m_time = value; }
-        public int particleCount => isEmitting && m_time >= startDelay ? Mathf.Max(0, (int)(emissionRate * Mathf.Min(m_time - startDelay, startLifetime))) : 0;
 
         ParticleSystem[] Tree(bool withChildren) => withChildren ? GetComponentsInChildren<ParticleSystem>(true) : new[] { this };
         public void Play() => Play(true);
@@ -28,9 +24,6 @@ namespace UnityEngine
         public void Pause(bool withChildren) { foreach (var p in Tree(withChildren)) if (p.m_playing) p.m_paused = true; }
         public void Clear() => Clear(true);
         public void Clear(bool withChildren) { foreach (var p in Tree(withChildren)) if (p.m_stopping) { p.m_playing = p.m_stopping = false; } }
-        public bool IsAlive() => IsAlive(true);
-        public bool IsAlive(bool withChildren) => Tree(withChildren).Any(p => p.m_playing);
-        public void Simulate(float t) { m_playing = true; m_paused = true; m_time = t; }
 
         internal override void OnEngineMessage(string message)
         {

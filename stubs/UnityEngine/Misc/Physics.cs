@@ -148,9 +148,8 @@ namespace UnityEngine
     public static class Physics
     {
         public const int IgnoreRaycastLayer = 4, DefaultRaycastLayers = -5, AllLayers = -1;
-        public static Vector3 gravity = new Vector3(0f, -9.81f, 0f);
         public static bool queriesHitTriggers = true;
-        static readonly HashSet<long> s_ignoredLayers = new HashSet<long>(), s_ignoredPairs = new HashSet<long>();
+        static readonly HashSet<long> s_ignoredPairs = new HashSet<long>();
         static long Pair(int a, int b) => ((long)Math.Min(a, b) << 32) | (uint)Math.Max(a, b);
 
         static IEnumerable<Collider> Active(int mask, QueryTriggerInteraction q)
@@ -211,9 +210,6 @@ namespace UnityEngine
             => CastAll(ray, 0f, maxDistance, layerMask, q);
         public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal)
             => CastAll(new Ray(origin, direction), 0f, maxDistance, layerMask, q);
-        public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo, int layerMask = DefaultRaycastLayers)
-            => Raycast(start, end - start, out hitInfo, (end - start).magnitude, layerMask);
-        public static bool Linecast(Vector3 start, Vector3 end, int layerMask = DefaultRaycastLayers) => Linecast(start, end, out _, layerMask);
 
         public static bool SphereCast(Ray ray, float radius, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal)
         {
@@ -239,11 +235,5 @@ namespace UnityEngine
             if (ignore) s_ignoredPairs.Add(k); else s_ignoredPairs.Remove(k);
         }
         public static bool GetIgnoreCollision(Collider a, Collider b) => s_ignoredPairs.Contains(Pair(a.GetInstanceID(), b.GetInstanceID()));
-        public static void IgnoreLayerCollision(int a, int b, bool ignore = true)
-        {
-            long k = Pair(a, b);
-            if (ignore) s_ignoredLayers.Add(k); else s_ignoredLayers.Remove(k);
-        }
-        public static bool GetIgnoreLayerCollision(int a, int b) => s_ignoredLayers.Contains(Pair(a, b));
     }
 }

@@ -7,10 +7,7 @@ namespace UnityEngine
 {
     public class Shader : Object
     {
-        public int maximumLOD = -1;
         public static Shader Find(string name) => new Shader { name = name };
-        public bool isSupported => true;
-        public static int PropertyToID(string name) => Animator.StringToHash(name);
     }
 
     public class Material : Object
@@ -32,8 +29,6 @@ namespace UnityEngine
         public int renderQueue { get => m_renderQueue < 0 ? 2000 : m_renderQueue; set => m_renderQueue = value; }
         public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
         public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
-        public Vector2 mainTextureOffset { get => (Vector2)Get("_MainTex_ST_offset", Vector2.zero); set => m_props["_MainTex_ST_offset"] = value; }
-        public Vector2 mainTextureScale { get => (Vector2)Get("_MainTex_ST_scale", Vector2.one); set => m_props["_MainTex_ST_scale"] = value; }
 
         object Get(string n, object def) => m_props.TryGetValue(n, out var v) ? v : def;
         public bool HasProperty(string n) => m_props.ContainsKey(n);
@@ -41,13 +36,8 @@ namespace UnityEngine
         public Color GetColor(string n) => (Color)Get(n, Color.white);
         public void SetFloat(string n, float f) => m_props[n] = f;
         public float GetFloat(string n) => (float)Get(n, 0f);
-        public void SetInt(string n, int i) => m_props[n] = (float)i;
-        public int GetInt(string n) => (int)(float)Get(n, 0f);
-        public void SetVector(string n, Vector4 v) => m_props[n] = v;
-        public Vector4 GetVector(string n) => (Vector4)Get(n, Vector4.zero);
         public void SetTexture(string n, Texture t) => m_props[n] = t;
         public Texture GetTexture(string n) => Get(n, null) as Texture;
-        public void CopyPropertiesFromMaterial(Material m) { foreach (var kv in m.m_props) m_props[kv.Key] = kv.Value; }
     }
 
     public class Renderer : Component
@@ -115,13 +105,16 @@ namespace UnityEngine
 
     public class Mesh : Object
     {
-        public Vector3[] vertices = new Vector3[0], normals = new Vector3[0];
+        Vector3[] m_vertices = new Vector3[0];
+        public Vector3[] normals = new Vector3[0];
+        // Setting the vertices recalculates the bounds, as in Unity.
+        public Vector3[] vertices { get => m_vertices; set { m_vertices = value ?? new Vector3[0]; RecalculateBounds(); } }
         public Vector2[] uv = new Vector2[0];
         public Color[] colors = new Color[0];
         public int[] triangles = new int[0];
         public Bounds bounds;
         public int vertexCount => vertices.Length;
-        public void Clear() { vertices = new Vector3[0]; normals = new Vector3[0]; uv = new Vector2[0]; colors = new Color[0]; triangles = new int[0]; bounds = default(Bounds); }
+        public void Clear() { m_vertices = new Vector3[0]; normals = new Vector3[0]; uv = new Vector2[0]; colors = new Color[0]; triangles = new int[0]; bounds = default(Bounds); }
         public void RecalculateBounds()
         {
             if (vertices.Length == 0) { bounds = default(Bounds); return; }

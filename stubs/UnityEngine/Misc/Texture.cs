@@ -40,12 +40,7 @@ namespace UnityEngine
             return m_pixels[y * m_width + x];
         }
         public void SetPixel(int x, int y, Color c) { if (x >= 0 && y >= 0 && x < m_width && y < m_height) { m_pixels[y * m_width + x] = c; m_encoded = null; } }
-        public Color[] GetPixels() => Array.ConvertAll(m_pixels, p => (Color)p);
-        public void SetPixels(Color[] c) { for (int i = 0; i < m_pixels.Length && i < c.Length; i++) m_pixels[i] = c[i]; m_encoded = null; }
-        public Color32[] GetPixels32() => (Color32[])m_pixels.Clone();
-        public void SetPixels32(Color32[] c) { Array.Copy(c, m_pixels, Math.Min(c.Length, m_pixels.Length)); m_encoded = null; }
         public void Apply() { }
-        public void Apply(bool updateMipmaps) { }
         public bool Resize(int w, int h) { m_width = w; m_height = h; m_pixels = new Color32[w * h]; m_encoded = null; return true; }
 
         // Headless there is no frame buffer: the read area of the screen reads as black.
