@@ -36,6 +36,7 @@ namespace UnityEngine
 		public static Color contentColor { get; set; } = Color.white;
 		public static int depth { get; set; }
 		public static bool enabled { get; set; } = true;
+		public static void DrawTexture(Rect position, Texture image) { }
 		public static void Label(Rect position, string text) { }
 	}
 }

@@ -18,6 +18,7 @@ namespace UnityEngine
 		byte[] m_bytes = new byte[0];
 		string m_error;
 		Dictionary<string, string> m_headers = new Dictionary<string, string>();
+		Texture2D m_texture;
 
 		public WWW(string url) : this(url, (byte[])null, null) { }
 		public WWW(string url, WWWForm form) : this(url, form.data, form.headers) { }
@@ -79,6 +80,9 @@ namespace UnityEngine
 		public int size => bytes.Length;
 		public string text => m_done ? Encoding.UTF8.GetString(m_bytes).TrimStart('\uFEFF') : "";
 		public Dictionary<string, string> responseHeaders => m_done ? m_headers : new Dictionary<string, string>();
+		public Texture2D texture => m_texture ??= new Texture2D(2, 2);
+		public Texture2D textureNonReadable => texture;
+		public void LoadImageIntoTexture(Texture2D tex) { }
 		public void Dispose() { }
 
 		public static string EscapeURL(string s) => EscapeURL(s, Encoding.UTF8);
