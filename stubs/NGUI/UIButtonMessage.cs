@@ -10,6 +10,9 @@ public class UIButtonMessage : MonoBehaviour
 	public string functionName;
 	public Trigger trigger = Trigger.OnClick;
 	public bool includeChildren = false;
+	/// For views, which cannot point at an object: with no target, the target is the object holding the
+	/// (first found) live script of this type name, e.g. the scene's root script.
+	public string targetScript;
 
 	// Events reach a button only while NGUI's input can hit it.
 	bool canReceive
@@ -39,12 +42,19 @@ public class UIButtonMessage : MonoBehaviour
 	void Send()
 	{
 		if (string.IsNullOrEmpty(functionName)) return;
-		if (target == null) target = gameObject;
+		GameObject go = target;
+		if (go == null && !string.IsNullOrEmpty(targetScript))
+		{
+			System.Type t = EngineHost.FindType(targetScript);
+			Component c = t != null ? Object.FindObjectOfType(t) as Component : null;
+			if (c != null) go = c.gameObject;
+		}
+		if (go == null) go = target = gameObject;
 		if (includeChildren)
 		{
-			foreach (Transform t in target.GetComponentsInChildren<Transform>())
+			foreach (Transform t in go.GetComponentsInChildren<Transform>())
 				t.gameObject.SendMessage(functionName, gameObject, SendMessageOptions.DontRequireReceiver);
 		}
-		else target.SendMessage(functionName, gameObject, SendMessageOptions.DontRequireReceiver);
+		else go.SendMessage(functionName, gameObject, SendMessageOptions.DontRequireReceiver);
 	}
 }

@@ -69,8 +69,8 @@ public class UIGrid : MonoBehaviour
 				continue;
 			}
 			t.localPosition = arrangement == Arrangement.Horizontal
-				? new Vector3(cellWidth * x, -cellHeight * y, depth)
-				: new Vector3(cellWidth * y, -cellHeight * x, depth);
+				? new Vector3(cellWidth * x, 0f - cellHeight * y, depth)
+				: new Vector3(cellWidth * y, 0f - cellHeight * x, depth);
 			if (++x >= maxPerLine && maxPerLine > 0) { x = 0; ++y; }
 		}
 	}

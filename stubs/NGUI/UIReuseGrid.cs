@@ -79,7 +79,7 @@ public class UIReuseGrid : MonoBehaviour
 		int column = Mathf.Max(1, m_Column);
 		for (int i = 0; i < cells.Count; ++i)
 		{
-			cells[i].localPosition = new Vector3((i % column) * m_cellWidth, -(i / column) * m_cellHeight, 0f);
+			cells[i].localPosition = new Vector3((i % column) * m_cellWidth, 0f - (i / column) * m_cellHeight, 0f);
 			cells[i].gameObject.SetActive(i < listData.Count);
 		}
 		if (update) UpdateAllCellData();
