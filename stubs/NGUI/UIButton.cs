@@ -17,9 +17,7 @@ public class UIButton : UIButtonColor
 	public float fPressedTime;
 
 	bool mEnabledFlag = true;
-	List<EventDelegate> mOnClick;
-	int mOnClickKey;
-	public List<EventDelegate> onClick { get { return NGUITools.Own(this, ref mOnClick, ref mOnClickKey); } }
+	public List<EventDelegate> onClick = new List<EventDelegate>();
 
 	/// Off when the component is off or its collider (if it has one) is off, as NGUI's input then misses it.
 	public override bool isEnabled

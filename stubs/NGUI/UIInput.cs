@@ -10,10 +10,8 @@ public class UIInput : MonoBehaviour
 	public int characterLimit = 0;
 
 	string mValue = "";
-	List<EventDelegate> mOnSubmit, mOnChange;
-	int mOnSubmitKey, mOnChangeKey;
-	public List<EventDelegate> onSubmit { get { return NGUITools.Own(this, ref mOnSubmit, ref mOnSubmitKey); } }
-	public List<EventDelegate> onChange { get { return NGUITools.Own(this, ref mOnChange, ref mOnChangeKey); } }
+	public List<EventDelegate> onSubmit = new List<EventDelegate>();
+	public List<EventDelegate> onChange = new List<EventDelegate>();
 
 	public string value
 	{

@@ -10,9 +10,7 @@ public class UIProgressBar : MonoBehaviour
 	public int numberOfSteps = 0;
 
 	protected float mValue = 1f;
-	List<EventDelegate> mOnChange;
-	int mOnChangeKey;
-	public List<EventDelegate> onChange { get { return NGUITools.Own(this, ref mOnChange, ref mOnChangeKey); } }
+	public List<EventDelegate> onChange = new List<EventDelegate>();
 
 	public float value
 	{

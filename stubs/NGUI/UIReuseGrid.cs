@@ -18,9 +18,7 @@ public class UIReuseGrid : MonoBehaviour
 	public GameObject m_goCellPrefab;
 	public string m_strCellPrefab;
 
-	List<object> m_lstData;
-	int m_iDataKey;
-	List<object> listData { get { return NGUITools.Own(this, ref m_lstData, ref m_iDataKey); } }
+	List<object> listData = new List<object>();
 
 	public int MaxCellData { get { return listData.Count; } }
 

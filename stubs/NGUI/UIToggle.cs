@@ -14,9 +14,7 @@ public class UIToggle : MonoBehaviour
 
 	bool mIsActive = true;
 	bool mStarted = false;
-	List<EventDelegate> mOnChange;
-	int mOnChangeKey;
-	public List<EventDelegate> onChange { get { return NGUITools.Own(this, ref mOnChange, ref mOnChangeKey); } }
+	public List<EventDelegate> onChange = new List<EventDelegate>();
 
 	public bool value
 	{

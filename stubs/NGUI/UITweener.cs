@@ -18,15 +18,13 @@ public abstract class UITweener : MonoBehaviour
 	public GameObject eventReceiver;
 	public string callWhenFinished;
 
-	List<EventDelegate> mOnFinished;
-	int mOnFinishedKey;
 	bool mStarted = false;
 	float mStartTime = 0f;
 	float mAmountPerDelta = 1000f;
 	float mFactor = 0f;
 	float mElapsed = 0f;
 
-	public List<EventDelegate> onFinished { get { return NGUITools.Own(this, ref mOnFinished, ref mOnFinishedKey); } set { mOnFinished = value; mOnFinishedKey = System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this); } }
+	public List<EventDelegate> onFinished = new List<EventDelegate>();
 
 	public float amountPerDelta
 	{
@@ -45,7 +43,7 @@ public abstract class UITweener : MonoBehaviour
 
 	protected void Update()
 	{
-		float delta = NGUITools.DeltaTime(ignoreTimeScale);
+		float delta = ignoreTimeScale ? Time.unscaledDeltaTime : Time.deltaTime;
 		mElapsed += delta;
 		if (!mStarted) { mStarted = true; mStartTime = mElapsed + delay; }
 		if (mElapsed < mStartTime) return;
