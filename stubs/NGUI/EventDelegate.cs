@@ -60,13 +60,6 @@ public class EventDelegate
 		}
 	}
 
-	public static bool IsValid(List<EventDelegate> list)
-	{
-		if (list == null) return false;
-		foreach (EventDelegate del in list) if (del != null && del.isValid) return true;
-		return false;
-	}
-
 	public static EventDelegate Set(List<EventDelegate> list, Callback callback)
 	{
 		if (list == null) return null;

@@ -32,7 +32,12 @@ public class UIButtonColor : MonoBehaviour
 		mDefaultColor = mWidget != null ? mWidget.color : Color.white;
 	}
 
-	protected virtual void OnEnable() { if (mInitDone) OnHover(UICamera.hoveredObject == gameObject); }
+	protected virtual void OnEnable()
+	{
+		if (!mInitDone) return;
+		if (isEnabled) OnHover(UICamera.hoveredObject == gameObject);
+		else SetState(State.Disabled, true);
+	}
 
 	protected virtual void OnDisable() { if (mInitDone && tweenTarget != null) { SetState(State.Normal, true); } }
 

@@ -25,10 +25,8 @@ public class UICamera : MonoBehaviour
 	public static UICamera current;
 	public static Camera currentCamera;
 	public static MouseOrTouch currentTouch;
-	public static int currentTouchID = -1;
 	public static GameObject hoveredObject;
 	public static RaycastHit lastHit;
-	public static Vector2 lastTouchPosition = Vector2.zero;
 	public static GameObject selectedObject;
 
 	public Camera cachedCamera { get { return GetComponent<Camera>(); } }

@@ -11,7 +11,6 @@ public class UIPanel : MonoBehaviour
 	/// Clip rectangle: x, y = centre, z, w = size.
 	public Vector4 baseClipRegion = new Vector4(0f, 0f, 300f, 200f);
 	public Vector2 clipOffset = Vector2.zero;
-	public Vector2 clipSoftness = new Vector2(4f, 4f);
 
 	public float alpha { get { return mAlpha; } set { mAlpha = Mathf.Clamp01(value); } }
 	public int depth { get { return mDepth; } set { mDepth = value; } }
