@@ -24,15 +24,27 @@ namespace UnityEngine
         public AudioVelocityUpdateMode velocityUpdateMode;
 
         public bool isPlaying => m_playing && !m_paused;
-        public float time { get => m_time; set => m_time = value; }
-        public int timeSamples { get => clip != null ? (int)(m_time * clip.frequency) : 0; set => m_time = clip != null ? (float)value / clip.frequency : 0f; }
+        public float time { get => m_time < 0f ? 0f : m_time; set => m_time = value; }
+        public int timeSamples { get => clip != null ? (int)(time * clip.frequency) : 0; set => m_time = clip != null ? (float)value / clip.frequency : 0f; }
 
         public void Play() { m_time = 0f; m_playing = true; m_paused = false; }
+        // The wait before the start counts as negative time.
+        public void PlayDelayed(float delay) { Play(); m_time = -delay; }
         public void Stop() { m_playing = m_paused = false; m_time = 0f; }
         public void Pause() { if (m_playing) m_paused = true; }
         public void UnPause() => m_paused = false;
         public void PlayOneShot(AudioClip c) { }
         public void PlayOneShot(AudioClip c, float volumeScale) { }
+        // As Unity: a temporary object plays the clip and is destroyed after the clip's length.
+        public static void PlayClipAtPoint(AudioClip c, Vector3 position) => PlayClipAtPoint(c, position, 1f);
+        public static void PlayClipAtPoint(AudioClip c, Vector3 position, float volume)
+        {
+            var go = new GameObject("One shot audio");
+            go.transform.position = position;
+            var s = go.AddComponent<AudioSource>();
+            s.clip = c; s.volume = volume; s.Play();
+            Destroy(go, c != null ? c.length : 0f);
+        }
 
         internal override void OnEngineMessage(string message)
         {
@@ -44,9 +56,9 @@ namespace UnityEngine
         internal override void EngineTick()
         {
             if (!m_playing || m_paused || (AudioListener.pause && !ignoreListenerPause)) return;
-            m_time += Time.deltaTime * pitch;
+            m_time += Time.deltaTime * (m_time < 0f ? 1f : pitch);
             float len = clip != null ? clip.length : 0f;
-            if (m_time >= len) { if (loop && len > 0f) m_time %= len; else if (!loop) { m_playing = false; m_time = 0f; } }
+            if (m_time >= 0f && m_time >= len) { if (loop && len > 0f) m_time %= len; else if (!loop) { m_playing = false; m_time = 0f; } }
         }
     }
 

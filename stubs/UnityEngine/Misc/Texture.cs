@@ -40,6 +40,11 @@ namespace UnityEngine
             return m_pixels[y * m_width + x];
         }
         public void SetPixel(int x, int y, Color c) { if (x >= 0 && y >= 0 && x < m_width && y < m_height) { m_pixels[y * m_width + x] = c; m_encoded = null; } }
+        public void SetPixels(int x, int y, int blockWidth, int blockHeight, Color[] colors)
+        {
+            for (int j = 0; j < blockHeight; j++)
+                for (int i = 0; i < blockWidth; i++) SetPixel(x + i, y + j, colors[j * blockWidth + i]);
+        }
         public void Apply() { }
         public bool Resize(int w, int h) { m_width = w; m_height = h; m_pixels = new Color32[w * h]; m_encoded = null; return true; }
 
