@@ -38,7 +38,7 @@ namespace UnityEngine
     public class Animation : Behaviour, IEnumerable
     {
         List<AnimationState> m_states = new List<AnimationState>();
-        readonly List<KeyValuePair<string, float>> m_queue = new List<KeyValuePair<string, float>>();
+        List<string> m_queue = new List<string>();
         public AnimationClip clip;
         public bool playAutomatically = true, animatePhysics;
         public WrapMode wrapMode;
@@ -48,6 +48,7 @@ namespace UnityEngine
         {
             base.ResetForCopy(owner);
             m_states = m_states.Select(s => new AnimationState(s.name, s.clip) { speed = s.speed, layer = s.layer, wrapMode = s.wrapMode }).ToList();
+            m_queue = new List<string>();
         }
 
         // A state is made on first use of a name; its clip keeps the length it was given (0 if none).
@@ -90,7 +91,7 @@ namespace UnityEngine
         public AnimationState PlayQueued(string name, QueueMode queue)
         {
             var s = State(name);
-            if (queue == QueueMode.PlayNow || !isPlaying) Play(name); else m_queue.Add(new KeyValuePair<string, float>(name, -1f));
+            if (queue == QueueMode.PlayNow || !isPlaying) Play(name); else m_queue.Add(name);
             return s;
         }
         public void Stop() { foreach (var s in m_states) { s.m_enabled = false; s.time = 0f; } m_queue.Clear(); }
@@ -112,7 +113,7 @@ namespace UnityEngine
                 if (w == WrapMode.Loop || w == WrapMode.PingPong || w == WrapMode.ClampForever) continue;
                 if (s.speed >= 0f ? s.time >= s.length : s.time <= 0f) { s.m_enabled = false; s.time = 0f; }
             }
-            if (m_queue.Count > 0 && !isPlaying) { string n = m_queue[0].Key; m_queue.RemoveAt(0); Play(n); }
+            if (m_queue.Count > 0 && !isPlaying) { string n = m_queue[0]; m_queue.RemoveAt(0); Play(n); }
         }
     }
     public enum AnimationCullingType { AlwaysAnimate = 0, BasedOnRenderers = 1 }
@@ -146,7 +147,7 @@ namespace UnityEngine
         class Layer { public string state; public int hash; public float time, weight; }
         Dictionary<int, object> m_params = new Dictionary<int, object>();
         List<Layer> m_layers = new List<Layer> { new Layer { weight = 1f } };
-        readonly Dictionary<string, string> m_names = new Dictionary<string, string>();
+        HashSet<string> m_names = new HashSet<string>();
         public float speed = 1f;
         public AnimatorCullingMode cullingMode;
         public RuntimeAnimatorController runtimeAnimatorController;
@@ -158,6 +159,7 @@ namespace UnityEngine
         {
             base.ResetForCopy(owner);
             m_params = new Dictionary<int, object>(m_params);
+            m_names = new HashSet<string>(m_names);
             m_layers = m_layers.Select(l => new Layer { state = l.state, hash = l.hash, time = l.time, weight = l.weight }).ToList();
         }
 
@@ -205,14 +207,14 @@ namespace UnityEngine
         {
             int dot = stateName.LastIndexOf('.');
             string shortName = dot >= 0 ? stateName.Substring(dot + 1) : stateName;
-            m_names[shortName] = shortName;
+            m_names.Add(shortName);
             Layer l = L(layer < 0 ? 0 : layer);
             if (l.state != shortName || !float.IsNegativeInfinity(normalizedTime)) l.time = float.IsNegativeInfinity(normalizedTime) ? 0f : normalizedTime * Length(shortName);
             l.state = shortName; l.hash = StringToHash(shortName);
         }
         public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity)
         {
-            string n = m_names.Keys.FirstOrDefault(k => StringToHash(k) == stateNameHash || StringToHash("Base Layer." + k) == stateNameHash);
+            string n = m_names.FirstOrDefault(k => StringToHash(k) == stateNameHash || StringToHash("Base Layer." + k) == stateNameHash);
             if (n != null) Play(n, layer, normalizedTime);
         }
         public void CrossFade(string stateName, float transitionDuration) => Play(stateName, -1, 0f);
