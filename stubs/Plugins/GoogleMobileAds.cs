@@ -10,26 +10,26 @@ namespace GoogleMobileAds.Api
 
 	public class AdSize
 	{
-		public int Width, Height;
-		public AdSize(int width, int height) { Width = width; Height = height; }
+		public readonly int Width, Height;
+		AdSize(int width, int height) { Width = width; Height = height; }
 		public static readonly AdSize Banner = new AdSize(320, 50);
 		public static readonly AdSize MediumRectangle = new AdSize(300, 250);
 	}
 
 	public class AdRequest
 	{
-		public List<string> Keywords = new List<string>();
-		public Dictionary<string, string> Extras = new Dictionary<string, string>();
-		public Gender Gender;
-		public bool TagForChildDirectedTreatment;
+		readonly List<string> m_lstKeywords = new List<string>();
+		readonly Dictionary<string, string> m_dicExtras = new Dictionary<string, string>();
+		Gender m_eGender;
+		bool m_bChildDirected;
 
 		public class Builder
 		{
 			readonly AdRequest m_request = new AdRequest();
-			public Builder AddKeyword(string keyword) { m_request.Keywords.Add(keyword); return this; }
-			public Builder SetGender(Gender gender) { m_request.Gender = gender; return this; }
-			public Builder TagForChildDirectedTreatment(bool tag) { m_request.TagForChildDirectedTreatment = tag; return this; }
-			public Builder AddExtra(string key, string value) { m_request.Extras[key] = value; return this; }
+			public Builder AddKeyword(string keyword) { m_request.m_lstKeywords.Add(keyword); return this; }
+			public Builder SetGender(Gender gender) { m_request.m_eGender = gender; return this; }
+			public Builder TagForChildDirectedTreatment(bool tag) { m_request.m_bChildDirected = tag; return this; }
+			public Builder AddExtra(string key, string value) { m_request.m_dicExtras[key] = value; return this; }
 			public AdRequest Build() { return m_request; }
 		}
 	}
@@ -49,12 +49,13 @@ namespace GoogleMobileAds.Api
 		public event EventHandler<EventArgs> OnAdLoaded, OnAdOpening, OnAdClosed, OnAdLeavingApplication;
 		public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
 		readonly string m_strUnitId;
-		public AdSize size; public AdPosition position;
-		public bool bLoaded, bVisible, bDestroyed;
+		readonly AdSize m_size;
+		readonly AdPosition m_position;
+		bool bLoaded, bVisible, bDestroyed;
 
 		public BannerView(string adUnitId, AdSize adSize, AdPosition adPosition)
 		{
-			m_strUnitId = adUnitId; size = adSize; position = adPosition;
+			m_strUnitId = adUnitId; m_size = adSize; m_position = adPosition;
 			PluginPump.Log("AdMob", "BannerView " + adUnitId + " " + adSize.Width + "x" + adSize.Height + " " + adPosition);
 		}
 		public void LoadAd(AdRequest request)
