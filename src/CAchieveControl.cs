@@ -184,7 +184,7 @@ public class CAchieveControl : CControl
         XElement Xmldoc = null;
         // These cases read the file through WWW, because Android keeps streaming assets inside the
         // APK. Every other case decrypts straight from the file path.
-        if (UnityEngine.Application.platform == UnityEngine.RuntimePlatform.Android && ResourceSwitcher.eResourceMode == ResourceSwitcher.SERVER_TYPE.OFFLINE
+        if (UnityEngine.Application.platform == UnityEngine.RuntimePlatform.Android && ResourceSwitcher.eResourceMode == ResourceSwitcher.EResourceMode.RESOURCES
             || UnityEngine.Application.platform == UnityEngine.RuntimePlatform.WSAPlayerX86
             || UnityEngine.Application.platform == UnityEngine.RuntimePlatform.WSAPlayerX64
             || UnityEngine.Application.platform == UnityEngine.RuntimePlatform.WSAPlayerARM)
@@ -200,14 +200,14 @@ public class CAchieveControl : CControl
 
                 // The key is a fixed prefix followed by the file name without extension. Both
                 // branches must build it the same way.
-                Stream stream = new MemoryStream(CBitcryptor.DecryptByteToByte(wwwUrl.bytes, "ENCRYPT_KEY_PLACEHOLDER" + Path.GetFileName(strFile)));
+                Stream stream = new MemoryStream(CEncryptor.DecryptByteToByte(wwwUrl.bytes, "ENCRYPT_KEY_PLACEHOLDER" + Path.GetFileName(strFile)));
                 XmlReader xmlReader = XmlReader.Create(stream);
                 Xmldoc = XElement.Load(xmlReader);
             }
         }
         else
         {
-            Stream stream = new MemoryStream(CBitcryptor.DecryptFileToByte(strFilePath, "ENCRYPT_KEY_PLACEHOLDER" + Path.GetFileName(strFile)));
+            Stream stream = new MemoryStream(CEncryptor.DecryptFileToByte(strFilePath, "ENCRYPT_KEY_PLACEHOLDER" + Path.GetFileName(strFile)));
             XmlReader xmlReader = XmlReader.Create(stream);
             Xmldoc = XElement.Load(xmlReader);
         }

@@ -44,7 +44,7 @@ public class CAdvanceControl : CControl
 
         // Android in stream mode and Windows Store players read through WWW; all other platforms
         // read the file directly.
-        if ((Application.platform == RuntimePlatform.Android && ResourceSwitcher.eResourceMode == ResourceSwitcher.e_Resource_Mode.Stream) || (Application.platform == RuntimePlatform.WSAPlayerX86 || Application.platform == RuntimePlatform.WSAPlayerX64 || Application.platform == RuntimePlatform.WSAPlayerARM))
+        if ((Application.platform == RuntimePlatform.Android && ResourceSwitcher.eResourceMode == ResourceSwitcher.EResourceMode.RESOURCES) || (Application.platform == RuntimePlatform.WSAPlayerX86 || Application.platform == RuntimePlatform.WSAPlayerX64 || Application.platform == RuntimePlatform.WSAPlayerARM))
         {
             using (WWW wwwUrl = new WWW(strFilePath))
             {
@@ -59,14 +59,14 @@ public class CAdvanceControl : CControl
                 // The decryption key is the shared key plus the file name without extension, so
                 // renaming the file changes the key. On this path the bytes are read even if the
                 // request reported an error.
-                Stream memStream = new MemoryStream(CBitcryptor.DecryptByteToByte(wwwUrl.bytes, CDefine.ks_BIT_KEY + Path.GetFileName(strFile)));
+                Stream memStream = new MemoryStream(CEncryptor.DecryptByteToByte(wwwUrl.bytes, CDefine.ks_BIT_KEY + Path.GetFileName(strFile)));
                 XmlReader xmlDoc = XmlReader.Create(memStream); //이렇게 되면 읽기전용이라고 한다.
                 Xmldoc = XElement.Load(xmlDoc);//XML 문서로딩
             }
         }
         else
         {
-            Stream memStream = new MemoryStream(CBitcryptor.DecryptFileToByte(strFilePath, CDefine.ks_BIT_KEY + Path.GetFileName(strFile)));
+            Stream memStream = new MemoryStream(CEncryptor.DecryptFileToByte(strFilePath, CDefine.ks_BIT_KEY + Path.GetFileName(strFile)));
             XmlReader xmlDoc = XmlReader.Create(memStream); //이렇게 되면 읽기전용이라고 한다.
             Xmldoc = XElement.Load(xmlDoc);//XML 문서로딩
         }	

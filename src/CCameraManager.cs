@@ -102,7 +102,7 @@ public class CCameraManager : CManager
         XElement Xmldoc = null;
 
     
-        if (Application.platform == RuntimePlatform.Android && ResourceSwitcher.eResourceMode == ResourceSwitcher.E_RESOURCE_MODE.RESOURCE ||
+        if (Application.platform == RuntimePlatform.Android && ResourceSwitcher.eResourceMode == ResourceSwitcher.EResourceMode.RESOURCES ||
 			Application.platform == RuntimePlatform.WSAPlayerX86 || Application.platform == RuntimePlatform.WSAPlayerX64 || Application.platform == RuntimePlatform.WSAPlayerARM)
         {
 			using (WWW wwwUrl = new WWW(strFilePath))
@@ -114,14 +114,14 @@ public class CCameraManager : CManager
 					CDefine.DebugLog("error : " + wwwUrl.error);
 				}
 
-				System.IO.Stream stream = new System.IO.MemoryStream(CBitcryptor.DecryptByteToByte(wwwUrl.bytes, Iocrypt + System.IO.Path.GetFileName(strFile)));
+				System.IO.Stream stream = new System.IO.MemoryStream(CEncryptor.DecryptByteToByte(wwwUrl.bytes, Iocrypt + System.IO.Path.GetFileName(strFile)));
 				System.Xml.XmlReader reader = System.Xml.XmlReader.Create(stream);
 				Xmldoc = XElement.Load(reader);
 			}
         }
         else
         {
-			System.IO.Stream stream = new System.IO.MemoryStream(CBitcryptor.DecryptFileToByte(strFilePath, Iocrypt + System.IO.Path.GetFileName(strFile)));
+			System.IO.Stream stream = new System.IO.MemoryStream(CEncryptor.DecryptFileToByte(strFilePath, Iocrypt + System.IO.Path.GetFileName(strFile)));
 			System.Xml.XmlReader reader = System.Xml.XmlReader.Create(stream);
 			Xmldoc = XElement.Load(reader);
         }

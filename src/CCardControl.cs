@@ -61,7 +61,7 @@ public class CCardControl : CControl
         String strFile = System.IO.Path.GetFileNameWithoutExtension(strFilePath);
         XElement Xmldoc = null;
 
-        if (Application.platform == RuntimePlatform.Android && ResourceSwitcher.eResourceMode == ResourceSwitcher.EResourceMode.None ||
+        if (Application.platform == RuntimePlatform.Android && ResourceSwitcher.eResourceMode == ResourceSwitcher.EResourceMode.RESOURCES ||
             Application.platform == RuntimePlatform.WSAPlayerX86 || Application.platform == RuntimePlatform.WSAPlayerX64 || Application.platform == RuntimePlatform.WSAPlayerARM)
         {
             using (WWW wwwUrl = new WWW(strFilePath))
@@ -75,14 +75,14 @@ public class CCardControl : CControl
 
                 // The decryption key is the fixed prefix plus the file name without its extension,
                 // so renaming the file changes the key.
-                Stream readStream = new MemoryStream(CBitcryptor.DecryptByteToByte(wwwUrl.bytes, "SALT_PLACEHOLDER" + Path.GetFileName(strFile)));
+                Stream readStream = new MemoryStream(CEncryptor.DecryptByteToByte(wwwUrl.bytes, "SALT_PLACEHOLDER" + Path.GetFileName(strFile)));
                 XmlReader reader = XmlReader.Create(readStream);
                 Xmldoc = XElement.Load(reader);
             }
         }
         else
         {
-            Stream readStream = new MemoryStream(CBitcryptor.DecryptFileToByte(strFilePath, "SALT_PLACEHOLDER" + Path.GetFileName(strFile)));
+            Stream readStream = new MemoryStream(CEncryptor.DecryptFileToByte(strFilePath, "SALT_PLACEHOLDER" + Path.GetFileName(strFile)));
             XmlReader reader = XmlReader.Create(readStream);
             Xmldoc = XElement.Load(reader);
         }

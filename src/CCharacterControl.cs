@@ -58,7 +58,7 @@ public class CCharacterControl : CControl
 
 		// On these platforms the file is read through WWW with a yield. Everywhere else it is
 		// decrypted straight from disk.
-		if ((Application.platform == RuntimePlatform.Android && ResourceSwitcher.eResourceMode == ResourceSwitcher.e_ResourceMode.Local)
+		if ((Application.platform == RuntimePlatform.Android && ResourceSwitcher.eResourceMode == ResourceSwitcher.EResourceMode.RESOURCES)
 			|| Application.platform == RuntimePlatform.WSAPlayerX86
 			|| Application.platform == RuntimePlatform.WSAPlayerX64
 			|| Application.platform == RuntimePlatform.WSAPlayerARM)
@@ -72,14 +72,14 @@ public class CCharacterControl : CControl
 				{
 					CDefine.DebugLog("error : " + wwwUrl.error);
 				}
-				Stream stream = new MemoryStream(CBitcryptor.DecryptByteToByte(wwwUrl.bytes, strKey));
+				Stream stream = new MemoryStream(CEncryptor.DecryptByteToByte(wwwUrl.bytes, strKey));
 				XmlReader xmlReader = XmlReader.Create(stream);
 				Xmldoc = XElement.Load(xmlReader);
 			}
 		}
 		else
 		{
-			Stream stream = new MemoryStream(CBitcryptor.DecryptFileToByte(strFilePath, strKey));
+			Stream stream = new MemoryStream(CEncryptor.DecryptFileToByte(strFilePath, strKey));
 			XmlReader xmlReader = XmlReader.Create(stream);
 			Xmldoc = XElement.Load(xmlReader);
 		}

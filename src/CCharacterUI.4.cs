@@ -11,7 +11,7 @@ public partial class CCharacterUI : CUI
 	/// </summary>
 	string TextAttribute(int iSkillIndex, stSkillLevel sSkillLevel)
 	{
-		CLanguageControl pLang = (CLanguageControl)CClient.Instance.Control(CControl.EControlID.CI_LANG_CONTROL);
+		CLanguageControl pLang = (CLanguageControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_LANG_CONTROL);
         
 		string szText = string.Empty;
 		// Each index picks its own label and its own rounding. Damage is rounded to 0 or 1 decimal
@@ -388,8 +388,8 @@ public partial class CCharacterUI : CUI
 		} /*OTL*/
 
 		{
-			CLanguageControl pLang = (CLanguageControl)CClient.Instance.Control(CControl.EControlID.CI_LANG_CONTROL);
-			CGlobalUI.Instance.NGUIPopupSetOk(SbString(pLang.GetText(10006043), "\n\n", pLang.GetText(sShopPrice.iCodeName)), 0, "EH_btn_GoMain", this);
+			CLanguageControl pLang = (CLanguageControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_LANG_CONTROL);
+			CSingleton<CGlobalUI>.Instance.NGUIPopupSetOk(SbString(pLang.GetText(10006043), "\n\n", pLang.GetText(sShopPrice.iCodeName)), 0, "EH_btn_GoMain", this);
 		}
 	}
 	/// <summary>
@@ -401,13 +401,13 @@ public partial class CCharacterUI : CUI
 	{
 		SetUIButtonEnabled("Btt_next", true);
 		SetUIButtonEnabled("Btt_prev", true); /*OTL*/
-		CCharacterControl pChar = (CCharacterControl)CClient.Instance.Control(CControl.EControlID.CI_CHARACTER_CONTROL);
+		CCharacterControl pChar = (CCharacterControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_CHARACTER_CONTROL);
 		stCharacterInfo sChar = pChar.GetCharacterInfo(iCharacter); /*OTL*/
 		// If the selected skin's model has not been loaded yet, this shows a placeholder popup and
 		// starts an asynchronous load. Otherwise the layer update flag is cleared.
 		if (m_DicUnit[sChar.iIndex].ContainsKey(m_dicSelectSkin[sChar.iIndex]) == false)
 		{
-			CGlobalUI.Instance.NGUIPopupSetEmptyCha("", this);
+			CSingleton<CGlobalUI>.Instance.NGUIPopupSetEmptyCha("", this);
 			StartCoroutine(LoadCharacter(0f, sChar.iIndex, m_dicSelectSkin[sChar.iIndex]));
 		}
 		else
@@ -416,7 +416,7 @@ public partial class CCharacterUI : CUI
 		} /*OTL*/
 
 		CCharacter pCha = null;
-		foreach (CCharacter pCharacter in CClient.Instance.pUser.pUserInfo.lstCharacter)
+		foreach (CCharacter pCharacter in CSingleton<CClient>.Instance.pUser.pUserInfo.lstCharacter)
 		{
 			if (pCharacter.iCharacterIndex == iCharacter)
 			{
@@ -445,15 +445,15 @@ public partial class CCharacterUI : CUI
 		{
 			pCha.ResetStatsPoint();
 
-			CUnitControl pUnit = (CUnitControl)CClient.Instance.Control(CControl.EControlID.CI_UNIT_CONTROL);
+			CUnitControl pUnit = (CUnitControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_UNIT_CONTROL);
 			string egstr365 = "txt_baselevel";
 			// The base level is worked out from total experience, not read from sLevel.
 			short eqshort = pUnit.ExpToLevel(pCha.iExperience);
 			EditUILabelText(egstr365, eqshort.ToString());
 			EditUILabelText("txt_character", sChar.iCodeName); /*OTL*/ /*업그레이드 화면*/
 
-			CAdvanceControl pAdv = (CAdvanceControl)CClient.Instance.Control(CControl.EControlID.CI_ADVANCE_CONTROL);
-			CLanguageControl pLang = (CLanguageControl)CClient.Instance.Control(CControl.EControlID.CI_LANG_CONTROL);
+			CAdvanceControl pAdv = (CAdvanceControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_ADVANCE_CONTROL);
+			CLanguageControl pLang = (CLanguageControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_LANG_CONTROL);
 
 			stMastery sMaster = pAdv.GetMasteryInfo(pCha.btMastery, pCha.btMasterRank);
 			// A master rank of 0 or less shows only the mastery name. Higher ranks add " +N", for
@@ -495,8 +495,8 @@ public partial class CCharacterUI : CUI
 			// At this point pCha is always null, so this always stores false. That forces a full
 			// reset the next time an owned character is shown.
 			m_bPrevHaveCharacter = (pCha == null ? false : true); /*OTL*/
-			CAdvanceControl pAdv = (CAdvanceControl)CClient.Instance.Control(CControl.EControlID.CI_ADVANCE_CONTROL);
-			CLanguageControl pLang = (CLanguageControl)CClient.Instance.Control(CControl.EControlID.CI_LANG_CONTROL);
+			CAdvanceControl pAdv = (CAdvanceControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_ADVANCE_CONTROL);
+			CLanguageControl pLang = (CLanguageControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_LANG_CONTROL);
 			// A character that is not owned is shown with mastery 1, rank 0.
 			stMastery sMaster = pAdv.GetMasteryInfo(1, 0); //소환 시 무조건 초보자로 시작
 			if (sMaster.btMasterRank > 0) //마스터 랭크가 -1이면 초보자
@@ -516,11 +516,11 @@ public partial class CCharacterUI : CUI
 				ActiveUI(SbString("stars0", i), sChar.btMinimunRank >= i);
 			} /*OTL*/ /*최소 랭크 별*/
 
-			CItemControl pIteCon = (CItemControl)CClient.Instance.Control(CControl.EControlID.CI_ITEM_CONTROL);
+			CItemControl pIteCon = (CItemControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_ITEM_CONTROL);
 			stItemChaInfo sChaIte = pIteCon.GetItemChaInfo(sChar.iCharacterItem);
 			stRank sRank = pAdv.GetRankInfo(sChar.btMinimunRank);/*OTL*/
 			int iMax = sRank.iPartCount;
-			int iExp = CClient.Instance.pUser.pUserInfo.GetItemCount(sChaIte.iCharacterPart);
+			int iExp = CSingleton<CClient>.Instance.pUser.pUserInfo.GetItemCount(sChaIte.iCharacterPart);
 			bool bBlock = false;/*OTL*/
 			// Character indices 22 to 25 are blocked here. Their piece count and bar are forced to
 			// zero and the find button is disabled.
@@ -649,7 +649,7 @@ public partial class CCharacterUI : CUI
 
 		StartCoroutine( CSingletonMono<JoypadManager>.newInstance.InputJoyPadUpdateTry(0.1f, JoypadManager.e_TryType.init, m_goUIRoot.name));
 		{
-			CTutorialControl cc = (CTutorialControl)CClient.Instance.Control(CControl.EControlID.CI_TUTORIAL_CONTROL);
+			CTutorialControl cc = (CTutorialControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_TUTORIAL_CONTROL);
 			StartCoroutine(cc.CheckTutorialEvent(0, m_goUIRoot.name));
 		}
 	}
@@ -667,10 +667,10 @@ public partial class CCharacterUI : CUI
 		ActiveUI("skill_rankup_set", false);
 		ActiveUI("select_tab_skill_normal");
 		ActiveUI("select_tab_skill_rankup", false);
-		CCharacterControl pChar = (CCharacterControl)CClient.Instance.Control(CControl.EControlID.CI_CHARACTER_CONTROL);
+		CCharacterControl pChar = (CCharacterControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_CHARACTER_CONTROL);
 		stCharacterInfo sChar = pChar.GetCharacterInfo(iCharacter);
 		CCharacter pChaInfo = null;
-		foreach (CCharacter pCharacter in CClient.Instance.pUser.pUserInfo.lstCharacter)
+		foreach (CCharacter pCharacter in CSingleton<CClient>.Instance.pUser.pUserInfo.lstCharacter)
 		{
 			if (pCharacter.iCharacterIndex == iCharacter)
 			{
@@ -693,10 +693,10 @@ public partial class CCharacterUI : CUI
 		ActiveUI("skill_rankup_set");
 		ActiveUI("select_tab_skill_normal", false);
 		ActiveUI("select_tab_skill_rankup");
-		CCharacterControl pChar = (CCharacterControl)CClient.Instance.Control(CControl.EControlID.CI_CHARACTER_CONTROL);
+		CCharacterControl pChar = (CCharacterControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_CHARACTER_CONTROL);
 		stCharacterInfo sChar = pChar.GetCharacterInfo(iCharacter);
 		CCharacter pChaInfo = null;
-		foreach (CCharacter pCharacter in CClient.Instance.pUser.pUserInfo.lstCharacter)
+		foreach (CCharacter pCharacter in CSingleton<CClient>.Instance.pUser.pUserInfo.lstCharacter)
 		{
 			if (pCharacter.iCharacterIndex == iCharacter)
 			{
@@ -719,16 +719,16 @@ public partial class CCharacterUI : CUI
 		int iBValue = 0;
 		int iAPower = 0;
 		int iBPower = 0; /*OTL*/
-		if (CClient.Instance.pUser.pUserInfo.CheckCharacter(a.iIndex)) //A
+		if (CSingleton<CClient>.Instance.pUser.pUserInfo.CheckCharacter(a.iIndex)) //A
 		{
 			iAValue = 10000000;
-			CCharacter pChar = CClient.Instance.pUser.pUserInfo.GetCharacter(a.iIndex);
+			CCharacter pChar = CSingleton<CClient>.Instance.pUser.pUserInfo.GetCharacter(a.iIndex);
 			iAPower = pChar.iCalcPower * 10;
 		} /*OTL*/
-		if (CClient.Instance.pUser.pUserInfo.CheckCharacter(b.iIndex)) //B
+		if (CSingleton<CClient>.Instance.pUser.pUserInfo.CheckCharacter(b.iIndex)) //B
 		{
 			iBValue = 10000000;
-			CCharacter pChar = CClient.Instance.pUser.pUserInfo.GetCharacter(b.iIndex);
+			CCharacter pChar = CSingleton<CClient>.Instance.pUser.pUserInfo.GetCharacter(b.iIndex);
 			iBPower = pChar.iCalcPower * 10;
 		} /*OTL*/
 		// Example: A is owned with power 500 and order 3, B is not owned and has order 1. The
@@ -755,7 +755,7 @@ public partial class CCharacterUI : CUI
 		pInfo.iCellCountPerLine = 1; //한줄에 몇개
 		// The slot count comes from owned characters, but the list below adds every character,
 		// owned or not. When the count is 0, cells per line is also limited to 0.
-		pInfo.iTotalSlotCount = CClient.Instance.pUser.pUserInfo.lstCharacter.Count; //전체 몇개
+		pInfo.iTotalSlotCount = CSingleton<CClient>.Instance.pUser.pUserInfo.lstCharacter.Count; //전체 몇개
 		if(pInfo.iCellCountPerLine > pInfo.iTotalSlotCount)
 		{
 			pInfo.iCellCountPerLine = pInfo.iTotalSlotCount;
@@ -775,8 +775,8 @@ public partial class CCharacterUI : CUI
 		float fStartX = fx;
 		int iIndex = 0;
 		List<stCharacterInfo> lstInfo = null;
-		CCharacterControl pChaCon = (CCharacterControl)CClient.Instance.Control(CControl.EControlID.CI_CHARACTER_CONTROL);
-		CAdvanceControl pAdv = (CAdvanceControl)CClient.Instance.Control(CControl.EControlID.CI_ADVANCE_CONTROL);
+		CCharacterControl pChaCon = (CCharacterControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_CHARACTER_CONTROL);
+		CAdvanceControl pAdv = (CAdvanceControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_ADVANCE_CONTROL);
 		lstInfo = pChaCon.GetCharacterAllData();
 		lstInfo.Sort(SortByOrder); /*OTL*/ //이건 현재 보유중인 캐릭터 전부 가지고옴
 		foreach (stCharacterInfo sInfo in lstInfo)
@@ -810,9 +810,9 @@ public partial class CCharacterUI : CUI
 				}
 				fy -= pInfo.cellBounds.size.y;
 			} /*OTL*/
-			ActiveUI(SbString("charslot_new_mark", sInfo.iIndex), CClient.Instance.pUser.pUserInfo.lstNewCharacterIndex.Contains(sInfo.iIndex));
-			ActiveUI(SbString("char_slot_new_mark_grade_up", sInfo.iIndex), CClient.Instance.pUser.pUserInfo.lstNewAdvanceCharacterIndex.Contains(sInfo.iIndex));
-			if (!CClient.Instance.pUser.pUserInfo.CheckCharacter(sInfo.iIndex)) //보유하지 않은 캐릭터
+			ActiveUI(SbString("charslot_new_mark", sInfo.iIndex), CSingleton<CClient>.Instance.pUser.pUserInfo.lstNewCharacterIndex.Contains(sInfo.iIndex));
+			ActiveUI(SbString("char_slot_new_mark_grade_up", sInfo.iIndex), CSingleton<CClient>.Instance.pUser.pUserInfo.lstNewAdvanceCharacterIndex.Contains(sInfo.iIndex));
+			if (!CSingleton<CClient>.Instance.pUser.pUserInfo.CheckCharacter(sInfo.iIndex)) //보유하지 않은 캐릭터
 			{
 				EditUILabelText(go.transform.Find("1_button_char_lv_details/label_not_char_lv_details").GetComponent<UILabel>(), 10000221); //미소환
 				SetUISprite(go.transform.Find("1_button_char_lv_details/uisprite_not_char_lv_details"), "button_char_lv_details");
@@ -840,7 +840,7 @@ public partial class CCharacterUI : CUI
 			else
 			{
 				CCharacter pCharacter = null;
-				foreach(CCharacter pCharacter1 in CClient.Instance.pUser.pUserInfo.lstCharacter)
+				foreach(CCharacter pCharacter1 in CSingleton<CClient>.Instance.pUser.pUserInfo.lstCharacter)
 				{
 					if(pCharacter1.iCharacterIndex == sInfo.iIndex)
                     {

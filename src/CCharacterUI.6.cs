@@ -3,21 +3,6 @@ using System.Collections.Generic;
 
 public partial class CCharacterUI : CUI
 {
-	enum e_InvenMenu
-	{
-		rune,
-		material,
-		etc
-	};
-
-	enum e_UpgradeMenu
-	{
-		level,
-		enchant,
-		awake,
-		max
-	};
-
 	System.Collections.IEnumerator InitSkinScroll(float fDelay, stCharacterInfo sCharacterInfo, CCharacter pHaveCharacter)
 	{
 		yield return new UnityEngine.WaitForSeconds(fDelay);

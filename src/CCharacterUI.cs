@@ -965,13 +965,5 @@ public partial class CCharacterUI : CUI
 
     private float m_fPotentialEffectTime = 0.0f;
 
-    struct stPotentialResult
-    {
-        public float fRandom;
-        public float fRare;
-        public float fNormal;
-        public float fResultIndex;
-    };
-
     private stPotentialResult m_sPotentialResult = new stPotentialResult();
 }

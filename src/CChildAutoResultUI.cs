@@ -562,14 +562,14 @@ public class CChildAutoResultUI : CChildUI
 
         // Other screens that may be open are refreshed so they show the new energy, try counts and
         // inventory.
-        if (CChildPlayReadyUI.Instance != null) CChildPlayReadyUI.Instance.Start();
-        if (CChildSelectMissionUI.Instance != null) CChildSelectMissionUI.Instance.ResetTryCount();
-        if (CChildChallengeReadyUI.Instance != null) CChildChallengeReadyUI.Instance.Start();
-        if (CChildQuickClearUI.Instance != null) CChildQuickClearUI.Instance.RefreshTryCountUI(cMapInfo.iIndex);
-        if (CChildDungeonUI.Instance != null) CChildDungeonUI.Instance.Start();
-        if (CChildItemStageUI.Instance != null) CChildItemStageUI.Instance.Start();
-        if (CChildInventoryUI.Instance != null) CChildInventoryUI.Instance.ResetDisplay();
-        if (CCharacterUI.Instance != null) CCharacterUI.Instance.ResetDisplay();
+        if (CSingletonMono<CChildPlayReadyUI>.Instance != null) CSingletonMono<CChildPlayReadyUI>.Instance.Start();
+        if (CSingletonMono<CChildSelectMissionUI>.Instance != null) CSingletonMono<CChildSelectMissionUI>.Instance.ResetTryCount();
+        if (CSingletonMono<CChildChallengeReadyUI>.Instance != null) CSingletonMono<CChildChallengeReadyUI>.Instance.Start();
+        if (CSingletonMono<CChildQuickClearUI>.Instance != null) CSingletonMono<CChildQuickClearUI>.Instance.RefreshTryCountUI(cMapInfo.iIndex);
+        if (CSingletonMono<CChildDungeonUI>.Instance != null) CSingletonMono<CChildDungeonUI>.Instance.Start();
+        if (CSingletonMono<CChildItemStageUI>.Instance != null) CSingletonMono<CChildItemStageUI>.Instance.Start();
+        if (CSingletonMono<CChildInventoryUI>.Instance != null) CSingletonMono<CChildInventoryUI>.Instance.ResetDisplay();
+        if (CSingletonMono<CCharacterUI>.Instance != null) CSingletonMono<CCharacterUI>.Instance.ResetDisplay();
 
         CSingleton<CClient>.Instance.TrackEvent("Stage", "AutoResult" + CSingleton<CClient>.Instance.pGameMode.iAutoClearCount, cMapInfo.iIndex.ToString(), string.Empty, 1L);
     }

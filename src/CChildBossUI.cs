@@ -56,9 +56,9 @@ public class CChildBossUI : CChildUI
 		if( m_CUI.GetUI( "select_dungeon_boss_grid") == null)
 			yield break;
 		
-		CUserInfo pUserInfo = CClient.Instance.pUser.pUserInfo;
-		CCardControl pCardControl = (CCardControl)CClient.Instance.Control( CControl.EControlID.CI_CARD_CONTROL );
-		CMapControl pMapControl = (CMapControl)CClient.Instance.Control( CControl.EControlID.CI_START_INIT );
+		CUserInfo pUserInfo = CSingleton<CClient>.Instance.pUser.pUserInfo;
+		CCardControl pCardControl = (CCardControl)CSingleton<CClient>.Instance.Control( CControl.EControlID.CI_CARD_CONTROL );
+		CMapControl pMapControl = (CMapControl)CSingleton<CClient>.Instance.Control( CControl.EControlID.CI_START_INIT );
 		
 		GameObject go = ResourceSwitcher.Load("Prefabs/UI/element_dungeon_boss") as GameObject;
 		GameObject newColume = null;

@@ -16,7 +16,7 @@ public class CChildBuyCashUI : CChildUI
     /// </summary>
     void OnDestroy()
     {
-		CShopControl pShopControl = (CShopControl)CClient.Instance.Control(CControl.EControlID.CI_SHOP_CONTROL);
+		CShopControl pShopControl = (CShopControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_SHOP_CONTROL);
 
 		if (pShopControl != null)
 		{
@@ -99,7 +99,7 @@ public class CChildBuyCashUI : CChildUI
 		// The video ad button is enabled only when no ad cooldown time remains.
 		m_CUI.SetUIButtonEnabled("Btt_show_ADpop_menu03", (CSingleton<CClient>.Instance.pUser.pUserInfo.LimitAdTime() <= 0));
 		
-		CDailyControl pDailyControl = (CDailyControl)CClient.Instance.Control( CControl.EControlID.CI_DAILY_CONTROL );
+		CDailyControl pDailyControl = (CDailyControl)CSingleton<CClient>.Instance.Control( CControl.EControlID.CI_DAILY_CONTROL );
 		bool bSpecialEvent = pDailyControl.CheckSpecialEvent( e_EventSpecial.adrubyplus );
 		if( bSpecialEvent )
 		{
@@ -132,9 +132,9 @@ public class CChildBuyCashUI : CChildUI
 		{
 			m_fNewMarkUpdateTime = Time.unscaledTime+0.1f;
 			
-			CMapControl pMapControl = (CMapControl)CClient.Instance.Control(CControl.EControlID.CI_START_INIT);
+			CMapControl pMapControl = (CMapControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_START_INIT);
 			System.DateTime dtServerTime	= CSingletonMono<CWebManager>.newInstance.GetServerTime();
-			CUserInfo pUserInfo = CClient.Instance.pUser.pUserInfo;
+			CUserInfo pUserInfo = CSingleton<CClient>.Instance.pUser.pUserInfo;
 			cShopSaveInfo pShopSaveInfo = pUserInfo.pShopSaveInfo;
 			int iLastMapInfo				= pMapControl.GetLastClearMapInfo( stMapInfo.e_Type.normal );
 			
@@ -185,8 +185,8 @@ public class CChildBuyCashUI : CChildUI
 	{
 		yield return new WaitForSeconds( fDelay );
 		
-		CShopControl	pShopControl	= (CShopControl)CClient.Instance.Control(CControl.EControlID.CI_SHOP_CONTROL);
-		CLanguageControl pLangControl = (CLanguageControl)CClient.Instance.Control(CControl.EControlID.CI_LANG_CONTROL);
+		CShopControl	pShopControl	= (CShopControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_SHOP_CONTROL);
+		CLanguageControl pLangControl = (CLanguageControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_LANG_CONTROL);
 		
 		List<stShopPrice>	lstShopPrice	= new List<stShopPrice>();
 		// Slots follow dictionary key enumeration order, and SortByOrder is not applied here.
@@ -241,7 +241,7 @@ public class CChildBuyCashUI : CChildUI
             return;
 
         int iSlot = (int)m_CUI.GetUIData((data as GameObject).name, UIButtonMessage.Trigger.OnClick);
-		CShopControl pShopControl = (CShopControl)CClient.Instance.Control( CControl.EControlID.CI_SHOP_CONTROL );
+		CShopControl pShopControl = (CShopControl)CSingleton<CClient>.Instance.Control( CControl.EControlID.CI_SHOP_CONTROL );
 		stShopPrice sShopPrice = pShopControl.GetShopCash( iSlot );
 		
 		// An index of 0 is treated as not found, and no purchase is started.
@@ -277,7 +277,7 @@ public class CChildBuyCashUI : CChildUI
 		if( CSingletonMono<CChildSpecialEventUI>.Instance != null )
 			CSingletonMono<CChildSpecialEventUI>.Instance.Start();
 		
-		CLanguageControl pLangControl = (CLanguageControl)CClient.Instance.Control( CControl.EControlID.CI_LANG_CONTROL );
+		CLanguageControl pLangControl = (CLanguageControl)CSingleton<CClient>.Instance.Control( CControl.EControlID.CI_LANG_CONTROL );
 		string strReward = m_CUI.InsertComma(sShopPrice.iTotal.ToString())+" "+pLangControl.GetText(10008566);
 		
 		// The OK button calls CheckBuyEvent on m_CUI with the purchased price info as data.

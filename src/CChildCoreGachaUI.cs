@@ -896,7 +896,7 @@ public class CChildCoreGachaUI : CChildUI
 		{
 			list2.Add(new cGachaRewardItem(list[j].iItemIndex, list[j].iItemCount));
 			// Items are granted immediately. The popup below only displays them after a delay.
-			CSingleton<CClient>.Instance.pUser.pUserInfo.AddItem(list[j].iItemIndex, list[j].iItemCount, stUserItemInfo.e_ItemType.Normal);
+			CSingleton<CClient>.Instance.pUser.pUserInfo.AddItem(list[j].iItemIndex, list[j].iItemCount);
 		}
 		this.m_CUI.GachaEffectStart();
 		// The coroutine runs on m_CUI rather than on this component, so the result popup still

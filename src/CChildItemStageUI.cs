@@ -235,7 +235,7 @@ public class CChildItemStageUI : CChildUI
                 if (bFind == false)
                 {
                     stClearMapInfo infoClear = pMapControl.GetClearMap(listFirstItemMap[i].iIndex);
-                    if (infoClear == null || infoClear.eMapResult == CResult.EMapResult.none)
+                    if (infoClear == null || infoClear.eMapResult == CUserInfo.e_MapResult.F)
                         listMapItem.Add(listFirstItemMap[i]);
                 }
             }

@@ -358,7 +358,7 @@ public class CChildPvpMatchUI : CChildUI
         m_CUI.EH_btn_popup_empty_cha();
 		// State 120 is set first, then replaced by the basic wait animation.
 		pLookUnit.SetAnimState(120, false);
-		pLookUnit.SetAnimState((int)stAnimInfo.BASIC.WAIT_1, false);
+		pLookUnit.SetAnimState((int)CAnimatorController.e_State.Idle, false);
 	}
 
     void EH_btn_prev(object data)

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using CDefines;
 
 /// <summary>
 /// Shop 같이 하나의 코드 작업에서 2가지 필요할때 나누는 같은 Shop Ui끼리의 코드는 이렇게 사용, Shop 중 Honer 코드
@@ -443,7 +442,7 @@ public class CChildShopHonerUI : CChildUI
 		EH_btn_BuyExChange( sShopTab );
 	}
 
-	void EH_btn_BuyExChange( CDefines.stShopTab sShopTab )
+	void EH_btn_BuyExChange( stShopTab sShopTab )
     {
         CLanguageControl cLanguageControl = (CLanguageControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_LANG_CONTROL);
 

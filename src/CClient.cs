@@ -16,7 +16,7 @@ public class CClient
 
     public CClient()
     {
-        // Every ID from CI_START_INIT up to CI_END must be added here. OnDestroy indexes each one
+        // Every ID from CI_START_INIT up to CI_MAX must be added here. OnDestroy indexes each one
         // directly, and IsControlLoadComplete waits for as many finished loads as there are
         // entries.
         m_dicControl = new Dictionary<CControl.EControlID, CControl>();
@@ -57,7 +57,7 @@ public class CClient
         // Network clients are shut down before the controls and the game mode are torn down.
         CSingleton<CNetClient>.Instance.OnDestroy();
 
-        for (CControl.EControlID eControlID = CControl.EControlID.CI_START_INIT; eControlID < CControl.EControlID.CI_END; ++eControlID)
+        for (CControl.EControlID eControlID = CControl.EControlID.CI_START_INIT; eControlID < CControl.EControlID.CI_MAX; ++eControlID)
         {
             m_dicControl[eControlID].OnDestroy();
             m_dicControl[eControlID] = null;

@@ -52,7 +52,7 @@ public class CDailyControl : CControl
 		
 		// These platforms read streaming assets through WWW; others decrypt the file straight from
 		// disk.
-		if (Application.platform == RuntimePlatform.Android && ResourceSwitcher.eResourceMode == ResourceSwitcher.ERESOURCE_MODE.AB || 
+		if (Application.platform == RuntimePlatform.Android && ResourceSwitcher.eResourceMode == ResourceSwitcher.EResourceMode.ASSETBUNDLE || 
 			Application.platform == RuntimePlatform.WSAPlayerX86 || Application.platform == RuntimePlatform.WSAPlayerX64 || Application.platform == RuntimePlatform.WSAPlayerARM)
 		{
 			
@@ -67,7 +67,7 @@ public class CDailyControl : CControl
 					CDefine.DebugLog("error : " + wwwUrl.error);
 				}
 
-				System.IO.Stream srFile = new System.IO.MemoryStream(CBitcryptor.DecryptByteToByte(wwwUrl.bytes, "KEY_PREFIX_PLACEHOLDER" + System.IO.Path.GetFileName(strFile)));
+				System.IO.Stream srFile = new System.IO.MemoryStream(CEncryptor.DecryptByteToByte(wwwUrl.bytes, "KEY_PREFIX_PLACEHOLDER" + System.IO.Path.GetFileName(strFile)));
 
 				XmlReader reader = XmlReader.Create(srFile);
 				
@@ -77,7 +77,7 @@ public class CDailyControl : CControl
 		}
         else
 		{
-			System.IO.Stream srFile = new System.IO.MemoryStream(CBitcryptor.DecryptFileToByte(strFilePath, "KEY_PREFIX_PLACEHOLDER" + System.IO.Path.GetFileName(strFile)));
+			System.IO.Stream srFile = new System.IO.MemoryStream(CEncryptor.DecryptFileToByte(strFilePath, "KEY_PREFIX_PLACEHOLDER" + System.IO.Path.GetFileName(strFile)));
 			XmlReader reader = XmlReader.Create(srFile);
 			Xmldoc = XElement.Load(reader);
         }

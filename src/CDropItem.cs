@@ -284,7 +284,7 @@ public class CDropItem : MonoBehaviour
             return;
         }
 
-        if(CUnit.EUnitType.USER != pUnit.eUnitType)
+        if(CUnit.e_UnitType.user != pUnit.eUnitType)
         {
             //유저가 아니면 return.
             return;

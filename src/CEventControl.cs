@@ -93,7 +93,7 @@ public class CEventControl : CControl
 
         // Android APK builds and Windows Store players read streaming assets through WWW, since
         // the file is not a plain path there. Other platforms decrypt straight from disk.
-        if ((Application.platform == RuntimePlatform.Android && ResourceSwitcher.eResourceMode == ResourceSwitcher.EResourceMode.apk) ||
+        if ((Application.platform == RuntimePlatform.Android && ResourceSwitcher.eResourceMode == ResourceSwitcher.EResourceMode.RESOURCES) ||
             Application.platform == RuntimePlatform.WSAPlayerX86 || Application.platform == RuntimePlatform.WSAPlayerX64 || Application.platform == RuntimePlatform.WSAPlayerARM)
         {   //(스트리밍에셋패스로 WWW에 패쓰정보를 넘기면 자동으로 jar파일 경로를 초기화 시켜준다..)
             using (WWW wwwUrl = new WWW (strFilePath))
@@ -108,14 +108,14 @@ public class CEventControl : CControl
 
                 // The decryption key is built from a fixed prefix plus the file name without
                 // extension.
-                MemoryStream MStream = new MemoryStream(CBitcryptor.DecryptByteToByte(wwwUrl.bytes, "KEY_PREFIX_PLACEHOLDER" + Path.GetFileName(strFile)));
+                MemoryStream MStream = new MemoryStream(CEncryptor.DecryptByteToByte(wwwUrl.bytes, "KEY_PREFIX_PLACEHOLDER" + Path.GetFileName(strFile)));
                 XmlReader Xml = XmlReader.Create(MStream);
                 Xmldoc = XElement.Load(Xml);
             }
         }
         else
         {
-            MemoryStream MStream = new MemoryStream(CBitcryptor.DecryptFileToByte(strFilePath, "KEY_PREFIX_PLACEHOLDER" + Path.GetFileName(strFile)));
+            MemoryStream MStream = new MemoryStream(CEncryptor.DecryptFileToByte(strFilePath, "KEY_PREFIX_PLACEHOLDER" + Path.GetFileName(strFile)));
             XmlReader Xml = XmlReader.Create(MStream);
             Xmldoc = XElement.Load(Xml);
         }

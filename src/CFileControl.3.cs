@@ -6,16 +6,6 @@ using System.Xml;
 public partial class CFileControl
 {
 	/// <summary>
-	/// Pairs a candidate save file with the number parsed for it, so GetFileList can return files
-	/// for LoadFile to try in turn.
-	/// </summary>
-	struct cFilePath
-	{
-		public int iNumber;
-		public FileSystemInfo pFileInfo;
-	}
-
-	/// <summary>
 	/// Restores the whole game state from one save document. Three sources are possible: a parsed
 	/// _Xmldoc, encrypted cloud bytes in data, or the newest readable local file. A malformed
 	/// number or date in any attribute throws out of this method, because the Parse calls are not

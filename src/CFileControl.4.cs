@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-public class CFileControl
+public partial class CFileControl
 {
     /// <summary>
     /// Builds the whole save as one XML tree in memory, writes it as plain XML or an encrypted .lkt

@@ -12,15 +12,6 @@ public partial class CFileControl
 		load
 	}
 
-	public enum e_CloudLoadType
-	{
-		preShowData,
-		loadData,
-		checkData,
-		checkMigrateData,
-		transferMigrateData
-	}
-
 	public enum e_LoginType
 	{
 		none = 0,
@@ -28,12 +19,10 @@ public partial class CFileControl
 		guest
 	}
 
-	private enum e_FileMenu
-	{
-		load,
-		save
-	}
-
+	/// <summary>
+	/// Pairs a candidate save file with the number parsed for it, so GetFileList can return files
+	/// for LoadFile to try in turn.
+	/// </summary>
 	public class cFilePath
 	{
 		public int iNumber;

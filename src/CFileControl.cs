@@ -17,11 +17,6 @@ public partial class CFileControl {
 
     private byte[] m_data;
 
-    public enum e_LoginType {
-        guest,
-        login,
-    }
-
     private e_LoginType m_eLoginType = e_LoginType.guest;
 
     private bool m_bSaveToCloud = true;
@@ -36,11 +31,6 @@ public partial class CFileControl {
     private string m_strAccountID = string.Empty;
 
     private List<cCloudData> m_lstCloudData = new List<cCloudData>();
-
-    public enum e_PreShowDataUI {
-        join,
-        load,
-    }
 
     private e_PreShowDataUI m_ePreShowDataUI = e_PreShowDataUI.load;
 

@@ -97,7 +97,7 @@ public class CGachaControl : CControl
 		XElement Xmldoc = null;
 		// These platforms read streaming assets through WWW rather than the file system, so the
 		// encrypted bytes are fetched first and then decrypted in memory.
-		if ((Application.platform == RuntimePlatform.Android && ResourceSwitcher.eResourceMode == ResourceSwitcher.eResourceLoadMode.RESOURCE)
+		if ((Application.platform == RuntimePlatform.Android && ResourceSwitcher.eResourceMode == ResourceSwitcher.EResourceMode.RESOURCES)
 			|| (Application.platform == RuntimePlatform.WSAPlayerX86 || Application.platform == RuntimePlatform.WSAPlayerX64 || Application.platform == RuntimePlatform.WSAPlayerARM)) {
 			using (WWW wwwUrl = new WWW(strFilePath)) {
 				yield return wwwUrl;
@@ -108,13 +108,13 @@ public class CGachaControl : CControl
 
 				// The decryption key includes the file name without its extension, so renaming the
 				// table file changes the key.
-				Stream oStream = new MemoryStream(CBitcryptor.DecryptByteToByte(wwwUrl.bytes, "calmetro" + Path.GetFileName(strFile)));
+				Stream oStream = new MemoryStream(CEncryptor.DecryptByteToByte(wwwUrl.bytes, "calmetro" + Path.GetFileName(strFile)));
 				XmlReader oXmlReader = XmlReader.Create(oStream);
 				Xmldoc = XElement.Load(oXmlReader);
 			}
 		}
 		else {
-			Stream oStream = new MemoryStream(CBitcryptor.DecryptFileToByte(strFilePath, "calmetro" + Path.GetFileName(strFile)));
+			Stream oStream = new MemoryStream(CEncryptor.DecryptFileToByte(strFilePath, "calmetro" + Path.GetFileName(strFile)));
 			XmlReader oXmlReader = XmlReader.Create(oStream);
 			Xmldoc = XElement.Load(oXmlReader);
 		}

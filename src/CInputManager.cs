@@ -426,7 +426,7 @@ public class CInputManager : CManager
         {
             return;
         }
-        if (pUnit.eUnitType != CUnit.e_UnitType.character)
+        if (pUnit.eUnitType != CUnit.e_UnitType.user)
         {
             return;
         }
@@ -1032,7 +1032,7 @@ public class CInputManager : CManager
         //--------------------------------------------------
         // 폭발물.
         //--------------------------------------------------
-        if (pAttackedUnit != null && pAttackedUnit.eUnitType != CUnit.e_UnitType.character)
+        if (pAttackedUnit != null && pAttackedUnit.eUnitType != CUnit.e_UnitType.user)
         {
             if (pAttackedUnit.pMonsterInfo.bSelfDestructCount == true)
             {

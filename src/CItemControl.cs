@@ -74,20 +74,20 @@ public class CItemControl : CControl {
 		string strFile = Path.GetFileNameWithoutExtension(strFilePath);
 		System.Xml.Linq.XElement Xmldoc = null;
 
-		if((Application.platform == RuntimePlatform.Android && ResourceSwitcher.eResourceMode == ResourceSwitcher.EResourceMode.USE_STREAM) || Application.platform == RuntimePlatform.WSAPlayerX86 || Application.platform == RuntimePlatform.WSAPlayerX64 || Application.platform == RuntimePlatform.WSAPlayerARM) {
+		if((Application.platform == RuntimePlatform.Android && ResourceSwitcher.eResourceMode == ResourceSwitcher.EResourceMode.RESOURCES) || Application.platform == RuntimePlatform.WSAPlayerX86 || Application.platform == RuntimePlatform.WSAPlayerX64 || Application.platform == RuntimePlatform.WSAPlayerARM) {
 			using(WWW wwwUrl = new WWW(strFilePath)) {
 				yield return wwwUrl;
 				if(wwwUrl.error != null)		CDefine.DebugLog("error : " + wwwUrl.error);
 	
 				// The decrypt key is the fixed prefix joined to the file name without its
 				// extension.
-				Stream stream = new MemoryStream(CBitcryptor.DecryptByteToByte(wwwUrl.bytes, "<xml-password>" + Path.GetFileName(strFile)));
+				Stream stream = new MemoryStream(CEncryptor.DecryptByteToByte(wwwUrl.bytes, "<xml-password>" + Path.GetFileName(strFile)));
 				System.Xml.XmlReader reader = System.Xml.XmlReader.Create(stream);
 				Xmldoc = XElement.Load(reader);
 			}
 		}
 		else {
-			Stream stream = new MemoryStream(CBitcryptor.DecryptFileToByte(strFilePath, "<xml-password>" + Path.GetFileName(strFile)));
+			Stream stream = new MemoryStream(CEncryptor.DecryptFileToByte(strFilePath, "<xml-password>" + Path.GetFileName(strFile)));
 			System.Xml.XmlReader reader = System.Xml.XmlReader.Create(stream);
 			Xmldoc = XElement.Load(reader);
 		}

@@ -76,7 +76,7 @@ public class CLanguageControl : CControl
                 if (wwwUrl.error != null)
                     CDefine.DebugLog("error : " + wwwUrl.error);
 
-                MemoryStream strStream = new MemoryStream(CBitcryptor.DecryptByteToByte(wwwUrl.bytes, strFile));
+                MemoryStream strStream = new MemoryStream(CEncryptor.DecryptByteToByte(wwwUrl.bytes, strFile));
 
                 XmlReader xmlReader = XmlReader.Create(strStream);
                 Xmldoc = XElement.Load(xmlReader);
@@ -84,7 +84,7 @@ public class CLanguageControl : CControl
         }
         else
         {
-            MemoryStream strStream = new MemoryStream(CBitcryptor.DecryptFileToByte(strFilePath, strFile));
+            MemoryStream strStream = new MemoryStream(CEncryptor.DecryptFileToByte(strFilePath, strFile));
             XmlReader xmlReader = XmlReader.Create(strStream);
             Xmldoc = XElement.Load(xmlReader);
         }

@@ -58,7 +58,7 @@ public class CMapControl : CControl
 
         string strFile = Path.GetFileNameWithoutExtension(strFilePath);
         XElement Xmldoc = null;
-        if ((Application.platform == RuntimePlatform.Android && ResourceSwitcher.eResourceMode == ResourceSwitcher.E_RESOURCE_MODE.RM_DOWNLOAD) || Application.platform == RuntimePlatform.WSAPlayerX86 || Application.platform == RuntimePlatform.WSAPlayerX64 || Application.platform == RuntimePlatform.WSAPlayerARM)
+        if ((Application.platform == RuntimePlatform.Android && ResourceSwitcher.eResourceMode == ResourceSwitcher.EResourceMode.ASSETBUNDLE) || Application.platform == RuntimePlatform.WSAPlayerX86 || Application.platform == RuntimePlatform.WSAPlayerX64 || Application.platform == RuntimePlatform.WSAPlayerARM)
         {
             using (WWW wwwUrl = new WWW(strFilePath))
             {
@@ -69,7 +69,7 @@ public class CMapControl : CControl
                     CDefine.DebugLog("error : " + wwwUrl.error);
                 }
                 // The key is the prefix plus the file name without extension, here stage_table.
-                Stream s = new MemoryStream(CBitcryptor.DecryptByteToByte(wwwUrl.bytes, "DATA_KEY_PREFIX" + Path.GetFileName(strFile)));
+                Stream s = new MemoryStream(CEncryptor.DecryptByteToByte(wwwUrl.bytes, "DATA_KEY_PREFIX" + Path.GetFileName(strFile)));
 
                 XmlReader r = XmlReader.Create(s);
 
@@ -78,7 +78,7 @@ public class CMapControl : CControl
         }
         else
         {
-            System.IO.Stream s = new System.IO.MemoryStream(CBitcryptor.DecryptFileToByte(strFilePath, "DATA_KEY_PREFIX" + System.IO.Path.GetFileName(strFile)));
+            System.IO.Stream s = new System.IO.MemoryStream(CEncryptor.DecryptFileToByte(strFilePath, "DATA_KEY_PREFIX" + System.IO.Path.GetFileName(strFile)));
 
             System.Xml.XmlReader r = System.Xml.XmlReader.Create(s);
 

@@ -62,7 +62,7 @@ public class CMapManager : CManager
         XElement Xmldoc = null;
 
         // 안드로이드와 WSA의 경우 WWW로 스트리밍 에셋을 읽음
-        if ((Application.platform == RuntimePlatform.Android && ResourceSwitcher.eResourceMode == ResourceSwitcher.ResourceMode.Origin) ||
+        if ((Application.platform == RuntimePlatform.Android && ResourceSwitcher.eResourceMode == ResourceSwitcher.EResourceMode.RESOURCES) ||
             Application.platform == RuntimePlatform.WSAPlayerX86 || Application.platform == RuntimePlatform.WSAPlayerX64 || Application.platform == RuntimePlatform.WSAPlayerARM)
         {
             using (WWW wwwUrl = new WWW(strFilePath))
@@ -74,14 +74,14 @@ public class CMapManager : CManager
                 if (wwwUrl.error != null)
                     CDefine.DebugLog("error : " + wwwUrl.error);
 
-                Stream ms = new MemoryStream(CBitcryptor.DecryptByteToByte(wwwUrl.bytes, "KEY_PLACEHOLDER" + Path.GetFileName(strFile)));
+                Stream ms = new MemoryStream(CEncryptor.DecryptByteToByte(wwwUrl.bytes, "KEY_PLACEHOLDER" + Path.GetFileName(strFile)));
                 XmlReader reader = XmlReader.Create(ms);
                 Xmldoc = XElement.Load(reader);
             }
         }
         else
         {
-            Stream ms = new MemoryStream(CBitcryptor.DecryptFileToByte(strFilePath, "KEY_PLACEHOLDER" + Path.GetFileName(strFile)));
+            Stream ms = new MemoryStream(CEncryptor.DecryptFileToByte(strFilePath, "KEY_PLACEHOLDER" + Path.GetFileName(strFile)));
             XmlReader reader = XmlReader.Create(ms);
             Xmldoc = XElement.Load(reader);
         }
@@ -96,7 +96,7 @@ public class CMapManager : CManager
         strFile = Path.GetFileNameWithoutExtension(strFilePath);
 
         // 안드로이드와 WSA의 경우 WWW로 스트리밍 에셋을 읽음
-        if ((Application.platform == RuntimePlatform.Android && ResourceSwitcher.eResourceMode == ResourceSwitcher.ResourceMode.Origin) ||
+        if ((Application.platform == RuntimePlatform.Android && ResourceSwitcher.eResourceMode == ResourceSwitcher.EResourceMode.RESOURCES) ||
             Application.platform == RuntimePlatform.WSAPlayerX86 || Application.platform == RuntimePlatform.WSAPlayerX64 || Application.platform == RuntimePlatform.WSAPlayerARM)
         {
             using (WWW wwwUrl = new WWW(strFilePath))
@@ -106,14 +106,14 @@ public class CMapManager : CManager
                 if (wwwUrl.error != null)
                     CDefine.DebugLog("error : " + wwwUrl.error);
 
-                Stream ms = new MemoryStream(CBitcryptor.DecryptByteToByte(wwwUrl.bytes, "KEY_PLACEHOLDER" + Path.GetFileName(strFile)));
+                Stream ms = new MemoryStream(CEncryptor.DecryptByteToByte(wwwUrl.bytes, "KEY_PLACEHOLDER" + Path.GetFileName(strFile)));
                 XmlReader reader = XmlReader.Create(ms);
                 Xmldoc = XElement.Load(reader);
             }
         }
         else
         {
-            Stream ms = new MemoryStream(CBitcryptor.DecryptFileToByte(strFilePath, "KEY_PLACEHOLDER" + Path.GetFileName(strFile)));
+            Stream ms = new MemoryStream(CEncryptor.DecryptFileToByte(strFilePath, "KEY_PLACEHOLDER" + Path.GetFileName(strFile)));
             XmlReader reader = XmlReader.Create(ms);
             Xmldoc = XElement.Load(reader);
         }
@@ -144,7 +144,7 @@ public class CMapManager : CManager
         XElement Xmldoc = null;
 
         // 안드로이드와 WSA의 경우 WWW로 스트리밍 에셋을 읽음
-        if ((Application.platform == RuntimePlatform.Android && ResourceSwitcher.eResourceMode == ResourceSwitcher.ResourceMode.Origin) ||
+        if ((Application.platform == RuntimePlatform.Android && ResourceSwitcher.eResourceMode == ResourceSwitcher.EResourceMode.RESOURCES) ||
             Application.platform == RuntimePlatform.WSAPlayerX86 || Application.platform == RuntimePlatform.WSAPlayerX64 || Application.platform == RuntimePlatform.WSAPlayerARM)
         {
             using (WWW wwwUrl = new WWW(strFilePath))
@@ -154,14 +154,14 @@ public class CMapManager : CManager
                 if (wwwUrl.error != null)
                     CDefine.DebugLog("error : " + wwwUrl.error);
 
-                Stream ms = new MemoryStream(CBitcryptor.DecryptByteToByte(wwwUrl.bytes, "KEY_PLACEHOLDER" + Path.GetFileName(strFile)));
+                Stream ms = new MemoryStream(CEncryptor.DecryptByteToByte(wwwUrl.bytes, "KEY_PLACEHOLDER" + Path.GetFileName(strFile)));
                 XmlReader reader = XmlReader.Create(ms);
                 Xmldoc = XElement.Load(reader);
             }
         }
         else
         {
-            Stream ms = new MemoryStream(CBitcryptor.DecryptFileToByte(strFilePath, "KEY_PLACEHOLDER" + Path.GetFileName(strFile)));
+            Stream ms = new MemoryStream(CEncryptor.DecryptFileToByte(strFilePath, "KEY_PLACEHOLDER" + Path.GetFileName(strFile)));
 
             XmlReader reader = XmlReader.Create(ms);
             Xmldoc = XElement.Load(reader);
@@ -3274,7 +3274,7 @@ public class CMapManager : CManager
                 if (pUnit == null)
                     continue;
 
-                if (pUnit.eUnitType != CUnit.UnitType.PLAYER)
+                if (pUnit.eUnitType != CUnit.e_UnitType.user)
                     continue;
 
                 // Every player unit is moved to the new round's start point after the same delay.
@@ -3461,7 +3461,7 @@ public class CMapManager : CManager
     public void ImmediatelySummonWaveInvoke(List<int> lstWaveIndex, CUnit pUnit, Vector3 v3Position)
     {
         // Player units never summon. This path is only for monster skills.
-        if (pUnit.eUnitType == CUnit.UnitType.PLAYER)
+        if (pUnit.eUnitType == CUnit.e_UnitType.user)
             return;
 
         if (lstWaveIndex == null)
@@ -3506,7 +3506,7 @@ public class CMapManager : CManager
 
     public void ImmediatelyCreateGroup(string strGroup, CUnit pUnit, Vector3 v3Position)
     {
-        if (pUnit.eUnitType == CUnit.UnitType.PLAYER)
+        if (pUnit.eUnitType == CUnit.e_UnitType.user)
             return;
 
         if (string.IsNullOrEmpty(strGroup))
@@ -3525,7 +3525,7 @@ public class CMapManager : CManager
 
     public void ImmediatelyDestroyGroup(string strGroup, CUnit pUnit, Vector3 v3Position)
     {
-        if (pUnit.eUnitType == CUnit.UnitType.PLAYER)
+        if (pUnit.eUnitType == CUnit.e_UnitType.user)
             return;
 
         if (string.IsNullOrEmpty(strGroup))

@@ -186,7 +186,7 @@ public class CMonsterSkillSelfDestruct : CMonsterSkill
                                 float fDamageOut = 1f;
 
                                 if( m_pUnit.eUnitType == CUnit.e_UnitType.Object &&
-                                    pTempUnit.eUnitType == CUnit.e_UnitType.Player )
+                                    pTempUnit.eUnitType == CUnit.e_UnitType.user )
                                 {
                                     // An object hitting a player uses max HP divided by the
                                     // object's attack as the damage value, bypassing CalcDamage.

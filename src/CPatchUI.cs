@@ -356,7 +356,7 @@ public class CPatchUI : CUI
 			case CState.E_PATCH_STATE.versionCheck:
 
 				CSingleton<CGlobalUI>.Instance.NGUIPopupSetEmpty(string.Empty, this);
-				if (ResourceSwitcher.eResourceMode == ResourceSwitcher.eMode.eAssetbundle)
+				if (ResourceSwitcher.eResourceMode == ResourceSwitcher.EResourceMode.ASSETBUNDLE)
 				{
 					if (CSingleton<CClient>.Instance.IsLoadDefaultSettingComplete())
 					{
@@ -431,7 +431,7 @@ public class CPatchUI : CUI
 			case CState.E_PATCH_STATE.xmlCheck:
 
 				CSingleton<CGlobalUI>.Instance.NGUIPopupSetEmpty(string.Empty, this);
-				if (ResourceSwitcher.eResourceMode == ResourceSwitcher.eMode.eAssetbundle)
+				if (ResourceSwitcher.eResourceMode == ResourceSwitcher.EResourceMode.ASSETBUNDLE)
 				{
 					if (CSingleton<CClient>.Instance.IsLoadDefaultSettingComplete())
 					{
@@ -488,7 +488,7 @@ public class CPatchUI : CUI
 
 				if (ResourceSwitcher.bXmlComplete)
 				{
-					if ((ResourceSwitcher.eResourceMode == ResourceSwitcher.eMode.eAssetbundle) && (ResourceSwitcher.m_lDownLoadTotalSize == ResourceSwitcher.m_lDownLoadSize))
+					if ((ResourceSwitcher.eResourceMode == ResourceSwitcher.EResourceMode.ASSETBUNDLE) && (ResourceSwitcher.m_lDownLoadTotalSize == ResourceSwitcher.m_lDownLoadSize))
 					{
 						ActiveUI("progress_bar_set", false, false);
 					}
@@ -515,7 +515,7 @@ public class CPatchUI : CUI
 			case CState.E_PATCH_STATE.totalXmlCheck:
 
 				CSingleton<CGlobalUI>.Instance.NGUIPopupSetEmpty(string.Empty, this);
-				if (ResourceSwitcher.eResourceMode == ResourceSwitcher.eMode.eAssetbundle)
+				if (ResourceSwitcher.eResourceMode == ResourceSwitcher.EResourceMode.ASSETBUNDLE)
 				{
 					if (CSingleton<CClient>.Instance.IsLoadDefaultSettingComplete())
 					{
@@ -573,7 +573,7 @@ public class CPatchUI : CUI
 
 				if (ResourceSwitcher.bTotalXmlComplete)
 				{
-					if ((ResourceSwitcher.eResourceMode == ResourceSwitcher.eMode.eAssetbundle) && (ResourceSwitcher.m_lDownLoadTotalSize == ResourceSwitcher.m_lDownLoadSize))
+					if ((ResourceSwitcher.eResourceMode == ResourceSwitcher.EResourceMode.ASSETBUNDLE) && (ResourceSwitcher.m_lDownLoadTotalSize == ResourceSwitcher.m_lDownLoadSize))
 					{
 						ActiveUI("progress_bar_set", false, false);
 					}
@@ -613,7 +613,7 @@ public class CPatchUI : CUI
 			case CState.E_PATCH_STATE.fileCheck:
 
 				CSingleton<CGlobalUI>.Instance.NGUIPopupSetEmpty(string.Empty, this);
-				if (ResourceSwitcher.eResourceMode == ResourceSwitcher.eMode.eAssetbundle)
+				if (ResourceSwitcher.eResourceMode == ResourceSwitcher.EResourceMode.ASSETBUNDLE)
 				{
 					if (CSingleton<CClient>.Instance.IsLoadDefaultSettingComplete())
 					{
@@ -672,7 +672,7 @@ public class CPatchUI : CUI
 
 				if (ResourceSwitcher.bDownloadComplete)
 				{
-					if ((ResourceSwitcher.eResourceMode == ResourceSwitcher.eMode.eAssetbundle) && (ResourceSwitcher.m_lDownLoadTotalSize == ResourceSwitcher.m_lDownLoadSize))
+					if ((ResourceSwitcher.eResourceMode == ResourceSwitcher.EResourceMode.ASSETBUNDLE) && (ResourceSwitcher.m_lDownLoadTotalSize == ResourceSwitcher.m_lDownLoadSize))
 					{
 						ActiveUI("progress_bar_set", false, false);
 					}

@@ -209,7 +209,7 @@ public abstract class CPlayerSkill
 
 				// 해당 클릭을 확인한다
 				// #13373. 리듬 퓨리 스킬&버튼 불가
-				if(CInput.Instance.GetTouchClick(CInput.e_Touch.screen) && !pUIManager.pGamePlayUI.AllButtonPressed())
+				if(CSingleton<CInput>.Instance.GetTouchClick(CInput.e_Touch.screen) && !pUIManager.pGamePlayUI.AllButtonPressed())
 				{
 
 				}

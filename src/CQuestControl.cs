@@ -84,7 +84,7 @@ public class CQuestControl : CControl
 		string strFile = Path.GetFileNameWithoutExtension(strFilePath);
 		XElement Xmldoc = null;
 		//웹에서 가져옴
-		if (Application.platform == RuntimePlatform.Android && ResourceSwitcher.eResourceMode == ResourceSwitcher.ResourcesMode.AssetBundle ||
+		if (Application.platform == RuntimePlatform.Android && ResourceSwitcher.eResourceMode == ResourceSwitcher.EResourceMode.ASSETBUNDLE ||
 			Application.platform == RuntimePlatform.MetroPlayerX86 ||
 			Application.platform == RuntimePlatform.MetroPlayerX64 ||
 			Application.platform == RuntimePlatform.MetroPlayerARM)
@@ -99,7 +99,7 @@ public class CQuestControl : CControl
 
 				// The key is the fixed prefix plus the file name without extension, so renaming
 				// the table file changes the key.
-				Stream ms = new MemoryStream(CBitcryptor.DecryptByteToByte(wwwUrl.bytes, "YOUR_CRYPTO_KEY" + Path.GetFileName(strFile)));
+				Stream ms = new MemoryStream(CEncryptor.DecryptByteToByte(wwwUrl.bytes, "YOUR_CRYPTO_KEY" + Path.GetFileName(strFile)));
 				XmlReader r = XmlReader.Create(ms);
 				Xmldoc = XElement.Load(r);
 			}
@@ -107,7 +107,7 @@ public class CQuestControl : CControl
 		//파일에서 가져옴
 		else
 		{
-			Stream ms = new MemoryStream(CBitcryptor.DecryptFileToByte(strFilePath, "YOUR_CRYPTO_KEY" + Path.GetFileName(strFile)));
+			Stream ms = new MemoryStream(CEncryptor.DecryptFileToByte(strFilePath, "YOUR_CRYPTO_KEY" + Path.GetFileName(strFile)));
 			XmlReader r = XmlReader.Create(ms);
 			Xmldoc = XElement.Load(r);
 		}

@@ -37,7 +37,7 @@ public class CRandomTable
         string strFile = Path.GetFileNameWithoutExtension(strFilePath);
         XElement Xmldoc = null;
 
-        if ((Application.platform == RuntimePlatform.Android && ResourceSwitcher.eResourceMode == ResourceSwitcher.E_RESOURCEMODE.SERVER) ||
+        if ((Application.platform == RuntimePlatform.Android && ResourceSwitcher.eResourceMode == ResourceSwitcher.EResourceMode.ASSETBUNDLE) ||
             Application.platform == RuntimePlatform.WSAPlayerX86 ||
             Application.platform == RuntimePlatform.WSAPlayerX64 ||
             Application.platform == RuntimePlatform.WSAPlayerARM)
@@ -51,7 +51,7 @@ public class CRandomTable
 
                 // The decryption key is a fixed prefix followed by the file name without its
                 // extension.
-                Stream stream = new MemoryStream(CBitcryptor.DecryptByteToByte(wwwUrl.bytes
+                Stream stream = new MemoryStream(CEncryptor.DecryptByteToByte(wwwUrl.bytes
                                                                                        , "<encryption-key>" + Path.GetFileName(strFile)));
                 XmlReader Xmlreader = XmlReader.Create(stream);
                 Xmldoc = XElement.Load(Xmlreader);
@@ -60,7 +60,7 @@ public class CRandomTable
         else
         {
             //STREAMING_ASSETS_PATH 에 따로 저장해둔 프로젝트용 파일
-            Stream stream = new MemoryStream(CBitcryptor.DecryptFileToByte(strFilePath
+            Stream stream = new MemoryStream(CEncryptor.DecryptFileToByte(strFilePath
                                                                   , "<encryption-key>" + Path.GetFileName(strFile)));
             XmlReader Xmlreader = XmlReader.Create(stream);
             Xmldoc = XElement.Load(Xmlreader);

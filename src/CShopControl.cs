@@ -85,14 +85,14 @@ public class CShopControl : CControl
                 {
                     CDefine.DebugLog( "error : " + wwwUrl.error );
                 }
-                Stream stream   = new MemoryStream( CBitcryptor.DecryptByteToByte( wwwUrl.bytes, "calmetro" + Path.GetFileName( strFile ) ) );
+                Stream stream   = new MemoryStream( CEncryptor.DecryptByteToByte( wwwUrl.bytes, "calmetro" + Path.GetFileName( strFile ) ) );
                 XmlReader xml   = XmlReader.Create( stream );
                 Xmldoc          = XElement.Load( xml );
             }
         }
         else
         {
-            Stream stream   = new MemoryStream( CBitcryptor.DecryptFileToByte( strFilePath, "calmetro" + Path.GetFileName( strFile ) ) );
+            Stream stream   = new MemoryStream( CEncryptor.DecryptFileToByte( strFilePath, "calmetro" + Path.GetFileName( strFile ) ) );
             XmlReader xml   = XmlReader.Create( stream );
             Xmldoc = XElement.Load( xml );
         }

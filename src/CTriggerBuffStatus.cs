@@ -42,7 +42,7 @@ public class CTriggerBuffStatus : CTrigger
 
 		string strText = string.Empty;
 		Color color = Color.white;
-		CLanguageControl pLanguageControl = (CLanguageControl)CClient.Instance.Control(CControl.EControlID.CI_LANG_CONTROL);
+		CLanguageControl pLanguageControl = (CLanguageControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_LANG_CONTROL);
 		switch(m_eType)
 		{
 		case CItem.e_BuffType.AttackUp:

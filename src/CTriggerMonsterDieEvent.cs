@@ -55,7 +55,7 @@ public class CTriggerMonsterDieEvent : CTrigger
 		float fTime = 4f;
 		for (int i = 0; i < pUnitManager.lstUnit.Count; ++i)
 		{
-			if (pUnitManager.lstUnit[i].eUnitType == CUnit.e_UnitType.PLAYER)
+			if (pUnitManager.lstUnit[i].eUnitType == CUnit.e_UnitType.user)
 			{
 				pUnitManager.lstUnit[i].pUnitInfo.fUnBeatableFinalShot = Time.time + fTime;				
 			}
@@ -66,10 +66,10 @@ public class CTriggerMonsterDieEvent : CTrigger
 		CMapManager pMapManager = (CMapManager)Manager(EManagerID.MI_MAP_MANAGER);
 		// The finish-attack text only appears when the stage gives experience and a player with
 		// card index 0 landed the blow.
-		if (pMapManager.sMapInfo.iStageExp != 0 && m_pAttack != null && m_pAttack.eUnitType == CUnit.e_UnitType.PLAYER && m_pAttack.sCardInfo.iIndex == 0)
+		if (pMapManager.sMapInfo.iStageExp != 0 && m_pAttack != null && m_pAttack.eUnitType == CUnit.e_UnitType.user && m_pAttack.sCardInfo.iIndex == 0)
 		{
 			m_pAttack.pPlayerInfo.bLastHit = true;
-			CLanguageControl pLanguageControl = (CLanguageControl)CClient.Instance.Control(CControl.EControlID.CI_LANG_CONTROL);
+			CLanguageControl pLanguageControl = (CLanguageControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_LANG_CONTROL);
 			CUIManager pUIManager = (CUIManager)Manager(EManagerID.MI_UI_MANAGER);
 			pUIManager.pGamePlayUI.StartCoroutine(pUIManager.FinishAttack(0f, m_pAttack.iIndex, pLanguageControl.GetText(20001361)));	
 		}

@@ -55,7 +55,7 @@ public class CTriggerShield : CTrigger
 
 		if (m_iItemIndex > 0)
 		{
-			CLanguageControl pLanguageControl = (CLanguageControl)CClient.Instance.Control(CControl.EControlID.CI_LANG_CONTROL);
+			CLanguageControl pLanguageControl = (CLanguageControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_LANG_CONTROL);
 			CUIManager pUIManager = (CUIManager)Manager(EManagerID.MI_UI_MANAGER);
 			pUIManager.AddItem2DUI("Prefabs/UI/txt_item_object", pUnit, m_iItemIndex, pLanguageControl.GetText(20001589));
 		}

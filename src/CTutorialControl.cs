@@ -49,7 +49,7 @@ public class CTutorialControl : CControl
 		string strFilePath = ResourceSwitcher.STREAMING_ASSETS_PATH + "demong_tutorial_table.lkt";
 		string strFile = Path.GetFileNameWithoutExtension(strFilePath);
 		XElement Xmldoc = null;
-		if ((Application.platform == RuntimePlatform.Android && ResourceSwitcher.eResourceMode == ResourceSwitcher.e_ResourceMode.download) ||
+		if ((Application.platform == RuntimePlatform.Android && ResourceSwitcher.eResourceMode == ResourceSwitcher.EResourceMode.ASSETBUNDLE) ||
 			Application.platform == RuntimePlatform.WSAPlayerX86 ||
 			Application.platform == RuntimePlatform.WSAPlayerX64 ||
 			Application.platform == RuntimePlatform.WSAPlayerARM)
@@ -61,14 +61,14 @@ public class CTutorialControl : CControl
 				// came back.
 				if (wwwUrl.error != null) CDefine.DebugLog("error : " + wwwUrl.error);
 
-				Stream pStream = new MemoryStream(CBitcryptor.DecryptByteToByte(wwwUrl.bytes, "TABLE_KEY_PLACEHOLDER" + Path.GetFileName(strFile)));
+				Stream pStream = new MemoryStream(CEncryptor.DecryptByteToByte(wwwUrl.bytes, "TABLE_KEY_PLACEHOLDER" + Path.GetFileName(strFile)));
 				XmlReader reader = XmlReader.Create(pStream);
 				Xmldoc = XElement.Load(reader);
 			}
 		}
 		else
 		{
-			Stream pStream = new MemoryStream(CBitcryptor.DecryptFileToByte(strFilePath, "TABLE_KEY_PLACEHOLDER" + Path.GetFileName(strFile)));
+			Stream pStream = new MemoryStream(CEncryptor.DecryptFileToByte(strFilePath, "TABLE_KEY_PLACEHOLDER" + Path.GetFileName(strFile)));
 			XmlReader reader = XmlReader.Create(pStream);
 			Xmldoc = XElement.Load(reader);
 		}

@@ -306,7 +306,7 @@ public class CUIManager : CManager
 
         // A user unit with card index 0 shows the player name. Every other unit shows its card
         // name.
-        if (pUnit.eUnitType == CUnit.E_UNIT_TYPE.USER)
+        if (pUnit.eUnitType == CUnit.e_UnitType.user)
         {
             if (pUnit.sCardInfo.iIndex != 0)
                 m_pGamePlayUI.EditUILabelText(m_pGamePlayUI.SbString("uilabel_name", strIndex), pUnit.sCardInfo.iCodeName);
@@ -895,7 +895,7 @@ public class CUIManager : CManager
         if(eType == cGameText.e_Type.hpbar)
         {
             // Monsters with the nonetargetOn skill get no HP bar.
-            if (pUnit != null && pUnit.eUnitType != CUnit.E_UNIT_TYPE.USER && pUnit.pMonsterInfo.GetHaveMonsterSkill(stMonsterSkill.e_Type.nonetargetOn) != null)
+            if (pUnit != null && pUnit.eUnitType != CUnit.e_UnitType.user && pUnit.pMonsterInfo.GetHaveMonsterSkill(stMonsterSkill.e_Type.nonetargetOn) != null)
                 return;
 
             // An HP bar for the same unit and prefab is reused. Its values and life are refreshed
@@ -1175,7 +1175,7 @@ public class CUIManager : CManager
     public short AddHeadFx(CUnit pUnit, string strUI, string strBip = "", float fScale = 1f, bool bCalPos = true, bool bAnim = true, float fRemoveTime = 0f)
     {
         // User units always attach to the head bone, whatever strBip was passed.
-        if (pUnit.eUnitType == CUnit.E_UNIT_TYPE.USER)
+        if (pUnit.eUnitType == CUnit.e_UnitType.user)
             strBip = "Bip01 Head";
 
         CVisualManager pVisualManager = Manager(EManagerID.MI_START_INIT) as CVisualManager;
@@ -1223,7 +1223,7 @@ public class CUIManager : CManager
     }
     public void AddStunStar(CUnit pUnit, string strUI, Vector3 v3Position, float fTime, string strBip = "", float fSpeed = 1f)
     {
-        if (pUnit.eUnitType == CUnit.E_UNIT_TYPE.USER)
+        if (pUnit.eUnitType == CUnit.e_UnitType.user)
             strBip = "Bip01 Head";
 
         CVisualManager pVisualManager = Manager(EManagerID.MI_START_INIT) as CVisualManager;
@@ -1719,7 +1719,7 @@ public class CUIManager : CManager
     public void UpdateHPBarLabel(CUnit pUnit, float fOriginHP = 0f)
     {
         // Illusion friends have no HP slot.
-        if (pUnit.eUnitType == CUnit.E_UNIT_TYPE.USER && pUnit.pUser.eFriendType == CUser.e_FriendType.illusion)
+        if (pUnit.eUnitType == CUnit.e_UnitType.user && pUnit.pUser.eFriendType == CUser.e_FriendType.illusion)
             return;
 
         string strPrefix = "team_";
@@ -1830,7 +1830,7 @@ public class CUIManager : CManager
         CUnitManager pUnitManager = Manager(EManagerID.MI_UNIT_MANAGER) as CUnitManager;
         // This applies only to the player's own unit, during play or continue, and not once the
         // result is pending.
-        if (pOther.eUnitType == CUnit.E_UNIT_TYPE.USER && pOther.lUserSeq == pUnitManager.GetUserUnit().iIndex)
+        if (pOther.eUnitType == CUnit.e_UnitType.user && pOther.lUserSeq == pUnitManager.GetUserUnit().iIndex)
         {
             // 전투중
             if (CSingleton<CState>.Instance.EventState == CState.E_EVENT_STATES.ESTATE_PLAYING ||

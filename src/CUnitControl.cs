@@ -70,7 +70,7 @@ public class CUnitControl : CControl
 
 			// Android in online resource mode and the Windows Store players read the file through
 			// a web request; every other platform decrypts the file straight from disk.
-			if( (Application.platform == RuntimePlatform.Android && ResourceSwitcher.eResourceMode == ResourceSwitcher.e_Mode.online) ||
+			if( (Application.platform == RuntimePlatform.Android && ResourceSwitcher.eResourceMode == ResourceSwitcher.EResourceMode.ASSETBUNDLE) ||
 				(Application.platform == RuntimePlatform.WSAPlayerX86 || Application.platform == RuntimePlatform.WSAPlayerX64 || Application.platform == RuntimePlatform.WSAPlayerARM)
 				)
 			{
@@ -85,14 +85,14 @@ public class CUnitControl : CControl
 						CDefine.DebugLog( "error : " + wwwUrl.error );
 					}
 
-					Stream stream = new MemoryStream( CBitcryptor.DecryptByteToByte( wwwUrl.bytes, "ASSET_KEY_PLACEHOLDER" + Path.GetFileName( strFile ) ) );
+					Stream stream = new MemoryStream( CEncryptor.DecryptByteToByte( wwwUrl.bytes, "ASSET_KEY_PLACEHOLDER" + Path.GetFileName( strFile ) ) );
 					XmlReader xmlReader = XmlReader.Create( stream );
 					Xmldoc = XElement.Load( xmlReader );
 				}
 			}
 			else
 			{
-				Stream stream = new MemoryStream( CBitcryptor.DecryptFileToByte( strFilePath, "ASSET_KEY_PLACEHOLDER" + Path.GetFileName( strFile ) ) );
+				Stream stream = new MemoryStream( CEncryptor.DecryptFileToByte( strFilePath, "ASSET_KEY_PLACEHOLDER" + Path.GetFileName( strFile ) ) );
 				XmlReader xmlReader = XmlReader.Create( stream );
 				Xmldoc = XElement.Load( xmlReader );
 			}

@@ -500,7 +500,7 @@ public partial class CUnitManager : CManager
 	{
 		for (int i = 0 ; i < m_lstUnit.Count ; i++)
 		{
-			if (m_lstUnit[i].eUnitType == CUnit.e_UnitType.player && m_lstUnit[i].lUserSeq != lUserSeq)
+			if (m_lstUnit[i].eUnitType == CUnit.e_UnitType.user && m_lstUnit[i].lUserSeq != lUserSeq)
 				return m_lstUnit[i];
 		}
 
@@ -571,7 +571,7 @@ public partial class CUnitManager : CManager
 	{
 		for (int i = 0 ; i < m_lstUnit.Count ; i++)
 		{
-			if (m_lstUnit[i].eUnitType == CUnit.e_UnitType.player)
+			if (m_lstUnit[i].eUnitType == CUnit.e_UnitType.user)
 				continue;
 			
 			if (m_lstUnit[i].pMonsterInfo == null)
@@ -592,7 +592,7 @@ public partial class CUnitManager : CManager
 	{
 		for (int i = 0 ; i < m_lstUnit.Count ; i++)
 		{
-			if (m_lstUnit[i].eUnitType == CUnit.e_UnitType.player)
+			if (m_lstUnit[i].eUnitType == CUnit.e_UnitType.user)
 				continue;
 			
 			if (m_lstUnit[i].pMonsterInfo == null)
@@ -612,7 +612,7 @@ public partial class CUnitManager : CManager
 	{
 		for (int i = 0 ; i < m_lstUnit.Count ; i++)
 		{
-			if (m_lstUnit[i].eUnitType == CUnit.e_UnitType.player)
+			if (m_lstUnit[i].eUnitType == CUnit.e_UnitType.user)
 				continue;
 			
 			if (m_lstUnit[i].pMonsterInfo == null)
@@ -663,7 +663,7 @@ public partial class CUnitManager : CManager
 
 		for (int i = 0 ; i < m_lstUnit.Count ; i++)
 		{
-			if (m_lstUnit[i].eUnitType == CUnit.e_UnitType.player && m_lstUnit[i].iIndex == m_i3v3SelectUnit)
+			if (m_lstUnit[i].eUnitType == CUnit.e_UnitType.user && m_lstUnit[i].iIndex == m_i3v3SelectUnit)
 				return m_lstUnit[i];
 		}
 
@@ -767,13 +767,13 @@ public partial class CUnitManager : CManager
 			pUIManager.pGamePlayUI.StartCoroutine(RemoveUnitAtList(fRemoveTime, iIndex));
 
 			// For a player, pUser is assumed to be non-null.
-			if (pUnit.eUnitType == CUnit.e_UnitType.player && pUnit.pUser.eFriendType == CUser.e_FriendType.play)
+			if (pUnit.eUnitType == CUnit.e_UnitType.user && pUnit.pUser.eFriendType == CUser.e_FriendType.play)
 			{
 				pUIManager.pGamePlayUI.AddFadeUI("team_hp_bar", 0f, 1f, false);
 				pUIManager.pGamePlayUI.ActiveUI("team_hp_bar", false);
 			}
 
-			if ( pUnit.eUnitType != CUnit.e_UnitType.player && pUnit.sCardInfo.bClick)
+			if ( pUnit.eUnitType != CUnit.e_UnitType.user && pUnit.sCardInfo.bClick)
 				pUIManager.pGamePlayUI.RemoveTouchUI(pUnit.iIndex);
 
 			pUnit = null;

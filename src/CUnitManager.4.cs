@@ -57,7 +57,7 @@ public partial class CUnitManager : CManager {
         if(bSkipAttackAble == false && AttackAble(pAttack, pOther) == false) {
             bUnbeatable = true;
         }
-        if(pOther.eUnitType != CUnit.e_Type.player) {
+        if(pOther.eUnitType != CUnit.e_UnitType.user) {
             if(pOther.pMonsterInfo.GetHaveMonsterSkill(stMonsterSkill.e_Type.defence) != null) {
                 // The defence skill overrides the caller's damage percent and collision part with
                 // the BODY collision values, so weak-point bonuses are discarded.
@@ -90,7 +90,7 @@ public partial class CUnitManager : CManager {
         // The random table is reseeded on every hit before any critical or passive roll uses it.
         CSingleton<CRandomTable>.Instance.CreateSeed();
         e_CriticalType eCriticalType = e_CriticalType.none;
-        if(pAttack.eUnitType == CUnit.e_Type.player) {
+        if(pAttack.eUnitType == CUnit.e_UnitType.user) {
             // The combo count resets when more than 2 seconds have passed since the last hit that
             // refreshed the window.
             if(pAttack.pPlayerInfo.fComboFireTime < Time.time) {
@@ -107,7 +107,7 @@ public partial class CUnitManager : CManager {
             }
             // The normal-attack immunity applies only when there is no direct damage and no skill,
             // i.e. a plain normal attack.
-            if(pOther.eUnitType != CUnit.e_Type.player && fDirectDamage == 0 && iSkillIndex == 0 && pOther.pMonsterInfo.GetHaveMonsterSkill(stMonsterSkill.e_Type.normalAttackImmune) != null) {
+            if(pOther.eUnitType != CUnit.e_UnitType.user && fDirectDamage == 0 && iSkillIndex == 0 && pOther.pMonsterInfo.GetHaveMonsterSkill(stMonsterSkill.e_Type.normalAttackImmune) != null) {
                 bImmune = true;
                 bUnbeatable = true;
             }
@@ -174,14 +174,14 @@ public partial class CUnitManager : CManager {
         bool add = false;
         // A monster whose card attack is 0 deals no real damage. The add flag later zeroes the
         // damage and suppresses most feedback.
-        if(pAttack.eUnitType != CUnit.e_Type.player && pAttack.sCardInfo.fAttack == 0f) {
+        if(pAttack.eUnitType != CUnit.e_UnitType.user && pAttack.sCardInfo.fAttack == 0f) {
             add = true;
         }
 
         CMapManager pMapManager = (CMapManager)Manager(EManagerID.MI_MAP_MANAGER);
         // A magic shield cancels the whole hit by counting a charge. The Irene skill is checked
         // first, and the Gang variant is only checked when Irene's is absent.
-        if(eDamageType == stMissileInfo.e_damageType.NONE && add == false && pOther.eUnitType == CUnit.e_Type.player) {
+        if(eDamageType == stMissileInfo.e_damageType.NONE && add == false && pOther.eUnitType == CUnit.e_UnitType.user) {
             CPlayerSkill pHaveSkill_Irene7_MagicShield = pOther.pPlayerInfo.GetHavePlayerSkill(stSkillInfo.e_Type.irene7_MagicShield);
             if(pHaveSkill_Irene7_MagicShield != null) {
                 CPlayerSkill_Irene7_MagicShield pIrene = (CPlayerSkill_Irene7_MagicShield)pHaveSkill_Irene7_MagicShield;
@@ -203,7 +203,7 @@ public partial class CUnitManager : CManager {
                 string strExplosionFile = "Prefabs/FX/Hit_normal_001";
                 // v3 is built here but is not used afterwards.
                 if(bUnbeatable == false && eCriticalType == e_CriticalType.critical) {
-                    if(pAttack.eUnitType == CUnit.e_Type.player && pAttack.iIndex == GetUserUnit().iIndex) {
+                    if(pAttack.eUnitType == CUnit.e_UnitType.user && pAttack.iIndex == GetUserUnit().iIndex) {
                         CCameraManager pCameraManager = (CCameraManager)Manager(EManagerID.MI_CAMERA_MANAGER);
                         pCameraManager.SetShakeOption(0.3f, 20);
                         pCameraManager.StartLeftRightShake(0.3f);
@@ -212,7 +212,7 @@ public partial class CUnitManager : CManager {
                     v3.y += 1;
                     strExplosionFile = "Prefabs/FX/Hit_critical_001";
                 }
-                if(pAttack.eUnitType != CUnit.e_Type.player && (pOther.iIndex == GetUserUnit().iIndex) && add == false) {
+                if(pAttack.eUnitType != CUnit.e_UnitType.user && (pOther.iIndex == GetUserUnit().iIndex) && add == false) {
                     switch(pAttack.sCardInfo.eGrade) {
                         case stCardInfo.e_Grade.normal: {
                                 CCameraManager pCameraManager = (CCameraManager)Manager(EManagerID.MI_CAMERA_MANAGER);
@@ -230,7 +230,7 @@ public partial class CUnitManager : CManager {
                     }
                 }
                 CSoundManager pSoundManager = (CSoundManager)Manager(EManagerID.MI_SOUND_MANAGER);
-                if(pAttack.eUnitType == CUnit.e_Type.player) {
+                if(pAttack.eUnitType == CUnit.e_UnitType.user) {
                     if(eCriticalType == e_CriticalType.critical) {
                         pSoundManager.Play("Fx_critical", false);
                         if(m_bPreLoadDamageProcess == false && pAttack.lUserSeq == CSingleton<CClient>.Instance.pUser.lUserSeq) {
@@ -253,7 +253,7 @@ public partial class CUnitManager : CManager {
                 if(string.IsNullOrEmpty(sModify_MissileInfo.strExplosionFile) && add == false) {
                     pUIManager.AddDamageFX(strExplosionFile, v3Point);
                 }
-                if(pAttack.eUnitType == CUnit.e_Type.player && pAttack.sCharacterInfo.eCharacter == stCharacterInfo.e_Character.shura && iSkillIndex == 0) {
+                if(pAttack.eUnitType == CUnit.e_UnitType.user && pAttack.sCharacterInfo.eCharacter == stCharacterInfo.e_Character.shura && iSkillIndex == 0) {
                     // The Shura field effect is snapped to the navmesh height within 100 units. If
                     // no navmesh point is found, the original point is kept.
                     if(NavMesh.SamplePosition(v3Point, out CDefine.pNavMeshHit, 100f, NavMesh.AllAreas)) {
@@ -261,12 +261,12 @@ public partial class CUnitManager : CManager {
                     }
                     pUIManager.AddDamageFX("Prefabs/FX/FX_shura_field", v3Point);
                 }
-                if(pOther.eUnitType == CUnit.e_Type.player) {
+                if(pOther.eUnitType == CUnit.e_UnitType.user) {
                     pOther.pPlayerInfo.iHittedCount++;
                     CSingleton<CClient>.Instance.pUser.pUserInfo.AddHittedCount();
                 }
-                if(pOther.eUnitType != CUnit.e_Type.player) {
-                    if(pAttack.eUnitType == CUnit.e_Type.player) {
+                if(pOther.eUnitType != CUnit.e_UnitType.user) {
+                    if(pAttack.eUnitType == CUnit.e_UnitType.user) {
                         if(iSkillIndex == 0) {
                             pAttack.pPlayerInfo.iHitCount++;
                         }
@@ -274,7 +274,7 @@ public partial class CUnitManager : CManager {
                             pAttack.pPlayerInfo.iHitCriticalCount++;
                         }
                     }
-                    if(pOther.eUnitType != CUnit.e_Type.player) {
+                    if(pOther.eUnitType != CUnit.e_UnitType.user) {
                         // int.MaxValue marks "no counter skill found". Of all the counter skills
                         // present, the smallest remaining count is shown. bHittedMonster reflects
                         // the last counter skill that was processed.
@@ -389,7 +389,7 @@ public partial class CUnitManager : CManager {
                     float fMinDamage = fDamage_DirectPercent - (fDamage_DirectPercent / 10);
                     fDamage_DirectPercent = Random.Range(fMinDamage, fMaxDamage);
                 }
-                if(bUnbeatable == false && m_bPreLoadDamageProcess == false && pOther.eUnitType != CUnit.e_Type.player) {
+                if(bUnbeatable == false && m_bPreLoadDamageProcess == false && pOther.eUnitType != CUnit.e_UnitType.user) {
                     int iItemRandom = Random.Range(1, 6);
                     // The drop value is (1–5 + hunter rank) × 4. Example: a roll of 3 with rank 2
                     // gives 20.
@@ -398,7 +398,7 @@ public partial class CUnitManager : CManager {
                     pItemManager.SetDropItem(pOther, pAttack, stDropItem.e_DropCondition.damage, iHunterRank * 4);
                 }
             }
-            if(pOther.eUnitType == CUnit.e_Type.player) {
+            if(pOther.eUnitType == CUnit.e_UnitType.user) {
                 if(pOther.pPlayerInfo.fShieldHp > 0) {
                     // A shield that is larger than the damage absorbs all of it and ends the hit.
                     // Otherwise the shield is emptied, the rest passes through, and the shield
@@ -434,7 +434,7 @@ public partial class CUnitManager : CManager {
             }
             {
                 bool add_skill = false;
-                if(pAttack.eUnitType == CUnit.e_Type.player) {
+                if(pAttack.eUnitType == CUnit.e_UnitType.user) {
                     if(pAttack.sCharacterInfo.eCharacter == stCharacterInfo.e_Character.jcob && bFirstAttack == true) {
                         CPlayerSkill pCPlayerSkill = pAttack.pPlayerInfo.GetHavePlayerSkill(stSkillInfo.e_Type.jcob7_Attribute);
                         if(pCPlayerSkill != null) {
@@ -471,7 +471,7 @@ public partial class CUnitManager : CManager {
                         }
                     }
 
-                    if(bFirstAttack && eDamageType == stMissileInfo.e_damageType.NONE && pOther.eUnitType != CUnit.e_Type.player) {
+                    if(bFirstAttack && eDamageType == stMissileInfo.e_damageType.NONE && pOther.eUnitType != CUnit.e_UnitType.user) {
                         CMonsterSkill pCMonsterSkill = pOther.pMonsterInfo.GetHaveMonsterSkill(stMonsterSkill.e_Type.reflectOn);
                         if(pCMonsterSkill != null) {
                             Vector3 v3 = pAttack.pMove.vPosition;
@@ -498,7 +498,7 @@ public partial class CUnitManager : CManager {
                 if(add_skill || add) {
                     fDamage_DirectPercent = 0f;
                 }
-                if(pOther.eUnitType == CUnit.e_Type.player) {
+                if(pOther.eUnitType == CUnit.e_UnitType.user) {
                     if(pOther.pPlayerInfo.fRangeDamageReduce > 0f && sModify_MissileInfo.iIndex > 0 && sModify_MissileInfo.bDirectAttack == false) {
                         fDamage_DirectPercent -= fDamage_DirectPercent * pOther.pPlayerInfo.fRangeDamageReduce;
                         // Ranged damage reduction never brings damage below 1.
@@ -541,7 +541,7 @@ public partial class CUnitManager : CManager {
                 }
 
                 bool bHittedAddDamage = false;
-                if(pAttack.eUnitType == CUnit.e_Type.player && eDamageType == stMissileInfo.e_damageType.NONE && add == false) {
+                if(pAttack.eUnitType == CUnit.e_UnitType.user && eDamageType == stMissileInfo.e_damageType.NONE && add == false) {
                     CPlayerSkill pCPlayerSkill = pAttack.pPlayerInfo.GetHavePlayerSkill(stSkillInfo.e_Type.common3_fury_explosion);
                     if(pCPlayerSkill != null) {
                         bHittedAddDamage = true;
@@ -571,7 +571,7 @@ public partial class CUnitManager : CManager {
                     // on a corpse. The check is fHP >= 0, so a unit at exactly 0 HP still counts;
                     // only negative HP is skipped.
                     if(m_bPreLoadDamageProcess == false && pOther.pUnitInfo.fHP >= 0) {     // 몬스터 처치는 시체에 피격해도 MK가 +되서는 안된다. 
-                        if(pAttack != null && pAttack.eUnitType == CUnit.e_Type.player) {
+                        if(pAttack != null && pAttack.eUnitType == CUnit.e_UnitType.user) {
                             float fAttackDamage = fDamage_DirectPercent;
                             // Only the part of the damage that the remaining HP could absorb is
                             // added to the totals. Example: 30 HP left and 50 damage gives
@@ -582,7 +582,7 @@ public partial class CUnitManager : CManager {
                             pAttack.pPlayerInfo.dTotalAttackDamage += fAttackDamage;
                             AttackPerActiveSkill(pAttack, pOther);
                         }
-                        if(pOther != null && pOther.eUnitType == CUnit.e_Type.player) {
+                        if(pOther != null && pOther.eUnitType == CUnit.e_UnitType.user) {
                             float fReceiveDamage = fDamage_DirectPercent;
                             if(fResult_HP < 0) {          // 시체인지 판단
                                 fReceiveDamage += fResult_HP;
@@ -597,7 +597,7 @@ public partial class CUnitManager : CManager {
                         }
                         HitAfterAttackedSkillAction(pOther, v3Point, SLOW_PERCENT);
                     }
-                    if(pOther.eUnitType != CUnit.e_Type.player && add_skill == false) {
+                    if(pOther.eUnitType != CUnit.e_UnitType.user && add_skill == false) {
                         HitAfterUseSkill(pOther);
                     }
                     // The avoidance priority is raised for the duration of the attacker's motion,
@@ -625,7 +625,7 @@ public partial class CUnitManager : CManager {
                         }
                         return e_DamageResult.no;
                     }
-                    if(pAttack.eUnitType == CUnit.e_Type.player && add_skill == false && add == false) {
+                    if(pAttack.eUnitType == CUnit.e_UnitType.user && add_skill == false && add == false) {
                         int iTextDamage = Mathf.FloorToInt(fDamage_DirectPercent);
                         Vector3 v3 = v3Point;
                         v3.y += 1;
@@ -634,7 +634,7 @@ public partial class CUnitManager : CManager {
                             strPrefabPath = "Prefabs/UI/play_damage_critical_super";
                         }
                         bool add_normal = true;
-                        if(pOther.eUnitType != CUnit.e_Type.player && pOther.sCardInfo.bBodyHit == true) {
+                        if(pOther.eUnitType != CUnit.e_UnitType.user && pOther.sCardInfo.bBodyHit == true) {
                             add_normal = false;
                         }
                         if(eDamageType != stMissileInfo.e_damageType.NONE) {
@@ -656,7 +656,7 @@ public partial class CUnitManager : CManager {
                         bool bRevival = false;
                         // A monster with an unused revival skill does not enter death handling
                         // here.
-                        if(pOther.eUnitType != CUnit.e_Type.player && pOther.pMonsterInfo.GetHaveMonsterSkill(stMonsterSkill.e_Type.revival) != null && pOther.pUnitInfo.bRevival == false && pAttack != null) {
+                        if(pOther.eUnitType != CUnit.e_UnitType.user && pOther.pMonsterInfo.GetHaveMonsterSkill(stMonsterSkill.e_Type.revival) != null && pOther.pUnitInfo.bRevival == false && pAttack != null) {
                             bRevival = true;
                         }
                         if(bRevival == false) {
@@ -671,7 +671,7 @@ public partial class CUnitManager : CManager {
                                 DieProcess(pAttack, pOther, bFirstAttack, fDamage_DirectPercent);
                             }
                         }
-                    } else if(pAttack.eUnitType != CUnit.e_Type.player && pOther.eUnitType == CUnit.e_Type.player) {
+                    } else if(pAttack.eUnitType != CUnit.e_UnitType.user && pOther.eUnitType == CUnit.e_UnitType.user) {
                         CMonsterSkill pCMonsterSkill = pAttack.pMonsterInfo.GetHaveMonsterSkill(stMonsterSkill.e_Type.vampiricOn);
                         if(pCMonsterSkill != null) {
                             // Monster life steal is strValue × final damage, rounded down.
@@ -695,7 +695,7 @@ public partial class CUnitManager : CManager {
                             pUIManager.AddText2DUI("Prefabs/UI/play_monsterHP", pOther, CUIManager.cGameText.e_Type.hpbar, (string.Empty), m_bPreLoadDamageProcess, pOther.pUnitInfo.fHP, pOther.pUnitInfo.fMaxHP);
                         }
                     }
-                    if(pOther.eUnitType == CUnit.e_Type.player) {
+                    if(pOther.eUnitType == CUnit.e_UnitType.user) {
                         if(m_bPreLoadDamageProcess == false) {
                             pOther.pPlayerInfo.CalcPercentChargeSkill(stSkillInfo.e_InvokeType.hitpercent);
                             pOther.pPlayerInfo.ChargeFurySkill(40f);
@@ -716,7 +716,7 @@ public partial class CUnitManager : CManager {
                             }
                         }
                     }
-                    if(pAttack.eUnitType == CUnit.e_Type.player) {
+                    if(pAttack.eUnitType == CUnit.e_UnitType.user) {
                         if(m_bPreLoadDamageProcess == false) {
                             pAttack.pPlayerInfo.CalcPercentChargeSkill(stSkillInfo.e_InvokeType.attackpercent);
                             if(iSkillIndex == 0 && eDamageType == stMissileInfo.e_damageType.NONE) {

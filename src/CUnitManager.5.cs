@@ -189,7 +189,7 @@ public partial class CUnitManager : CManager {
 		float fSkillDamageBust = 0f;
 
 		// 1. 스킬 공격력
-		if(pAttack.eUnitType == stMonsterInfo.e_Type.character) {
+		if(pAttack.eUnitType == CUnit.e_UnitType.user) {
 			// 1-1. 스킬 공격력
 			if(iSkillIndex != 0) {
 				stSkillInfo pSkillInfo = ((CSkillControl) CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_SKILL_CONTROL)).GetSkillInfo(iSkillIndex);
@@ -274,7 +274,7 @@ public partial class CUnitManager : CManager {
 		}
 
 		// 데미지 계산
-				if(pAttack.eUnitType != stMonsterInfo.e_Type.character) {
+				if(pAttack.eUnitType != CUnit.e_UnitType.user) {
 					// 몬스터 스킬 공격 데미지
 					if(iSkillIndex != 0) {
 						stMonsterSkill pMonsterSkill = ((CCardControl) CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_CARD_CONTROL)).GetMonsterSkill(iSkillIndex);
@@ -284,7 +284,7 @@ public partial class CUnitManager : CManager {
 					}
 				}
 
-				if(pOther.eUnitType != stMonsterInfo.e_Type.character) {
+				if(pOther.eUnitType != CUnit.e_UnitType.user) {
 					// 몬스터 스킬 - 받는 공격 데미지 무조건 고정
 					if(iSkillIndex != 0) {
 						if(pOther.pMonsterInfo.GetHaveMonsterSkill(stMonsterSkill.e_Type.damagePercentImmune) != null) {
@@ -320,7 +320,7 @@ public partial class CUnitManager : CManager {
 		
 		// ===========================================================================
 		// 캐릭터는 추가데미지 계산
-		if(pAttack.eUnitType == stMonsterInfo.e_Type.character) {
+		if(pAttack.eUnitType == CUnit.e_UnitType.user) {
 			// 크리티컬 공격 추가데미지 계산
 			if(eCriticalType == e_CriticalType.critical) {
 				// A critical hit doubles the damage and adds fCriticalDamage percent on top. For
@@ -401,7 +401,7 @@ public partial class CUnitManager : CManager {
 
 		// ===========================================================================
 		// 캐릭터와 일반몬스터는 방어력 공식 계산
-		if(pOther.eUnitType == stMonsterInfo.e_Type.character) {
+		if(pOther.eUnitType == CUnit.e_UnitType.user) {
 			// 탱커의 경우 추가 데미지 감소
 			if(pOther.sCharacterInfo.eCharacter == stCharacterInfo.e_Character.jcob) {
 				CPlayerSkill pPlayerSkill = pOther.pPlayerInfo.GetHavePlayerSkill(stSkillInfo.e_Type.jcob7_Attribute);
@@ -495,6 +495,6 @@ public partial class CUnitManager : CManager {
 	}
 
     private void FillSkillGage(CUnit pAttack, CUnit pOther, bool bFirstAttack, CCollisionProcess.e_CollisionPart COLLISION_PART, int iSkillIndex) {
-		if(pAttack.eUnitType != stMonsterInfo.e_Type.character) return;
+		if(pAttack.eUnitType != CUnit.e_UnitType.user) return;
 	}
 }

@@ -13,7 +13,7 @@ public partial class CUnitManager : CManager
     {
         if( pOther == null ) return;
         
-        if( pAttack != null && pAttack.eUnitType == CUnit.e_UnitType.player && pOther.eUnitType != CUnit.e_UnitType.player ) {
+        if( pAttack != null && pAttack.eUnitType == CUnit.e_UnitType.user && pOther.eUnitType != CUnit.e_UnitType.user ) {
             // Each earlier combo kill adds 10% of the base point. With iPoint 100 and a combo
             // count of 3, this adds 100 + (int)(100 * 0.3) = 130. The combo is read before it is
             // increased below, so the first kill of a chain gets only the base points.
@@ -75,7 +75,7 @@ public partial class CUnitManager : CManager
 
             // This is always true here because the outer condition already excludes players. The
             // per-monster hunt tally is kept in a global dictionary keyed by card index.
-            if( pOther.eUnitType != CUnit.e_UnitType.player ) {
+            if( pOther.eUnitType != CUnit.e_UnitType.user ) {
                 if( CSingleton<CGlobalUI>.Instance.dicHuntMonster.ContainsKey( pOther.sCardInfo.iIndex ) ) {
                     CSingleton<CGlobalUI>.Instance.dicHuntMonster[pOther.sCardInfo.iIndex] += 1;
                 } else {
@@ -86,7 +86,7 @@ public partial class CUnitManager : CManager
             // Life drain applies only to monster victims, not objects. Any fractional part of
             // fHPBlood is dropped, so values between 0 and 1 give nothing. For example, 0.7
             // becomes 0 and no trigger is made.
-            if( m_bPreLoadDamageProcess == false && pAttack.eUnitType == CUnit.e_UnitType.player && pOther.eUnitType == CUnit.e_UnitType.monster && pAttack.pPlayerInfo.fHPBlood > 0.0f ) {
+            if( m_bPreLoadDamageProcess == false && pAttack.eUnitType == CUnit.e_UnitType.user && pOther.eUnitType == CUnit.e_UnitType.monster && pAttack.pPlayerInfo.fHPBlood > 0.0f ) {
                 int iHP = (int)pAttack.pPlayerInfo.fHPBlood;
 
                 if( 0 < iHP ) {
@@ -107,7 +107,7 @@ public partial class CUnitManager : CManager
 
         // A player with card index 0 is treated as a player character. Other player units fall
         // through to the generic path below.
-        if( pOther.eUnitType == CUnit.e_UnitType.player && pOther.sCardInfo.iIndex == 0 ) {
+        if( pOther.eUnitType == CUnit.e_UnitType.user && pOther.sCardInfo.iIndex == 0 ) {
 
             //마비제거
             CTriggerManager pTriggerManager = (CTriggerManager)Manager( CManager.EManagerID.MI_TRIGGER_MANAGER );
@@ -278,7 +278,7 @@ public partial class CUnitManager : CManager
                 // A jumping monster that dies above the navmesh is lowered to the nearest point
                 // within 100 units, starting after 0.5 seconds. For example, if it is 4 units
                 // above, the value passed is 0.2.
-                if( pOther.eUnitType != CUnit.e_UnitType.player && pOther.pMonsterInfo.GetHaveMonsterSkill( stMonsterSkill.e_Type.jump ) != null && UnityEngine.AI.NavMesh.SamplePosition( pOther.pMove.vPosition, out CDefine.pNavMeshHit, 100.0f, -1 ) == true ) {
+                if( pOther.eUnitType != CUnit.e_UnitType.user && pOther.pMonsterInfo.GetHaveMonsterSkill( stMonsterSkill.e_Type.jump ) != null && UnityEngine.AI.NavMesh.SamplePosition( pOther.pMove.vPosition, out CDefine.pNavMeshHit, 100.0f, -1 ) == true ) {
                     CDefine.v3Temp = CDefine.pNavMeshHit.position;
                     Vector3 v3Temp = pOther.pVisual.pTransform.position;
                     if( v3Temp.y - CDefine.v3Temp.y > 0.0f ) {
@@ -287,14 +287,14 @@ public partial class CUnitManager : CManager
                     }
                 }
             }
-            if( pOther.eUnitType == CUnit.e_UnitType.player ) {
+            if( pOther.eUnitType == CUnit.e_UnitType.user ) {
                 pSoundManager.PlayMotionSound( pOther.sCharacterInfo.iIndex, "사망" );
             } else {
                 pSoundManager.PlayMotionSound( pOther.sCardInfo.iAniNo, "사망" );
             }
             
             //클릭 UI 삭제
-            if( pOther.eUnitType != CUnit.e_UnitType.player ) {
+            if( pOther.eUnitType != CUnit.e_UnitType.user ) {
                 if( pOther.sCardInfo.bClick ) {
                     CUIManager pUIManager = (CUIManager)Manager( CManager.EManagerID.MI_UI_MANAGER );
                     pUIManager.pGamePlayUI.RemoveTouchUI( pOther.iIndex );
@@ -371,7 +371,7 @@ public partial class CUnitManager : CManager
         pOther.NavMeshAgentEnable( false );
         pOther.MonsterMarkSkillEnable( false );
 
-        if( m_bPreLoadDamageProcess == false && pOther.eUnitType != CUnit.e_UnitType.player ) {
+        if( m_bPreLoadDamageProcess == false && pOther.eUnitType != CUnit.e_UnitType.user ) {
             // Boxes and monsters keep separate running totals for achievements. The character
             // index is cast to a byte for the lookup.
             if( pOther.sCardInfo.iIndex == (int)CUnit.e_ObjectIndex.pion_box || pOther.sCardInfo.iIndex == (int)CUnit.e_ObjectIndex.boss_box ) {
@@ -491,7 +491,7 @@ public partial class CUnitManager : CManager
             return;
         }
 
-        if( pUnit.eUnitType == CUnit.e_UnitType.player ) {
+        if( pUnit.eUnitType == CUnit.e_UnitType.user ) {
             return;
         }
 
@@ -514,14 +514,14 @@ public partial class CUnitManager : CManager
             bool bHit = true;
 
             //슈퍼아머류 확인
-            if( pOther.eUnitType != CUnit.e_UnitType.player ) {
+            if( pOther.eUnitType != CUnit.e_UnitType.user ) {
                 if( pOther.pMonsterInfo.GetHaveMonsterSkill( stMonsterSkill.e_Type.superArmor ) != null ) {
                     bHit = false;
                 }
                 if( pOther.pMonsterInfo.GetHaveMonsterSkill( stMonsterSkill.e_Type.superArmorWeekPoint ) != null && COLLISION_PART != CCollisionProcess.e_CollisionPart.WEAK_POINT ) {
                     bHit = false;
                 }
-                if (pAttack.eUnitType == CUnit.e_UnitType.player) {
+                if (pAttack.eUnitType == CUnit.e_UnitType.user) {
                     if (pAttack.sCharacterInfo.eCharacter == stCharacterInfo.e_Character.crow || pAttack.sCharacterInfo.eCharacter == stCharacterInfo.e_Character.freyja) {
                         if (pOther.pMonsterInfo.GetHaveMonsterSkill(stMonsterSkill.e_Type.superArmorRange) != null) {
                             bHit = false;
@@ -583,7 +583,7 @@ public partial class CUnitManager : CManager
                 CMissileManager pMissileManager = (CMissileManager)Manager( CManager.EManagerID.MI_MISSILE_MANAGER );
                 // Player mages keep their pending missiles when hit. This branch runs only for
                 // monsters, as bHit stays false for players.
-                if( pOther.eUnitType == CUnit.e_UnitType.player && pOther.sCharacterInfo.eAttackType == stCardInfo.e_AttackType.mage ) {
+                if( pOther.eUnitType == CUnit.e_UnitType.user && pOther.sCharacterInfo.eAttackType == stCardInfo.e_AttackType.mage ) {
                 } else {
                     pMissileManager.RemoveMissileBeforeStartDelay( pOther );
                 }
@@ -593,7 +593,7 @@ public partial class CUnitManager : CManager
 
 
             //공격 맞을 시 타격할 때 해당 스킬 게이지 초기화.
-            if( pOther.eUnitType == CUnit.e_UnitType.player && pOther.pPlayerInfo.btUseSkillSlot != 255 ) {
+            if( pOther.eUnitType == CUnit.e_UnitType.user && pOther.pPlayerInfo.btUseSkillSlot != 255 ) {
                 CPlayerSkill pPlayerSkill = pOther.pPlayerInfo.GetHavePlayerSkill(pOther.pPlayerInfo.btUseSkillSlot);
                 if (pPlayerSkill != null) {
                     pPlayerSkill.ShootFailProcess();
@@ -620,7 +620,7 @@ public partial class CUnitManager : CManager
 
         CUnit.e_UnitType eTarget = pTarget.eUnitType;
 
-        if( eTarget == CUnit.e_UnitType.player ) {
+        if( eTarget == CUnit.e_UnitType.user ) {
             CSkillControl pSkillControl = (CSkillControl)CSingleton<CClient>.Instance.Control( CControl.EControlID.CI_SKILL_CONTROL );
             stSkillInfo sInfo = pSkillControl.GetSkillInfo( pUnit.pUnitInfo.iAttackedSkillIndex );
             if( sInfo.iIndex != 0 ) {
@@ -654,7 +654,7 @@ public partial class CUnitManager : CManager
 
             if( sInfo.eOption != stMonsterSkill.e_Option.not ) {
                 float fOptionTime = sInfo.fOptionTime;
-                if( pUnit.eUnitType == CUnit.e_UnitType.player ) {
+                if( pUnit.eUnitType == CUnit.e_UnitType.user ) {
                     // A player target shortens the effect by fStateTimeReduce. For a 4-second
                     // option with a reduction of 0.25, it lasts 3 seconds.
                     fOptionTime = sInfo.fOptionTime - sInfo.fOptionTime * pUnit.pPlayerInfo.fStateTimeReduce;

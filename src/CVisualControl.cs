@@ -138,7 +138,7 @@ public class CVisualControl : CControl
         XElement					Xmldoc					= null;
 
 
-        if ( Application.platform == RuntimePlatform.Android && ResourceSwitcher.eResourceMode == ResourceSwitcher.EResourceSwitcher.On ||
+        if ( Application.platform == RuntimePlatform.Android && ResourceSwitcher.eResourceMode == ResourceSwitcher.EResourceMode.ASSETBUNDLE ||
             Application.platform == RuntimePlatform.MetroPlayerX86 || Application.platform == RuntimePlatform.MetroPlayerX64 || Application.platform == RuntimePlatform.MetroPlayerARM )
         {
             // 암호화된 XML 파일 복호화.
@@ -155,7 +155,7 @@ public class CVisualControl : CControl
                 }
 
                 // The decryption key is the prefix plus the file name without its extension.
-                Stream							strStream				= new MemoryStream( CBitcryptor.DecryptByteToByte( wwwUrl.bytes, "KEY_PREFIX_PLACEHOLDER" + Path.GetFileName( strFile ) ) );
+                Stream							strStream				= new MemoryStream( CEncryptor.DecryptByteToByte( wwwUrl.bytes, "KEY_PREFIX_PLACEHOLDER" + Path.GetFileName( strFile ) ) );
 
                 XmlReader						reader					= XmlReader.Create( strStream );
 
@@ -165,7 +165,7 @@ public class CVisualControl : CControl
         else
         {
             // 읽어들일 파일이 있는 폴더
-            Stream							strStream				= new MemoryStream( CBitcryptor.DecryptFileToByte( strFilePath, "KEY_PREFIX_PLACEHOLDER" + Path.GetFileName( strFile ) ) );
+            Stream							strStream				= new MemoryStream( CEncryptor.DecryptFileToByte( strFilePath, "KEY_PREFIX_PLACEHOLDER" + Path.GetFileName( strFile ) ) );
 
             XmlReader						reader					= XmlReader.Create( strStream );
 

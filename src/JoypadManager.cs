@@ -84,32 +84,32 @@ public class JoypadManager : MonoBehaviour
             // because of this return.
             if( m_CUI.IsExistPopUIName("popup_set_empty(Clone)") )
                 return;
-            if( CCharacterUI.Instance != null )
-                CCharacterUI.Instance.EscProcess();
-            if( CMainUI.Instance != null )
-                CMainUI.Instance.EscProcess();
-            if( CChildResultUI.Instance != null )
-                CChildResultUI.Instance.Escape();
-            if( CTitleUI.Instance != null )
-                CTitleUI.Instance.EscProcess();
+            if( CSingletonMono<CCharacterUI>.Instance != null )
+                CSingletonMono<CCharacterUI>.Instance.EscProcess();
+            if( CSingletonMono<CMainUI>.Instance != null )
+                CSingletonMono<CMainUI>.Instance.EscProcess();
+            if( CSingletonMono<CChildResultUI>.Instance != null )
+                CSingletonMono<CChildResultUI>.Instance.Escape();
+            if( CSingletonMono<CTitleUI>.Instance != null )
+                CSingletonMono<CTitleUI>.Instance.EscProcess();
         }
 
         if( Input.GetKeyUp("joystick button 6") )
         {
-            if( CGamePlayUI.Instance != null )
-                CGamePlayUI.Instance.OpenStop();
+            if( CSingletonMono<CGamePlayUI>.Instance != null )
+                CSingletonMono<CGamePlayUI>.Instance.OpenStop();
         }
 
         if( Input.GetKeyUp("joystick button 4") )
         {
-            if( CGamePlayUI.Instance != null )
-                CGamePlayUI.Instance.EH_btn_Pause();
+            if( CSingletonMono<CGamePlayUI>.Instance != null )
+                CSingletonMono<CGamePlayUI>.Instance.EH_btn_Pause();
         }
 
         if( Input.GetKeyUp("joystick button 9") )
         {
-            if( CGamePlayUI.Instance != null )
-                CGamePlayUI.Instance.EH_btn_ScreenShot();
+            if( CSingletonMono<CGamePlayUI>.Instance != null )
+                CSingletonMono<CGamePlayUI>.Instance.EH_btn_ScreenShot();
         }
 
         Vector2 v2Axis = new Vector2();

@@ -101,7 +101,7 @@ namespace Table
 					
 					if( wwwUrl.error != null )
 						CDefine.DebugLog("error : " + wwwUrl.error);
-					Stream stream = new MemoryStream(CBitcryptor.DecryptByteToByte(wwwUrl.bytes, "<resource-key>" + Path.GetFileName(strFile)));
+					Stream stream = new MemoryStream(CEncryptor.DecryptByteToByte(wwwUrl.bytes, "<resource-key>" + Path.GetFileName(strFile)));
 					XmlReader reader = XmlReader.Create(stream);
 					Xmldoc = XElement.Load(reader);
 				}
@@ -109,7 +109,7 @@ namespace Table
 			else
 			{
 				// pc
-				Stream stream = new MemoryStream(CBitcryptor.DecryptFileToByte(strFilePath, "<resource-key>" + Path.GetFileName(strFile)));
+				Stream stream = new MemoryStream(CEncryptor.DecryptFileToByte(strFilePath, "<resource-key>" + Path.GetFileName(strFile)));
 				XmlReader reader = XmlReader.Create(stream);
 				Xmldoc = XElement.Load(reader);
 			}//else End
