@@ -18,9 +18,7 @@ public class UIReuseGrid : MonoBehaviour
 	public GameObject m_goCellPrefab;
 	public string m_strCellPrefab;
 
-	List<object> m_lstData;
-	int m_iDataKey;
-	List<object> listData { get { return NGUITools.Own(this, ref m_lstData, ref m_iDataKey); } }
+	List<object> listData = new List<object>();
 
 	public int MaxCellData { get { return listData.Count; } }
 
@@ -79,7 +77,7 @@ public class UIReuseGrid : MonoBehaviour
 		int column = Mathf.Max(1, m_Column);
 		for (int i = 0; i < cells.Count; ++i)
 		{
-			cells[i].localPosition = new Vector3((i % column) * m_cellWidth, -(i / column) * m_cellHeight, 0f);
+			cells[i].localPosition = new Vector3((i % column) * m_cellWidth, 0f - (i / column) * m_cellHeight, 0f);
 			cells[i].gameObject.SetActive(i < listData.Count);
 		}
 		if (update) UpdateAllCellData();
