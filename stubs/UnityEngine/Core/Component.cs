@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine (UnityEngine): Component and Behaviour (enabled state, OnEnable/OnDisable, EngineTick).
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -11,46 +10,23 @@ namespace UnityEngine
 		public GameObject gameObject => m_gameObject;
 		public Transform transform => m_gameObject?.transform;
 		public override string name { get => m_gameObject != null ? m_gameObject.name : base.name; set { if (m_gameObject != null) m_gameObject.name = value; else base.name = value; } }
-		public string tag { get => m_gameObject.tag; set => m_gameObject.tag = value; }
 		public bool CompareTag(string t) => m_gameObject.CompareTag(t);
 
 		internal virtual void ResetForCopy(GameObject owner) { m_gameObject = owner; m_destroyed = false; }
 
 		public T GetComponent<T>() => m_gameObject.GetComponent<T>();
 		public Component GetComponent(Type type) => m_gameObject.GetComponent(type);
-		public Component GetComponent(string type) => m_gameObject.GetComponent(type);
-		public bool TryGetComponent<T>(out T component) => m_gameObject.TryGetComponent(out component);
 		public T[] GetComponents<T>() => m_gameObject.GetComponents<T>();
-		public void GetComponents<T>(List<T> results) => m_gameObject.GetComponents(results);
-		public Component[] GetComponents(Type type) => m_gameObject.GetComponents(type);
-		public T GetComponentInChildren<T>() => m_gameObject.GetComponentInChildren<T>(false);
-		public T GetComponentInChildren<T>(bool includeInactive) => m_gameObject.GetComponentInChildren<T>(includeInactive);
-		public Component GetComponentInChildren(Type type) => m_gameObject.GetComponentInChildren(type, false);
-		public Component GetComponentInChildren(Type type, bool includeInactive) => m_gameObject.GetComponentInChildren(type, includeInactive);
+		public T GetComponentInChildren<T>() => m_gameObject.GetComponentInChildren<T>();
+		public Component GetComponentInChildren(Type type) => m_gameObject.GetComponentInChildren(type);
 		public T[] GetComponentsInChildren<T>() => m_gameObject.GetComponentsInChildren<T>(false);
 		public T[] GetComponentsInChildren<T>(bool includeInactive) => m_gameObject.GetComponentsInChildren<T>(includeInactive);
-		public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) => m_gameObject.GetComponentsInChildren(includeInactive, results);
-		public void GetComponentsInChildren<T>(List<T> results) => m_gameObject.GetComponentsInChildren(false, results);
 		public Component[] GetComponentsInChildren(Type type) => m_gameObject.GetComponentsInChildren(type, false);
 		public Component[] GetComponentsInChildren(Type type, bool includeInactive) => m_gameObject.GetComponentsInChildren(type, includeInactive);
 		public T GetComponentInParent<T>() => m_gameObject.GetComponentInParent<T>();
-		public Component GetComponentInParent(Type type) => m_gameObject.GetComponentInParent(type);
-		public T[] GetComponentsInParent<T>() => m_gameObject.GetComponentsInParent<T>(false);
-		public T[] GetComponentsInParent<T>(bool includeInactive) => m_gameObject.GetComponentsInParent<T>(includeInactive);
-		public Component[] GetComponentsInParent(Type type, bool includeInactive = false) => m_gameObject.GetComponentsInParent(type, includeInactive);
 
-		public void SendMessage(string methodName) => m_gameObject.SendMessage(methodName);
-		public void SendMessage(string methodName, object value) => m_gameObject.SendMessage(methodName, value);
 		public void SendMessage(string methodName, SendMessageOptions options) => m_gameObject.SendMessage(methodName, options);
 		public void SendMessage(string methodName, object value, SendMessageOptions options) => m_gameObject.SendMessage(methodName, value, options);
-		public void SendMessageUpwards(string methodName) => m_gameObject.SendMessageUpwards(methodName);
-		public void SendMessageUpwards(string methodName, object value) => m_gameObject.SendMessageUpwards(methodName, value);
-		public void SendMessageUpwards(string methodName, SendMessageOptions options) => m_gameObject.SendMessageUpwards(methodName, options);
-		public void SendMessageUpwards(string methodName, object value, SendMessageOptions options) => m_gameObject.SendMessageUpwards(methodName, value, options);
-		public void BroadcastMessage(string methodName) => m_gameObject.BroadcastMessage(methodName);
-		public void BroadcastMessage(string methodName, object parameter) => m_gameObject.BroadcastMessage(methodName, parameter);
-		public void BroadcastMessage(string methodName, SendMessageOptions options) => m_gameObject.BroadcastMessage(methodName, options);
-		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options) => m_gameObject.BroadcastMessage(methodName, parameter, options);
 	}
 
 	public class Behaviour : Component

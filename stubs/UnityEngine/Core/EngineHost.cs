@@ -5,21 +5,21 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using UnityEngine.SceneManagement;
 
 namespace UnityEngine
 {
 	public static class EngineHost
 	{
-		internal class InvokeEntry { public MonoBehaviour owner; public string name; public double at; public float rate; public bool cancelled; }
+		internal class InvokeEntry { public MonoBehaviour owner; public string name; public double at; public bool cancelled; }
 
 		internal static readonly List<GameObject> s_objects = new List<GameObject>();
 		internal static readonly List<Behaviour> s_behaviours = new List<Behaviour>();
 		internal static readonly List<Coroutine> s_coroutines = new List<Coroutine>();
 		internal static readonly List<InvokeEntry> s_invokes = new List<InvokeEntry>();
-		static readonly List<(Object obj, double at)> s_destroyQueue = new List<(Object, double)>();
+		internal static readonly List<(Object obj, double at)> s_destroyQueue = new List<(Object, double)>();
 		internal static bool s_inEndOfFrame;
 		internal static string s_pendingScene;
+		internal static bool s_pendingAdditive;
 		internal static AsyncOperation s_pendingOp;
 		internal static string s_activeScene = "";
 
@@ -46,6 +46,13 @@ namespace UnityEngine
 			Time.Advance(dt);
 			Input.NewFrame();
 			foreach (var b in Live()) if (!b.m_started && b is MonoBehaviour) Start(b);
+			float dt0 = Time.deltaTime;
+			while (Time.NextFixedStep())
+			{
+				Time.SetDelta(Time.fixedDeltaTime);
+				foreach (var b in Live()) if (b is MonoBehaviour && b.m_started) CallMessage(b, "FixedUpdate", null, false);
+			}
+			Time.SetDelta(dt0);
 			foreach (var b in Live()) Safe(b.EngineTick);
 			foreach (var b in Live()) if (b is MonoBehaviour) { if (!b.m_started) Start(b); if (IsLive(b)) CallMessage(b, "Update", null, false); }
 			foreach (var c in s_coroutines.ToArray()) if (c.Ready(false)) c.Step();
@@ -56,8 +63,7 @@ namespace UnityEngine
 			foreach (var c in s_coroutines.ToArray()) if (c.Ready(true)) c.Step();
 			s_inEndOfFrame = false;
 			RunDestroys();
-			if (s_pendingScene != null && (s_pendingOp == null || s_pendingOp.allowSceneActivation)) LoadPendingScene();
-			else if (s_pendingOp != null) s_pendingOp.m_progress = 0.9f;
+			if (s_pendingScene != null) LoadPendingScene();
 			s_objects.RemoveAll(g => g.m_destroyed);
 			s_behaviours.RemoveAll(b => b.m_destroyed);
 			s_coroutines.RemoveAll(c => c.m_done);
@@ -85,7 +91,7 @@ namespace UnityEngine
 			{
 				if (i.cancelled || Time.timeAsDouble < i.at - 1e-6) continue;
 				if (Object.IsNull(i.owner)) { i.cancelled = true; continue; }
-				if (i.rate > 0f) i.at += i.rate; else i.cancelled = true;
+				i.cancelled = true;
 				if (!CallMessage(i.owner, i.name, null, false)) Debug.LogError("Trying to Invoke method: " + i.owner.GetType().Name + "." + i.name + " couldn't be called.");
 			}
 		}
@@ -104,7 +110,6 @@ namespace UnityEngine
 			Event.current = null;
 		}
 
-		internal static void QueueDestroy(Object obj, float t) => s_destroyQueue.Add((obj, Time.timeAsDouble + t));
 		static void RunDestroys()
 		{
 			var due = s_destroyQueue.Where(d => d.at <= Time.timeAsDouble + 1e-6).ToArray();
@@ -112,28 +117,26 @@ namespace UnityEngine
 			foreach (var d in due) Safe(() => Object.DestroyNow(d.obj));
 		}
 
-		internal static void LoadScene(string name, AsyncOperation op)
+		internal static void LoadScene(string name, AsyncOperation op, bool additive)
 		{
 			s_pendingScene = name;
 			s_pendingOp = op;
+			s_pendingAdditive = additive;
 		}
 		static void LoadPendingScene()
 		{
 			string name = s_pendingScene;
 			var op = s_pendingOp;
 			s_pendingScene = null; s_pendingOp = null;
-			foreach (var g in s_objects.ToArray())
-				if (!g.m_destroyed && g.transform.m_parent == null && !g.m_dontDestroy) Object.DestroyNow(g);
-			foreach (var d in s_destroyQueue.ToArray()) if (d.obj.m_destroyed) s_destroyQueue.Remove(d);
-			s_activeScene = name;
-			Time.LevelLoaded();
-			if (SceneLoader == null || !SceneLoader(name)) Debug.LogError("Scene '" + name + "' couldn't be loaded.");
+			if (!s_pendingAdditive)
+			{
+				foreach (var g in s_objects.ToArray())
+					if (!g.m_destroyed && g.transform.m_parent == null && !g.m_dontDestroy) Object.DestroyNow(g);
+				s_activeScene = name;
+			}
+			if (SceneLoader == null) Debug.LogError("Scene '" + name + "' couldn't be loaded: no EngineHost.SceneLoader.");
+			else if (!SceneLoader(name)) Debug.Log("Scene '" + name + "' has nothing to build.");
 			op?.Complete();
-		}
-
-		internal static void ApplicationMessage(string message, object arg)
-		{
-			foreach (var b in s_behaviours.ToArray()) if (!b.m_destroyed && b is MonoBehaviour) CallMessage(b, message, arg, arg != null);
 		}
 
 		// ---- reflection: messages by name ----

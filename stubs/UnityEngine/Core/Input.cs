@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine): Input, fed by the host (keys, axes, mouse; the mouse also acts as touch 0).
+// Stand-in for the Unity engine (UnityEngine): Input, fed by the host (keys, axes, joystick names; the mouse acts as touch 0).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -6,18 +6,11 @@ using System.Linq;
 namespace UnityEngine
 {
 	public enum TouchPhase { Began = 0, Moved = 1, Stationary = 2, Ended = 3, Canceled = 4 }
-	public enum TouchType { Direct = 0, Indirect = 1, Stylus = 2 }
 	public struct Touch
 	{
-		public int fingerId { get; set; }
-		public Vector2 position { get; set; }
-		public Vector2 rawPosition { get; set; }
-		public Vector2 deltaPosition { get; set; }
-		public float deltaTime { get; set; }
-		public int tapCount { get; set; }
-		public TouchPhase phase { get; set; }
-		public TouchType type { get; set; }
-		public float pressure { get; set; }
+		public int fingerId { get; internal set; }
+		public Vector2 position { get; internal set; }
+		public TouchPhase phase { get; internal set; }
 	}
 
 	public static class Input
@@ -38,6 +31,7 @@ namespace UnityEngine
 		public static void HostSetMouse(Vector3 pos, bool down) { s_mouse = pos; HostSetKey(KeyCode.Mouse0, down); }
 		public static void HostSetJoystickNames(params string[] names) => s_joysticks = names ?? new string[0];
 
+		// Key presses set between frames count as Down/Up for the whole next frame.
 		internal static void NewFrame()
 		{
 			s_down = new HashSet<KeyCode>(s_pendDown); s_up = new HashSet<KeyCode>(s_pendUp);
@@ -46,9 +40,8 @@ namespace UnityEngine
 			bool began = s_down.Contains(KeyCode.Mouse0), ended = s_up.Contains(KeyCode.Mouse0), held = s_held.Contains(KeyCode.Mouse0);
 			if (began || ended || held)
 			{
-				Vector2 p = new Vector2(s_mouse.x, s_mouse.y), d = began ? Vector2.zero : new Vector2(s_mouse.x - s_lastMouse.x, s_mouse.y - s_lastMouse.y);
-				var ph = began ? TouchPhase.Began : ended && !held ? TouchPhase.Ended : d != Vector2.zero ? TouchPhase.Moved : TouchPhase.Stationary;
-				s_touches.Add(new Touch { fingerId = 0, position = p, rawPosition = p, deltaPosition = d, deltaTime = Time.deltaTime, tapCount = 1, phase = ph });
+				var ph = began ? TouchPhase.Began : ended && !held ? TouchPhase.Ended : s_mouse != s_lastMouse ? TouchPhase.Moved : TouchPhase.Stationary;
+				s_touches.Add(new Touch { fingerId = 0, position = new Vector2(s_mouse.x, s_mouse.y), phase = ph });
 			}
 			s_lastMouse = s_mouse;
 		}
@@ -61,41 +54,18 @@ namespace UnityEngine
 		public static bool GetKey(string name) => GetKey(KeyOf(name));
 		public static bool GetKeyDown(string name) => GetKeyDown(KeyOf(name));
 		public static bool GetKeyUp(string name) => GetKeyUp(KeyOf(name));
-		public static bool anyKey => s_held.Count > 0;
-		public static bool anyKeyDown => s_down.Count > 0;
 
-		// Unity's key names: "a", "1", "[1]", "space", "left shift", "up", "joystick button 0", "joystick 1 button 0" ...
+		// Unity's key names as the game spells them: "joystick button 0", "joystick 1 button 0", "a", "space", "left shift" ...
 		static KeyCode KeyOf(string name)
 		{
-			string n = name.Trim().ToLowerInvariant();
-			if (n.Length == 1 && char.IsDigit(n[0])) return KeyCode.Alpha0 + (n[0] - '0');
-			if (n.Length == 3 && n[0] == '[' && char.IsDigit(n[1])) return KeyCode.Keypad0 + (n[1] - '0');
-			switch (n) { case "up": return KeyCode.UpArrow; case "down": return KeyCode.DownArrow; case "left": return KeyCode.LeftArrow; case "right": return KeyCode.RightArrow; case "enter": return KeyCode.KeypadEnter; case "left ctrl": return KeyCode.LeftControl; case "right ctrl": return KeyCode.RightControl; case "left cmd": return KeyCode.LeftCommand; case "right cmd": return KeyCode.RightCommand; }
-			if (n.StartsWith("mouse ")) n = "mouse" + n.Substring(6);
-			string compact = n.Replace(" ", "");
-			foreach (KeyCode k in Enum.GetValues(typeof(KeyCode))) if (k.ToString().ToLowerInvariant() == compact) return k;
+			string compact = name.Replace(" ", "");
+			foreach (KeyCode k in Enum.GetValues(typeof(KeyCode))) if (string.Equals(k.ToString(), compact, StringComparison.OrdinalIgnoreCase)) return k;
 			throw new ArgumentException("Input Key named: " + name + " is unknown");
 		}
 
 		public static float GetAxis(string axisName) => s_axes.TryGetValue(axisName, out var v) ? v : 0f;
-		public static float GetAxisRaw(string axisName) { float v = GetAxis(axisName); return v > 0f ? 1f : v < 0f ? -1f : 0f; }
-		public static bool GetButton(string buttonName) => GetAxis(buttonName) != 0f;
 		public static string[] GetJoystickNames() => (string[])s_joysticks.Clone();
-
-		public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
-		public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
-		public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
-		public static Vector3 mousePosition => s_mouse;
-		public static bool mousePresent => true;
-
 		public static int touchCount => s_touches.Count;
 		public static Touch GetTouch(int index) => s_touches[index];
-		public static Touch[] touches => s_touches.ToArray();
-		public static bool touchSupported => false;
-		public static bool multiTouchEnabled { get; set; } = true;
-		public static bool simulateMouseWithTouches { get; set; } = true;
-		public static Vector3 acceleration => Vector3.zero;
-		public static bool backButtonLeavesApp { get; set; }
-		public static void ResetInputAxes() { s_axes.Clear(); s_held.Clear(); }
 	}
 }

@@ -8,8 +8,6 @@ namespace UnityEngine
 {
 	public class MonoBehaviour : Behaviour
 	{
-		public bool useGUILayout { get; set; } = true;
-
 		internal override void OnEngineMessage(string message) => EngineHost.CallMessage(this, message, null, false);
 		internal override void EngineDisable(bool deactivated)
 		{
@@ -20,7 +18,7 @@ namespace UnityEngine
 		{
 			base.EngineDestroy();
 			StopAllCoroutines();
-			CancelInvoke();
+			foreach (var i in EngineHost.s_invokes) if (i.owner == this) i.cancelled = true;
 		}
 
 		public Coroutine StartCoroutine(IEnumerator routine) => StartRoutine(routine, null);
@@ -32,7 +30,6 @@ namespace UnityEngine
 			var e = (IEnumerator)m.Invoke(this, m.GetParameters().Length == 0 ? null : new[] { value });
 			return StartRoutine(e, methodName);
 		}
-		[Obsolete] public Coroutine StartCoroutine_Auto(IEnumerator routine) => StartCoroutine(routine);
 
 		Coroutine StartRoutine(IEnumerator routine, string methodName)
 		{
@@ -48,20 +45,13 @@ namespace UnityEngine
 			return c;
 		}
 
-		public void StopCoroutine(IEnumerator routine) { foreach (var c in Mine()) if (c.m_root == routine) c.Finish(); }
-		public void StopCoroutine(Coroutine routine) { if (routine != null && routine.m_owner == this) routine.Finish(); }
 		public void StopCoroutine(string methodName) { foreach (var c in Mine()) if (c.m_methodName == methodName) c.Finish(); }
 		public void StopAllCoroutines() { foreach (var c in Mine()) c.Finish(); }
 		Coroutine[] Mine() => EngineHost.s_coroutines.Where(c => c.m_owner == this && !c.m_done).ToArray();
 
-		public void Invoke(string methodName, float time) => EngineHost.s_invokes.Add(new EngineHost.InvokeEntry { owner = this, name = methodName, at = Time.timeAsDouble + time, rate = -1 });
-		public void InvokeRepeating(string methodName, float time, float repeatRate) => EngineHost.s_invokes.Add(new EngineHost.InvokeEntry { owner = this, name = methodName, at = Time.timeAsDouble + time, rate = repeatRate });
-		public void CancelInvoke() { foreach (var i in EngineHost.s_invokes) if (i.owner == this) i.cancelled = true; }
+		public void Invoke(string methodName, float time) => EngineHost.s_invokes.Add(new EngineHost.InvokeEntry { owner = this, name = methodName, at = Time.timeAsDouble + time });
 		public void CancelInvoke(string methodName) { foreach (var i in EngineHost.s_invokes) if (i.owner == this && i.name == methodName) i.cancelled = true; }
-		public bool IsInvoking() => EngineHost.s_invokes.Any(i => i.owner == this && !i.cancelled);
-		public bool IsInvoking(string methodName) => EngineHost.s_invokes.Any(i => i.owner == this && !i.cancelled && i.name == methodName);
 
-		public static void print(object message) => Debug.Log(message);
 	}
 
 	public class YieldInstruction { }
@@ -72,50 +62,25 @@ namespace UnityEngine
 		public WaitForSeconds(float seconds) { m_Seconds = seconds; }
 	}
 	public sealed class WaitForEndOfFrame : YieldInstruction { }
-	public sealed class WaitForFixedUpdate : YieldInstruction { }
 
 	public abstract class CustomYieldInstruction : IEnumerator
 	{
 		public abstract bool keepWaiting { get; }
 		public object Current => null;
 		public bool MoveNext() => keepWaiting;
-		public virtual void Reset() { }
+		public void Reset() { }
 	}
-	public class WaitForSecondsRealtime : CustomYieldInstruction
-	{
-		readonly double m_until;
-		public WaitForSecondsRealtime(float time) { m_until = Time.realtimeSinceStartupAsDouble + time; }
-		public override bool keepWaiting => Time.realtimeSinceStartupAsDouble < m_until;
-	}
-	public sealed class WaitUntil : CustomYieldInstruction
-	{
-		readonly Func<bool> m_pred;
-		public WaitUntil(Func<bool> predicate) { m_pred = predicate; }
-		public override bool keepWaiting => !m_pred();
-	}
-	public sealed class WaitWhile : CustomYieldInstruction
-	{
-		readonly Func<bool> m_pred;
-		public WaitWhile(Func<bool> predicate) { m_pred = predicate; }
-		public override bool keepWaiting => m_pred();
-	}
-
 	public class AsyncOperation : YieldInstruction
 	{
 		internal bool m_done;
-		internal float m_progress;
 		public bool isDone => m_done;
-		public float progress => m_done ? 1f : m_progress;
-		public int priority { get; set; }
-		public bool allowSceneActivation { get; set; } = true;
-		public event Action<AsyncOperation> completed;
-		internal void Complete() { m_done = true; m_progress = 1f; completed?.Invoke(this); }
+		public float progress => m_done ? 1f : 0f;
+		internal void Complete() => m_done = true;
 	}
 
 	public sealed class Coroutine : YieldInstruction
 	{
 		internal readonly MonoBehaviour m_owner;
-		internal readonly IEnumerator m_root;
 		internal readonly string m_methodName;
 		readonly Stack<IEnumerator> m_stack = new Stack<IEnumerator>();
 		internal bool m_done;
@@ -126,7 +91,7 @@ namespace UnityEngine
 
 		internal Coroutine(MonoBehaviour owner, IEnumerator root, string methodName)
 		{
-			m_owner = owner; m_root = root; m_methodName = methodName;
+			m_owner = owner; m_methodName = methodName;
 			m_stack.Push(root);
 		}
 

@@ -7,8 +7,6 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-	public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61 }
-
 	public class Object
 	{
 		static int s_nextId;
@@ -17,7 +15,6 @@ namespace UnityEngine
 		string m_name = "";
 
 		public virtual string name { get => m_name; set => m_name = value; }
-		public HideFlags hideFlags { get; set; }
 		public int GetInstanceID() => m_id;
 		public override string ToString() => name + " (" + GetType().FullName + ")";
 		public override bool Equals(object other) => other is Object o ? this == o : (other == null && IsNull(this));
@@ -34,18 +31,12 @@ namespace UnityEngine
 		public static bool operator !=(Object a, Object b) => !(a == b);
 
 		// ---- Instantiate ----
-		public static Object Instantiate(Object original) => Clone(original, null, false, null, null);
-		public static Object Instantiate(Object original, Transform parent) => Clone(original, parent, false, null, null);
-		public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) => Clone(original, parent, instantiateInWorldSpace, null, null);
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Clone(original, null, true, position, rotation);
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) => Clone(original, parent, true, position, rotation);
-		public static T Instantiate<T>(T original) where T : Object => (T)Clone(original, null, false, null, null);
-		public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Clone(original, parent, false, null, null);
-		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => (T)Clone(original, parent, worldPositionStays, null, null);
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Clone(original, null, true, position, rotation);
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => (T)Clone(original, parent, true, position, rotation);
+		public static Object Instantiate(Object original) => Clone(original, null, null);
+		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Clone(original, position, rotation);
+		public static T Instantiate<T>(T original) where T : Object => (T)Clone(original, null, null);
+		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Clone(original, position, rotation);
 
-		static Object Clone(Object original, Transform parent, bool worldStays, Vector3? pos, Quaternion? rot)
+		static Object Clone(Object original, Vector3? pos, Quaternion? rot)
 		{
 			if (IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
 			GameObject src = original as GameObject ?? (original as Component)?.gameObject;
@@ -60,11 +51,8 @@ namespace UnityEngine
 			GameObject root = CopyTree(src, map);
 			root.name = src.name + "(Clone)";
 			foreach (var o in map.Values) if (o is Component c && !(c is Transform)) Remap(c, map);
-			Transform t = root.transform;
-			if (parent != null) t.SetParentRaw(parent, false);
-			if (pos.HasValue) { t.position = pos.Value; t.rotation = rot.Value; }
-			else if (parent != null && worldStays) { t.position = src.transform.position; t.rotation = src.transform.rotation; }
-			if (parent == null || parent.gameObject.m_inScene) root.EnterScene();
+			if (pos.HasValue) { root.transform.localPosition = pos.Value; root.transform.localRotation = rot.Value; }
+			root.EnterScene();
 			return original is GameObject ? root : map[original];
 		}
 
@@ -72,7 +60,7 @@ namespace UnityEngine
 		{
 			var go = new GameObject(src.name, false);
 			map[src] = go;
-			go.tag = src.tag; go.layer = src.layer; go.m_activeSelf = src.m_activeSelf; go.hideFlags = src.hideFlags;
+			go.tag = src.tag; go.layer = src.layer; go.m_activeSelf = src.m_activeSelf;
 			Transform st = src.transform, dt = go.transform;
 			dt.localPosition = st.localPosition; dt.localRotation = st.localRotation; dt.localScale = st.localScale;
 			map[st] = dt;
@@ -149,16 +137,9 @@ namespace UnityEngine
 
 		// ---- Destroy ----
 		public static void Destroy(Object obj) => Destroy(obj, 0f);
-		public static void Destroy(Object obj, float t)
-		{
-			if (IsNull(obj)) return;
-			EngineHost.QueueDestroy(obj, t);
-		}
-		public static void DestroyImmediate(Object obj) => DestroyNow(obj);
-		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) => DestroyNow(obj);
-		public static void DestroyObject(Object obj) => Destroy(obj, 0f);
-		public static void DestroyObject(Object obj, float t) => Destroy(obj, t);
+		public static void Destroy(Object obj, float t) { if (!IsNull(obj)) EngineHost.s_destroyQueue.Add((obj, Time.timeAsDouble + t)); }
 
+		public static void DestroyImmediate(Object obj) => DestroyNow(obj);
 		internal static void DestroyNow(Object obj)
 		{
 			if (IsNull(obj)) return;
@@ -171,14 +152,23 @@ namespace UnityEngine
 		public static void DontDestroyOnLoad(Object target)
 		{
 			GameObject go = target as GameObject ?? (target as Component)?.gameObject;
-			if (go != null) go.transform.root.gameObject.m_dontDestroy = true;
+			if (go == null) return;
+			var t = go.transform;
+			while (t.m_parent != null) t = t.m_parent;
+			t.gameObject.m_dontDestroy = true;
 		}
 
 		// ---- Find ----
 		public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
-		public static T[] FindObjectsOfType<T>() where T : Object => FindObjectsOfType(typeof(T)).Cast<T>().ToArray();
+		public static T[] FindObjectsOfType<T>() where T : Object => (T[])FindObjectsOfType(typeof(T));
 		public static Object FindObjectOfType(Type type) => FindAll(type).FirstOrDefault();
-		public static Object[] FindObjectsOfType(Type type) => FindAll(type).ToArray();
+		public static Object[] FindObjectsOfType(Type type)
+		{
+			var found = FindAll(type).ToArray();
+			var arr = (Object[])Array.CreateInstance(type, found.Length);
+			Array.Copy(found, arr, found.Length);
+			return arr;
+		}
 
 		static IEnumerable<Object> FindAll(Type type)
 		{

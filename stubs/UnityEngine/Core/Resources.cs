@@ -12,12 +12,9 @@ namespace UnityEngine
 	public class TextAsset : Object
 	{
 		byte[] m_bytes;
-		public TextAsset() : this("") { }
-		public TextAsset(string text) { m_bytes = Encoding.UTF8.GetBytes(text ?? ""); }
 		internal TextAsset(byte[] bytes, string name) { m_bytes = bytes; this.name = name; }
 		public string text => Encoding.UTF8.GetString(m_bytes).TrimStart('\uFEFF');
 		public byte[] bytes => m_bytes;
-		public override string ToString() => text;
 	}
 
 	public static class Resources
@@ -66,19 +63,7 @@ namespace UnityEngine
 			catch (MissingMethodException) { return null; }
 		}
 
-		public static Object[] LoadAll(string path) => LoadAll(path, typeof(Object));
-		public static T[] LoadAll<T>(string path) where T : Object => LoadAll(path, typeof(T)).OfType<T>().ToArray();
-		public static Object[] LoadAll(string path, Type systemTypeInstance)
-		{
-			string dir = Path.Combine(Dir, path);
-			if (!Directory.Exists(dir)) return new Object[0];
-			return Directory.GetFiles(dir).Where(f => !f.EndsWith(".meta")).OrderBy(f => f, StringComparer.Ordinal)
-				.Select(f => Load((path.Length > 0 ? path.TrimEnd('/') + "/" : "") + Path.GetFileNameWithoutExtension(f), systemTypeInstance))
-				.Where(o => o != null).ToArray();
-		}
-
 		public static AsyncOperation UnloadUnusedAssets() { var op = new AsyncOperation(); op.Complete(); return op; }
-		public static void UnloadAsset(Object assetToUnload) { }
 
 		// A VIEW: one object a line, two spaces of indentation a level, "!name" starts inactive, then component types and key=value settings.
 		static GameObject BuildView(string file, string viewName)

@@ -3,26 +3,19 @@ namespace UnityEngine
 {
 	public static class Time
 	{
-		static double s_time, s_unscaled, s_levelLoad;
+		static double s_time, s_unscaled, s_fixed;
 		static float s_scale = 1f;
 
 		public static float time => (float)s_time;
-		public static double timeAsDouble => s_time;
+		internal static double timeAsDouble => s_time;
 		public static float deltaTime { get; private set; }
 		public static float unscaledTime => (float)s_unscaled;
-		public static double unscaledTimeAsDouble => s_unscaled;
 		public static float unscaledDeltaTime { get; private set; }
-		public static float smoothDeltaTime => deltaTime;
-		public static float timeScale { get => s_scale; set => s_scale = value < 0f ? 0f : value; }
+		public static float fixedTime => (float)s_fixed;
 		public static float realtimeSinceStartup => (float)s_unscaled;
-		public static double realtimeSinceStartupAsDouble => s_unscaled;
-		public static float timeSinceLevelLoad => (float)(s_time - s_levelLoad);
-		public static float fixedTime => (float)s_time;
-		public static float fixedUnscaledTime => (float)s_unscaled;
-		public static float fixedDeltaTime { get; set; } = 0.02f;
-		public static float maximumDeltaTime { get; set; } = 0.3333333f;
+		internal const float fixedDeltaTime = 0.02f;
+		public static float timeScale { get => s_scale; set => s_scale = value < 0f ? 0f : value; }
 		public static int frameCount { get; private set; }
-		public static int captureFramerate { get; set; }
 
 		internal static void Advance(float dt)
 		{
@@ -32,7 +25,14 @@ namespace UnityEngine
 			s_time += deltaTime;
 			frameCount++;
 		}
-		internal static void LevelLoaded() => s_levelLoad = s_time;
-		internal static void ResetTime() { s_time = s_unscaled = s_levelLoad = 0; deltaTime = unscaledDeltaTime = 0f; s_scale = 1f; frameCount = 0; }
+		// One fixed step due before this frame's time: Time.deltaTime reads the fixed step while FixedUpdate runs.
+		internal static bool NextFixedStep()
+		{
+			if (s_fixed + fixedDeltaTime > s_time + 1e-6) return false;
+			s_fixed += fixedDeltaTime;
+			return true;
+		}
+		internal static void SetDelta(float d) => deltaTime = d;
+		internal static void ResetTime() { s_time = s_unscaled = s_fixed = 0; deltaTime = unscaledDeltaTime = 0f; s_scale = 1f; frameCount = 0; }
 	}
 }

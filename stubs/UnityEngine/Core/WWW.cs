@@ -22,7 +22,6 @@ namespace UnityEngine
 
 		public WWW(string url) : this(url, (byte[])null, null) { }
 		public WWW(string url, WWWForm form) : this(url, form.data, form.headers) { }
-		public WWW(string url, byte[] postData) : this(url, postData, null) { }
 		public WWW(string url, byte[] postData, Dictionary<string, string> headers)
 		{
 			m_url = url;
@@ -73,69 +72,20 @@ namespace UnityEngine
 		public bool isDone => m_done;
 		public string url => m_url;
 		public float progress => m_done ? 1f : 0f;
-		public float uploadProgress => m_done ? 1f : 0f;
-		public int bytesDownloaded => m_done ? m_bytes.Length : 0;
 		public string error => m_done ? m_error : null;
 		public byte[] bytes => m_done ? m_bytes : new byte[0];
-		public int size => bytes.Length;
 		public string text => m_done ? Encoding.UTF8.GetString(m_bytes).TrimStart('\uFEFF') : "";
 		public Dictionary<string, string> responseHeaders => m_done ? m_headers : new Dictionary<string, string>();
 		public Texture2D texture => m_texture ??= new Texture2D(2, 2);
-		public Texture2D textureNonReadable => texture;
-		public void LoadImageIntoTexture(Texture2D tex) { }
 		public void Dispose() { }
-
-		public static string EscapeURL(string s) => EscapeURL(s, Encoding.UTF8);
-		public static string EscapeURL(string s, Encoding e) => s == null ? null : WebUtility.UrlEncode(s);
-		public static string UnEscapeURL(string s) => UnEscapeURL(s, Encoding.UTF8);
-		public static string UnEscapeURL(string s, Encoding e) => s == null ? null : WebUtility.UrlDecode(s);
 	}
 
 	public class WWWForm
 	{
-		readonly List<(string name, byte[] data, string file, string mime)> m_fields = new List<(string, byte[], string, string)>();
-		bool m_multipart;
-		readonly string m_boundary = "----UnityFormBoundary" + Guid.NewGuid().ToString("N").Substring(0, 16);
-
-		public void AddField(string fieldName, string value) => AddField(fieldName, value, Encoding.UTF8);
-		public void AddField(string fieldName, string value, Encoding e) => m_fields.Add((fieldName, e.GetBytes(value ?? ""), null, null));
+		readonly List<string> m_fields = new List<string>();
+		public void AddField(string fieldName, string value) => m_fields.Add(WebUtility.UrlEncode(fieldName) + "=" + WebUtility.UrlEncode(value ?? ""));
 		public void AddField(string fieldName, int i) => AddField(fieldName, i.ToString());
-		public void AddBinaryData(string fieldName, byte[] contents) => AddBinaryData(fieldName, contents, null, null);
-		public void AddBinaryData(string fieldName, byte[] contents, string fileName) => AddBinaryData(fieldName, contents, fileName, null);
-		public void AddBinaryData(string fieldName, byte[] contents, string fileName, string mimeType)
-		{
-			m_multipart = true;
-			m_fields.Add((fieldName, contents, fileName ?? fieldName + ".dat", mimeType ?? "application/octet-stream"));
-		}
-
-		public Dictionary<string, string> headers => new Dictionary<string, string>
-		{
-			["Content-Type"] = m_multipart ? "multipart/form-data; boundary=\"" + m_boundary + "\"" : "application/x-www-form-urlencoded"
-		};
-
-		public byte[] data
-		{
-			get
-			{
-				var ms = new MemoryStream();
-				void W(string s) { var b = Encoding.UTF8.GetBytes(s); ms.Write(b, 0, b.Length); }
-				if (!m_multipart)
-				{
-					W(string.Join("&", m_fields.Select(f => WebUtility.UrlEncode(f.name) + "=" + WebUtility.UrlEncode(Encoding.UTF8.GetString(f.data)))));
-					return ms.ToArray();
-				}
-				foreach (var f in m_fields)
-				{
-					W("--" + m_boundary + "\r\nContent-Disposition: form-data; name=\"" + f.name + "\"");
-					if (f.file != null) W("; filename=\"" + f.file + "\"\r\nContent-Type: " + f.mime);
-					else W("\r\nContent-Type: text/plain; charset=\"utf-8\"");
-					W("\r\n\r\n");
-					ms.Write(f.data, 0, f.data.Length);
-					W("\r\n");
-				}
-				W("--" + m_boundary + "--\r\n");
-				return ms.ToArray();
-			}
-		}
+		public Dictionary<string, string> headers => new Dictionary<string, string> { ["Content-Type"] = "application/x-www-form-urlencoded" };
+		public byte[] data => Encoding.UTF8.GetBytes(string.Join("&", m_fields));
 	}
 }
