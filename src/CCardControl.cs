@@ -574,10 +574,10 @@ public class CCardControl : CControl
                         foreach (XElement ChildElement in ChildElements)
                         {
                             stMonsterSkillSet sMonsterSkillSet = new stMonsterSkillSet();
-                            // The array length comes from the Hitted_None value. The
-                            // Hitted_Normal, Hitted_Horn and Hitted_Weak values used below must
+                            // The array length comes from the max value. The
+                            // normal, skill and critical values used below must
                             // all be lower than it, or the stores throw IndexOutOfRangeException.
-                            sMonsterSkillSet.sHittedSkill = new stHittedSkill[(int)ECharacterState.Hitted_None];
+                            sMonsterSkillSet.sHittedSkill = new stHittedSkill[(int)stHittedSkill.e_HittedSkill.max];
                             sMonsterSkillSet.lstPassive = new List<int>();
                             sMonsterSkillSet.lstActive = new List<stMonsterSkillSet.stActive>();
                             IEnumerable<XAttribute> Attributes = ChildElement.Attributes();
@@ -603,31 +603,31 @@ public class CCardControl : CControl
                                         sMonsterSkillSet.iDieUseSkill = int.Parse(attribute.Value);
                                         break;
                                     case "normal_att_use_skill":
-                                        sMonsterSkillSet.sHittedSkill[(int)ECharacterState.Hitted_Normal].iAttackUseSkill = int.Parse(attribute.Value);
+                                        sMonsterSkillSet.sHittedSkill[(int)stHittedSkill.e_HittedSkill.normal].iAttackUseSkill = int.Parse(attribute.Value);
                                         break;
                                     case "normal_att_count":
-                                        sMonsterSkillSet.sHittedSkill[(int)ECharacterState.Hitted_Normal].iAttackCount = int.Parse(attribute.Value);
+                                        sMonsterSkillSet.sHittedSkill[(int)stHittedSkill.e_HittedSkill.normal].iAttackCount = int.Parse(attribute.Value);
                                         break;
                                     case "normal_att_per":
-                                        sMonsterSkillSet.sHittedSkill[(int)ECharacterState.Hitted_Normal].fAttackPercent = float.Parse(attribute.Value);
+                                        sMonsterSkillSet.sHittedSkill[(int)stHittedSkill.e_HittedSkill.normal].fAttackPercent = float.Parse(attribute.Value);
                                         break;
                                     case "skill_att_use_skill":
-                                        sMonsterSkillSet.sHittedSkill[(int)ECharacterState.Hitted_Horn].iAttackUseSkill = int.Parse(attribute.Value);
+                                        sMonsterSkillSet.sHittedSkill[(int)stHittedSkill.e_HittedSkill.skill].iAttackUseSkill = int.Parse(attribute.Value);
                                         break;
                                     case "skill_att_count":
-                                        sMonsterSkillSet.sHittedSkill[(int)ECharacterState.Hitted_Horn].iAttackCount = int.Parse(attribute.Value);
+                                        sMonsterSkillSet.sHittedSkill[(int)stHittedSkill.e_HittedSkill.skill].iAttackCount = int.Parse(attribute.Value);
                                         break;
                                     case "skill_att_per":
-                                        sMonsterSkillSet.sHittedSkill[(int)ECharacterState.Hitted_Horn].fAttackPercent = float.Parse(attribute.Value);
+                                        sMonsterSkillSet.sHittedSkill[(int)stHittedSkill.e_HittedSkill.skill].fAttackPercent = float.Parse(attribute.Value);
                                         break;
                                     case "weak_att_use_skill":
-                                        sMonsterSkillSet.sHittedSkill[(int)ECharacterState.Hitted_Weak].iAttackUseSkill = int.Parse(attribute.Value);
+                                        sMonsterSkillSet.sHittedSkill[(int)stHittedSkill.e_HittedSkill.critical].iAttackUseSkill = int.Parse(attribute.Value);
                                         break;
                                     case "weak_att_count":
-                                        sMonsterSkillSet.sHittedSkill[(int)ECharacterState.Hitted_Weak].iAttackCount = int.Parse(attribute.Value);
+                                        sMonsterSkillSet.sHittedSkill[(int)stHittedSkill.e_HittedSkill.critical].iAttackCount = int.Parse(attribute.Value);
                                         break;
                                     case "weak_att_per":
-                                        sMonsterSkillSet.sHittedSkill[(int)ECharacterState.Hitted_Weak].fAttackPercent = float.Parse(attribute.Value);
+                                        sMonsterSkillSet.sHittedSkill[(int)stHittedSkill.e_HittedSkill.critical].fAttackPercent = float.Parse(attribute.Value);
                                         break;
                                     case "link_skill":
                                         sMonsterSkillSet.iLinkSkill = int.Parse(attribute.Value);

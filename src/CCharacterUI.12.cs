@@ -124,7 +124,7 @@ public partial class CCharacterUI : CUI
 						EditButtonLinkFunction("Btt_Rune" + indexCore + strDerivative, "EH_btn_PressItemDetail", UIButtonMessage.Trigger.OnPress);
 						SetUIData("Btt_Rune" + indexCore + strDerivative, cItemRune.iInfoIndex, UIButtonMessage.Trigger.OnPress);
 
-						if (cItemRune.eItemType == CItem.e_ItemType.rune)
+						if (cItemRune.eItemType == CItem.e_Type.rune)
 						{
 							// The second data value is attached only for rune items; other types
 							// leave whatever was there before.
@@ -285,13 +285,13 @@ public partial class CCharacterUI : CUI
 		
 		// Only runes contribute a level term; other item types compare as level zero.
 		int iLevelValue1 = 0;
-		if (_item1.eItemType == CItem.e_ItemType.rune)
+		if (_item1.eItemType == CItem.e_Type.rune)
 		{ 
 			iLevelValue1 = _item1.btRuneLevel * 1000000;
 		}
 
 		int iLevelValue2 = 0;
-		if (_item2.eItemType == CItem.e_ItemType.rune)
+		if (_item2.eItemType == CItem.e_Type.rune)
 		{ 
 			iLevelValue2 = _item2.btRuneLevel * 1000000;
 		}
@@ -326,7 +326,7 @@ public partial class CCharacterUI : CUI
 		CItemControl _Item = (CItemControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_ITEM_CONTROL);
 
 		// Iterates every part from weapon up to but excluding costume, so costume gets no tab.
-		for (CItem.e_ItemPart i = CItem.e_ItemPart.weapon; i < CItem.e_ItemPart.costume; ++i)
+		for (CItem.e_ItemPart i = CItem.e_ItemPart.weapon; i < CItem.e_ItemPart.max; ++i)
 		{
 			ActiveUI("sprite_core_equip_detail_" + (byte)i + strDerivative, i == m_eSelectPart, false);
 			ActiveUI("select_core_equip_detail_" + (byte)i + strDerivative, i == m_eSelectPart, false);
@@ -584,7 +584,7 @@ public partial class CCharacterUI : CUI
 						EditButtonLinkFunction("Btt_Rune" + indexCore + strDerivative, "EH_btn_PressItemDetail", UIButtonMessage.Trigger.OnPress);
 						SetUIData("Btt_Rune" + indexCore + strDerivative, cItemRune.iInfoIndex, UIButtonMessage.Trigger.OnPress);
 
-						if (cItemRune.eItemType == CItem.e_ItemType.rune)
+						if (cItemRune.eItemType == CItem.e_Type.rune)
 						{
 							SetUIData2("Btt_Rune" + indexCore + strDerivative, cItemRune.iItemIndex, UIButtonMessage.Trigger.OnPress);
 						}

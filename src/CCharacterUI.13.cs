@@ -320,7 +320,7 @@ public partial class CCharacterUI : CUI
                     EditButtonLinkFunction(SbString("Btt_Rune", i, str), "EH_btn_PressItemDetail", UIButtonMessage.Trigger.OnPress);
                     SetUIData(SbString("Btt_Rune", i, str), lstCore[i].iInfoIndex, UIButtonMessage.Trigger.OnPress);
 
-					if(lstCore[i].eItemType == CItem.e_Type.IT_NORMAL_RUNE)
+					if(lstCore[i].eItemType == CItem.e_Type.rune)
 						SetUIData2(SbString("Btt_Rune", i, str), lstCore[i].iItemIndex, UIButtonMessage.Trigger.OnPress);
 
                     EditButtonLinkScript(SbString("Btt_Rune", i, str), this, UIButtonMessage.Trigger.OnRelease);
@@ -496,7 +496,7 @@ public partial class CCharacterUI : CUI
 		EditButtonLinkFunction(SbString("Btt_slot_pre", str), "EH_btn_PressItemDetail", UIButtonMessage.Trigger.OnPress);
 		SetUIData(SbString("Btt_slot_pre", str), pDestItem.iInfoIndex, UIButtonMessage.Trigger.OnPress);
 
-		if(pDestItem.eItemType == CItem.e_Type.IT_NORMAL_RUNE)
+		if(pDestItem.eItemType == CItem.e_Type.rune)
 			SetUIData2(SbString("Btt_slot_pre", str), pDestItem.iItemIndex, UIButtonMessage.Trigger.OnPress);
 			
         EditButtonLinkScript(SbString("Btt_slot_pre", str), this, UIButtonMessage.Trigger.OnRelease);
@@ -507,7 +507,7 @@ public partial class CCharacterUI : CUI
 		EditButtonLinkFunction(SbString("Btt_slot_next", str), "EH_btn_PressItemDetail", UIButtonMessage.Trigger.OnPress);
 		SetUIData(SbString("Btt_slot_next", str), pData.iInfoIndex, UIButtonMessage.Trigger.OnPress);
 
-		if(pData.eItemType == CItem.e_Type.IT_NORMAL_RUNE)
+		if(pData.eItemType == CItem.e_Type.rune)
 			SetUIData2(SbString("Btt_slot_next", str), pData.iItemIndex, UIButtonMessage.Trigger.OnPress);
 			
         EditButtonLinkScript(SbString("Btt_slot_next", str), this, UIButtonMessage.Trigger.OnRelease);

@@ -647,6 +647,8 @@ public partial class CCharacterUI : CUI
 		ActiveUI("UI_cha_upgrade_right", false, false);
 	}
 
+	static Dictionary<string, int> asm;
+
 	void SetCharacterMenu(string strMenu)
 	{
 		// Stat points are reset each time a menu is chosen, before any view is opened.

@@ -816,7 +816,7 @@ public partial class CCharacterUI : CUI
 			{
 				EditUILabelText(go.transform.Find("1_button_char_lv_details/label_not_char_lv_details").GetComponent<UILabel>(), 10000221); //미소환
 				SetUISprite(go.transform.Find("1_button_char_lv_details/uisprite_not_char_lv_details"), "button_char_lv_details");
-				if (sInfo.eUIType == stCharacterInfo.EUI.Blade)
+				if (sInfo.eUIType == stCardInfo.e_AttackType.melee)
 				{
 					SetUISprite(go.transform.Find("CharacterIcon"), "UIT_Icon_Char_blade_BW");
 				}

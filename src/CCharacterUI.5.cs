@@ -13,7 +13,7 @@ public partial class CCharacterUI : CUI
 		CAdvanceControl pAdvanceControl = (CAdvanceControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_ADVANCE_CONTROL);
 		// Every part from weapon up to, but not including, relic gets a row; relic slots are drawn
 		// separately by display_equip_relic.
-		for (CItem.e_ItemPart eItemType = CItem.e_ItemPart.weapon; eItemType < CItem.e_ItemPart.relic; ++eItemType)
+		for (CItem.e_ItemPart eItemType = CItem.e_ItemPart.weapon; eItemType < CItem.e_ItemPart.max; ++eItemType)
 		{
 			stEquipInfo sEquipInfo = pItemControl.GetEquipInfo(this.iCharacter, eItemType);
 			// If the character is not owned, the row shows level 1, grade 1 and no cores.

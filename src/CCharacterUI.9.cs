@@ -216,7 +216,7 @@ public partial class CCharacterUI : CUI
 			pSoundControl.Play("fx_ui_button3");
 
 			m_strPotentialMessage = pLangControl.GetText(10000005) + " + " + InsertComma(CDefine.ToHalfAdjust(m_sPotentialResult.fHP2 - m_sPotentialResult.fHP, 0).ToString());
-			m_btGachaType = (byte)eGACHA_TYPE.POTENTIAL;
+			m_btGachaType = (byte)CAdventureControl.e_GachaType.potential;
 			GachaEffectStart();
 		}
 		else if (m_sPotentialResult.fAttack < m_sPotentialResult.fAttack2)
@@ -230,7 +230,7 @@ public partial class CCharacterUI : CUI
 			pSoundControl.Play("fx_ui_button3");
 
 			m_strPotentialMessage = pLangControl.GetText(10000006) + " + " + InsertComma(CDefine.ToHalfAdjust(m_sPotentialResult.fAttack2 - m_sPotentialResult.fAttack, 0).ToString());
-			m_btGachaType = (byte)eGACHA_TYPE.POTENTIAL;
+			m_btGachaType = (byte)CAdventureControl.e_GachaType.potential;
 			GachaEffectStart();
 		}
 		else if (m_sPotentialResult.fDeffence < m_sPotentialResult.fDeffence2)
@@ -244,7 +244,7 @@ public partial class CCharacterUI : CUI
 			pSoundControl.Play("fx_ui_button3");
 
 			m_strPotentialMessage = pLangControl.GetText(10000007) + " + " + InsertComma(CDefine.ToHalfAdjust(m_sPotentialResult.fDeffence2 - m_sPotentialResult.fDeffence, 0).ToString());
-			m_btGachaType = (byte)eGACHA_TYPE.POTENTIAL;
+			m_btGachaType = (byte)CAdventureControl.e_GachaType.potential;
 			GachaEffectStart();
 		}
 		else if (m_sPotentialResult.fCritical < m_sPotentialResult.fCritical2)
@@ -258,7 +258,7 @@ public partial class CCharacterUI : CUI
 			pSoundControl.Play("fx_ui_button3");
 
 			m_strPotentialMessage = pLangControl.GetText(10000010) + " + " + CDefine.ToHalfAdjust(m_sPotentialResult.fCritical2 - m_sPotentialResult.fCritical, 2) + "%";
-			m_btGachaType = (byte)eGACHA_TYPE.POTENTIAL;
+			m_btGachaType = (byte)CAdventureControl.e_GachaType.potential;
 			GachaEffectStart();
 		}
 		else if (m_sPotentialResult.fAvoid < m_sPotentialResult.fAvoid2)
@@ -272,7 +272,7 @@ public partial class CCharacterUI : CUI
 			pSoundControl.Play("fx_ui_button3");
 
 			m_strPotentialMessage = pLangControl.GetText(20000238) + " + " + CDefine.ToHalfAdjust(m_sPotentialResult.fAvoid2 - m_sPotentialResult.fAvoid, 2) + "%";
-			m_btGachaType = (byte)eGACHA_TYPE.POTENTIAL;
+			m_btGachaType = (byte)CAdventureControl.e_GachaType.potential;
 			GachaEffectStart();
 		}
 	}

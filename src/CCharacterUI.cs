@@ -132,7 +132,7 @@ public partial class CCharacterUI : CUI
 
         // Every part from none up to, but not including, total starts with a zero entry. Later
         // code can then index the dictionary without checking for a missing key.
-        for (CItem.e_ItemPart ePart = CItem.e_ItemPart.none; ePart < CItem.e_ItemPart.total; ePart++)
+        for (CItem.e_ItemPart ePart = CItem.e_ItemPart.none; ePart < CItem.e_ItemPart.max; ePart++)
         {
             m_dicSelectOverDrive.Add(ePart, 0);
         }

@@ -446,7 +446,7 @@ public class CChildAutoResultUI : CChildUI
                 // starts at the server time. The energy actually taken is btWinEnergy, not btLife.
                 if (iHunterLevelLife <= user.iLife && iHunterLevelLife > user.iLife - btLife)
                 {
-                    System.DateTime timeTmp = CWebManager.newInstance.GetServerTime();
+                    System.DateTime timeTmp = CSingletonMono<CWebManager>.newInstance.GetServerTime();
                     user.lLifeDateKey = long.Parse(timeTmp.ToString("yyyyMMddHHmmss"));
                 }
 

@@ -55,7 +55,7 @@ public class CChildChallengeListUI : CChildUI
         
         cDungeonSaveInfo saveDungeon = pUserInfo.pDungeonChallengeInfo;
 
-        DateTime dt = CWebManager.newInstance.GetServerTime();
+        DateTime dt = CSingletonMono<CWebManager>.newInstance.GetServerTime();
         long iTimeKey = long.Parse(dt.ToString("yyyyMMddHHmmss"));
         
         // The time key is yyyyMMddHHmmss, so scaling by 1e-6 and truncating leaves yyyyMMdd. For
@@ -449,7 +449,7 @@ public class CChildChallengeListUI : CChildUI
             lstItem.Add(new cGachaRewardItem(key, dicItem2[key]));
         }
 
-        DateTime dt = CWebManager.newInstance.GetServerTime();
+        DateTime dt = CSingletonMono<CWebManager>.newInstance.GetServerTime();
         long iTimeKey = long.Parse(dt.ToString("yyyyMMddHHmmss"));
         
         // The free character roll counts at most once per calendar day, using the same yyyyMMdd

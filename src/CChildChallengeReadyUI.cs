@@ -653,7 +653,7 @@ public class CChildChallengeReadyUI:CChildUI
     }
     #region# 1-3. GoCondition -> 진입조건 체크(원본보다 간소화,남성,여성,원거리,근거리)
 
-    if (sMapInfo.eGoCondition != stMapInfo.e_GoCondition.None)
+    if (sMapInfo.eGoCondition != stMapInfo.e_GoCondition.none)
     {
       CCharacterControl pCharaterControl = CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_CHARACTER_CONTROL) as CCharacterControl;
       List<cTeamCharacter> lstTemp = new List<cTeamCharacter>();
@@ -1389,7 +1389,7 @@ public class CChildChallengeReadyUI:CChildUI
         return false;
       }
     }
-    if (sMapInfo.eGoCondition != stMapInfo.e_GoCondition.None)
+    if (sMapInfo.eGoCondition != stMapInfo.e_GoCondition.none)
     {
       stCharacterInfo sCharacterInfo = pCharacterControl.GetCharacterInfo(iCharacter);
 

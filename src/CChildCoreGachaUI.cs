@@ -19,7 +19,7 @@ public class CChildCoreGachaUI : CChildUI
 		if (m_CUI.GetUI("demong_core_gacha_set(Clone)") == null)
 		{
 			GameObject gameObject = Instantiate(ResourceSwitcher.Load("Prefabs/demong_ui/demong_core_gacha_set")) as GameObject;
-			m_CUI.AddDynamicUI(gameObject.transform, CUIManager.DynamicAlign.Anchor, string.Empty);
+			m_CUI.AddDynamicUI(gameObject.transform, "Anchor", string.Empty);
 			// Registering it as a popup with the coreGacha id lets RemovePopupUI on the close
 			// button dismiss it.
 			m_CUI.AddPopupUI(gameObject.name, CChildUI.EChildID.coreGacha);
@@ -271,7 +271,7 @@ public class CChildCoreGachaUI : CChildUI
 		CLanguageControl pLanguageControl = (CLanguageControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_LANG_CONTROL);
 		GameObject gameObject = Instantiate(ResourceSwitcher.Load("Prefabs/UI/popup_buy_item_Panel")) as GameObject;
 		string str = "_item";
-		m_CUI.AddDynamicUI(gameObject.transform, CUIManager.DynamicAlign.Anchor, str);
+		m_CUI.AddDynamicUI(gameObject.transform, "Anchor", str);
 		m_CUI.AddPopupUI(gameObject.name, CChildUI.EChildID.none);
 		m_CUI.EditButtonLinkScript(m_CUI.SbString(new object[]
 		{
@@ -357,7 +357,7 @@ public class CChildCoreGachaUI : CChildUI
 		{
 			"txt_item_base_Status",
 			str
-		}), itemType == CItem.e_Type.none || itemType == CItem.e_Type.relic, false);
+		}), itemType == CItem.e_Type.rune || itemType == CItem.e_Type.relic, false);
 		m_CUI.EditUILabelText(m_CUI.SbString(new object[]
 		{
 			"txt_slot_num",
@@ -932,7 +932,7 @@ public class CChildCoreGachaUI : CChildUI
 		if (this.m_CUI.GetUI("demong_buy_EXP_set(Clone)") == null)
 		{
 			GameObject goPopupUI = Instantiate(ResourceSwitcher.Load("Prefabs/demong_ui/demong_buy_EXP_set")) as GameObject;
-			this.m_CUI.AddDynamicUI(goPopupUI.transform, CUIManager.DynamicAlign.Anchor, strIndex);
+			this.m_CUI.AddDynamicUI(goPopupUI.transform, "Anchor", strIndex);
 			this.m_CUI.AddPopupUI(goPopupUI.name, CChildUI.EChildID.none);
 		}
 		CItemControl pItemControl = (CItemControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_ITEM_CONTROL);

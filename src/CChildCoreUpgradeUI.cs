@@ -100,7 +100,7 @@ public class CChildCoreUpgradeUI : CChildUI
         m_CUI.EditButtonLinkScript(m_CUI.SbString("Btt_core_upgrade_item", strSuffix), m_CUI, UIButtonMessage.Trigger.OnPress);
         m_CUI.EditButtonLinkFunction(m_CUI.SbString("Btt_core_upgrade_item", strSuffix), "EH_btn_PressItemDetail", UIButtonMessage.Trigger.OnPress);
         m_CUI.SetUIData(m_CUI.SbString("Btt_core_upgrade_item", strSuffix), pItem.iInfoIndex, UIButtonMessage.Trigger.OnPress);
-        if (pItem.eItemType == CItem.e_Type.equipment)
+        if (pItem.eItemType == CItem.e_Type.rune)
         {
             m_CUI.SetUIData2(m_CUI.SbString("Btt_core_upgrade_item", strSuffix), pItem.iItemIndex, UIButtonMessage.Trigger.OnPress);
         }
@@ -807,7 +807,7 @@ public class CChildCoreUpgradeUI : CChildUI
                         m_CUI.EditButtonLinkScript(m_CUI.SbString("Btt_Rune", i, strSuffix), m_CUI, UIButtonMessage.Trigger.OnPress);
                         m_CUI.EditButtonLinkFunction(m_CUI.SbString("Btt_Rune", i, strSuffix), "EH_btn_PressItemDetail", UIButtonMessage.Trigger.OnPress);
                         m_CUI.SetUIData(m_CUI.SbString("Btt_Rune", i, strSuffix), pItem.iInfoIndex, UIButtonMessage.Trigger.OnPress);
-                        if (pItem.eItemType == CItem.e_Type.equipment)
+                        if (pItem.eItemType == CItem.e_Type.rune)
                         {
                             m_CUI.SetUIData2(m_CUI.SbString("Btt_Rune", i, strSuffix), pItem.iItemIndex, UIButtonMessage.Trigger.OnPress);
                         }

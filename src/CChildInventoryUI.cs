@@ -431,7 +431,7 @@ public class CChildInventoryUI : CChildUI
                     {
                         // Removing shifts the next entry into index i, so i is stepped back to
                         // check that entry too.
-                        if (lstItem[i].eItemType == CItem.e_Type.none)
+                        if (lstItem[i].eItemType == CItem.e_Type.rune)
                         {
                             lstItem.RemoveAt(i);
                             i--;
@@ -1359,7 +1359,7 @@ public class CChildInventoryUI : CChildUI
 
                     for (int i = 0; i < lstItem.Count; i++)
                     {
-                        if (lstItem[i].eItemType == CItem.e_Type.none)
+                        if (lstItem[i].eItemType == CItem.e_Type.rune)
                         {
                             lstItem.RemoveAt(i);
                             i--;

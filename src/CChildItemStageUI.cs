@@ -58,7 +58,7 @@ public class CChildItemStageUI : CChildUI
         // Press and release both carry the item index. For items of type none, the press also
         // carries the parent item so the detail view can resolve it.
         m_CUI.SetUIData("get_item_group", iItemIndex, UIButtonMessage.Trigger.OnPress);
-        if (eItemType == CItem.e_Type.none)
+        if (eItemType == CItem.e_Type.rune)
             m_CUI.SetUIData2("get_item_group", iParentItem, UIButtonMessage.Trigger.OnPress);
 
         m_CUI.EditButtonLinkScript("get_item_group", m_CUI, UIButtonMessage.Trigger.OnRelease);
@@ -119,7 +119,7 @@ public class CChildItemStageUI : CChildUI
         }
 
         // Type none has no owned count, so the count label is hidden.
-        if (eItemType == CItem.e_Type.none)
+        if (eItemType == CItem.e_Type.rune)
         {
             m_CUI.ActiveUI("txt_get_item_take_num", false, false);
         }

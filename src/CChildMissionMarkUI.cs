@@ -276,8 +276,8 @@ public class CChildMissionMarkUI : CChildUI
 			// 아템 표현
 			CItem.e_Type ItemKind = pItemControl.GetItemType( QuestInfo.lstReward[iKey].iRewardIndex );
 			// Only the image that matches the item type stays active, indexed by the byte value of
-			// e_Type up to ITEM_END.
-			for (byte i = 0; i < (byte)CItem.e_Type.ITEM_END; i++)
+			// e_Type up to group.
+			for (byte i = 0; i < (byte)CItem.e_Type.group; i++)
 				m_CUI.ActiveUI(m_CUI.SbString("receive_image_", i, iKey), (i == (byte)ItemKind));
 			
 			// Only runes show a grade sprite.
@@ -502,7 +502,7 @@ public class CChildMissionMarkUI : CChildUI
 				m_CUI.EditButtonLinkFunction(m_CUI.SbString("Btt_receive_element", iCount), "EH_btn_ReleaseItemDetail", UIButtonMessage.Trigger.OnRelease);
 				m_CUI.SetUIData(m_CUI.SbString("Btt_receive_element", iCount), iKey, UIButtonMessage.Trigger.OnRelease);
 
-				for (byte i = 0; i < (byte)CItem.e_Type.ITEM_END; i++)
+				for (byte i = 0; i < (byte)CItem.e_Type.group; i++)
 					m_CUI.ActiveUI(m_CUI.SbString("receive_image_", i, iCount), (i == (byte)ItemKind));
 				
 				// 아티 타입별 정보 집어넣기

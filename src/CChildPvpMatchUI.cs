@@ -215,7 +215,7 @@ public class CChildPvpMatchUI : CChildUI
 
 			CDailyControl pDailyControl = CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_DAILY_CONTROL) as CDailyControl;
 			{
-				int nEventValue = Mathf.FloorToInt(pDailyControl.GetSpecialEventValue(e_EventSpecial.mappluscount, (int)CUserInfo.sFatigueType.challenge));
+				int nEventValue = Mathf.FloorToInt(pDailyControl.GetSpecialEventValue(e_EventSpecial.mappluscount, (int)stMapInfo.e_Type.pvp));
 				// The event bonus is added to both the current count and the cap. Example: 3
 				// entries with a bonus of 1 shows "4/6".
 				m_CUI.EditUILabelText("energy_count", m_CUI.SbString(nEventValue + pUserInfo.sPvpInfo.iRemineCount, "/", 5 + nEventValue));
@@ -885,7 +885,7 @@ public class CChildPvpMatchUI : CChildUI
         CUserInfo pUserInfo = CSingleton<CClient>.Instance.pUser.pUserInfo;
 
         CDailyControl pDailyControl = CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_DAILY_CONTROL) as CDailyControl;
-        int nEventValue = Mathf.FloorToInt(pDailyControl.GetSpecialEventValue(e_EventSpecial.mappluscount, (int)CUserInfo.sFatigueType.challenge));
+        int nEventValue = Mathf.FloorToInt(pDailyControl.GetSpecialEventValue(e_EventSpecial.mappluscount, (int)stMapInfo.e_Type.pvp));
 
         // Entries from the event bonus also count, so play is allowed while the remaining count
         // plus the bonus is above zero.
@@ -1033,7 +1033,7 @@ public class CChildPvpMatchUI : CChildUI
         m_CUI.ActiveUI("charge_count", false);
 
 		CDailyControl pDailyControl = CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_DAILY_CONTROL) as CDailyControl;
-		int nEventValue = Mathf.FloorToInt(pDailyControl.GetSpecialEventValue(e_EventSpecial.mappluscount, (int)CUserInfo.sFatigueType.challenge));
+		int nEventValue = Mathf.FloorToInt(pDailyControl.GetSpecialEventValue(e_EventSpecial.mappluscount, (int)stMapInfo.e_Type.pvp));
 
         // Same price rule as EH_btn_RefreshPVP; the two must stay in step, or the displayed price
         // will differ from the one charged.

@@ -642,7 +642,7 @@ public class CChildShopCashUI : CChildUI
 		{
 			"txt_item_base_Status",
 			appendix
-		}), itemType == CItem.e_Type.none || itemType == CItem.e_Type.relic, false);
+		}), itemType == CItem.e_Type.rune || itemType == CItem.e_Type.relic, false);
 		this.m_CUI.EditUILabelText(this.m_CUI.SbString(new object[]
 		{
 			"txt_slot_num",

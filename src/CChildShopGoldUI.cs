@@ -403,7 +403,7 @@ public class CChildShopGoldUI : CChildUI {
 	
 		m_CUI.ActiveUI("sprite_item_grade" + addPostFix, btType == CItem.e_Type.rune);
 	
-		m_CUI.ActiveUI("txt_item_base_Status" + addPostFix, btType == CItem.e_Type.none || btType == CItem.e_Type.relic);
+		m_CUI.ActiveUI("txt_item_base_Status" + addPostFix, btType == CItem.e_Type.rune || btType == CItem.e_Type.relic);
 		
 		m_CUI.EditUILabelText("txt_slot_num" + addPostFix, "x" + sShopTab.iItemCount);
 		

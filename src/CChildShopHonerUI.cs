@@ -492,7 +492,7 @@ public class CChildShopHonerUI : CChildUI
 		m_CUI.ActiveUI( m_CUI.SbString( "sprite_item_grade", strSub ), (eType == CItem.e_Type.rune) );
 		// The base status line is shown by default only for relics and items with no type. The etc
 		// branch below turns it on for group 12.
-		m_CUI.ActiveUI( m_CUI.SbString( "txt_item_base_Status", strSub ), (eType == CItem.e_Type.none || eType == CItem.e_Type.relic) );
+		m_CUI.ActiveUI( m_CUI.SbString( "txt_item_base_Status", strSub ), (eType == CItem.e_Type.rune || eType == CItem.e_Type.relic) );
 		m_CUI.EditUILabelText(m_CUI.SbString("txt_slot_num", strSub), m_CUI.SbString("x", sShopTab.iItemCount));
 
 		// The currency icon follows the tab's own price type, so this popup can serve every

@@ -98,7 +98,7 @@ public class CChildTournamentUI : CChildUI {
 
         m_CUI.EditUILabelText(m_CUI.SbString("Label_week_day"), 20001805);
 
-        List<cPvpRank> lstPvpRank = PvpRankManager.newInstance.GetTournamentList(pUserInfo.sPvpInfo.iTournamentIndex);
+        List<cPvpRank> lstPvpRank = CSingletonMono<PvpRankManager>.newInstance.GetTournamentList(pUserInfo.sPvpInfo.iTournamentIndex);
         for (int i = 0; i < sMapInfo.usRound; i++)
         {
             int j = i;

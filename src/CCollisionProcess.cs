@@ -208,7 +208,7 @@ public class CCollisionProcess : MonoBehaviour {
 				bEvenHit == false)
 			{
 			}
-			else if(m_pMissile.sMissileInfo.eDestroy == stMissileInfo.e_Destroy.destroy ||
+			else if(m_pMissile.sMissileInfo.eDestroy == stMissileInfo.e_Destroy.possible ||
 				bEvenHit == true)
 			{
 				CUIManager pUIManager = (CUIManager)Manager(CManager.EManagerID.MI_UI_MANAGER);
@@ -238,7 +238,7 @@ public class CCollisionProcess : MonoBehaviour {
 				bEvenHit == false)
 			{
 			}
-			else if(pCollisionProcess.m_pMissile.sMissileInfo.eDestroy == stMissileInfo.e_Destroy.destroy ||
+			else if(pCollisionProcess.m_pMissile.sMissileInfo.eDestroy == stMissileInfo.e_Destroy.possible ||
 				bEvenHit == true)
 			{
 				CUIManager pUIManager = (CUIManager)Manager(CManager.EManagerID.MI_UI_MANAGER);
@@ -482,16 +482,16 @@ public class CCollisionProcess : MonoBehaviour {
 						
 			if(m_pMissile != null)
 			{
-				// Explosion and removal follow only an ok or Missing result.
+				// Explosion and removal follow only an ok or autoRoll result.
 				if(eDamageResult == CUnitManager.e_DamageResult.ok ||
-					eDamageResult == CUnitManager.e_DamageResult.Missing)
+					eDamageResult == CUnitManager.e_DamageResult.autoRoll)
 				{
 					pUIManager.AddDamageFX(m_pMissile.sMissileInfo.strExplosionFile,v3TargetPos,m_pMissile.sMissileInfo.fExplosionScale,0,false,false);
 					pSoundManager.AddPlay(m_pMissile.sMissileInfo.strExplosionSound);
 					
 					if(bMissileDestroy == false)
 					{
-						if(m_pMissile.sMissileInfo.eDestroy == stMissileInfo.e_Destroy.destroy ||
+						if(m_pMissile.sMissileInfo.eDestroy == stMissileInfo.e_Destroy.possible ||
 							m_pMissile.sMissileInfo.eDestroy == stMissileInfo.e_Destroy.immuneMissile)
 						{
 							CMissileManager pMissileManager = (CMissileManager)Manager(CManager.EManagerID.MI_MISSILE_MANAGER);

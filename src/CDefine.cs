@@ -86,6 +86,12 @@ public static class CDefine
         Mail_Update_Contents_3 = 10009003,
     }
 
+    // Weeks since the last login within which the login week comment shows.
+    public enum eConstant
+    {
+        DAY_DISPLAY_LOGINWEEK = 1,
+    }
+
     // Item indexes of the update compensation mails (gold, ruby).
     public enum eTitle
     {

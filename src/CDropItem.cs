@@ -44,7 +44,7 @@ public class CDropItem : MonoBehaviour
 
     private Ray rayPoint = new Ray();
 
-    public stDropItem.e_ItemSection eSection = stDropItem.e_ItemSection.normal;
+    public stDropItem.e_ItemSection eSection = stDropItem.e_ItemSection.dropitem;
 
     public stDropItem.e_ItemType eItemType = stDropItem.e_ItemType.gold;
 
@@ -266,7 +266,7 @@ public class CDropItem : MonoBehaviour
             return;
         }
 
-        if(CUnit.eCollision_Part.BASIC != pCollisionProcess.COLLISION_PART)
+        if(CCollisionProcess.e_CollisionPart.BODY != pCollisionProcess.COLLISION_PART)
         {
             //피격 파트가 기본이 아니면 return.
             return;

@@ -44,7 +44,7 @@ public partial class CFileControl
 				// The decryption key ends with this file name. Changing the prefix, the version or
 				// the ".lkt" suffix therefore changes the key, and it must match the name used
 				// when the backup was encrypted.
-				string strFileExtention = CDefine.SAVE_FILE_NAME + m_lCloudDataFileVersion + ".lkt";
+				string strFileExtention = CDefine.SAVE_FILE_NAME + m_lFileNumber + ".lkt";
 				doc = new XmlDocument();
 				doc.XmlResolver = null;
 				// The full key is ENCRYPT_KEY followed by the file name only, because
@@ -204,7 +204,7 @@ public partial class CFileControl
 		// that login is below DAY_DISPLAY_LOGINWEEK. The week count is the difference between
 		// today's yyMMdd integer and the stored one, divided by 7 with integer division. For
 		// example, a difference of 14 gives 2 and a difference of 13 gives 1.
-		CSingleton<CGlobalUI>.Instance.bLoginWeekComment = (string.Empty == strTimeBck) ? true : (int.Parse(DateTime.Now.ToString("yyMMdd")) - int.Parse(strTimeBck)) / 7 < (int)Define.eConstant.DAY_DISPLAY_LOGINWEEK ? true : false;
+		CSingleton<CGlobalUI>.Instance.bLoginWeekComment = (string.Empty == strTimeBck) ? true : (int.Parse(DateTime.Now.ToString("yyMMdd")) - int.Parse(strTimeBck)) / 7 < (int)CDefine.eConstant.DAY_DISPLAY_LOGINWEEK ? true : false;
 
 		// Used at the end: only saves with an id above 1 receive update compensation.
 		strKey = "iSaveID";

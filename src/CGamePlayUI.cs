@@ -1231,7 +1231,7 @@ public class CGamePlayUI : CUI
 
                     switch (pOptionCtrl.eControl)
                     {
-                        case COptionControl.E_CONTROL.CONTROL_NORMAL:
+                        case COptionControl.E_CONTROL.CONTROL_FIX:
                             SetAlpha("joystickRing", 0.2f);
                             pJoyStick.fadeOutAlpha = 0.2f;
                             pJoyStick.fadeOutDelay = 1.0f;

@@ -831,7 +831,7 @@ public class CGlobalUI
         {
             if (!(pUnit.pVisual.lstRenderer[i] == null))
             {
-                if (pUnit.pVisual.lstRenderer[i].name == "arrow" || (pUnit.sCharacterInfo.eCharacter == stCharacterInfo.e_Character.huma && pUnit.pVisual.lstRenderer[i].name == "sword") || (pUnit.sCharacterInfo.eCharacter == stCharacterInfo.e_Character.huma && pUnit.pVisual.lstRenderer[i].name == "weapon") || (pUnit.sCharacterInfo.eCharacter == stCharacterInfo.e_Character.sid && pUnit.pVisual.lstRenderer[i].name == "sword02") || (pUnit.sCharacterInfo.eCharacter == stCharacterInfo.e_Character.jin && pUnit.pVisual.lstRenderer[i].name == "weapon01"))
+                if (pUnit.pVisual.lstRenderer[i].name == "arrow" || (pUnit.sCharacterInfo.eCharacter == stCharacterInfo.e_Character.huma && pUnit.pVisual.lstRenderer[i].name == "sword") || (pUnit.sCharacterInfo.eCharacter == stCharacterInfo.e_Character.huma && pUnit.pVisual.lstRenderer[i].name == "weapon") || (pUnit.sCharacterInfo.eCharacter == stCharacterInfo.e_Character.boltz && pUnit.pVisual.lstRenderer[i].name == "sword02") || (pUnit.sCharacterInfo.eCharacter == stCharacterInfo.e_Character.jin && pUnit.pVisual.lstRenderer[i].name == "weapon01"))
                 {
                     pUI.RendererEnableUI(string.Empty, false, pUnit.pVisual.lstRenderer[i].gameObject);
                 }
@@ -1035,7 +1035,7 @@ public class CGlobalUI
                     "use_item_time",
                     b + 1
                 }), newText);
-                if (CSingleton<CClient>.Instance.pUser.pUserInfo.lstLiveItem[(int)b].eSection == stLiveItem.e_Section.item)
+                if (CSingleton<CClient>.Instance.pUser.pUserInfo.lstLiveItem[(int)b].eSection == stLiveItem.e_Section.potion)
                 {
                     stEtcInfo etcInfo = cItemControl.GetEtcInfo(CSingleton<CClient>.Instance.pUser.pUserInfo.lstLiveItem[(int)b].iItemIndex);
                     pUI.EditUISprite(pUI.SbString(new object[]

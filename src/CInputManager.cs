@@ -562,7 +562,7 @@ public class CInputManager : CManager
                 power = CSingleton<CClient>.Instance.pUser.pUserInfo.CalcTeamPower(e_TeamType.tournamentBuffer);
             }
 
-            cPvpRank pvpRank = PvpRankManager.instance.GetPvpRank(CSingleton<CClient>.Instance.pGameMode.l3v3UserSeq);
+            cPvpRank pvpRank = CSingletonMono<PvpRankManager>.Instance.GetPvpRank(CSingleton<CClient>.Instance.pGameMode.l3v3UserSeq);
             if (pvpRank != null)
             {
                 // The flag is true when this side's team power is lower than the opponent's ranked

@@ -1606,7 +1606,7 @@ public class CItemControl : CControl {
 			CCharacter character = CSingleton<CClient>.Instance.pUser.pUserInfo.lstCharacter[i];
 			// Checks every part before powerStone. Any part at level 6 or higher on any owned
 			// character opens the core gacha.
-			for(CItem.e_ItemPart eItemPart = CItem.e_ItemPart.weapon; eItemPart < (CItem.e_ItemPart.powerStone); eItemPart++) {
+			for(CItem.e_ItemPart eItemPart = CItem.e_ItemPart.weapon; eItemPart < (CItem.e_ItemPart.max); eItemPart++) {
 				if(character.GetEquipLevel(eItemPart) >= 6) {
 					return true;
 				}

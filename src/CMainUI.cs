@@ -827,7 +827,7 @@ public class CMainUI : CUI
 						bool bNewRankPoint = false;
 						
 						cRankPointValue pRankPoint = null;
-						for (cRankPoint.e_PointType i = cRankPoint.e_PointType.ability; i < cRankPoint.e_PointType.MAX; ++i)
+						for (cRankPoint.e_PointType i = cRankPoint.e_PointType.ability; i < cRankPoint.e_PointType.max; ++i)
 						{
 							if (bNewRankPoint == true) break;
 
@@ -1147,7 +1147,7 @@ public class CMainUI : CUI
 					CSingleton<CGlobalUI>.Instance.bSelectMissionLoad = false;
 					
 					CTutorialControl pTutorialControl = (CTutorialControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_TUTORIAL_CONTROL);
-					if( RestPopupUI() == false && pTutorialControl.CheckProcessTutorial() == eTutorialState.none )
+					if( RestPopupUI() == false && pTutorialControl.CheckProcessTutorial() == eTutorialEvent.none )
 					{
 						EH_btn_GoSelectMission();
 					}

@@ -137,7 +137,7 @@ public class CMessageProcess
             // 하이픈 처리
             // 일본어에서는 처리하지 않음.
             COptionControl option = (COptionControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_OPTION_CONTROL);
-            if (option.eLang == COptionControl.e_Lang.eKorean)
+            if (option.eLang == COptionControl.E_LANG.LANG_KOR)
             {
                 // A hyphen is added only for Korean and only when the break falls inside a word.
                 if (m_strText[m_iTextCount - 1] != ' ' && m_strText[m_iTextCount] != ' ' && m_strText[m_iTextCount] != '\n')

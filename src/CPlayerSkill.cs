@@ -570,7 +570,7 @@ public class CPlayerSkillFireArrow : CPlayerSkill
 				m_sSkillInfo.iMissileIndex, m_sSkillInfo.iIndex, 1f, CSingleton<CInput>.Instance.eAutoFire, stMissileInfo.e_damageType.NONE, false);
 
 			// Explosion effect and sound are played only for a normal or critical hit.
-			if(eDamageResult == CUnitManager.e_DamageResult.ok || eDamageResult == CUnitManager.e_DamageResult.hitCritical)
+			if(eDamageResult == CUnitManager.e_DamageResult.ok || eDamageResult == CUnitManager.e_DamageResult.autoRoll)
 			{
 				CMissileManager pMissileManager = (CMissileManager)Manager(CManager.EManagerID.MI_MISSILE_MANAGER);
 				stMissileInfo sMissileInfo = pMissileManager.GetMissileInfo(m_sSkillInfo.iMissileIndex);
@@ -765,7 +765,7 @@ public class CPlayerSkillChaosArrow : CPlayerSkill
 			CUnitManager.e_DamageResult eDamageResult = pUnitManager.DamageProcess(m_pUnit, lstBust[i], lstBust[i].GetHitPos(), 0f, false, CCollisionProcess.e_CollisionPart.BODY, 0f, 0f,
 				m_sSkillInfo.iMissileIndex, m_sSkillInfo.iIndex, 1f, CSingleton<CInput>.Instance.eAutoFire, stMissileInfo.e_damageType.NONE, false);
 			
-			if(eDamageResult == CUnitManager.e_DamageResult.ok || eDamageResult == CUnitManager.e_DamageResult.hitCritical)
+			if(eDamageResult == CUnitManager.e_DamageResult.ok || eDamageResult == CUnitManager.e_DamageResult.autoRoll)
 			{
 				CMissileManager pMissileManager = (CMissileManager)Manager(CManager.EManagerID.MI_MISSILE_MANAGER);
 				stMissileInfo sMissileInfo = pMissileManager.GetMissileInfo(m_sSkillInfo.iMissileIndex);

@@ -93,7 +93,7 @@ public class CPlayerSkillSilverArrow : CPlayerSkill
 			for (int cnt = 0; cnt < lstHitUnit.Count; cnt++)
 			{
 				CUnitManager.e_DamageResult eResult = pUnitManager.DamageProcess(m_pUnit, lstHitUnit[cnt], lstHitUnit[cnt].GetHitPos(), fDamage);
-				if (eResult == CUnitManager.e_DamageResult.ok || eResult == CUnitManager.e_DamageResult.dead)
+				if (eResult == CUnitManager.e_DamageResult.ok || eResult == CUnitManager.e_DamageResult.autoRoll)
 				{
 					CMissileManager pMissileManager = Manager(CManager.EManagerID.MI_MISSILE_MANAGER) as CMissileManager;
 					stMissileInfo stMissile = pMissileManager.GetMissileInfo(m_sSkillInfo.iMissileIndex);

@@ -153,7 +153,7 @@ public class CPlayerSkill_Crow4_Napalm : CPlayerSkill
 			                                          m_sSkillInfo.iIndex, 1, 
 			                                          CSingleton<CInput>.Instance.eAutoFire );
 			
-			if(eResult == CUnitManager.e_DamageResult.ok || eResult == CUnitManager.e_DamageResult.critical)
+			if(eResult == CUnitManager.e_DamageResult.ok || eResult == CUnitManager.e_DamageResult.autoRoll)
 			{
 				// 맞은놈 이펙트, 사운드 처리
 				CMissileManager pMissileManager = (CMissileManager)Manager(EManagerID.MI_MISSILE_MANAGER);

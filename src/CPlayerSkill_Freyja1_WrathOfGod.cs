@@ -167,7 +167,7 @@ public class CPlayerSkill_Freyja1_WrathOfGod : CPlayerSkill
         {
             CUnitManager.e_DamageResult rst = pUnitManager.DamageProcess(m_pUnit, lstHit[i], lstHit[i].GetHitPos(), 0.0f, false, CCollisionProcess.e_CollisionPart.BODY, 0.0f, 0.0f, m_sSkillLevel.iMissileIndex, m_sSkillInfo.iIndex, 1.0f, CSingleton<CInput>.Instance.eAutoFire);
 
-            if (rst == CUnitManager.e_DamageResult.ok || rst == CUnitManager.e_DamageResult.die)
+            if (rst == CUnitManager.e_DamageResult.ok || rst == CUnitManager.e_DamageResult.autoRoll)
             {
                 CMissileManager pMissileManager = (CMissileManager)Manager(EManagerID.MI_MISSILE_MANAGER);
                 stMissileInfo sMissileInfo = pMissileManager.GetMissileInfo(m_sSkillLevel.iMissileIndex);

@@ -203,7 +203,7 @@ public class CPlayerSkill_Freyja4_ThunderOfGod : CPlayerSkill
 
             // Explosion effect and sound play only for hits that landed or killed, not for other
             // results.
-            if (eResult == CUnitManager.e_DamageResult.dead || eResult == CUnitManager.e_DamageResult.ok)
+            if (eResult == CUnitManager.e_DamageResult.autoRoll || eResult == CUnitManager.e_DamageResult.ok)
             {
                 CMissileManager pMissileManager = (CMissileManager)Manager(CManager.EManagerID.MI_MISSILE_MANAGER);
                 stMissileInfo pMissile = pMissileManager.GetMissileInfo(m_sSkillLevel.iMissileIndex);

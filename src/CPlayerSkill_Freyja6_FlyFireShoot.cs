@@ -190,7 +190,7 @@ public class CPlayerSkill_Freyja6_FlyFireShoot : CPlayerSkill
         {
             CUnitManager.e_DamageResult eResult = pUnitManager.DamageProcess(m_pUnit, lstOtherUnits[i], lstOtherUnits[i].GetHitPos(), 0.0f, false, CCollisionProcess.e_CollisionPart.BODY, 0.0f, 0.0f, m_sSkillLevel.iMissileIndex, m_sSkillInfo.iIndex, 1.0f, CSingleton<CInput>.Instance.eAutoFire);
 
-            if (eResult == CUnitManager.e_DamageResult.dead || eResult == CUnitManager.e_DamageResult.ok)
+            if (eResult == CUnitManager.e_DamageResult.autoRoll || eResult == CUnitManager.e_DamageResult.ok)
             {
                 CMissileManager pMissileManager = (CMissileManager)Manager(CManager.EManagerID.MI_MISSILE_MANAGER);
                 stMissileInfo pMissile = pMissileManager.GetMissileInfo(m_sSkillLevel.iMissileIndex);

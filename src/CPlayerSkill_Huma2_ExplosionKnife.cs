@@ -312,7 +312,7 @@ public class CPlayerSkill_Huma2_ExplosionKnife : CPlayerSkill
 				false, CCollisionProcess.e_CollisionPart.BODY, 0f, 0f, m_sSkillLevel.iMissileIndex, m_sSkillInfo.iIndex, 1.0f, CSingleton<CInput>.Instance.eAutoFire);
 
 			if (eDamageResult == CUnitManager.e_DamageResult.ok ||
-				eDamageResult == CUnitManager.e_DamageResult.damage)
+				eDamageResult == CUnitManager.e_DamageResult.autoRoll)
 			{
 				// 평타 처리
 				CMissileManager pMissileMgr		= (CMissileManager)Manager(CManager.EManagerID.MI_MISSILE_MANAGER);

@@ -200,7 +200,7 @@ public class CPlayerSkill_Shura3 : CPlayerSkill
                         l_bMove = false;
                         // 인 다이 조각상은 넉백/텔레포트 에서 제외 한다.
                     }
-                    else if (l_pUnit.eUnitType != CUnit.e_UnitType.user && l_pUnit.pMonsterInfo.GetHaveMonsterSkill(stMonsterSkill.e_Type.PILLAR_IN_DIE) != null)
+                    else if (l_pUnit.eUnitType != CUnit.e_UnitType.user && l_pUnit.pMonsterInfo.GetHaveMonsterSkill(stMonsterSkill.e_Type.impregnable) != null)
                     {
                         l_bMove = false;
                     }

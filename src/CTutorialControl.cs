@@ -585,7 +585,7 @@ public class CTutorialControl : CControl
 			
 			// Collects every active non-button collider on layer 8 so the code can test whether
 			// one of them lies over the target button.
-			GameObject[] objGame = FindObjectsOfType(typeof(GameObject)) as GameObject[];
+			GameObject[] objGame = GameObject.FindObjectsOfType(typeof(GameObject)) as GameObject[];
 			Collider sColliderTemp = null;
 			List<Collider> lstCollider = new List<Collider>();
 			for(int j = 0; j < objGame.Length; j++)
@@ -778,7 +778,7 @@ public class CTutorialControl : CControl
 		string strTempHexa = "adpop";
 		if (pUI.GetUI(pUI.SbString("popup_Adpop(Clone)", strTempHexa)) == null)
 		{
-			GameObject objChildUI = (GameObject)Instantiate(ResourceSwitcher.Load("Prefabs/UI/popup_Adpop"));
+			GameObject objChildUI = (GameObject)GameObject.Instantiate(ResourceSwitcher.Load("Prefabs/UI/popup_Adpop"));
 			pUI.AddDynamicUI(objChildUI.transform, "Anchor", strTempHexa);
 			pUI.EditButtonLinkScript(pUI.SbString("Btt_popup_Adpop", strTempHexa), pUI);
 			pUI.EditButtonLinkFunction(pUI.SbString("Btt_popup_Adpop", strTempHexa), "RemovePopupUI");
@@ -986,7 +986,7 @@ public class CTutorialControl : CControl
 			Component objComponent = pUI.GetUI(strUI);
 			if(objComponent == null)
 			{
-				GameObject objRemote = (GameObject)Instantiate(ResourceSwitcher.Load(sTutorial.strPrefab));
+				GameObject objRemote = (GameObject)GameObject.Instantiate(ResourceSwitcher.Load(sTutorial.strPrefab));
 				pUI.AddDynamicUI(objRemote.transform, sTutorial.strRoot);
 			}
 			else 
@@ -1073,7 +1073,7 @@ public class CTutorialControl : CControl
 				// box create
 				if (pUI.GetUI(Path.GetFileName(sTutorial.strPrefab) + "(Clone)" + strTempHexa) == null)
 				{
-					GameObject objTemplate = (GameObject)Instantiate(ResourceSwitcher.Load(sTutorial.strPrefab));
+					GameObject objTemplate = (GameObject)GameObject.Instantiate(ResourceSwitcher.Load(sTutorial.strPrefab));
 					pUI.AddDynamicUI(objTemplate.transform, "Anchor", strTempHexa);
 					CSingletonMono<JoypadManager>.newInstance.InputJoyPadOne(JoypadManager.e_TryType.add, "arrow_talk_box_temptalkBox");
 				}
@@ -1187,7 +1187,7 @@ public class CTutorialControl : CControl
 	{
 		if (pUI.GetUI("popup_set_formation_ok(Clone)") == null)
 		{
-			GameObject objChildUI = (GameObject)Instantiate(ResourceSwitcher.Load("Prefabs/UI/popup_set_formation_ok"));
+			GameObject objChildUI = (GameObject)GameObject.Instantiate(ResourceSwitcher.Load("Prefabs/UI/popup_set_formation_ok"));
 			pUI.AddDynamicUI(objChildUI.transform, "Anchor");
 			pUI.AddPopupUI(objChildUI.name, CChildUI.EChildID.none);
 		}
@@ -1287,7 +1287,7 @@ public class CTutorialControl : CControl
 		if (bHave == true)
 		{
 			// 승급이 가능한 캐릭터
-			GameObject objChildUI = (GameObject)Instantiate(ResourceSwitcher.Load("Prefabs/FX/cha_join_set"));
+			GameObject objChildUI = (GameObject)GameObject.Instantiate(ResourceSwitcher.Load("Prefabs/FX/cha_join_set"));
 			pUI.AddDynamicUI(objChildUI.transform, "Anchor");
 			pUI.AddPopupUI(objChildUI.name, CChildUI.EChildID.none);
 			
@@ -1318,7 +1318,7 @@ public class CTutorialControl : CControl
 		else
 		{
 			// 승급이 불가능한 캐릭터
-			GameObject objChildUI = (GameObject)Instantiate(ResourceSwitcher.Load("Prefabs/FX/cha_get_set"));
+			GameObject objChildUI = (GameObject)GameObject.Instantiate(ResourceSwitcher.Load("Prefabs/FX/cha_get_set"));
 			pUI.AddDynamicUI(objChildUI.transform, "Anchor");
 			pUI.AddPopupUI(objChildUI.name, CChildUI.EChildID.none);
 			

@@ -16,6 +16,14 @@ public class CUnit
         Npc,
         Pet
     }
+    // Monster table indexes of the map objects (the boxes are the ones CItemControl keeps drop rows for).
+    public enum e_ObjectIndex
+    {
+        pion_box = 1,
+        stone = 2,
+        tree = 3,
+        boss_box = 8,
+    }
     private int m_iIndex;
     private int m_iParentIndex;
     private long m_lUserSeq;

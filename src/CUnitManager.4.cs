@@ -315,32 +315,32 @@ public partial class CUnitManager : CManager {
                         }
                         // The hit flags are cleared on every hit, then set again only for those
                         // hitted-skill slots that have a count or percent configured.
-                        pOther.pMonsterInfo.arrbHitted[(int)CCardControl.e_Skill.noraml_no1_die] = false;
-                        pOther.pMonsterInfo.arrbHitted[(int)CCardControl.e_Skill.noraml_no3_die] = false;
-                        pOther.pMonsterInfo.arrbHitted[(int)CCardControl.e_Skill.noraml_no2_die] = false;
+                        pOther.pMonsterInfo.arrbHitted[(int)stHittedSkill.e_HittedSkill.skill] = false;
+                        pOther.pMonsterInfo.arrbHitted[(int)stHittedSkill.e_HittedSkill.normal] = false;
+                        pOther.pMonsterInfo.arrbHitted[(int)stHittedSkill.e_HittedSkill.critical] = false;
                         CCardControl pCardControl = (CCardControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_CARD_CONTROL);
                         stMonsterSkillSet sMonsterSkillSet = pCardControl.GetMonsterSkillSet(pOther.sCardInfo.iSkillSet, pOther.pMonsterInfo.iDoSkillPage);
                         if(sMonsterSkillSet.iIndex != 0) {
-                            if(0 < sMonsterSkillSet.sHittedSkill[(int)CCardControl.e_Skill.noraml_no3_die].iAttackCount || 0f < sMonsterSkillSet.sHittedSkill[(int)CCardControl.e_Skill.noraml_no3_die].fAttackPercent) {
-                                if(0 < sMonsterSkillSet.sHittedSkill[(int)CCardControl.e_Skill.noraml_no3_die].iAttackCount) {
-                                    pOther.pMonsterInfo.arriHittedCount[(int)CCardControl.e_Skill.noraml_no3_die]++;
+                            if(0 < sMonsterSkillSet.sHittedSkill[(int)stHittedSkill.e_HittedSkill.normal].iAttackCount || 0f < sMonsterSkillSet.sHittedSkill[(int)stHittedSkill.e_HittedSkill.normal].fAttackPercent) {
+                                if(0 < sMonsterSkillSet.sHittedSkill[(int)stHittedSkill.e_HittedSkill.normal].iAttackCount) {
+                                    pOther.pMonsterInfo.arriHittedCount[(int)stHittedSkill.e_HittedSkill.normal]++;
                                 }
-                                pOther.pMonsterInfo.arrbHitted[(int)CCardControl.e_Skill.noraml_no3_die] = true;
+                                pOther.pMonsterInfo.arrbHitted[(int)stHittedSkill.e_HittedSkill.normal] = true;
                             }
                             if(iSkillIndex != 0) {
-                                if(0 < sMonsterSkillSet.sHittedSkill[(int)CCardControl.e_Skill.noraml_no1_die].iAttackCount || 0f < sMonsterSkillSet.sHittedSkill[(int)CCardControl.e_Skill.noraml_no1_die].fAttackPercent) {
-                                    if(0 < sMonsterSkillSet.sHittedSkill[(int)CCardControl.e_Skill.noraml_no1_die].iAttackCount) {
-                                        pOther.pMonsterInfo.arriHittedCount[(int)CCardControl.e_Skill.noraml_no1_die]++;
+                                if(0 < sMonsterSkillSet.sHittedSkill[(int)stHittedSkill.e_HittedSkill.skill].iAttackCount || 0f < sMonsterSkillSet.sHittedSkill[(int)stHittedSkill.e_HittedSkill.skill].fAttackPercent) {
+                                    if(0 < sMonsterSkillSet.sHittedSkill[(int)stHittedSkill.e_HittedSkill.skill].iAttackCount) {
+                                        pOther.pMonsterInfo.arriHittedCount[(int)stHittedSkill.e_HittedSkill.skill]++;
                                     }
-                                    pOther.pMonsterInfo.arrbHitted[(int)CCardControl.e_Skill.noraml_no1_die] = true;
+                                    pOther.pMonsterInfo.arrbHitted[(int)stHittedSkill.e_HittedSkill.skill] = true;
                                 }
                             }
                             if(eCriticalType == e_CriticalType.critical) {
-                                if(0 < sMonsterSkillSet.sHittedSkill[(int)CCardControl.e_Skill.noraml_no2_die].iAttackCount || 0f < sMonsterSkillSet.sHittedSkill[(int)CCardControl.e_Skill.noraml_no2_die].fAttackPercent) {
-                                    if(0 < sMonsterSkillSet.sHittedSkill[(int)CCardControl.e_Skill.noraml_no2_die].iAttackCount) {
-                                        pOther.pMonsterInfo.arriHittedCount[(int)CCardControl.e_Skill.noraml_no2_die]++;
+                                if(0 < sMonsterSkillSet.sHittedSkill[(int)stHittedSkill.e_HittedSkill.critical].iAttackCount || 0f < sMonsterSkillSet.sHittedSkill[(int)stHittedSkill.e_HittedSkill.critical].fAttackPercent) {
+                                    if(0 < sMonsterSkillSet.sHittedSkill[(int)stHittedSkill.e_HittedSkill.critical].iAttackCount) {
+                                        pOther.pMonsterInfo.arriHittedCount[(int)stHittedSkill.e_HittedSkill.critical]++;
                                     }
-                                    pOther.pMonsterInfo.arrbHitted[(int)CCardControl.e_Skill.noraml_no2_die] = true;
+                                    pOther.pMonsterInfo.arrbHitted[(int)stHittedSkill.e_HittedSkill.critical] = true;
                                 }
                             }
                         }

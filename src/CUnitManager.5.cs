@@ -211,9 +211,9 @@ public partial class CUnitManager : CManager {
 					// 스킬 공격력 증가
 						float fRankAttack = 0f;
 						if(pSkillInfo.iIndex == pAttack.sCharacterInfo.iButtonSkill) {
-							fRankAttack = pAttack.pUser.pUserInfo.GetRankPointStats(cRankPointValue.e_BuffType.skill_attack, (int)cRankPointValue.e_SkillAttackIndex.burst, pAttack.sCharacterInfo.eGender, pAttack.sCharacterInfo.eUIType);
+							fRankAttack = pAttack.pUser.pUserInfo.GetRankPointStats(cRankPointValue.e_BuffType.skill_attack, 1, pAttack.sCharacterInfo.eGender, pAttack.sCharacterInfo.eUIType);
 						}else if(pSkillInfo.eInvokeType == stSkillInfo.e_InvokeType.fury) {
-							fRankAttack = pAttack.pUser.pUserInfo.GetRankPointStats(cRankPointValue.e_BuffType.skill_attack, (int)cRankPointValue.e_SkillAttackIndex.fury, pAttack.sCharacterInfo.eGender, pAttack.sCharacterInfo.eUIType);
+							fRankAttack = pAttack.pUser.pUserInfo.GetRankPointStats(cRankPointValue.e_BuffType.skill_attack, 2, pAttack.sCharacterInfo.eGender, pAttack.sCharacterInfo.eUIType);
 						}
 						
 						// The rank bonus raises the skill part only, not fAttack.

@@ -144,7 +144,7 @@ public partial class CUnitManager : CManager
             // The team is normally looked up through the dead unit's own user. Division units
             // switch to their parent's team and sequence below.
             CUser pUser = pUserControl.GetUser( pOther.lUserSeq );
-            cTeamInfo sTeamInfo = pUser.pUserInfo.GetTeam( eTEAM.eTEAM_1 );
+            cTeamInfo sTeamInfo = pUser.pUserInfo.GetTeam( 0 );
             long lSeq = pOther.lUserSeq;
 
             bool bAllDie = true;
@@ -153,7 +153,7 @@ public partial class CUnitManager : CManager
                 // for the all-dead check.
                 CUnit pMotherUnit = GetUnit( pOther.iParentIndex );
                 if( pMotherUnit != null ) {
-                    sTeamInfo = pMotherUnit.pUser.pUserInfo.GetTeam( eTEAM.eTEAM_1 );
+                    sTeamInfo = pMotherUnit.pUser.pUserInfo.GetTeam( 0 );
                     lSeq = pMotherUnit.lUserSeq;
 
                     CPlayerSkill pHaveSkill = pMotherUnit.pPlayerInfo.GetHavePlayerSkill( stSkillInfo.e_Type.slimemong7_Attribute );
@@ -248,10 +248,10 @@ public partial class CUnitManager : CManager
                 if( pOther.iIndex == GetUserUnit().iIndex ) {
                     CUIManager pUIManager = (CUIManager)Manager( CManager.EManagerID.MI_UI_MANAGER );
                     if( pMapManager.sMapInfo.IsPVP() ) {
-                        if( pUIManager.pGamePlayUI.SelectTeam( eTEAM.eTEAM_2 ) == false ) {
-                            if( pUIManager.pGamePlayUI.SelectTeam( eTEAM.eTEAM_3 ) == false ) {
-                                if( pUIManager.pGamePlayUI.SelectTeam( eTEAM.eTEAM_4 ) == false ) {                                    
-                                    pUIManager.pGamePlayUI.SelectTeam( eTEAM.eTEAM_5 );
+                        if( pUIManager.pGamePlayUI.SelectTeam( 1 ) == false ) {
+                            if( pUIManager.pGamePlayUI.SelectTeam( 2 ) == false ) {
+                                if( pUIManager.pGamePlayUI.SelectTeam( 3 ) == false ) {                                    
+                                    pUIManager.pGamePlayUI.SelectTeam( 4 );
                                 }
                             }
                         }
@@ -633,7 +633,7 @@ public partial class CUnitManager : CManager
                 stSkillLevel sLevel = pTarget.pCharacter.GetSkillLevel( sInfo.iIndex );
                 // The after-skill trigger is made only when the attacker's skill level has no
                 // option invoke.
-                if( sLevel.eOptionInvoke == stSkillLevel.e_OptionInvoke.not ) {
+                if( sLevel.eOptionInvoke == stSkillLevel.e_OptionInvoke.always ) {
                     CTriggerManager pTriggerManager = (CTriggerManager)Manager( CManager.EManagerID.MI_TRIGGER_MANAGER );
                     pTriggerManager.CreateTrigger( new CTriggerSkillAfterProcess( Time.time, 0.0f, pTarget.iIndex, pUnit.iIndex, v3Point, sInfo, sLevel ) );
                 }
@@ -652,7 +652,7 @@ public partial class CUnitManager : CManager
                 return;
             }
 
-            if( sInfo.eOption != stMonsterSkill.e_Option.not ) {
+            if( sInfo.eOption != stMonsterSkill.e_Option.none ) {
                 float fOptionTime = sInfo.fOptionTime;
                 if( pUnit.eUnitType == CUnit.e_UnitType.user ) {
                     // A player target shortens the effect by fStateTimeReduce. For a 4-second

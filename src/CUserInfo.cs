@@ -3796,7 +3796,7 @@ public class CUserInfo
 		case CItem.e_Type.rune:				// 코어
 		{
 			stRuneInfo sRuneInfo = pItemControl.GetRuneInfo(iItemIndex);
-			if( sRuneInfo.eGrade == (stRuneInfo.e_Grade)pCharacter.btGrade || sRuneInfo.eGrade == (stRuneInfo.e_Grade)(pCharacter.btGrade+1) || sRuneInfo.eGrade == (stRuneInfo.e_Grade)(pCharacter.btGrade-1) || (5 <= pCharacter.btGrade && sRuneInfo.eGrade == stRuneInfo.e_Grade.Legendary) )
+			if( sRuneInfo.eGrade == (CItem.e_Grade)pCharacter.btGrade || sRuneInfo.eGrade == (CItem.e_Grade)(pCharacter.btGrade+1) || sRuneInfo.eGrade == (CItem.e_Grade)(pCharacter.btGrade-1) || (5 <= pCharacter.btGrade && sRuneInfo.eGrade == CItem.e_Grade.xx) )
 			{
 				bResult = true;
 			}

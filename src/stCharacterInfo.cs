@@ -66,6 +66,7 @@ public class stCharacterInfo  {
 		candy,//캔디
 		cherry,//체리
 		ginger,//진저
+		boltz,
 	}
 	public e_Character eCharacter;//캐릭터명
 	public int iIndex;//index
