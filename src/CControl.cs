@@ -8,6 +8,15 @@ using System.Collections.Generic;
 /// </summary>
 public abstract class CControl : CPeriodUpdate
 {
+	// Saved dungeon records: challenge, boss, then the five time dungeons (time0 ~ time4).
+	public enum eDungeonIndex
+	{
+		CHALLENGE = 0,
+		BOSS,
+		TIME,
+		MAX = TIME + 5,
+	}
+
 	public enum EControlID
 	{
 		CI_START_INIT = 0,
