@@ -136,14 +136,14 @@ public static class CDefine
 
     static long m_lGUIDCount = 0;
 
-    public static void DebugLog(string strLog)
+    public static void DebugLog(object oLog)
     {
-        Debug.Log(strLog);
+        Debug.Log(oLog);
     }
 
-    public static void DebugLogError(string strLog)
+    public static void DebugLogError(object oLog)
     {
-        Debug.LogError(strLog);
+        Debug.LogError(oLog);
     }
 
     // Server number in the top byte, a running count below.
@@ -159,6 +159,14 @@ public static class CDefine
             return 0f;
 
         return fValue / fTotal;
+    }
+
+    public static float CalPercent(double dTotal, double dValue)
+    {
+        if (dTotal == 0.0)
+            return 0f;
+
+        return (float)(dValue / dTotal);
     }
 
     // Angle in degrees (0 ~ 360) of the vector from (x2, y2) to (x1, y1).
