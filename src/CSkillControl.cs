@@ -63,12 +63,12 @@ public class CSkillControl : CControl {
 				yield return wwwUrl;
 				if(wwwUrl.error != null)		CDefine.DebugLog("error : " + wwwUrl.error);
 
-				Stream stream = new MemoryStream(CBitcryptor.DecryptByteToByte(wwwUrl.bytes, "TABLE_KEY_PLACEHOLDER" + Path.GetFileName(strFile)));
+				Stream stream = new MemoryStream(CEncryptor.DecryptByteToByte(wwwUrl.bytes, "TABLE_KEY_PLACEHOLDER" + Path.GetFileName(strFile)));
 				Xmldoc = XElement.Load(System.Xml.XmlReader.Create(stream));
 			}
 		}
 		else {
-			Stream stream = new MemoryStream(CBitcryptor.DecryptFileToByte(strFilePath, "TABLE_KEY_PLACEHOLDER" + Path.GetFileName(strFile)));
+			Stream stream = new MemoryStream(CEncryptor.DecryptFileToByte(strFilePath, "TABLE_KEY_PLACEHOLDER" + Path.GetFileName(strFile)));
 			Xmldoc = XElement.Load(System.Xml.XmlReader.Create(stream));
 		}
 
