@@ -59,7 +59,7 @@ public class CSoundControl : CControl {
 		string strFile = Path.GetFileNameWithoutExtension(strFilePath);
 		XElement Xmldoc = null;
 
-		if((Application.platform == RuntimePlatform.Android && ResourceSwitcher.eResourceMode == ResourceSwitcher.e_ResourceMode.Local) || Application.platform == RuntimePlatform.WSAPlayerX86 || Application.platform == RuntimePlatform.WSAPlayerX64 || Application.platform == RuntimePlatform.WSAPlayerARM) {
+		if((Application.platform == RuntimePlatform.Android && ResourceSwitcher.eResourceMode == ResourceSwitcher.EResourceMode.RESOURCES) || Application.platform == RuntimePlatform.WSAPlayerX86 || Application.platform == RuntimePlatform.WSAPlayerX64 || Application.platform == RuntimePlatform.WSAPlayerARM) {
 			using(WWW wwwUrl = new WWW(strFilePath)) {
 				yield return wwwUrl;
 				if(wwwUrl.error != null)		CDefine.DebugLog("error : " + wwwUrl.error);
