@@ -32,7 +32,7 @@ public class CPlayerSkill_Freyja1_WrathOfGod : CPlayerSkill
 
         // Rolled once per cast in the 0 to 100 range, so every hit of this cast lands on the same
         // option branch.
-        m_fPercent = CSingleton<CRandomTable>.Instance.GetRandom(CRandomTable.e_RandomType.HTTP,0, 100);
+        m_fPercent = CSingleton<CRandomTable>.Instance.GetRandom(50,0, 100);
 
         m_eState = CAnimatorController.e_State.Skill1;
         // Any level above 0 switches to the second-tier animation; the end check in Update
