@@ -188,7 +188,7 @@ namespace ServerStandIn
 					if (c == null || c.strData == null) { strSummary = "0 (no save for " + strCloudKey + ")"; return Result(0); }
 					strSummary = "1 " + strCloudKey + " saved " + c.strSaveTime + " by '" + c.strNick + "'" + (strCmd == "datacloudload" ? ", " + c.strData.Length + " chars" : "");
 					if (strCmd == "datacloudload")
-						return Sets(Result(1)[0], Rows(Row("strSection", "DATA_INFO", "strNick", c.strNick, "strSaveTime", c.strSaveTime, "strData", c.strData)));
+						return Sets(Result(1)[0], Rows(Row("strSection", "DATA_INFO", "strNick", c.strNick, "strSaveTime", c.strSaveTime, "strData", XmlAscii(c.strData))));
 					return Sets(Result(1)[0], Rows(Row("strSection", "DATA_INFO", "strNick", c.strNick, "strSaveTime", c.strSaveTime)));
 
 				case "datacloudsave":
@@ -261,6 +261,20 @@ namespace ServerStandIn
 				Quote(sb, Convert.ToString(kv[i + 1], CultureInfo.InvariantCulture));
 			}
 			return sb.Append('}').ToString();
+		}
+
+		// The save's XML with text outside ASCII as character references, the same document once parsed: the game
+		// reads this reply as ASCII and strips every backslash before it parses the XML.
+		static string XmlAscii(string s)
+		{
+			StringBuilder sb = new StringBuilder();
+			for (int i = 0; i < s.Length; i++)
+			{
+				if (s[i] <= 0x7e) { sb.Append(s[i]); continue; }
+				int iCode = char.IsSurrogatePair(s, i) ? char.ConvertToUtf32(s[i], s[++i]) : s[i];
+				sb.Append("&#").Append(iCode).Append(';');
+			}
+			return sb.ToString();
 		}
 
 		static void Quote(StringBuilder sb, string s)
