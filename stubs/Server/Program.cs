@@ -2,7 +2,6 @@
 // (Assets/StreamingAssets/DefaultSetting.xml; GAME_ROOT or the first parent folder holding Assets/, or a
 // path given as the first argument) and serves until Ctrl+C.
 using System;
-using System.Linq;
 using System.Threading;
 
 namespace ServerStandIn
@@ -12,9 +11,9 @@ namespace ServerStandIn
 		static int Main(string[] args)
 		{
 			Settings settings = Settings.Load(args.Length > 0 ? args[0] : null);
-			if (settings == null)
+			if (settings == null || settings.lstHttpPorts.Count == 0)
 			{
-				Console.Error.WriteLine("DefaultSetting.xml not found: run inside the repository, set GAME_ROOT or give its path");
+				Console.Error.WriteLine("DefaultSetting.xml with an account port not found: run inside the repository, set GAME_ROOT or give its path");
 				return 1;
 			}
 			ManualResetEventSlim stop = new ManualResetEventSlim();
