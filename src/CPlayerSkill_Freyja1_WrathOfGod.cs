@@ -32,7 +32,7 @@ public class CPlayerSkill_Freyja1_WrathOfGod : CPlayerSkill
 
         // Rolled once per cast in the 0 to 100 range, so every hit of this cast lands on the same
         // option branch.
-        m_fPercent = CSingleton<CRandomTable>.Instance.GetRandom(CRandomTable.e_RandomType.HTTP,0, 100);
+        m_fPercent = CSingleton<CRandomTable>.Instance.GetRandom(50,0, 100);
 
         m_eState = CAnimatorController.e_State.Skill1;
         // Any level above 0 switches to the second-tier animation; the end check in Update
@@ -167,7 +167,7 @@ public class CPlayerSkill_Freyja1_WrathOfGod : CPlayerSkill
         {
             CUnitManager.e_DamageResult rst = pUnitManager.DamageProcess(m_pUnit, lstHit[i], lstHit[i].GetHitPos(), 0.0f, false, CCollisionProcess.e_CollisionPart.BODY, 0.0f, 0.0f, m_sSkillLevel.iMissileIndex, m_sSkillInfo.iIndex, 1.0f, CSingleton<CInput>.Instance.eAutoFire);
 
-            if (rst == CUnitManager.e_DamageResult.ok || rst == CUnitManager.e_DamageResult.die)
+            if (rst == CUnitManager.e_DamageResult.ok || rst == CUnitManager.e_DamageResult.autoRoll)
             {
                 CMissileManager pMissileManager = (CMissileManager)Manager(EManagerID.MI_MISSILE_MANAGER);
                 stMissileInfo sMissileInfo = pMissileManager.GetMissileInfo(m_sSkillLevel.iMissileIndex);
