@@ -31,9 +31,9 @@ public class CMapActActiveTutorial : CMapAction
 			m_bKeepAction = true;
 		}
 
-		// A tutorial already done is not shown again.
+		// A tutorial unknown or already done is not shown.
 		CTutorialControl pTutorialControl = (CTutorialControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_TUTORIAL_CONTROL);
-		if (pTutorialControl.CheckDoneTutorial(m_iTutorial) || pTutorialControl.ActiveTutorialEvent(m_iTutorial))
+		if (pTutorialControl.GetTutorial(m_iTutorial).iIndex == 0 || pTutorialControl.CheckDoneTutorial(m_iTutorial) || pTutorialControl.ActiveTutorialEvent(m_iTutorial))
 			m_bComplete = true;
 	}
 }
