@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using CDefines;
 
 /// <summary>
 /// Shop 같이 하나의 코드 작업에서 2가지 필요할때 나누는 같은 Shop Ui끼리의 코드는 이렇게 사용, Shop 중 Honer 코드
@@ -443,7 +442,7 @@ public class CChildShopHonerUI : CChildUI
 		EH_btn_BuyExChange( sShopTab );
 	}
 
-	void EH_btn_BuyExChange( CDefines.stShopTab sShopTab )
+	void EH_btn_BuyExChange( stShopTab sShopTab )
     {
         CLanguageControl cLanguageControl = (CLanguageControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_LANG_CONTROL);
 
@@ -493,7 +492,7 @@ public class CChildShopHonerUI : CChildUI
 		m_CUI.ActiveUI( m_CUI.SbString( "sprite_item_grade", strSub ), (eType == CItem.e_Type.rune) );
 		// The base status line is shown by default only for relics and items with no type. The etc
 		// branch below turns it on for group 12.
-		m_CUI.ActiveUI( m_CUI.SbString( "txt_item_base_Status", strSub ), (eType == CItem.e_Type.none || eType == CItem.e_Type.relic) );
+		m_CUI.ActiveUI( m_CUI.SbString( "txt_item_base_Status", strSub ), (eType == CItem.e_Type.rune || eType == CItem.e_Type.relic) );
 		m_CUI.EditUILabelText(m_CUI.SbString("txt_slot_num", strSub), m_CUI.SbString("x", sShopTab.iItemCount));
 
 		// The currency icon follows the tab's own price type, so this popup can serve every

@@ -426,7 +426,7 @@ public class CInputManager : CManager
         {
             return;
         }
-        if (pUnit.eUnitType != CUnit.e_UnitType.character)
+        if (pUnit.eUnitType != CUnit.e_UnitType.user)
         {
             return;
         }
@@ -562,7 +562,7 @@ public class CInputManager : CManager
                 power = CSingleton<CClient>.Instance.pUser.pUserInfo.CalcTeamPower(e_TeamType.tournamentBuffer);
             }
 
-            cPvpRank pvpRank = PvpRankManager.instance.GetPvpRank(CSingleton<CClient>.Instance.pGameMode.l3v3UserSeq);
+            cPvpRank pvpRank = CSingletonMono<PvpRankManager>.Instance.GetPvpRank(CSingleton<CClient>.Instance.pGameMode.l3v3UserSeq);
             if (pvpRank != null)
             {
                 // The flag is true when this side's team power is lower than the opponent's ranked
@@ -1032,7 +1032,7 @@ public class CInputManager : CManager
         //--------------------------------------------------
         // 폭발물.
         //--------------------------------------------------
-        if (pAttackedUnit != null && pAttackedUnit.eUnitType != CUnit.e_UnitType.character)
+        if (pAttackedUnit != null && pAttackedUnit.eUnitType != CUnit.e_UnitType.user)
         {
             if (pAttackedUnit.pMonsterInfo.bSelfDestructCount == true)
             {
