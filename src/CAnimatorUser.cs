@@ -777,7 +777,7 @@ public class CAnimatorUser : CAnimatorController {
                         {
                             // Leaving a roll requests Idle and reapplies motion speed for the new
                             // state, so the roll's speed does not carry over.
-                            m_pUnit.SetAnimState(e_State.Idle, false);
+                            m_pUnit.SetAnimState((int)e_State.Idle, false);
                             SetUserCurrentMotionSpeed(eCurrentState);
 
                             m_pUnit.pUnitInfo.bHitted = false;
@@ -939,7 +939,7 @@ public class CAnimatorUser : CAnimatorController {
                                             CTriggerManager pTriggerManager = (CTriggerManager)Manager(CManager.EManagerID.MI_TRIGGER_MANAGER);
                                             pTriggerManager.RemoveTrigger(m_pUnit.iIndex, typeof(CTriggerMove));
                                             pTriggerManager.RemoveTrigger(m_pUnit.iIndex, typeof(CTriggerAnimStateChange));
-                                            m_pUnit.SetAnimState(e_State.DashMid);
+                                            m_pUnit.SetAnimState((int)e_State.DashMid);
                                         }
                                     }
                                 }

@@ -451,7 +451,7 @@ public partial class CCharacterUI : CUI
             }
             else
             {
-                m_DicUnit[iCharacter][iIndex].SetAnimState(CAnimatorController.e_State.Idle, true);
+                m_DicUnit[iCharacter][iIndex].SetAnimState((int)CAnimatorController.e_State.Idle, true);
                 m_DicUnit[iCharacter][iIndex].SetAnimSubState(0f);
             }
         }

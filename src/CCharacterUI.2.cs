@@ -100,7 +100,7 @@ public partial class CCharacterUI : CUI
                 {
                     // Requests Select and resets the sub-state; m_bLayerUpdate stays false until
                     // GetAnimState reports Select.
-                    m_DicUnit[iCharacter][m_dicSelectSkin[iCharacter]].SetAnimState(CAnimatorController.e_State.Select, true);
+                    m_DicUnit[iCharacter][m_dicSelectSkin[iCharacter]].SetAnimState((int)CAnimatorController.e_State.Select, true);
                     m_DicUnit[iCharacter][m_dicSelectSkin[iCharacter]].SetAnimSubState(0f);
                 }
             }

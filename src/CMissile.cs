@@ -728,7 +728,7 @@ public abstract class CMissile
         }
 
         //고정이미사일일 경우 높이 z축 상이 문제 예외 처리
-        if (m_sMissileInfo.eType == stMissileInfo.TYPE.FIXED)
+        if (m_sMissileInfo.eType == stMissileInfo.e_Type.straight)
         {
             // FIXED missiles travel level at their start height.
             m_v3EndPos.y = m_v3StartPos.y;

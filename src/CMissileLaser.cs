@@ -40,7 +40,7 @@ public class CMissileLaser : CMissile
                 v3Foward = m_sMissileInfo.v3Target - m_v3StartPos;
             }
 
-            if( m_sMissileInfo.eDirection == CUnit.e_Direction.TargetNearestGroup )
+            if( m_sMissileInfo.eDirection == stMissileInfo.e_Direction.target )
             {
                 CUnitManager        pUnitManager    = ( CUnitManager )Manager( CManager.EManagerID.MI_UNIT_MANAGER );
                 CUnit               pTarget         = pUnitManager.SearchToNearestEnemy( m_pUnit, false, true );

@@ -247,10 +247,11 @@ public class CMissileManager : CManager
     /// 미사일을 만든다. fStartTime 에 발사되며 그 전에는 보이지 않는다. 만든 미사일의 인덱스, 못 만들면 0.
     /// v3AbsolutePosition 이 있으면 그 위치에서, 없으면 strStartPosition 본(없으면 유닛) 위치에 v3RelativePosition 을
     /// 유닛 방향으로 돌려 더한 위치에서 출발한다. 부모 미사일이 있으면 그 미사일 위치에서 출발한다.
+    /// 유도 미사일은 iTargetUnitIndex 유닛(0 이면 목표 지점에 가장 가까운 적)을 따라간다.
     /// </summary>
     public int CreateMissile(CUnit pUnit, CMissile pParentMissile, Vector3 v3Target, int iMissileIndex, string strLaunchSound, int iSkillIndex, float fStartTime,
                              string strStartPosition = "", Vector3 v3RelativePosition = default(Vector3), Vector3 v3AbsolutePosition = default(Vector3),
-                             CUnit.e_UnitType eTargetUnitType = CUnit.e_UnitType.monster, Vector3 v3Interval = default(Vector3), bool bPVPSynk = false)
+                             CUnit.e_UnitType eTargetUnitType = CUnit.e_UnitType.monster, Vector3 v3Interval = default(Vector3), bool bPVPSynk = false, int iTargetUnitIndex = 0)
     {
         stMissileInfo sMissileInfo = GetMissileInfo(iMissileIndex);
         if (sMissileInfo.iIndex == 0)
@@ -267,7 +268,7 @@ public class CMissileManager : CManager
             v3End.z += v2Rand.y;
         }
 
-        CMissile pMissile = NewMissile(sMissileInfo, pUnit, SearchTargetUnit(pUnit, v3End));
+        CMissile pMissile = NewMissile(sMissileInfo, pUnit, iTargetUnitIndex != 0 ? iTargetUnitIndex : SearchTargetUnit(pUnit, v3End));
         pMissile.iIndex             = ++m_iMissileIndexCount;
         pMissile.iMissileIndex      = iMissileIndex;
         pMissile.sMissileInfo       = sMissileInfo;

@@ -113,7 +113,7 @@ public class CMonsterSkillStunFall : CMonsterSkill
             if (this.m_bEndMotion == true && animState != CAnimatorController.e_State.mon_fall_end)
             {
                 this.m_pUnit.NavMeshAgentEnable(true);
-                if (this.m_pUnit.pMonsterInfo.eMoveAI == CMonsterInfo.e_MoveAI.stop)
+                if (this.m_pUnit.pMonsterInfo.eMoveAI == stMapRegen.e_MoveAI.none)
                 {
                     this.m_pUnit.SetDestination(this.m_v3Position);
                 }

@@ -99,14 +99,14 @@ public class CMonsterSkillTeleport : CMonsterSkill
                 // triggers have not fired yet, and the hidden time starts counting.
                 if (animState != CAnimatorController.e_State.mon_teleport_start)
                 {
-                    this.m_pUnit.pVisual.Enable(false, true);
+                    ((CVisualManager)Manager(CManager.EManagerID.MI_START_INIT)).RendererEnable(this.m_pUnit.pVisual.sVisualIndex, false, true);
                     for (int i = 0; i < this.m_pUnit.lstAfterEffect.Count; i++)
                     {
-                        this.m_pUnit.lstAfterEffect[i].pVisual.Enable(false, true);
+                        ((CVisualManager)Manager(CManager.EManagerID.MI_START_INIT)).RendererEnable(this.m_pUnit.lstAfterEffect[i].pVisual.sVisualIndex, false, true);
                     }
                     if (this.m_pUnit.pObjectShadowVisual != null)
                     {
-                        this.m_pUnit.pObjectShadowVisual.Enable(false, true);
+                        ((CVisualManager)Manager(CManager.EManagerID.MI_START_INIT)).RendererEnable(this.m_pUnit.pObjectShadowVisual.sVisualIndex, false, true);
                     }
                     this.m_fStartTime = Time.time;
                 }
@@ -127,20 +127,20 @@ public class CMonsterSkillTeleport : CMonsterSkill
             // Pending hide triggers are removed first, otherwise a late trigger could hide the
             // unit again after it reappears.
             cTriggerManager.RemoveTrigger(this.m_pUnit.sVisualIndex, typeof(CTriggerRendererEnable));
-            this.m_pUnit.pVisual.Enable(true, true);
+            ((CVisualManager)Manager(CManager.EManagerID.MI_START_INIT)).RendererEnable(this.m_pUnit.pVisual.sVisualIndex, true, true);
             CVisualManager cVisualManager = this.Manager(CManager.EManagerID.MI_START_INIT) as CVisualManager;
             for (int i = 0; i < this.m_pUnit.lstAfterEffect.Count; i++)
             {
                 cVisualManager.SetPosition(this.m_pUnit.lstAfterEffect[i].pVisual.sVisualIndex, this.m_pUnit.pMonsterInfo.v3CreatePosition);
                 cVisualManager.SetRotation(this.m_pUnit.lstAfterEffect[i].pVisual.sVisualIndex, this.m_pUnit.pMonsterInfo.v3CreateRotation);
                 cTriggerManager.RemoveTrigger(this.m_pUnit.lstAfterEffect[i].pVisual.sVisualIndex, typeof(CTriggerRendererEnable));
-                this.m_pUnit.lstAfterEffect[i].pVisual.Enable(true, true);
+                ((CVisualManager)Manager(CManager.EManagerID.MI_START_INIT)).RendererEnable(this.m_pUnit.lstAfterEffect[i].pVisual.sVisualIndex, true, true);
                 // Afterimages come back at 0.3 alpha at the new position.
                 cVisualManager.SetSkinnedMeshTextureAlpha(this.m_pUnit.lstAfterEffect[i].pVisual.sVisualIndex, "_Color", 0.3f);
             }
             if (this.m_pUnit.pObjectShadowVisual != null)
             {
-                this.m_pUnit.pObjectShadowVisual.Enable(true, true);
+                ((CVisualManager)Manager(CManager.EManagerID.MI_START_INIT)).RendererEnable(this.m_pUnit.pObjectShadowVisual.sVisualIndex, true, true);
             }
             this.m_bEnd = true;
             this.m_pUnit.MonsterMarkSkillEnable(true);

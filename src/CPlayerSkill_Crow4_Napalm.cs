@@ -33,7 +33,7 @@ public class CPlayerSkill_Crow4_Napalm : CPlayerSkill
 				m_fStartTime = Time.time + m_sSkillLevel.fMotionDelay / m_sSkillLevel.fAnimSpeed;
 			}
 			else
-				m_pUnit.SetAnimState(CAnimatorController.e_State.Skill4);
+				m_pUnit.SetAnimState((int)CAnimatorController.e_State.Skill4);
 		}
 		else if(!m_bAttack)
 		{

@@ -107,7 +107,7 @@ public class CPlayerSkill_Jcob1_GigaStraight : CPlayerSkill
         {
             if (eState != CAnimatorController.e_State.Skill1)
             {
-                m_pUnit.SetAnimState(CAnimatorController.e_State.Skill1_Ready);
+                m_pUnit.SetAnimState((int)CAnimatorController.e_State.Skill1_Ready);
                 
                 return;
             }
@@ -170,7 +170,7 @@ public class CPlayerSkill_Jcob1_GigaStraight : CPlayerSkill
                 // so only the projectile and the delayed cone fire.
                 if( 0 < m_sSkillLevel.btLevel )
                 {
-                    m_pUnit.SetAnimState(CAnimatorController.e_State.Skill1);
+                    m_pUnit.SetAnimState((int)CAnimatorController.e_State.Skill1);
 
                     SetUnBeatableTime(0.4f);
                 }

@@ -255,7 +255,7 @@ public partial class CUnitManager : CManager
 			{
 				pUnit.pAnimatorController.pNavMeshAgent = pUnit.pVisual.pNavMeshAgent;
 				pUnit.pAnimatorController.SetUnit(pUnit);
-				pUnit.pAnimatorController.SetAnimState(ANI_TYPE.IDLE);
+				pUnit.pAnimatorController.SetAnimState(CAnimatorController.e_State.Idle);
 
 				pUnit.pMonsterInfo.bCreatePosition = true;
 				pUnit.pMonsterInfo.v3CreatePosition = pUnit.pMove.v3StartPosition = v3CreatePosition;
@@ -437,7 +437,7 @@ public partial class CUnitManager : CManager
 
 	public void AfterAttach(CUnit pUnit, CUnitInfo pUnitInfo)
 	{
-		pUnit.pAnimatorController.SetAnimState(ANI_TYPE.IDLE);
+		pUnit.pAnimatorController.SetAnimState(CAnimatorController.e_State.Idle);
 	}
 
 	public void ResetMove()

@@ -269,7 +269,7 @@ public partial class CUnitManager : CManager
                 // A unit that is reviving stays in the wait animation and has a die motion
                 // flagged, instead of playing the common die animation.
                 if( pOther.pUnitInfo.bRevivalIng ) {
-                    pOther.SetAnimState( CAnimatorController.e_State.wait, true );
+                    pOther.SetAnimState( (int)CAnimatorController.e_State.wait, true );
                     pOther.pAnimatorController.SetDoDieMotion( true );
                 } else {
                     pOther.pAnimatorController.SetAnimState( CAnimatorController.e_State.common_die );

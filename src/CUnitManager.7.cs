@@ -105,14 +105,14 @@ public partial class CUnitManager : CManager
 
                     if (pOtherUnit.eUnitType == CUnit.e_UnitType.user)
                     {
-                        pOtherUnit.SetAnimState(CAnimatorController.eMotionAniType_Dec.SL_Stun, false);
+                        pOtherUnit.SetAnimState((int)CAnimatorController.eMotionAniType_Dec.SL_Stun, false);
                     }
                     else
                     {
                         // Monsters use the groggy idle only if their animator has that state, and
                         // fall back to plain idle otherwise.
                         if (pVisualControl.CheckAnimState(pOtherUnit.sCardInfo.iAniNo, CAnimatorController.e_State.mon_groggy))
-                            pOtherUnit.SetAnimState(CAnimatorController.eMotionAniType_Dec.MO_GroggyIdle, true);
+                            pOtherUnit.SetAnimState((int)CAnimatorController.eMotionAniType_Dec.MO_GroggyIdle, true);
                         else
                             pOtherUnit.Idle(true);
                     }
@@ -159,12 +159,12 @@ public partial class CUnitManager : CManager
 
                     if (pOtherUnit.eUnitType == CUnit.e_UnitType.user)
                     {
-                        pOtherUnit.SetAnimState(CAnimatorController.eMotionAniType_Dec.SL_Stun, false);
+                        pOtherUnit.SetAnimState((int)CAnimatorController.eMotionAniType_Dec.SL_Stun, false);
                     }
                     else
                     {
                         if (pVisualControl.CheckAnimState(pOtherUnit.sCardInfo.iAniNo, CAnimatorController.e_State.mon_groggy))
-                            pOtherUnit.SetAnimState(CAnimatorController.eMotionAniType_Dec.MO_GroggyIdle, true);
+                            pOtherUnit.SetAnimState((int)CAnimatorController.eMotionAniType_Dec.MO_GroggyIdle, true);
                         else
                             pOtherUnit.Idle(true);
                     }
