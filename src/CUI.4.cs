@@ -834,7 +834,7 @@ public partial class CUI : MonoBehaviour
         }
     }
 
-    public void ActiveParticle(string strUIName, bool bEnable, bool bChild = false)
+    public void ActiveParticle(string strUIName, bool bEnable = true, bool bChild = false)
     {
         if (!SetUI(strUIName))
         {
@@ -932,7 +932,7 @@ public partial class CUI : MonoBehaviour
         ((UIGrid)m_pComponent).Reposition();
     }
 
-    public void SetUIGridRepositionNow(string strUIName, bool bValue)
+    public void SetUIGridRepositionNow(string strUIName, bool bValue = true)
     {
         if (!SetUI(strUIName))
         {
@@ -1101,7 +1101,7 @@ public partial class CUI : MonoBehaviour
         return ((UIReuseGrid)m_pComponent).m_cellHeight;
     }
 
-    public void UIReuseGridAddItem(string strUIName, IReuseCellData ListData, bool Update)
+    public void UIReuseGridAddItem(string strUIName, IReuseCellData ListData, bool Update = true)
     {
         if (!SetUI(strUIName))
         {
@@ -1131,7 +1131,7 @@ public partial class CUI : MonoBehaviour
         ((UIReuseGrid)m_pComponent).RemoveItem(ListData, Update);
     }
 
-    public void UIReuseGridClearItem(string strUIName, bool Update)
+    public void UIReuseGridClearItem(string strUIName, bool Update = true)
     {
         if (!SetUI(strUIName))
         {

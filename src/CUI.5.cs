@@ -85,7 +85,7 @@ public partial class CUI : MonoBehaviour
 		return m_pUIButton.isEnabled;
 	}
 
-	public void SetUIButtonEnabled(string strUIName, bool bValue, bool bChild = false)
+	public void SetUIButtonEnabled(string strUIName, bool bValue = true, bool bChild = false)
 	{
 		if(false == SetUIButton(strUIName))
 		{
@@ -778,7 +778,7 @@ public partial class CUI : MonoBehaviour
 			null == GetUI("popup_set_reload02(Clone)"))
 		{
 			CVisualControl pVisualControl = (CVisualControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_VISUAL_CONTROL);
-			pVisualControl.Screenshot();
+			pVisualControl.Screenshot(0f);
 
 			CSoundControl pSoundControl = (CSoundControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_SOUND_CONTROL);
 			pSoundControl.Play("fx_camera");
