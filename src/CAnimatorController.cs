@@ -212,16 +212,31 @@ public class CAnimatorController : MonoBehaviour
 
     /// <summary>
     /// 미뤄둔 사망 모션(SetDoDieMotion)은 부활이 끝났는데 여전히 죽어 있으면 재생한다.
+    /// 상태 기계(컨트롤러)가 없는 애니메이터는 요청한 상태로 바로 넘어가고, 요청이 지워진(None) 상태는
+    /// 한번 다 재생되면 Idle 로 돌아간다.
     /// </summary>
     protected void baseUpdate()
     {
-        if (m_pUnit == null)
-            return;
-
-        if (m_bDoDieMotion && m_pUnit.pUnitInfo != null && m_pUnit.pUnitInfo.bDied && m_pUnit.pUnitInfo.bRevivalIng == false)
+        if (m_pUnit != null && m_bDoDieMotion && m_pUnit.pUnitInfo != null && m_pUnit.pUnitInfo.bDied && m_pUnit.pUnitInfo.bRevivalIng == false)
         {
             m_bDoDieMotion = false;
             SetAnimState(e_State.common_die, true);
+        }
+
+        if (pAnimator == null || pAnimator.runtimeAnimatorController != null)
+            return;
+
+        AnimatorStateInfo sInfo = pAnimator.GetCurrentAnimatorStateInfo(0);
+        e_State eCurrent = GetStateToHash(sInfo.tagHash);
+
+        if (m_eInputState != e_State.None)
+        {
+            if (m_eInputState != eCurrent)
+                pAnimator.Play(m_eInputState.ToString());
+        }
+        else if (eCurrent == e_State.None || (eCurrent != e_State.Idle && sInfo.normalizedTime >= 1f && eCurrent != e_State.Die && eCurrent != e_State.common_die))
+        {
+            pAnimator.Play(e_State.Idle.ToString());
         }
     }
 
@@ -297,12 +312,11 @@ public class CAnimatorController : MonoBehaviour
     }
 
     /// <summary>
-    /// 지금 재생중인 상태. 상태 기계(컨트롤러)가 없는 애니메이터는 요청한 상태를 그대로 재생중으로 보고,
-    /// 요청이 없으면(None) 기본 상태인 Idle 로 본다.
+    /// 지금 재생중인 상태 (애니메이터 상태의 태그). 애니메이터가 없으면 요청한 상태, 요청이 없으면 Idle.
     /// </summary>
     public e_State GetAnimState()
     {
-        if (pAnimator == null || pAnimator.runtimeAnimatorController == null)
+        if (pAnimator == null)
             return m_eInputState == e_State.None ? e_State.Idle : m_eInputState;
 
         return GetStateToHash(pAnimator.GetCurrentAnimatorStateInfo(0).tagHash);
