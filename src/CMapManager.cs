@@ -3145,7 +3145,7 @@ public class CMapManager : CManager
             m_iRound += 1;
 
         CMapControl pMapControl = (CMapControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_START_INIT);
-        pMapControl.pUI.StartCoroutine(pMapControl.NextRoundGamePlayScene(0.0f, m_iRound));
+        pMapControl.pUI.StartCoroutine(pMapControl.NextRoundGamePlayScene(0.0f, m_iRound, false));
 
         // Sort must be refreshed after the round changes. Conditions and positions are looked up
         // by round and sort together.

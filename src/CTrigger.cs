@@ -1,3 +1,5 @@
+global using EManagerID = CManager.EManagerID;
+global using static CManager.EManagerID;
 using UnityEngine;
 using System.Collections.Generic;
 

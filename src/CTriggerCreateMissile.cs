@@ -24,7 +24,7 @@ public class CTriggerCreateMissile : CTrigger
 
     /** @brief 생성자
      */
-    public CTriggerCreateMissile(float fStartTime, float fDurationTime, int iIndex, int iParentMissileIndex, Vector3 v3Target, int iMissileIndex, string strLaunchSound, int iSkillIndex, float _fStartTime, string strStartPosition = "", Vector3 v3RelativePosition = default(Vector3), Vector3 v3AbsolutePosition = default(Vector3), CUnit.e_UnitType eTargetUnitType = CUnit.e_UnitType.user, Vector3 v3Interval = default(Vector3), bool bPVPSynk = false)
+    public CTriggerCreateMissile(float fStartTime, float fDurationTime, int iIndex, int iParentMissileIndex, Vector3 v3Target, int iMissileIndex, string strLaunchSound, int iSkillIndex, float _fStartTime = 0f, string strStartPosition = "", Vector3 v3RelativePosition = default(Vector3), Vector3 v3AbsolutePosition = default(Vector3), CUnit.e_UnitType eTargetUnitType = CUnit.e_UnitType.user, Vector3 v3Interval = default(Vector3), bool bPVPSynk = false)
         : base(fStartTime, fDurationTime, iIndex)
     {
         m_iParentMissileIndex = iParentMissileIndex;

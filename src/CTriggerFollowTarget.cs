@@ -46,7 +46,7 @@ public class CTriggerFollowTarget : CTrigger
 		}
 
 		CInputManager pInputManager = (CInputManager)Manager(EManagerID.MI_INPUT_MANAGER);
-		Vector2 v2MovePosition = pInputManager.FollowTarget(pUnit, m_v3Target, m_fWalkDistance);
+		Vector2 v2MovePosition = pInputManager.FollowTarget(pUnit, m_v3Target, m_fWalkDistance, false, false);
 		// A zero move vector is taken as arrival.
 		if(v2MovePosition == Vector2.zero)
 		{

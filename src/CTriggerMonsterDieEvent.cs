@@ -71,7 +71,7 @@ public class CTriggerMonsterDieEvent : CTrigger
 			m_pAttack.pPlayerInfo.bLastHit = true;
 			CLanguageControl pLanguageControl = (CLanguageControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_LANG_CONTROL);
 			CUIManager pUIManager = (CUIManager)Manager(EManagerID.MI_UI_MANAGER);
-			pUIManager.pGamePlayUI.StartCoroutine(pUIManager.FinishAttack(0f, m_pAttack.iIndex, pLanguageControl.GetText(20001361)));	
+			pUIManager.pGamePlayUI.StartCoroutine(pUIManager.FinishAttack(0f, m_pAttack.iIndex, pLanguageControl.GetText(20001361), false));	
 		}
 	}
 

@@ -22,12 +22,12 @@ public class CTriggerPullPositionUser : CTrigger {
 
     public override void		Start ()
 	{
-        CUnitManager pUnitManger = (CUnitManager)Manager (EManagerID.MI_UNIT_MANAGER);
+        CUnitManager pUnitManger = (CUnitManager)Manager (CManager.EManagerID.MI_UNIT_MANAGER);
         CUnit pCaster = pUnitManger.GetUnit (iIndex);
         if (pCaster == null)
             return;
 
-        CTriggerManager pTriggerManager = (CTriggerManager)Manager (EManagerID.MI_TRIGGER_MANAGER);
+        CTriggerManager pTriggerManager = (CTriggerManager)Manager (CManager.EManagerID.MI_TRIGGER_MANAGER);
         CUnit pUnit = null;
         for(int i=0;i<pUnitManger.lstUnit.Count;i++)
         {
