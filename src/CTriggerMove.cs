@@ -121,6 +121,9 @@ public class CTriggerMove : CTrigger
 		pUnit.pMove.vPosition = v3Position;
 		pUnit.pVisual.pTransform.position = v3Position;
 		pUnit.SetNavStopPosition(v3Position);
+		// A monster's agent is held at the moved point so it does not walk it back.
+		if (pUnit.eUnitType != CUnit.e_UnitType.user)
+			pUnit.SetDestination(v3Position);
 
 		if (m_bLockRotation)
 		{
