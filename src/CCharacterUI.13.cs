@@ -64,7 +64,7 @@ public partial class CCharacterUI : CUI
 			{
 				UIReuseScrollViewCell pCtrl = UIReuseGridGetScrollViewCell("scrollview_core_inven_grid_core", i);
 
-				AddDynamicUI(pCtrl, "scrollview_core_inven_grid_core", SbString(i, str));
+				AddDynamicUI(pCtrl.transform, "scrollview_core_inven_grid_core", SbString(i, str));
 
 				pCtrl.SetIndex(i.ToString());
 			}
@@ -355,7 +355,7 @@ public partial class CCharacterUI : CUI
 		EditButtonLinkFunction(SbString("btt_core_sell_close", str), "RemovePopupUI", UIButtonMessage.Trigger.OnClick);
 
 		SetUIGridRepositionNow(SbString("scrollview_core_inven_grid", str), true);
-		StartCoroutine(UIScrollViewRestrictWithinBoundsForce(SbString("scrollview_core_inven_slot_Set", str)));
+		StartCoroutine(UIScrollViewRestrictWithinBoundsForce(SbString("scrollview_core_inven_slot_Set", str), 0f));
 	}
 
     /// <summary>

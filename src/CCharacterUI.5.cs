@@ -267,7 +267,7 @@ public partial class CCharacterUI : CUI
 
 		SetUIGridRepositionNow("scrollview_artifact_inven_grid"+ strChildObjName);
 
-		StartCoroutine(UIScrollViewRestrictWithinBoundsForce(("scrollview_artifact_inven_slot_Set" + strChildObjName)));
+		StartCoroutine(UIScrollViewRestrictWithinBoundsForce(("scrollview_artifact_inven_slot_Set" + strChildObjName), 0f));
 
 		EditButtonLinkScript("btt_artifact_inven_close" + strChildObjName, this);
 		EditButtonLinkFunction("btt_artifact_inven_close" + strChildObjName, "RemovePopupUI"); // 팝업 닫기

@@ -281,7 +281,7 @@ public partial class CCharacterUI : CUI
             EditUILabelText("txt_hunters_all_num", SbString(CSingleton<CClient>.Instance.pUser.pUserInfo.lstCharacter.Count, "/", iCount));
 
             CSingleton<CGlobalUI>.Instance.UseItemPanel(this);
-            CSingleton<CGlobalUI>.Instance.AdTimeUpdate(this);
+            CSingleton<CGlobalUI>.Instance.AdTimeUpdate(this, true);
 
             // The first badge pass is forced so the badges are correct right away instead of
             // waiting for the throttle.

@@ -160,7 +160,7 @@ public class CChildChallengeListUI : CChildUI
 				v3CurPos.x = fTargetPosX - fRoundGird;
 				m_CUI.SetUIScrollViewLastPos("select_dungeon_challenge_Panel", v3CurPos);
 				m_CUI.StartCoroutine(
-					m_CUI.UIScrollViewRestrictWithinBoundsForce("select_dungeon_challenge_Panel"));
+					m_CUI.UIScrollViewRestrictWithinBoundsForce("select_dungeon_challenge_Panel", 0f));
 
                 CDefine.v3Temp = Vector3.zero;
                 CDefine.v3Temp.y += 50;
@@ -304,7 +304,7 @@ public class CChildChallengeListUI : CChildUI
             // Same offset rule as Update: the next round sits one cell in from the left edge.
             v3CurPos.x = -((pUserInfo.pDungeonChallengeInfo.iTodayRound + 1) * iRoundGird - (iRoundGird * 2f));
             m_CUI.SetUIScrollViewLastPos("select_dungeon_challenge_Panel", v3CurPos);
-            m_CUI.StartCoroutine(m_CUI.UIScrollViewRestrictWithinBoundsForce("select_dungeon_challenge_Panel"));
+            m_CUI.StartCoroutine(m_CUI.UIScrollViewRestrictWithinBoundsForce("select_dungeon_challenge_Panel", 0f));
         }
         else
         {
@@ -645,7 +645,7 @@ public class CChildChallengeListUI : CChildUI
             }
         }
 
-        m_CUI.StartCoroutine(m_CUI.UIScrollViewRestrictWithinBoundsForce("dungeon_challenge_reward_item_Panel"));
+        m_CUI.StartCoroutine(m_CUI.UIScrollViewRestrictWithinBoundsForce("dungeon_challenge_reward_item_Panel", 0f));
         m_CUI.SetUIGridRepositionNow("dungeon_challenge_reward_item_grid", true);
 
         // This flag tells InitScroll to slide the marker from the claimed chest to the next round.
@@ -856,7 +856,7 @@ public class CChildChallengeListUI : CChildUI
             count++;
         }
 
-        m_CUI.StartCoroutine(m_CUI.UIScrollViewRestrictWithinBoundsForce(m_CUI.SbString("item_receive_panel", strPopupPrefabsName)));
+        m_CUI.StartCoroutine(m_CUI.UIScrollViewRestrictWithinBoundsForce(m_CUI.SbString("item_receive_panel", strPopupPrefabsName), 0f));
         m_CUI.SetUIGridRepositionNow(m_CUI.SbString("item_receive_grid", strPopupPrefabsName), true);
         
         // The totals are cleared once the popup has been filled, so a later claim starts empty.

@@ -890,7 +890,7 @@ public class CChildChallengeReadyUI:CChildUI
             //처리중 예외 상황이 없으려면 전부 1개만 넘어가게 하는게 좋음.
             UIReuseScrollViewCell instanceReuserCell = m_CUI.UIReuseGridGetScrollViewCell("pvp_reward_grid" , i);
 
-            m_CUI.AddDynamicUI(instanceReuserCell , "pvp_reward_grid" , i.ToString());
+            m_CUI.AddDynamicUI(instanceReuserCell.transform , "pvp_reward_grid" , i.ToString());
             instanceReuserCell.SetIndex(i.ToString());
           }
 #endif

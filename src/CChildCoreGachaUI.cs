@@ -831,7 +831,7 @@ public class CChildCoreGachaUI : CChildUI
 		// keyed by the shop index, so the results depend on the saved state.
 		for (int i = 0; i < sShopItem.iItemCount; i++)
 		{
-			int random = pShopSaveInfo.GetRandom(sShopItem.iIndex, -1);
+			int random = pShopSaveInfo.GetRandom(sShopItem.iIndex);
 			stGachaItem gachaItem = pShopControl.GetGachaItem((int)b, random);
 			list.Add(gachaItem);
 		}

@@ -45,7 +45,7 @@ public class CChildCoreUpgradeUI : CChildUI
         string strSuffix = "_upgrade";
 
         //팝업이 열려 있는 상태가 아니어야 함
-        GameObject objPopup = m_CUI.GetUI("popup_core_upgrade_Panel(Clone)");
+        Component objPopup = m_CUI.GetUI("popup_core_upgrade_Panel(Clone)");
         if (objPopup == null)
         {
             //창 부착 및 정보파일 등록 ( Main에 추가/ 정보파일등록)
@@ -522,11 +522,11 @@ public class CChildCoreUpgradeUI : CChildUI
                 continue;
             }
 
-            GameObject objUI = m_CUI.GetUI(m_CUI.SbString("demong3_rune_item_reuse_upgrade(Clone)", i, strSuffix));
+            Component objUI = m_CUI.GetUI(m_CUI.SbString("demong3_rune_item_reuse_upgrade(Clone)", i, strSuffix));
             if (null == objUI)
             {
                 UIReuseScrollViewCell pUICell = m_CUI.UIReuseGridGetScrollViewCell("scrollview_core_inven_grid_upgrade", i);
-                m_CUI.AddDynamicUI(pUICell, "scrollview_core_inven_grid_upgrade", m_CUI.SbString(i, strSuffix));
+                m_CUI.AddDynamicUI(pUICell.transform, "scrollview_core_inven_grid_upgrade", m_CUI.SbString(i, strSuffix));
                 pUICell.SetIndex(i.ToString());
             }
         }
@@ -699,7 +699,7 @@ public class CChildCoreUpgradeUI : CChildUI
     {
         string strSuffix = "_upgrade";
 
-        GameObject objSlotSet = m_CUI.GetUI(m_CUI.SbString("scrollview_core_select_grid", strSuffix));
+        Component objSlotSet = m_CUI.GetUI(m_CUI.SbString("scrollview_core_select_grid", strSuffix));
         if (null == objSlotSet)
         {
             return;
@@ -835,7 +835,7 @@ public class CChildCoreUpgradeUI : CChildUI
             }
         }
 
-        StartCoroutine(m_CUI.UIScrollViewRestrictWithinBoundsForce(m_CUI.SbString("scrollview_core_select_slot_Set", strSuffix)));
+        StartCoroutine(m_CUI.UIScrollViewRestrictWithinBoundsForce(m_CUI.SbString("scrollview_core_select_slot_Set", strSuffix), 0f));
         m_CUI.SetUIGridRepositionNow(m_CUI.SbString("scrollview_core_select_grid", strSuffix));
     }
 

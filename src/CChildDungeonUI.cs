@@ -384,7 +384,7 @@ public class CChildDungeonUI : CChildUI
 		}
 		stMapInfo.e_Type type = (stMapInfo.e_Type)this.m_CUI.GetUIData(((GameObject)data).name, UIButtonMessage.Trigger.OnClick);
 		CMapControl mapControl = (CMapControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_START_INIT);
-		List<stMapInfo> sortCategoryTypeMapInfo = mapControl.GetSortCategoryTypeMapInfo(stMapInfo.e_Category.dungeon, type);
+		List<stMapInfo> sortCategoryTypeMapInfo = mapControl.GetSortCategoryTypeMapInfo(global::stMapInfo.e_Category.dungeon, type);
 		CUserInfo pUserInfo = CSingleton<CClient>.Instance.pUser.pUserInfo;
 		stMapInfo stMapInfo = sortCategoryTypeMapInfo[0];
 		if ((stMapInfo.sLimitRank != 0 && pUserInfo.sHunterRank < stMapInfo.sLimitRank) || pUserInfo.lstCharacter.Count < (int)stMapInfo.btLimitPlayer)

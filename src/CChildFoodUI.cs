@@ -246,7 +246,7 @@ public class CChildFoodUI : CChildUI
             }
 
             // This clamps the scroll view inside its bounds after the grid changes.
-            m_CUI.StartCoroutine(m_CUI.UIScrollViewRestrictWithinBoundsForce(m_CUI.SbString("select_food_Panel", m_strIndex)));
+            m_CUI.StartCoroutine(m_CUI.UIScrollViewRestrictWithinBoundsForce(m_CUI.SbString("select_food_Panel", m_strIndex), 0f));
 
             m_CUI.SetUIGridRepositionNow(m_CUI.SbString("select_food_grid", m_strIndex), true);
 

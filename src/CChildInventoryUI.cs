@@ -585,7 +585,7 @@ public class CChildInventoryUI : CChildUI
             m_CUI.SetTweenerEnable("UI_Inventory", false);
         }
 
-        m_CUI.StartCoroutine(m_CUI.UIScrollViewRestrictWithinBoundsForce("scrollview_all_Set"));
+        m_CUI.StartCoroutine(m_CUI.UIScrollViewRestrictWithinBoundsForce("scrollview_all_Set", 0f));
 
         int iHone = CSingleton<CClient>.Instance.pUser.pUserInfo.GetItemCount(400007);
         int iWin = CSingleton<CClient>.Instance.pUser.pUserInfo.GetItemCount(400006);
@@ -2113,7 +2113,7 @@ public class CChildInventoryUI : CChildUI
             iCount++;
         }
 
-        m_CUI.StartCoroutine(m_CUI.UIScrollViewRestrictWithinBoundsForce(m_CUI.SbString("item_receive_panel", strIndex)));
+        m_CUI.StartCoroutine(m_CUI.UIScrollViewRestrictWithinBoundsForce(m_CUI.SbString("item_receive_panel", strIndex), 0f));
 
         m_CUI.SetUIGridRepositionNow(m_CUI.SbString("item_receive_grid", strIndex));
 

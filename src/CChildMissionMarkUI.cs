@@ -120,7 +120,7 @@ public class CChildMissionMarkUI : CChildUI
 			if (i < 6 && m_CUI.GetUI(m_CUI.SbString("quest_element(Clone)",i)) == null)
     		{
 				UIReuseScrollViewCell uiCell = m_CUI.UIReuseGridGetScrollViewCell("select_quest_grid", i);
-				m_CUI.AddDynamicUI(uiCell, "select_quest_grid", i.ToString());
+				m_CUI.AddDynamicUI(uiCell.transform, "select_quest_grid", i.ToString());
 				uiCell.SetIndex(i.ToString());
     		}
 

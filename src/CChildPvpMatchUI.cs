@@ -92,7 +92,7 @@ public class CChildPvpMatchUI : CChildUI
 
 					if (pTeamInfo.GetTeamCharacter(pNewCharacter.iCharacterIndex) == null)
 					{
-						pTeamInfo.AddTeamCharacter(pNewCharacter.iCharacterIndex);
+						pTeamInfo.AddTeamCharacter(pNewCharacter.iCharacterIndex, 0);
 					}
 				}
 			}
@@ -318,7 +318,7 @@ public class CChildPvpMatchUI : CChildUI
 		    m_CUI.SetUIScrollViewLastPos("select_pvp_cha_Panel", v3LastPos);
         }
 
-        m_CUI.StartCoroutine(m_CUI.UIScrollViewRestrictWithinBoundsForce("select_pvp_cha_Panel"));
+        m_CUI.StartCoroutine(m_CUI.UIScrollViewRestrictWithinBoundsForce("select_pvp_cha_Panel", 0f));
 	}
 
 	/// <summary>
@@ -535,7 +535,7 @@ public class CChildPvpMatchUI : CChildUI
             if(i < 5 && m_CUI.GetUI("element_pvp_reward(Clone)" + i) == null)
             {
                 UIReuseScrollViewCell pCell = m_CUI.UIReuseGridGetScrollViewCell("pvp_reward_grid", i);
-                m_CUI.AddDynamicUI(pCell, "pvp_reward_grid", i.ToString());
+                m_CUI.AddDynamicUI(pCell.transform, "pvp_reward_grid", i.ToString());
                 pCell.SetIndex(i.ToString());
             }
 
@@ -692,7 +692,7 @@ public class CChildPvpMatchUI : CChildUI
 
         }
 
-        m_CUI.StartCoroutine(m_CUI.UIScrollViewRestrictWithinBoundsForce("item_receive_panel" + strIndex));
+        m_CUI.StartCoroutine(m_CUI.UIScrollViewRestrictWithinBoundsForce("item_receive_panel" + strIndex, 0f));
         m_CUI.SetUIGridRepositionNow("item_receive_grid" + strIndex, true);
 
         CSoundControl pSoundControl = CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_SOUND_CONTROL) as CSoundControl;
@@ -862,7 +862,7 @@ public class CChildPvpMatchUI : CChildUI
 
         }
 
-        m_CUI.StartCoroutine(m_CUI.UIScrollViewRestrictWithinBoundsForce("item_receive_panel" + strIndex));
+        m_CUI.StartCoroutine(m_CUI.UIScrollViewRestrictWithinBoundsForce("item_receive_panel" + strIndex, 0f));
         m_CUI.SetUIGridRepositionNow("item_receive_grid" + strIndex, true);
 
         CSoundControl pSoundControl = CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_SOUND_CONTROL) as CSoundControl;
@@ -1171,7 +1171,7 @@ public class CChildPvpMatchUI : CChildUI
 				m_CUI.EditUILabelText("rank_pvp_ranker" + iIndex, m_CUI.SbString(m_CUI.InsertComma(iIndex.ToString()), pLangControl.GetText(iUnit)));
 			}
 
-			m_CUI.StartCoroutine(m_CUI.UIScrollViewRestrictWithinBoundsForce("select_pvp_rank_Panel" + strIndex));
+			m_CUI.StartCoroutine(m_CUI.UIScrollViewRestrictWithinBoundsForce("select_pvp_rank_Panel" + strIndex, 0f));
 			m_CUI.SetUIGridRepositionNow("select_pvp_rank_grid" + strIndex, true);
 		}
 

@@ -285,7 +285,7 @@ public class CChildQuickClearUI : CChildUI
 
         // The forced restrict runs as a coroutine on m_CUI, so it continues even if this component
         // stops its own coroutines.
-        m_CUI.StartCoroutine(m_CUI.UIScrollViewRestrictWithinBoundsForce("select_quick_clear_Panel"));
+        m_CUI.StartCoroutine(m_CUI.UIScrollViewRestrictWithinBoundsForce("select_quick_clear_Panel", 0f));
     }
 
     // Reset try count;

@@ -1976,7 +1976,7 @@ public class CChildResultUI : CChildUI
 		
 		m_CUI.ActiveUI("Btt_result_review", false, false);
 
-		CSingleton<CClient>.Instance.TrackEvent("ETC", "Review");
+		CSingleton<CClient>.Instance.TrackEvent("ETC", "Review", string.Empty);
 	}
 
 	void EH_btn_Review_Cancel()

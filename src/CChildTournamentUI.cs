@@ -170,7 +170,7 @@ public class CChildTournamentUI : CChildUI {
         // slot 2, x = -600 + 150 = -450.
         v3LastPos.x = -((iSelectMapSlot + 1) * iCellWidth) + ((float)iCellWidth * 0.75f);
         m_CUI.SetUIScrollViewLastPos("select_dungeon_week_Panel", v3LastPos);
-        m_CUI.StartCoroutine(m_CUI.UIScrollViewRestrictWithinBoundsForce("select_dungeon_week_Panel"));
+        m_CUI.StartCoroutine(m_CUI.UIScrollViewRestrictWithinBoundsForce("select_dungeon_week_Panel", 0f));
     }
 
     void EH_btn_play_pvp(object data)

@@ -1268,7 +1268,7 @@ public partial class CFileControl
                         CDefine.ACCOUNT_URL,
                         wwwForm.data,
                         ResponseDataCloudSave,
-                        isshowignore: false, errorignore: 90005
+                        bDecode: false, iProcessNum: 90005
                         )
                     );
             }
@@ -1279,7 +1279,7 @@ public partial class CFileControl
                         CDefine.ACCOUNT_URL,
                         wwwForm.data,
                         ResponseDataCloudSave,
-                        isshowignore: false, errorignore: 90008
+                        bDecode: false, iProcessNum: 90008
                         )
                     );
             }

@@ -756,7 +756,7 @@ public partial class CUI : MonoBehaviour
         return ((UISprite)m_pComponent).mainTexture.height;
     }
 
-    public IEnumerator SetParticleRenderQ(float fDelay, string strUIName, string strTarget, int iValue, int iCount = 0)
+    public IEnumerator SetParticleRenderQ(float fDelay, string strUIName, string strTarget, int iValue = 0, int iCount = 0)
     {
         yield return new WaitForSeconds(fDelay);
 

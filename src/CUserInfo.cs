@@ -1152,7 +1152,7 @@ public class CUserInfo
 		}
 	}
 
-	public void UseItem(int _iItemIndex, int _iItemCount)
+	public void UseItem(int _iItemIndex, int _iItemCount = 1)
 	{
 		if( 0 == _iItemIndex || 0 == _iItemCount )
 		{
@@ -1435,7 +1435,7 @@ public class CUserInfo
 		}
 	}
 
-	public bool RemoveItem(int _iItemIndex, int _iCount)
+	public bool RemoveItem(int _iItemIndex, int _iCount = 1)
 	{
 		CItem pItem = null;
 		
@@ -2652,7 +2652,7 @@ public class CUserInfo
     /// skipped.
     /// </summary>
     public void QuestProcess(CQuestControl.e_Action eActionType,	int iConditionCount,
-	                         int iConditionArea,
+	                         int iConditionArea = 0,
 					         int iCondition1 = 0, 	int iCondition2 = 0,	int iCondition3 = 0,
 					         int iCondition4 = 0,	int iCondition5 = 0,	int iCondition6 = 0,	int iCondition7 = 0, bool bNoReserveItem = false)
     {
@@ -3560,7 +3560,7 @@ public class CUserInfo
 	/// A positive sequence already present blocks duplicates and returns false. Sequences of 0 or
 	/// below are always added.
 	/// </summary>
-	public bool SendMail(long lMailSeq, string strTitle, int iItemIndex, int iItemCount, DateTime dtEndDate, int iCodeMessage, byte btItemType = 0)
+	public bool SendMail(long lMailSeq, string strTitle, int iItemIndex, int iItemCount, DateTime dtEndDate, int iCodeMessage = 0, byte btItemType = 0)
 	{
 		if( lMailSeq > 0 )
 		{

@@ -14,7 +14,7 @@ public class cTeamCharacter
         iCharacterIndex = _p3v3Character.iCharacterIndex;
         iUnitIndex = _p3v3Character.iUnitIndex;
     }
-    public cTeamCharacter(byte _btSlot, int _iCharacterIndex, int _iUnitIndex)
+    public cTeamCharacter(byte _btSlot, int _iCharacterIndex, int _iUnitIndex = 0)
     {
         btSlot = _btSlot;
         iCharacterIndex = _iCharacterIndex;

@@ -244,4 +244,9 @@ public class stMapInfo  {
 	{
 		return ( this.eType == e_Type.pvp || this.eType == e_Type.tournament );
 	}
+
+	public bool IsTournamentPvP()
+	{
+		return ( this.eType == e_Type.tournament );
+	}
 }
