@@ -402,6 +402,12 @@ public partial class CUI : MonoBehaviour
 		m_dicActiveUI[strUIName] = pActive;
 	}
 
+	public IEnumerator ActiveUI(float fWait, string strUIName, bool bActive, bool bChild)
+	{
+		yield return new WaitForSeconds(fWait);
+		ActiveUI(strUIName, bActive, bChild);
+	}
+
 	public void ActiveUI(Component pComponent, bool bActive = true, bool bChild = true)
 	{
 		if(pComponent != null) ActiveUI(pComponent.gameObject, bActive, bChild);
@@ -738,6 +744,18 @@ public partial class CUI : MonoBehaviour
 		pImpact.bStartWithActive = bStartWithActive;
 		pImpact.fScaleDifference = fScaleDifference;
 		m_dicImpactUI[bAdd ? SbString(strUIName, "#", m_iImpactCount--) : strUIName] = pImpact;
+	}
+
+	// 크기 차이와 모드 없이 부르는 꼴: 기본 크기 차이 1, 모드 0 (세 번째 플래그는 모든 호출이 false)
+	public void AddImpactUI(string strUIName, float fDelay, float fTime, bool bStartWithActive, bool bAdd, bool bChild = false)
+	{
+		AddImpactUI(strUIName, fDelay, fTime, 1f, 0, bStartWithActive, bAdd);
+	}
+
+	public IEnumerator AddImpactUI(float fWait, string strUIName, float fDelay, float fTime, bool bStartWithActive, bool bAdd, bool bChild = false)
+	{
+		yield return new WaitForSeconds(fWait);
+		AddImpactUI(strUIName, fDelay, fTime, bStartWithActive, bAdd, bChild);
 	}
 
 	public void AddMovingUI(string strUIName, float fDelay, float fTime, E_MOVING_UI_POSITION eDirection, Vector3 v3Target)
