@@ -56,8 +56,13 @@ public static class Program
 				Input.HostSetKey(key, false);
 				break;
 			case "stick":
-				Input.HostSetAxis("Horizontal", float.Parse(words[1], System.Globalization.CultureInfo.InvariantCulture));
-				Input.HostSetAxis("Vertical", float.Parse(words[2], System.Globalization.CultureInfo.InvariantCulture));
+				float x = float.Parse(words[1], System.Globalization.CultureInfo.InvariantCulture);
+				float y = float.Parse(words[2], System.Globalization.CultureInfo.InvariantCulture);
+				// NGUI's joystick reads Horizontal/Vertical, the game's pad input X axis/Y axis.
+				Input.HostSetAxis("Horizontal", x);
+				Input.HostSetAxis("Vertical", y);
+				Input.HostSetAxis("X axis", x);
+				Input.HostSetAxis("Y axis", y);
 				break;
 			case "wait":
 				Frames(Math.Max(1, (int)Math.Round(float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture) / Step)));
