@@ -108,7 +108,7 @@ public static class Program
 	/// What the player sees: every active label's text and sprite's name, by the object's path.
 	public static string Show()
 	{
-		var text = new System.Text.StringBuilder();
+		var text = new System.Text.StringBuilder("scene " + SceneManager.GetActiveScene().name + "\n");
 		foreach (var label in Object.FindObjectsOfType<UILabel>().Where(l => l.gameObject.activeInHierarchy && l.enabled))
 			text.AppendLine("label " + PathOf(label.transform) + ": " + label.text);
 		foreach (var sprite in Object.FindObjectsOfType<UISprite>().Where(s => s.gameObject.activeInHierarchy && s.enabled))
