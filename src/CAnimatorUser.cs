@@ -1241,7 +1241,7 @@ public class CAnimatorUser : CAnimatorController {
             {
                 // A passive may fire on a ranged shot. If it carries its own missile index, that
                 // missile replaces the normal one for this shot.
-                stSkillPassive sSkillPassive = m_pUnit.pPlayerInfo.SkillRunPassive(e_InvokeType.rangeAttack, CSingleton<CRandomTable>.Instance.GetRandom(48));
+                stSkillPassive sSkillPassive = m_pUnit.pPlayerInfo.SkillRunPassive(e_InvokeType.rangeAttack, CSingleton<CRandomTable>.Instance.GetRandom(48, 0, 101));
                 if(sSkillPassive.iIndex != 0)
                 {
                     CTriggerManager pTriggerManager = (CTriggerManager)Manager(CManager.EManagerID.MI_TRIGGER_MANAGER);

@@ -35,7 +35,7 @@ public partial class CUnitManager : CManager
             // Only the local player's own kills refresh the point and combo labels.
             if( pAttack.iIndex == GetUserUnit().iIndex ) {
                 CUIManager pUIManager = (CUIManager)Manager( CManager.EManagerID.MI_UI_MANAGER );
-                pUIManager.pGamePlayUI.EditUILabelText( "uilabel_point", pAttack.pPlayerInfo.GetKillPoint().ToString() );
+                pUIManager.pGamePlayUI.EditUILabelText( "uilabel_point", pAttack.pPlayerInfo.GetKillPoint(0).ToString() );
                 pUIManager.pGamePlayUI.AddImpactUI( "uilabel_point", 0.0f, 0.5f, 1.0f, 2, true, false );
                 pUIManager.pGamePlayUI.EditUILabelText( "uilabel_kill_combo", pAttack.pPlayerInfo.btMonsterKillComboCount.ToString() );
                 pUIManager.pGamePlayUI.AddImpactUI( "uilabel_kill_combo", 0.0f, 0.5f, 1.0f, 2, true, false );
@@ -46,7 +46,7 @@ public partial class CUnitManager : CManager
             // lstDoHPSkill is indexed in step with skillSet.lstHPSkill, so the two lists must line
             // up. A flag already set to true means that HP skill has fired and is not checked
             // again.
-            stMonsterSkillSet skillSet = pCardControl.GetMonsterSkillSet( pOther.sCardInfo.iSkillSet );
+            stMonsterSkillSet skillSet = pCardControl.GetMonsterSkillSet( pOther.sCardInfo.iSkillSet, pOther.pMonsterInfo.iDoSkillPage );
             if( skillSet.lstHPSkill != null ) {
                 for( int i = 0; i < pOther.pMonsterInfo.lstDoHPSkill.Count; ++i ) {
                     if( pOther.pMonsterInfo.lstDoHPSkill[i] == false ) {
@@ -332,7 +332,7 @@ public partial class CUnitManager : CManager
                 if( pOther.sCardInfo.eType == stCardInfo.e_Type.monster || ( pOther.sCardInfo.eType == stCardInfo.e_Type.Object && pOther.sCardInfo.bBodyHit ) ) {
                     // Stone, tree and pion box never add to the map kill count.
                     if( pOther.sCardInfo.iIndex != (int)CUnit.e_ObjectIndex.stone && pOther.sCardInfo.iIndex != (int)CUnit.e_ObjectIndex.tree && pOther.sCardInfo.iIndex != (int)CUnit.e_ObjectIndex.pion_box ) {
-                        pMapManager.AddKillCount( pOther.sCardInfo.iIndex );
+                        pMapManager.AddKillCount( pOther.sCardInfo.iIndex, 1 );
                     }
                 }
             }
@@ -459,7 +459,7 @@ public partial class CUnitManager : CManager
                     }
                     //확률적 공격 자세
                     else if( pUnit.pMonsterInfo.arrbHitted[i] ) {
-                        float fPercent = CSingleton<CRandomTable>.Instance.GetRandom( 14 + i );
+                        float fPercent = CSingleton<CRandomTable>.Instance.GetRandom( 14 + i, 0, 101 );
                         if( fPercent < skillSet.sHittedSkill[i].fAttackPercent ) {
                             pAIManager.CreateMonsterSkill( pUnit, skillSet.sHittedSkill[i].iAttackUseSkill, true );
                         }
