@@ -715,6 +715,18 @@ public class CAdvanceControl : CControl
 		return new stMasteryState();
 	}
 
+	// 계급(+N) 없이 숙련도 타입만의 명칭 코드: 그 타입 첫 계급의 명칭
+	public int GetMasterySimpliyTextCode(byte btMastery)
+	{
+		return GetMasteryInfo(btMastery, 0).iCodeMastery;
+	}
+
+	// 숙련도 타입의 아이콘 이름 (부르는 쪽이 "_Type"을 붙인다)
+	public string GetStatusIconName(byte btMastery)
+	{
+		return "UIT_Icon_Mastery" + btMastery;
+	}
+
 	public stMastery GetMasteryInfo(int iIndex)
 	{
         if (m_dicMastery.ContainsKey(iIndex))

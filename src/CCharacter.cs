@@ -1542,6 +1542,10 @@ public class CCharacter
         set { m_btGradePart = (byte)(CDefine.ANTI_CHEAT_BT + value); }
     }
 
+    // 다음 등급까지 채운 조각의 비율; 한 등급은 조각 iGradeMax개 (승급 화면과 같은 규칙)
+    public float fGrade { get { return (float)btGradePart / iGradeMax; } }
+    public int iGradeMax { get { return 10; } }
+
     public byte btSkillPoint
     {
         get { return (byte)(m_btSkillPoint - CDefine.ANTI_CHEAT_BT); }

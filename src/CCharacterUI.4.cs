@@ -777,7 +777,7 @@ public partial class CCharacterUI : CUI
 		List<stCharacterInfo> lstInfo = null;
 		CCharacterControl pChaCon = (CCharacterControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_CHARACTER_CONTROL);
 		CAdvanceControl pAdv = (CAdvanceControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_ADVANCE_CONTROL);
-		lstInfo = pChaCon.GetCharacterAllData();
+		lstInfo = pChaCon.ListActiveCharacters();
 		lstInfo.Sort(SortByOrder); /*OTL*/ //이건 현재 보유중인 캐릭터 전부 가지고옴
 		foreach (stCharacterInfo sInfo in lstInfo)
 		{
@@ -793,7 +793,7 @@ public partial class CCharacterUI : CUI
 			if (pInfo.directionType == ScrollViewInfo.DirectionType.HORIZONTAL)
 			{
 				go.transform.localPosition = new Vector3(0, fy, 0);
-				userTr = GetUI(SbString("uISp_CharIllust", sInfo.iIndex));
+				userTr = GetUI(SbString("uISp_CharIllust", sInfo.iIndex)).transform;
 				if (userTr != null)
 				{
 					userTr.localPosition = new Vector3(-fx, 0, 0);
@@ -803,7 +803,7 @@ public partial class CCharacterUI : CUI
 			else
 			{
 				go.transform.localPosition = new Vector3(fx, 0, 0);
-				userTr = GetUI(SbString("uISp_CharIllust", sInfo.iIndex));
+				userTr = GetUI(SbString("uISp_CharIllust", sInfo.iIndex)).transform;
 				if (userTr != null)
 				{
 					userTr.localPosition = new Vector3(0, 0, 0);
@@ -852,7 +852,7 @@ public partial class CCharacterUI : CUI
 				EditUILabelText("label_type", pAdv.GetMasterySimpliyTextCode(pCharacter.btMastery));/*OTL*/
 
 				ActiveUI(go.transform.Find("UIS_char_lever"));
-				EditUILabelText(userTr.Find("UIL_char_lever"), pCharacter.sLevel);
+				EditUILabelText(userTr.Find("UIL_char_lever"), pCharacter.sLevel.ToString());
 				ActiveUI(go.transform.Find("1_button_char_lv_details"), false);
 				ActiveUI(go.transform.Find("uisprite_LvBar"));
 				// The level bar is filled as a fraction of the shared level cap.
@@ -881,23 +881,23 @@ public partial class CCharacterUI : CUI
 		{
 			// The backing sprite is stretched to the total width of the cells. Example: 5 cells of
 			// 100 wide give fx - fStartX = 500.
-			GetUI("character_slot_back").localScale = new Vector3(fx - fStartX, 200, 0);
+			GetUI("character_slot_back").transform.localScale = new Vector3(fx - fStartX, 200, 0);
 		}
 		else
 		{
-			GetUI("character_slot_back").localScale = new Vector3(200, (-fy) - (-102), 0);
+			GetUI("character_slot_back").transform.localScale = new Vector3(200, (-fy) - (-102), 0);
 		}
-		GetUI("character_slot_back").localPosition = new Vector3(0, -102, 0);
-		GetUI("character_slot_start").localPosition = new Vector3(fStartX, -102, 0);
+		GetUI("character_slot_back").transform.localPosition = new Vector3(0, -102, 0);
+		GetUI("character_slot_start").transform.localPosition = new Vector3(fStartX, -102, 0);
 		// The end marker sits 12 units inside the last cell edge.
-		GetUI("character_slot_end").localPosition = new Vector3(fx - 12, -102, 0); /*OTL*/
+		GetUI("character_slot_end").transform.localPosition = new Vector3(fx - 12, -102, 0); /*OTL*/
 		EditButtonLinkScript("Btt_char_next", this, UIButtonMessage.Trigger.OnClick);
 		EditButtonLinkFunction("Btt_char_next", "EH_btn_ChaScrollNext", UIButtonMessage.Trigger.OnClick);
 		EditButtonLinkScript("Btt_char_prev", this, UIButtonMessage.Trigger.OnClick);
 		EditButtonLinkFunction("Btt_char_prev", "EH_btn_ChaScrollPrev", UIButtonMessage.Trigger.OnClick);/*OTL*/
 		EH_btn_SetScroll(pInfo.goViewBox);
 		// Marks the currently selected character's slot so it shows the selected color.
-		Transform parentTr = GetUI(SbString("character_slot", iCharacter));
+		Transform parentTr = GetUI(SbString("character_slot", iCharacter)).transform;
 		SetUIData(parentTr, iCharacter);
 		ScrollSetSlotColor(parentTr);
 	}

@@ -237,10 +237,10 @@ public partial class CUI : MonoBehaviour
             AddDynamicUI(pUI.transform, "Anchor");
             AddPopupUI(pUI.name);
 
-            // Items from the item section read their name, text and icon from the etc item table.
+            // Items from the potion section (etc items) read their name, text and icon from the etc item table.
             // Every other section uses a built-in buff icon and localized text chosen by live
             // type.
-            if (liveitem.eSection == stLiveItem.e_Section.item)
+            if (liveitem.eSection == stLiveItem.e_Section.potion)
             {
                 CItemControl ItemControl = (CItemControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_ITEM_CONTROL);
 

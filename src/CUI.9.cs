@@ -1332,4 +1332,129 @@ public partial class CUI : MonoBehaviour
 		StartCoroutine(CSingleton<Table.CTableForbiddenNames>.Instance.LoadFromFile());
 	}
 	#endregion
+
+	#region Component / Scroll list
+	// 칸의 자식을 이름으로 찾은 컴포넌트에 직접 쓰는 꼴
+	public void EditUILabelText(Component pComponent, string strValue)
+	{
+		UILabel pLabel = (pComponent != null) ? pComponent.GetComponent<UILabel>() : null;
+		if(pLabel != null) pLabel.text = strValue;
+	}
+
+	public void EditUILabelText(Component pComponent, int iCodeString)
+	{
+		UILabel pLabel = (pComponent != null) ? pComponent.GetComponent<UILabel>() : null;
+		if(pLabel == null) return;
+		pLabel.languageCode = iCodeString;
+		CLanguageControl pLanguageControl = (CLanguageControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_LANG_CONTROL);
+		string strLang = pLanguageControl.GetText(iCodeString);
+		if(string.IsNullOrEmpty(strLang)) return;
+		pLanguageControl.SetLanFont(pLabel.bitmapFont);
+		pLabel.text = strLang;
+	}
+
+	public void EditUISpriteFillAmount(Component pComponent, float fPercent)
+	{
+		UISprite pSprite = (pComponent != null) ? pComponent.GetComponent<UISprite>() : null;
+		if(pSprite != null) pSprite.fillAmount = fPercent;
+	}
+
+	public void SetUISprite(Component pComponent, string strName)
+	{
+		if(pComponent != null) SetUISprite(pComponent.gameObject, strName);
+	}
+
+	public void SetUISprite(GameObject go, string strName)
+	{
+		UISprite pSprite = (go != null) ? go.GetComponent<UISprite>() : null;
+		if(pSprite != null) pSprite.spriteName = strName;
+	}
+
+	public void Close_UI(string strUIName)
+	{
+		ActiveUI(strUIName, false);
+	}
+
+	// 손으로 만든 스크롤 목록: 이름 -> 설정, 이름 -> 만든 칸
+	private Dictionary<string, ScrollViewInfo> m_dicScrollViewInfo = new Dictionary<string, ScrollViewInfo>();
+	private Dictionary<string, List<GameObject>> m_dicScrollViewItem = new Dictionary<string, List<GameObject>>();
+	private UIButtonMessage m_pEventTrigger;
+
+	public void EditScrollInfo(string strName, ScrollViewInfo pInfo)
+	{
+		m_dicScrollViewInfo[strName] = pInfo;
+		if(false == m_dicScrollViewItem.ContainsKey(strName)) m_dicScrollViewItem.Add(strName, new List<GameObject>());
+	}
+
+	// 다시 채우기 전: 앞서 만든 칸을 지우고 본보기 칸은 숨긴다
+	public void StartNGUIScrollView(string strName)
+	{
+		if(false == m_dicScrollViewInfo.ContainsKey(strName)) return;
+		if(m_dicScrollViewInfo[strName].goCellObject != null) m_dicScrollViewInfo[strName].goCellObject.SetActive(false);
+		foreach(GameObject go in m_dicScrollViewItem[strName])
+		{
+			if(go != null) RemoveDynamicUI(go.name, true);
+		}
+		m_dicScrollViewItem[strName].Clear();
+	}
+
+	// 본보기 칸을 복사해 "이름+번호"로 붙인다. 칸 안의 자식은 transform.Find로도 찾으므로 이름은 두고 "자식이름+번호"로 등록한다
+	public void AddItemInScrollView(string strName, int iIndex)
+	{
+		ScrollViewInfo pInfo = null;
+		if(false == m_dicScrollViewInfo.TryGetValue(strName, out pInfo) || pInfo.goCellObject == null) return;
+		GameObject go = (GameObject)Instantiate(pInfo.goCellObject);
+		go.name = SbString(strName, iIndex);
+		go.transform.parent = pInfo.goViewBox.transform;
+		go.transform.localScale = pInfo.goCellObject.transform.localScale;
+		go.SetActive(true);
+		m_dicScrollViewItem[strName].Add(go);
+
+		Component[] acComponent = go.GetComponentsInChildren<Component>(true);
+		for(int i = 0; i < acComponent.Length; ++i)
+		{
+			if(false == IsUIType(acComponent[i])) continue;
+			string strKey = (acComponent[i].gameObject == go) ? go.name : SbString(acComponent[i].name, iIndex);
+			Component pOld = null;
+			if(false == m_dicUI.TryGetValue(strKey, out pOld) || pOld == null || pOld is Transform || pOld.gameObject != acComponent[i].gameObject) m_dicUI[strKey] = acComponent[i];
+		}
+	}
+
+	// strEvent(OnPress, OnRelease...)의 UIButtonMessage를 붙인다; 바로 뒤의 EditEventTrigger가 이것을 잇는다
+	public void AddEventTrigger(GameObject go, EventTriggerType eType, string strEvent)
+	{
+		UIButtonMessage.Trigger eTrigger;
+		m_pEventTrigger = Enum.TryParse(strEvent, out eTrigger) ? LinkButtonMessage(go, eTrigger) : null;
+	}
+
+	public void EditEventTrigger(GameObject go, object data, object script, EventTriggerType eType, string strFunction)
+	{
+		if(m_pEventTrigger == null || m_pEventTrigger.gameObject != go) return;
+		EditButtonLinkScript(go, script, m_pEventTrigger.trigger);
+		EditButtonLinkFunction(go, strFunction, m_pEventTrigger.trigger);
+		SetUIData(go, data, m_pEventTrigger.trigger);
+	}
+
+	// 칸을 다 채운 뒤 스크롤 뷰를 범위 안으로 되돌린다
+	public void EH_btn_SetScroll(object data)
+	{
+		UIScrollView pScrollView = ((GameObject)data).GetComponentInParent<UIScrollView>();
+		if(pScrollView != null) pScrollView.RestrictWithinBoundsForce();
+	}
+
+	// tr 칸만 선택 색(노랑)으로, 같은 목록의 다른 칸은 흰색으로
+	public void ScrollSetSlotColor(Transform tr)
+	{
+		if(tr == null) return;
+		foreach(List<GameObject> lstItem in m_dicScrollViewItem.Values)
+		{
+			if(false == lstItem.Contains(tr.gameObject)) continue;
+			for(int i = 0; i < lstItem.Count; ++i)
+			{
+				UIWidget pWidget = (lstItem[i] != null) ? lstItem[i].GetComponent<UIWidget>() : null;
+				if(pWidget != null) pWidget.color = (lstItem[i] == tr.gameObject) ? Color.yellow : Color.white;
+			}
+		}
+	}
+	#endregion
 }

@@ -123,6 +123,8 @@ public class CUserInfo
 	public CInput.e_JoypadType eJoypadType		= CInput.e_JoypadType.F;
 
 	public List<CCharacter> lstCharacter		= new List<CCharacter>();
+	public List<int> lstNewCharacterIndex			= new List<int>();	// 영웅 목록의 "새 영웅" 표시
+	public List<int> lstNewAdvanceCharacterIndex	= new List<int>();	// 영웅 목록의 "승급" 표시
 	public Dictionary<stTutorial.e_Type, List<int>> lstTutorial = new Dictionary<stTutorial.e_Type, List<int>>();
 
 	public List<int> lstAreaReward				= new List<int>();
