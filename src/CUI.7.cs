@@ -245,7 +245,7 @@ public partial class CUI : MonoBehaviour {
         ActiveUI(SbString("Inven_item_info_upgrade", strFilter), false);
         // The stat line is active only for relics and none, yet the rune case also writes to it.
         // Whether it shows for runes depends on other code or on the prefab.
-        ActiveUI(SbString("txt_Inven_item_stat", strFilter), eType == CItem.e_Type.relic || eType == CItem.e_Type.none);
+        ActiveUI(SbString("txt_Inven_item_stat", strFilter), eType == CItem.e_Type.relic || eType == CItem.e_Type.max);
 
         switch (eType) {
             case CItem.e_Type.rune: {
@@ -377,7 +377,7 @@ public partial class CUI : MonoBehaviour {
         }
 
         //카운트
-        if (eType == CItem.e_Type.none || pItem == null) {
+        if (eType == CItem.e_Type.max || pItem == null) {
             ActiveUI(SbString("Inven_item_info_count", strFilter), false);
         } else {
             ActiveUI(SbString("Inven_item_info_count", strFilter), true);
