@@ -676,6 +676,7 @@ public partial class CUI : MonoBehaviour
 	public void EH_btn_GoSelectLanguage()	{ this.AddChildUI(CChildUI.EChildID.selectLanguage); }
 	public void EH_btn_GoCoreGacha()		{ this.AddChildUI(CChildUI.EChildID.coreGacha); }
 	public void EH_btn_GoEvent()			{ this.AddChildUI(CChildUI.EChildID.eventSpecial); }
+	public void EH_btn_GoMissionMark()		{ this.AddChildUI(CChildUI.EChildID.missionMark); }
 	public void EH_btn_GoResult()			{ this.AddChildUI(CChildUI.EChildID.result); }
 	// 무한 모드도 결과 화면은 같고, 결과 UI가 맵 종류를 보고 나눈다
 	public void EH_btn_GoResultMuhan()		{ this.AddChildUI(CChildUI.EChildID.result); }
