@@ -24,11 +24,11 @@ public static class Program
 		return 0;
 	}
 
-	/// Loads the first scene as Unity would at launch.
+	/// Loads the first scene as Unity would at launch: the patch scene (logos, version check, login), which goes on to the title.
 	public static void Start()
 	{
 		EngineHost.SceneLoader = SceneTable.Load;
-		SceneManager.LoadScene(SceneTable.NameOf("strSceneTitle"));
+		SceneManager.LoadScene(SceneTable.NameOf("strScenePatch"));
 		Frames(1);
 	}
 
@@ -37,7 +37,7 @@ public static class Program
 		for (int i = 0; i < count; i++) EngineHost.Frame(Step);
 	}
 
-	/// Does one command of the player's; false on quit.
+	/// Does one command of the player's (type TEXT: the keyboard types into the input last tapped); false on quit.
 	public static bool Run(string line)
 	{
 		var words = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
@@ -55,6 +55,7 @@ public static class Program
 				Frames(1);
 				Input.HostSetKey(key, false);
 				break;
+			case "type": Input.HostType(arg); break;
 			case "stick":
 				float x = float.Parse(words[1], System.Globalization.CultureInfo.InvariantCulture);
 				float y = float.Parse(words[2], System.Globalization.CultureInfo.InvariantCulture);

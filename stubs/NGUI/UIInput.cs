@@ -31,6 +31,12 @@ public class UIInput : MonoBehaviour
 		}
 	}
 
+	// The selected input takes the characters typed this frame.
+	void Update()
+	{
+		if (UICamera.selectedObject == gameObject && Input.inputString.Length > 0) value += Input.inputString;
+	}
+
 	/// Sends the entered text to the submit list, as pressing Enter does.
 	public void Submit()
 	{

@@ -21,6 +21,7 @@ namespace UnityEngine
 		static string[] s_joysticks = new string[0];
 		static Vector3 s_mouse, s_lastMouse;
 		static readonly List<Touch> s_touches = new List<Touch>();
+		static string s_pendText = "";
 
 		public static void HostSetKey(KeyCode key, bool down)
 		{
@@ -29,6 +30,7 @@ namespace UnityEngine
 		}
 		public static void HostSetAxis(string name, float value) => s_axes[name] = value;
 		public static void HostSetMouse(Vector3 pos, bool down) { s_mouse = pos; HostSetKey(KeyCode.Mouse0, down); }
+		public static void HostType(string text) => s_pendText += text;
 		public static void HostSetJoystickNames(params string[] names) => s_joysticks = names ?? new string[0];
 
 		// Key presses set between frames count as Down/Up for the whole next frame.
@@ -36,6 +38,7 @@ namespace UnityEngine
 		{
 			s_down = new HashSet<KeyCode>(s_pendDown); s_up = new HashSet<KeyCode>(s_pendUp);
 			s_pendDown.Clear(); s_pendUp.Clear();
+			inputString = s_pendText; s_pendText = "";
 			s_touches.Clear();
 			bool began = s_down.Contains(KeyCode.Mouse0), ended = s_up.Contains(KeyCode.Mouse0), held = s_held.Contains(KeyCode.Mouse0);
 			if (began || ended || held)
@@ -46,7 +49,7 @@ namespace UnityEngine
 			s_lastMouse = s_mouse;
 		}
 		internal static IEnumerable<KeyCode> KeysDownThisFrame() => s_down.Where(k => k < KeyCode.Mouse0).ToArray();
-		internal static void Clear() { s_held.Clear(); s_pendDown.Clear(); s_pendUp.Clear(); s_down.Clear(); s_up.Clear(); s_axes.Clear(); s_touches.Clear(); }
+		internal static void Clear() { s_pendText = inputString = ""; s_held.Clear(); s_pendDown.Clear(); s_pendUp.Clear(); s_down.Clear(); s_up.Clear(); s_axes.Clear(); s_touches.Clear(); }
 
 		public static bool GetKey(KeyCode key) => s_held.Contains(key) || s_down.Contains(key);
 		public static bool GetKeyDown(KeyCode key) => s_down.Contains(key);
@@ -63,6 +66,8 @@ namespace UnityEngine
 			throw new ArgumentException("Input Key named: " + name + " is unknown");
 		}
 
+		// The characters typed this frame.
+		public static string inputString { get; private set; } = "";
 		public static float GetAxis(string axisName) => s_axes.TryGetValue(axisName, out var v) ? v : 0f;
 		public static string[] GetJoystickNames() => (string[])s_joysticks.Clone();
 		public static int touchCount => s_touches.Count;

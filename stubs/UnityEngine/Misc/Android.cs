@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine): Android JNI bridge and Handheld. No Java VM here: every call is logged
-// and answers its type's default (a Java object answer is a new stand-in object, so chained calls go on).
+// and answers its type's default (a Java object answer is a new stand-in object, so chained calls go on); the
+// game's activity (UnityPlayer.currentActivity) is stubs/Plugins/AndroidActivity.cs.
 using System;
 
 namespace UnityEngine
@@ -18,13 +19,14 @@ namespace UnityEngine
         protected void Log(string call, object[] args) => Debug.Log("[AndroidJNI] " + m_className + "." + call + "(" + string.Join(", ", args ?? new object[0]) + ")");
         protected T Answer<T>(string call)
         {
+            if (typeof(T) == typeof(AndroidJavaObject) && m_className == "com.unity3d.player.UnityPlayer" && call == "currentActivity") return (T)(object)new AndroidActivity();
             if (typeof(T) == typeof(AndroidJavaClass)) return (T)(object)new AndroidJavaClass(m_className + "." + call, true);
             if (typeof(T) == typeof(AndroidJavaObject)) return (T)(object)new AndroidJavaObject(m_className + "." + call, true);
             return default(T);
         }
 
-        public void Call(string methodName, params object[] args) => Log(methodName, args);
-        public T Call<T>(string methodName, params object[] args) { Log(methodName, args); return Answer<T>(methodName); }
+        public virtual void Call(string methodName, params object[] args) => Log(methodName, args);
+        public virtual T Call<T>(string methodName, params object[] args) { Log(methodName, args); return Answer<T>(methodName); }
         public void CallStatic(string methodName, params object[] args) => Log(methodName, args);
         public T CallStatic<T>(string methodName, params object[] args) { Log(methodName, args); return Answer<T>(methodName); }
         public T Get<T>(string fieldName) { Log(fieldName, null); return Answer<T>(fieldName); }

@@ -1,0 +1,75 @@
+// Stand-in for the game's Android activity (the Java side AndroidManager reaches as UnityPlayer.currentActivity):
+// a phone with a network, storage permission and this build installed. Direct calls answer at once; the others
+// answer on a later frame through UnitySendMessage to the AndroidManager object, as the activity does.
+using System;
+using System.Globalization;
+using System.IO;
+using System.Xml;
+using UnityEngine;
+
+internal class AndroidActivity : AndroidJavaObject
+{
+	internal AndroidActivity() : base("com.unity3d.player.UnityPlayer.currentActivity", true) { }
+
+	public override void Call(string methodName, params object[] args)
+	{
+		Log(methodName, args);
+		switch (methodName)
+		{
+			// package|versionName|versionCode|country|logger|device id
+			case "requestCheckVersion": Send("onCheckVersion", string.Join("|", "com.example.actionrpg", Version("name"), Version("code"), Country(), 0, DeviceID())); break;
+			case "requestCheckNetworkState": Send("onCheckNetworkState" + args[0], "TYPE_WIFI"); break;
+			case "requestDefaultLanguage": Send("onDefaultLanguage", Language()); break;
+			// not an installed package: there is no signing certificate to report
+			case "requestCheckSign": Send("onCheckSign", string.Empty); break;
+			case "requestCheckApp": Send("onCheckApp", "NO"); break;
+			case "checkPermissionStorage": Send("onCheckPermissionStorage", "YES"); break;
+		}
+	}
+
+	public override T Call<T>(string methodName, params object[] args)
+	{
+		Log(methodName, args);
+		object answer = null;
+		switch (methodName)
+		{
+			case "requestDirectCheckNetworkState": answer = true; break;
+			case "IsPermissionStorage": answer = "YES"; break;
+		}
+		return answer is T ? (T)answer : default(T);
+	}
+
+	static void Send(string method, string message)
+	{
+		PluginPump.Post(() => PluginPump.SendTo("AndroidManager", method, message));
+	}
+
+	// The installed build's version, as its default settings carry it.
+	static string Version(string attribute)
+	{
+		XmlDocument doc = new XmlDocument { XmlResolver = null };
+		doc.Load(Path.Combine(Application.streamingAssetsPath, "DefaultSetting.xml"));
+		XmlElement e = doc.DocumentElement["Version"];
+		return e != null ? e.GetAttribute(attribute) : string.Empty;
+	}
+
+	static string Language()
+	{
+		string code = CultureInfo.CurrentUICulture.TwoLetterISOLanguageName;
+		return code == "iv" ? "en" : code;
+	}
+
+	static string Country()
+	{
+		string code = RegionInfo.CurrentRegion.TwoLetterISORegionName;
+		return code == "IV" ? "US" : code;
+	}
+
+	// The device's id, made once and kept with the device's files.
+	static string DeviceID()
+	{
+		string file = Path.Combine(Application.persistentDataPath, "android_id");
+		if (!File.Exists(file)) File.WriteAllText(file, Guid.NewGuid().ToString("N"));
+		return File.ReadAllText(file).Trim();
+	}
+}
