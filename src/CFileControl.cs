@@ -113,6 +113,7 @@ public partial class CFileControl {
             XmlDocument doc = new XmlDocument();
             XmlDeclaration xmldecl = doc.CreateXmlDeclaration("1.0", "UTF-8", "yes");
             doc.AppendChild(xmldecl);
+            doc.AppendChild(doc.CreateElement("linktown"));
 
             doc.Save(m_strAndroidFilePath + "/linktown.exc");
             // When the app runs from internal storage, saves are pulled from the external folder,
@@ -157,6 +158,7 @@ public partial class CFileControl {
             XmlDocument doc = new XmlDocument();
             XmlDeclaration xmldecl = doc.CreateXmlDeclaration("1.0", "UTF-8", "yes");
             doc.AppendChild(xmldecl);
+            doc.AppendChild(doc.CreateElement("linktown"));
 
             doc.Save(m_strAndroidFilePath + "/linktown.exc");
         }
@@ -169,6 +171,7 @@ public partial class CFileControl {
                 XmlDocument doc = new XmlDocument();
                 XmlDeclaration xmldecl = doc.CreateXmlDeclaration("1.0", "UTF-8", "yes");
                 doc.AppendChild(xmldecl);
+                doc.AppendChild(doc.CreateElement("linktown"));
 
                 doc.Save(m_strAndroidFilePath + "/linktown.exc");
             }
