@@ -856,7 +856,7 @@ public partial class CCharacterUI : CUI
 				ActiveUI(go.transform.Find("1_button_char_lv_details"), false);
 				ActiveUI(go.transform.Find("uisprite_LvBar"));
 				// The level bar is filled as a fraction of the shared level cap.
-				float fValue = CDefine.CalPercent(pCharacter.sLevel, CDefine.LIMIT_COMMON_LEVEL);
+				float fValue = CDefine.CalPercent(CDefine.LIMIT_COMMON_LEVEL, pCharacter.sLevel);
 				EditUISpriteFillAmount(go.transform.Find("uisprite_LvBar"), fValue);
 				// At max grade, the piece bar is swapped for the "max" marker.
 				if (pCharacter.btGrade >= CDefine.MAX_GRADE)
