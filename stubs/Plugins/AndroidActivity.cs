@@ -1,6 +1,7 @@
 // Stand-in for the game's Android activity (the Java side AndroidManager reaches as UnityPlayer.currentActivity):
-// a phone with a network, storage permission and this build installed. Direct calls answer at once; the others
-// answer on a later frame through UnitySendMessage to the AndroidManager object, as the activity does.
+// a phone with a network, storage permission, this build installed and a Google account that signs in when asked,
+// whose saved games are kept beside the device's files. Direct calls answer at once; the others answer on a later
+// frame through UnitySendMessage to the AndroidManager object, as the activity does.
 using System;
 using System.Globalization;
 using System.IO;
@@ -9,6 +10,9 @@ using UnityEngine;
 
 internal class AndroidActivity : AndroidJavaObject
 {
+	const string Account = "player@example.com";
+	static bool s_bSignedIn;
+
 	internal AndroidActivity() : base("com.unity3d.player.UnityPlayer.currentActivity", true) { }
 
 	public override void Call(string methodName, params object[] args)
@@ -24,6 +28,19 @@ internal class AndroidActivity : AndroidJavaObject
 			case "requestCheckSign": Send("onCheckSign", string.Empty); break;
 			case "requestCheckApp": Send("onCheckApp", "NO"); break;
 			case "checkPermissionStorage": Send("onCheckPermissionStorage", "YES"); break;
+			case "SetGoogleApiClientLogin": s_bSignedIn = true; Send("ResultSetGoogleApiClientLogin", Account); break;
+			case "SetGoogleApiClientLogout": s_bSignedIn = false; break;
+			case "checkPermissionCloud": Send("onCheckPermissionCloud", s_bSignedIn ? Account : "NO"); break;
+			case "savedGamesUpdate":
+				Directory.CreateDirectory(SavedGames());
+				File.WriteAllText(Path.Combine(SavedGames(), "slot" + args[0]), (string)args[1]);
+				Send("ResultSetGoogleApiClientSave", args[0].ToString());
+				break;
+			case "savedGamesLoad":
+				// a slot never written opens as a new, empty saved game
+				string file = Path.Combine(SavedGames(), "slot" + args[0]);
+				Send("ResultSetGoogleApiClientLoadSuccess", File.Exists(file) ? File.ReadAllText(file) : string.Empty);
+				break;
 		}
 	}
 
@@ -35,6 +52,7 @@ internal class AndroidActivity : AndroidJavaObject
 		{
 			case "requestDirectCheckNetworkState": answer = true; break;
 			case "IsPermissionStorage": answer = "YES"; break;
+			case "IsConnectedGoogleApiClient": answer = s_bSignedIn; break;
 		}
 		return answer is T ? (T)answer : default(T);
 	}
@@ -63,6 +81,11 @@ internal class AndroidActivity : AndroidJavaObject
 	{
 		string code = RegionInfo.CurrentRegion.TwoLetterISORegionName;
 		return code == "IV" ? "US" : code;
+	}
+
+	static string SavedGames()
+	{
+		return Path.Combine(Application.persistentDataPath, "google_saved_games");
 	}
 
 	// The device's id, made once and kept with the device's files.
