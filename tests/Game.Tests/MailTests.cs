@@ -54,4 +54,58 @@ public class MailTests
 		Assert.Contains("txt_mail_not_anymore: You have no mail.", output);
 		Assert.DoesNotContain("mail_element(Clone)", output);
 	}
+
+	// Daily login (the lobby's calendar) gives the first day's gold once; the quest board lists the story, daily and
+	// achievement quests, and the achievement a new save has met is claimed for its ruby.
+	[Fact]
+	public void DailyLoginAndQuestBoard()
+	{
+		string output = new Play().Run(Then(
+			"tap Btt_calendar_menu", "wait 2", "show", "tap Btt_close", "tap Btt_calendar_menu", "wait 2", "show", "tap Btt_close",
+			"tap Btt_mission", "wait 1", "show", "tap Btt_Quest_tab_Daily", "wait 1", "show",
+			"tap Btt_Quest_tab_Achieve", "wait 1", "show", "tap Btt_get_ok0", "wait 1", "show",
+			"tap Btt_receive_item_quest", "tap Btt_get_ok0", "wait 1", "show"));
+		string[] shows = output.Split("> show");
+		Assert.Contains("popup_item_num1: x500", shows[1]);
+		Assert.Contains("popup_login_check1: check", shows[1]);
+		Assert.DoesNotContain("popup_login_check2", shows[1]);
+		Assert.Contains("txt_gold_image001: 500", shows[1]);
+		Assert.Contains("txt_gold_image001: 500", shows[2]);
+		Assert.DoesNotContain("popup_login_check2", shows[2]);
+		Assert.Contains("Quest_name0: First Mission", shows[3]);
+		Assert.Contains("Quest_num_010: 0 / 1", shows[3]);
+		Assert.Contains("Quest_name0: Daily Missions", shows[4]);
+		Assert.Contains("Quest_name0: Lucy Joins", shows[5]);
+		Assert.Contains("Quest_num_010: 1 / 1", shows[5]);
+		Assert.Contains("Quest_name1: Monster Hunter", shows[5]);
+		Assert.Contains("receive_item_name0: Ruby", shows[6]);
+		Assert.Contains("txt_ruby_image001: 10", shows[6]);
+		Assert.Contains("Quest_name0: Monster Hunter", shows[6]);
+		Assert.DoesNotContain("Lucy Joins", shows[6]);
+		Assert.Contains("txt_ruby_image001: 10", shows[7]);
+	}
+
+	// The login event counts the day's login; its ruby is claimed once. The first purchase pack is listed.
+	[Fact]
+	public void LoginEventRewardIsClaimedOnce()
+	{
+		string output = new Play().Run(Then(
+			"tap Btt_event_menu", "wait 1", "tap special_group_event1", "wait 1", "show", "tap Btt_close_event",
+			"tap Btt_calendar_menu", "wait 2", "tap Btt_close", "tap Btt_event_menu", "wait 1", "tap special_group_event1", "wait 1",
+			"tap Btt_item_get", "wait 1", "show", "tap Btt_receive_item_event_reward", "tap Btt_item_get", "wait 1", "show",
+			"tap first_event_set", "wait 1", "show"));
+		string[] shows = output.Split("> show");
+		Assert.Contains("txt_group_one: Login Event", shows[1]);
+		Assert.Contains("txt_count_one: Log in 1 day(s) and get the reward.", shows[1]);
+		Assert.Contains("reward1_count: x50", shows[1]);
+		Assert.DoesNotContain("item_reward_ok_one", shows[1]);
+		Assert.Contains("receive_item_name0: Ruby", shows[2]);
+		Assert.Contains("receive_item_count0: x50", shows[2]);
+		Assert.Contains("txt_ruby_image001: 50", shows[2]);
+		Assert.Contains("item_reward_ok_one: reward_ok", shows[2]);
+		Assert.Contains("txt_ruby_image001: 50", shows[3]);
+		Assert.DoesNotContain("receive_item_name0", shows[3]);
+		Assert.Contains("first_event_element_title1: First Purchase Reward", shows[4]);
+		Assert.Contains("first_event_element_cash1: 1.99", shows[4]);
+	}
 }
