@@ -1,8 +1,12 @@
 // Drives the game as a player would: the host (the start) runs in its own process with the player's commands on its
-// standard input, and the server stand-in runs in this process on the ports of the game's default settings.
+// standard input, and the server stand-in runs in this process. The game runs from a copy of Assets/ whose default
+// settings point at the stand-in's free ports, so a server already running on the usual ports is left alone.
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text.RegularExpressions;
 using ServerStandIn;
 using Xunit;
 
@@ -10,7 +14,37 @@ using Xunit;
 
 public sealed class ServerFixture : IDisposable
 {
-	public readonly ServerHandle Server = GameServerStandIn.Start(18080, 18090);
+	/// The folder holding the game's Assets/ copy, for the host's GAME_ROOT.
+	public static readonly string Root = Path.Combine(Path.GetTempPath(), "game-tests-root-" + Guid.NewGuid().ToString("N"));
+	public readonly ServerHandle Server;
+
+	public ServerFixture()
+	{
+		string assets = Path.Combine(UnityEngine.EngineHost.RootPath, "Assets");
+		foreach (string file in Directory.GetFiles(assets, "*", SearchOption.AllDirectories))
+		{
+			string copy = Path.Combine(Root, "Assets", Path.GetRelativePath(assets, file));
+			Directory.CreateDirectory(Path.GetDirectoryName(copy));
+			File.Copy(file, copy);
+		}
+		int http = FreePort(), chat = FreePort();
+		string settings = Path.Combine(Root, "Assets", "StreamingAssets", "DefaultSetting.xml");
+		string text = File.ReadAllText(settings);
+		text = Regex.Replace(text, "(name=\"chat\"[^>]*port=\")\\d+", "${1}" + chat);
+		text = Regex.Replace(text, "(name=\"(account|time\\d?)\"[^>]*port=\")\\d+", "${1}" + http);
+		File.WriteAllText(settings, text);
+		Server = GameServerStandIn.Start(http, chat);
+	}
+
+	static int FreePort()
+	{
+		var listener = new TcpListener(IPAddress.Loopback, 0);
+		listener.Start();
+		int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+		listener.Stop();
+		return port;
+	}
+
 	public void Dispose() { Server.Stop(); }
 }
 
@@ -32,6 +66,7 @@ public class Play
 			RedirectStandardError = true,
 		};
 		start.Environment["GAME_PERSISTENT"] = Persistent;
+		start.Environment["GAME_ROOT"] = ServerFixture.Root;
 		using (var host = Process.Start(start))
 		{
 			var error = host.StandardError.ReadToEndAsync();
