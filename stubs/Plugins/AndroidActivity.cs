@@ -1,7 +1,8 @@
 // Stand-in for the game's Android activity (the Java side AndroidManager reaches as UnityPlayer.currentActivity):
 // a phone with a network, storage permission, this build installed and a Google account that signs in when asked,
-// whose saved games are kept beside the device's files. Direct calls answer at once; the others answer on a later
-// frame through UnitySendMessage to the AndroidManager object, as the activity does.
+// whose saved games are kept beside the device's files, and whose store answers every purchase unpaid (failed) and
+// finds no earlier purchase. Direct calls answer at once; the others answer on a later
+// frame through UnitySendMessage to the AndroidManager object (the store: to BillingManager), as the activity does.
 using System;
 using System.Globalization;
 using System.IO;
@@ -36,6 +37,8 @@ internal class AndroidActivity : AndroidJavaObject
 				File.WriteAllText(Path.Combine(SavedGames(), "slot" + args[0]), (string)args[1]);
 				Send("ResultSetGoogleApiClientSave", args[0].ToString());
 				break;
+			case "doPurchase": Send("PurchaseCallback_Google", "failed", "BillingManager"); break;
+			case "doCheckPurchase": Send("PurchaseCallback_Google", "empty", "BillingManager"); break;
 			case "savedGamesLoad":
 				// a slot never written opens as a new, empty saved game
 				string file = Path.Combine(SavedGames(), "slot" + args[0]);
@@ -57,9 +60,9 @@ internal class AndroidActivity : AndroidJavaObject
 		return answer is T ? (T)answer : default(T);
 	}
 
-	static void Send(string method, string message)
+	static void Send(string method, string message, string objectName = "AndroidManager")
 	{
-		PluginPump.Post(() => PluginPump.SendTo("AndroidManager", method, message));
+		PluginPump.Post(() => PluginPump.SendTo(objectName, method, message));
 	}
 
 	// The installed build's version, as its default settings carry it.
