@@ -1,0 +1,51 @@
+// Hero management (job 8), formation and team buff (job 9), played through the host with the server stand-in.
+using Xunit;
+
+[Collection("game")]
+public class HeroTests
+{
+	// A new player from the title to the lobby: team name, first heroes (Lucy, Crow, Irene), team rank 1, no rubies.
+	static readonly string[] NewPlayer =
+	{
+		"wait 6", "tap Btt_play", "tap Input_nick", "type Hunter", "tap Btt_nickname_ok", "tap Btt_popup_set_ok_no_ok9999",
+		"wait 2", "tap Btt_ok", "tap Btt_select", "wait 3",
+	};
+
+	static string Play(params string[] commands)
+	{
+		var all = new System.Collections.Generic.List<string>(NewPlayer);
+		all.AddRange(commands);
+		return new Play().Run(all.ToArray());
+	}
+
+	[Fact]
+	public void HeroScreenShowsTheStatusAndTheLevelUpPotions()
+	{
+		string output = Play("tap Btt_new_hunter", "wait 1", "show",
+			"tap Tab_cha_levelup", "tap Btt_use_exp_Slot01", "wait 1", "show");
+		Assert.Contains("scene Character", output);
+		Assert.Contains("Character_Panel/txt_character: Lucy", output);
+		Assert.Contains("ui_cha_info_set/playHP: 1,102", output);
+		Assert.Contains("ui_cha_info_set/exp_count: 0 / 100", output);
+		Assert.Contains("character_slot1/uISp_CharIllust/UIL_char_lever: 1", output);
+		// The level-up tab: the next level's stats, and the first potion, none held, opens its shop.
+		Assert.Contains("upgrade_next_state/cha_upgrade_playlevel_add: 2", output);
+		Assert.Contains("Btt_use_exp_Slot01/Equip_use_exp_max01: +100XP", output);
+		Assert.Contains("txt_item_name_buy: Exp Potion S", output);
+		Assert.Contains("popup_txt_cost_num_buy: 1 / 0", output);
+		Assert.Contains("txt_shop_potion_buy: Not enough rubies", output);
+	}
+
+	[Fact]
+	public void FormationSavesTheTeamAndShowsTheTeamBuffs()
+	{
+		string output = Play("tap Btt_formation", "wait 1", "tap Btt_Character0formationUI", "tap Btt_save_formationformationUI",
+			"wait 1", "show", "tap Btt_formation", "wait 1", "tap Btt_hunter_buffformationUI", "wait 1", "show");
+		// Lucy left the team: Crow leads it in the lobby.
+		Assert.Contains("main_char_set_0/cha_name_label_0: Crow", output);
+		Assert.Contains("main_char_set_1/cha_name_label_1: Irene", output);
+		Assert.DoesNotContain("cha_name_label_2:", output);
+		Assert.Contains("txt_buff_name0: Two Partners", output);
+		Assert.Contains("txt_buff_content0: Attack +5%", output);
+	}
+}
