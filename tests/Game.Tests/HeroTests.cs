@@ -48,4 +48,14 @@ public class HeroTests
 		Assert.Contains("txt_buff_name0: Two Partners", output);
 		Assert.Contains("txt_buff_content0: Attack +5%", output);
 	}
+
+	[Fact]
+	public void AnEmptyTeamIsNotSaved()
+	{
+		string output = Play("tap Btt_formation", "wait 1", "tap Btt_Character0formationUI", "tap Btt_Character1formationUI",
+			"tap Btt_Character5formationUI", "tap Btt_save_formationformationUI", "tap Btt_close_formation_setting_setformationUI",
+			"wait 1", "show");
+		Assert.Contains("main_char_set_0/cha_name_label_0: Lucy", output);
+		Assert.Contains("main_char_set_2/cha_name_label_2: Irene", output);
+	}
 }
