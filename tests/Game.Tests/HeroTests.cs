@@ -1,4 +1,5 @@
-// Hero management (job 8), formation and team buff (job 9), played through the host with the server stand-in.
+// Hero management (job 8), formation and team buff (job 9), inventory (job 10), played through the host with the
+// server stand-in.
 using Xunit;
 
 [Collection("game")]
@@ -47,6 +48,18 @@ public class HeroTests
 		Assert.DoesNotContain("cha_name_label_2:", output);
 		Assert.Contains("txt_buff_name0: Two Partners", output);
 		Assert.Contains("txt_buff_content0: Attack +5%", output);
+	}
+
+	[Fact]
+	public void InventoryOpensOnEveryItemTab()
+	{
+		string output = Play("tap Btt_inventory", "wait 1", "show", "tap Btt_inven_material", "show", "tap Btt_inven_close", "show");
+		Assert.Contains("demong_ui_inven_set(Clone)/Btt_inven_all/sprite_select_all: select_tab", output);
+		Assert.Contains("demong_ui_inven_set(Clone)/Btt_inven_material/sprite_select_material: select_tab", output);
+		// A new player holds no items: nothing is selected.
+		Assert.Contains("demong_ui_inven_set(Clone)/txt_Inven_item_info_num: No item selected.", output);
+		string closed = output.Substring(output.LastIndexOf("> show"));
+		Assert.DoesNotContain("demong_ui_inven_set", closed);
 	}
 
 	[Fact]
