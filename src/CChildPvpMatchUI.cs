@@ -187,9 +187,9 @@ public class CChildPvpMatchUI : CChildUI
             {
                 // The reset time is the stored key plus one day. The key must be a 14-digit
                 // yyyyMMddHHmmss number, otherwise ParseExact throws.
-                DateTime dtResetDateTime = DateTime.ParseExact(pUserInfo.sPvpInfo.lResetDateKey.ToString(), "yyyyMMddHHmmss", null).AddDays(1);
+                m_dtResetDate = DateTime.ParseExact(pUserInfo.sPvpInfo.lResetDateKey.ToString(), "yyyyMMddHHmmss", null).AddDays(1);
 
-                TimeSpan sSpan = dtResetDateTime - dtNow;
+                TimeSpan sSpan = m_dtResetDate - dtNow;
                 // Whole days are folded into hours, so 1 day 3 hours 20 minutes shows as 27 hours
                 // 20 minutes.
                 m_CUI.EditUILabelText("date_count", m_CUI.SbString(sSpan.Days * 24 + sSpan.Hours, pConvert.GetText((int)e_Message.USER_TIME_HOUR), " ", sSpan.Minutes, pConvert.GetText((int)e_Message.USER_TIME_MINUTE)));
@@ -1058,7 +1058,7 @@ public class CChildPvpMatchUI : CChildUI
     {
         string strIndex = "_rank";
 
-        if (m_CUI.GetUI("demong_pvp_rank_set(Clone)") == null)
+        if (m_CUI.GetUI("demong_pvp_rank_set(Clone)" + strIndex) == null)
         {
             GameObject newObject = GameObject.Instantiate(ResourceSwitcher.Load("Prefabs/demong_ui/demong_pvp_rank_set")) as GameObject;
 
@@ -1108,7 +1108,7 @@ public class CChildPvpMatchUI : CChildUI
 
         // 나의 팀 정보 가져오기
         CCharacterControl pCharacterControl = CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_CHARACTER_CONTROL) as CCharacterControl;
-        cTeamInfo pTeamInfo = CSingleton<CClient>.Instance.pUser.pUserInfo.GetTeam((int)e_TeamType.pvp);
+        cTeamInfo pTeamInfo = CSingleton<CClient>.Instance.pUser.pUserInfo.GetTeam(e_TeamType.pvp);
         // Reads team slots 0 to 2, so the pvp team must hold at least those three keys.
         for (byte iSlot = 0; iSlot < 3; ++iSlot)
         {
