@@ -1,0 +1,91 @@
+// Dungeons (job 18) and PvP (job 19), played from the lobby through the host with the server stand-in.
+using System.Linq;
+using System.Text.RegularExpressions;
+using Xunit;
+
+[Collection("game")]
+public class DungeonPvpTests
+{
+	static readonly string[] NewPlayer =
+	{
+		"wait 6", "tap Btt_play", "tap Input_nick", "type Hunter", "tap Btt_nickname_ok", "tap Btt_popup_set_ok_no_ok9999",
+		"wait 2", "tap Btt_ok", "tap Btt_select", "wait 3",
+	};
+
+	/// What each `show` printed, in order.
+	static string[] Shows(string output)
+	{
+		return output.Split("> show").Skip(1).Select(s => s.Split("\n> ")[0]).ToArray();
+	}
+
+	static string Label(string show, string name)
+	{
+		Match m = Regex.Match(show, "/" + Regex.Escape(name) + ": (.*)");
+		return m.Success ? m.Groups[1].Value.Trim() : null;
+	}
+
+	[Fact]
+	public void DungeonMenuToTodaysDayOfWeekReadyAndItsStart()
+	{
+		Play play = new Play();
+		string[] menu = Shows(play.Run(NewPlayer.Concat(new[] { "tap Btt_select_Dungeon", "show", "tap Btt_dungeon_type_week", "wait 1", "show" }).ToArray()));
+		Assert.Equal("Day Dungeon", Label(menu[0], "Label_dungeon_type_week"));
+		Assert.Equal("3/3", Label(menu[0], "Label_dungeon_type_week_count"));
+		Assert.Equal("5/5", Label(menu[0], "Label_dungeon_type_arena_count"));
+		// Only today's stage is listed; its row is named after its map.
+		string day = Label(menu[1], "Label_week_day");
+		string map = Regex.Match(menu[1], @"/Btt_dungeon_week(\d+)/").Groups[1].Value;
+		Assert.NotNull(day);
+		Assert.NotEqual("", map);
+
+		string[] ready = Shows(play.Run("wait 6", "tap Btt_play", "wait 3", "tap Btt_select_Dungeon", "tap Btt_dungeon_type_week", "wait 1",
+			"tap Btt_dungeon_week" + map, "wait 1", "show", "tap Btt_auto_fomation", "show", "tap Btt_select_stage", "wait 1", "show"));
+		Assert.Equal(day + " (Day Dungeon)", Label(ready[0], "txt_stage_name"));
+		Assert.Equal("3/3", Label(ready[0], "txt_Clear_nm"));
+		Assert.Null(Label(ready[0], "slot_image01"));
+		Assert.Equal("icon_lucy", Label(ready[1], "slot_image01"));
+		Assert.Equal("icon_irene", Label(ready[1], "slot_image03"));
+		Assert.DoesNotContain("scene Main", ready[2]);
+	}
+
+	[Fact]
+	public void PvpListRefreshRewardsChargeRankAndReady()
+	{
+		string[] shows = Shows(new Play().Run(NewPlayer.Concat(new[]
+		{
+			"tap Btt_select_Dungeon", "tap Btt_dungeon_type_arena", "wait 2", "show",
+			"tap Btt_refresh_pvp", "wait 1", "show",
+			"tap Btt_reward_pvp", "tap Btt_pvp_reward_all", "show",
+			"tap Btt_charge_pvp", "show",
+			"tap Btt_rank_pvp", "show",
+			"tap Btt_play_pvp0", "show",
+			"tap Btt_PvP_startpvp_ready", "wait 1", "show",
+		}).ToArray()));
+		string list = shows[0], refreshed = shows[1];
+		Assert.Equal("1,000", Label(list, "fight_total_num_count"));
+		Assert.Equal("5/5", Label(list, "energy_count"));
+		Assert.Equal("FREE", Label(list, "label_refresh_pvp_free"));
+		string[] names = Enumerable.Range(0, 10).Select(i => Label(list, "name_pvp" + i)).ToArray();
+		Assert.All(names, n => Assert.NotNull(n));
+		Assert.Equal(10, names.Distinct().Count());
+		Assert.NotEqual(names, Enumerable.Range(0, 10).Select(i => Label(refreshed, "name_pvp" + i)).ToArray());
+
+		// 1,000 points reach the first reward, 10 rubies; they buy one more entry.
+		Assert.Equal("10", Label(shows[2], "txt_ruby_image001"));
+		Assert.Equal("check", Label(shows[2], "Check2"));
+		Assert.Equal("6/5", Label(shows[3], "energy_count"));
+		Assert.Equal("0", Label(shows[3], "txt_ruby_image001"));
+		Assert.Equal("15", Label(shows[3], "label_charge_count_pvp"));
+
+		Assert.Equal("Hunter", Label(shows[4], "name_pvp_player_rank"));
+		Assert.Equal("map_lucy", Label(shows[4], "slot1_pvp_player_rank"));
+		Assert.Equal("1st", Label(shows[4], "rank_pvp_ranker1"));
+
+		Assert.Equal(Label(refreshed, "name_pvp0"), Label(shows[5], "txt_enemy_namepvp_ready"));
+		Assert.Equal("Hunter", Label(shows[5], "txt_team_namepvp_ready"));
+		Assert.Equal("icon_crow", Label(shows[5], "slot_image02pvp_ready"));
+		// A match needs five heroes: with three the ready screen stays and no entry is used.
+		Assert.Contains("scene Main", shows[6]);
+		Assert.Equal("6/5", Label(shows[6], "energy_count"));
+	}
+}
