@@ -60,6 +60,7 @@ public class DungeonPvpTests
 			"tap Btt_rank_pvp", "show",
 			"tap Btt_play_pvp0", "show",
 			"tap Btt_PvP_startpvp_ready", "wait 1", "show",
+			"tap Btt_fomation_settingpvp_ready", "tap team_slot1formation", "tap Btt_save_formationformation", "show",
 		}).ToArray()));
 		string list = shows[0], refreshed = shows[1];
 		Assert.Equal("1,000", Label(list, "fight_total_num_count"));
@@ -87,5 +88,9 @@ public class DungeonPvpTests
 		// A match needs five heroes: with three the ready screen stays and no entry is used.
 		Assert.Contains("scene Main", shows[6]);
 		Assert.Equal("6/5", Label(shows[6], "energy_count"));
+		// The PvP team setting: taking the leader out moves the others up.
+		Assert.Equal("icon_crow", Label(shows[7], "slot_image01pvp_ready"));
+		Assert.Equal("icon_irene", Label(shows[7], "slot_image02pvp_ready"));
+		Assert.Null(Label(shows[7], "slot_image03pvp_ready"));
 	}
 }
