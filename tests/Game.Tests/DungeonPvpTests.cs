@@ -93,4 +93,26 @@ public class DungeonPvpTests
 		Assert.Equal("icon_irene", Label(shows[7], "slot_image02pvp_ready"));
 		Assert.Null(Label(shows[7], "slot_image03pvp_ready"));
 	}
+
+	[Fact]
+	public void MirrorBossChallengeAndTournamentLists()
+	{
+		string[] shows = Shows(new Play().Run(NewPlayer.Concat(new[]
+		{
+			"tap Btt_select_Dungeon", "tap Btt_dungeon_type_mirror", "wait 1", "show", "tap Btt_close_dungeon_mirror_set",
+			"tap Btt_dungeon_type_boss", "wait 1", "show", "tap Btt_close_dungeon_boss_set",
+			"tap Btt_dungeon_type_challenge", "wait 1", "show", "tap Btt_close_dungeon_challenge_set",
+			"tap Btt_dungeon_type_tournament", "wait 1", "tap Btt_select_stage", "wait 1", "show", "tap Btt_dungeon_week0", "wait 1", "show",
+		}).ToArray()));
+		// Today's three mirrored heroes are three different heroes.
+		string[] mirrored = Regex.Matches(shows[0], @"/sprite_mirror_image\d+: (\w+)").Select(m => m.Groups[1].Value).ToArray();
+		Assert.Equal(3, mirrored.Distinct().Count());
+		Assert.Equal("Slime King", Label(shows[1], "Label_tab_boss_name100601"));
+		Assert.Equal("Battle 1", Label(shows[2], "Label_tab_challenge1"));
+		Assert.Equal("Boss Chest", Label(shows[2], "Label_tab_challenge2"));
+		Assert.Equal("Bronze League 5 Rounds", Label(shows[3], "txt_dungeon_week"));
+		Assert.Equal("Round 5", Label(shows[3], "Label_tab_week4"));
+		Assert.Equal("Round 1", Label(shows[4], "txt_tournament_vspvp_ready"));
+		Assert.NotNull(Label(shows[4], "txt_enemy_namepvp_ready"));
+	}
 }
