@@ -106,7 +106,7 @@ public static class Program
 		}
 	}
 
-	/// What the player sees: every active label's text and sprite's name, by the object's path.
+	/// What the player sees: every active label's text, sprite's name and check box's state, by the object's path.
 	public static string Show()
 	{
 		var text = new System.Text.StringBuilder("scene " + SceneManager.GetActiveScene().name + "\n");
@@ -114,6 +114,8 @@ public static class Program
 			text.AppendLine("label " + PathOf(label.transform) + ": " + label.text);
 		foreach (var sprite in Object.FindObjectsOfType<UISprite>().Where(s => s.gameObject.activeInHierarchy && s.enabled))
 			text.AppendLine("sprite " + PathOf(sprite.transform) + ": " + sprite.spriteName);
+		foreach (var toggle in Object.FindObjectsOfType<UIToggle>().Where(t => t.gameObject.activeInHierarchy))
+			text.AppendLine("toggle " + PathOf(toggle.transform) + ": " + (toggle.value ? "on" : "off"));
 		return text.ToString();
 	}
 

@@ -658,6 +658,7 @@ public partial class CUI : MonoBehaviour
 		((CChildKCoinUI)this.GetChildUI(CChildUI.EChildID.k_coin)).SetShopPrice(sShopPrice);
 	}
 
+	public void EH_btn_GoOption()			{ this.AddChildUI(CChildUI.EChildID.option); }
 	public void EH_btn_GoSelectMission()	{ this.AddChildUI(CChildUI.EChildID.selectMission); }
 	public void EH_btn_GoPlayReady()		{ this.AddChildUI(CChildUI.EChildID.playReady); }
 	public void EH_btn_GoDungeon()			{ this.AddChildUI(CChildUI.EChildID.dungeon); }

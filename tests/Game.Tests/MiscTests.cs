@@ -5,6 +5,19 @@ using Xunit;
 [Collection("game")]
 public class MiscTests
 {
+	// A new player up to the lobby, and a returning one.
+	static readonly string[] NewPlayer =
+	{
+		"wait 6", "tap Btt_play", "tap Input_nick", "type Hunter", "tap Btt_nickname_ok", "tap Btt_popup_set_ok_no_ok9999",
+		"wait 2", "tap Btt_ok", "tap Btt_select", "wait 3",
+	};
+	static readonly string[] Returning = { "wait 6", "tap Btt_play", "wait 3" };
+
+	static string[] Then(string[] first, params string[] more)
+	{
+		return System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Concat(first, more));
+	}
+
 	[Fact]
 	public void LanguageChosenOnTheTitleChangesTextsAndFlagAndIsKept()
 	{
@@ -17,5 +30,39 @@ public class MiscTests
 		output = play.Run("wait 6", "show");
 		Assert.Contains("Btt_play/Label: 시작", output);
 		Assert.Contains("image_flag: korea", output);
+	}
+
+	[Fact]
+	public void LanguageChosenInTheOptionsChangesTheLobbyAndTheOptions()
+	{
+		string output = new Play().Run(Then(NewPlayer, "tap Btt_option", "wait 0.5", "tap Btt_langage", "wait 0.5",
+			"tap Btt_langage_kor_lang", "wait 0.5", "show"));
+		Assert.Contains("Main_Panel/txt_Rank: 랭크", output);
+		Assert.Contains("demong_option_set(Clone)/Label_option: 옵션", output);
+		Assert.Contains("Btt_langage/image_flag: korea", output);
+	}
+
+	[Fact]
+	public void OptionsAreKeptAfterARestart()
+	{
+		Play play = new Play();
+		play.Run(Then(NewPlayer, "tap Btt_option", "wait 0.5", "tap BGM_Checkbox02", "tap Vibration_Checkbox01",
+			"tap graphic_Checkbox03", "tap control_Checkbox01", "tap event_Checkbox02", "wait 0.5", "tap Btt_close"));
+		string output = play.Run(Then(Returning, "tap Btt_option", "wait 0.5", "show"));
+		Assert.Contains("BGM_Checkbox02: on", output);
+		Assert.Contains("FXS_Checkbox02: on", output);	// music off turns the effects off too
+		Assert.Contains("Vibration_Checkbox01: on", output);
+		Assert.Contains("graphic_Checkbox03: on", output);
+		Assert.Contains("graphic_Checkbox02: off", output);
+		Assert.Contains("control_Checkbox01: on", output);
+		Assert.Contains("event_Checkbox02: on", output);
+	}
+
+	[Fact]
+	public void CouponEntryOpensTheCouponDialog()
+	{
+		string output = new Play().Run(Then(NewPlayer, "tap Btt_option", "wait 0.5", "tap Btt_coupon", "wait 0.5", "show"));
+		Assert.Contains("[IGAWorks stand-in] showCouponDialog", output);
+		Assert.Contains("scene Main", output);
 	}
 }
