@@ -68,6 +68,9 @@ public static class Program
 			case "wait":
 				Frames(Math.Max(1, (int)Math.Round(float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture) / Step)));
 				return true;
+			case "sleep":	// real time passes with no frame, as replies over the network need
+				System.Threading.Thread.Sleep((int)(float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture) * 1000));
+				return true;
 			case "show": Console.Write(Show()); return true;
 			case "quit": return false;
 			default: Console.WriteLine("unknown command: " + words[0]); return true;

@@ -1007,12 +1007,17 @@ public partial class CUI : MonoBehaviour
 			while((packet = m_pChatClient.GetPostProcessPacket()) != null)
 			{
 				ChatServer.CChatPacket.SUB sub = (ChatServer.CChatPacket.SUB)packet.GetSUB();
+				ChatMessageParser(sub, packet);
 				foreach(CChildUI pChildUI in new List<CChildUI>(m_dicChildUI.Values))
 				{
 					if(pChildUI != null) pChildUI.NetworkMessageParser(sub, packet);
 				}
 			}
 		}
+
+		// 다른 곳에서 SendBird 창을 닫으면 채팅 창도 따라 닫힌다
+		if(m_goChatWindow != null && m_goChatWindow.activeSelf != CSingletonMono<SendBirdManager>.newInstance.GetActiveUI())
+			m_goChatWindow.SetActive(!m_goChatWindow.activeSelf);
 	}
 	#endregion
 
@@ -1220,6 +1225,52 @@ public partial class CUI : MonoBehaviour
 	{
 		SendBirdManager pSendBird = CSingletonMono<SendBirdManager>.newInstance;
 		pSendBird.ActiveUI(!pSendBird.GetActiveUI(), string.Empty);
+
+		// 처음 열 때 채팅 창을 만들고 1번 채널에 들어간다 (입장 응답이 최근 메시지를 준다)
+		if(m_goChatWindow == null && pSendBird.GetActiveUI())
+		{
+			m_goChatWindow = (GameObject)Instantiate(ResourceSwitcher.Load("Prefabs/UI/popup_chat"));
+			AddDynamicUI(m_goChatWindow.transform, "Anchor", string.Empty);
+			EditButtonLinkScript("Btt_chat_send", this);
+			EditButtonLinkFunction("Btt_chat_send", "EH_btn_ChatSend");
+			EditButtonLinkScript("Btt_chat_close", this);
+			EditButtonLinkFunction("Btt_chat_close", "EH_btn_Chat");
+			if(m_pChatClient != null) m_pChatClient.SendC_CS_CHAT_CHANNEL_ENTER(1);
+		}
+		if(m_goChatWindow != null) m_goChatWindow.SetActive(pSendBird.GetActiveUI());
+	}
+
+	private GameObject m_goChatWindow;
+	private List<string> m_lstChatLine = new List<string>();
+
+	// 입력한 글을 채팅 서버로 보낸다; 서버가 채널의 모두에게 돌려주면 창에 찍힌다
+	void EH_btn_ChatSend()
+	{
+		UIInput pInput = GetUI("Input_chat").GetComponent<UIInput>();
+		if(m_pChatClient == null || pInput.value.Trim().Length == 0) return;
+		m_pChatClient.SendC_CS_CHAT_MESSAGE(pInput.value);
+		pInput.value = string.Empty;
+	}
+
+	private void ChatMessageParser(ChatServer.CChatPacket.SUB sub, NetworkLibrary.Packet.PKS_PACKET packet)
+	{
+		if(sub == ChatServer.CChatPacket.SUB.CS_C_CHAT_CHANNEL_ENTER)
+		{
+			m_lstChatLine.Clear();
+			NetworkLibrary.PacketType.PArray<ChatServer.CChatPacket.PackChatMessage> arMessage = ((ChatServer.CChatPacket.CS_C_CHAT_CHANNEL_ENTER)packet).lstPackChatMessage;
+			for(int i = 0; i < arMessage.Count; ++i)
+				m_lstChatLine.Add(SbString(arMessage[i].strName.str, " : ", arMessage[i].strMessage.str));
+		}
+		else if(sub == ChatServer.CChatPacket.SUB.CS_C_CHAT_MESSAGE)
+		{
+			ChatServer.CChatPacket.PackChatMessage pMessage = ((ChatServer.CChatPacket.CS_C_CHAT_MESSAGE)packet).packChatMessage;
+			m_lstChatLine.Add(SbString(pMessage.strName.str, " : ", pMessage.strMessage.str));
+		}
+		else return;
+
+		// 창에는 최근 20줄만 남긴다
+		if(20 < m_lstChatLine.Count) m_lstChatLine.RemoveRange(0, m_lstChatLine.Count - 20);
+		if(m_goChatWindow != null) EditUILabelText("Label_chat_list", string.Join("\n", m_lstChatLine.ToArray()));
 	}
 	#endregion
 

@@ -75,6 +75,12 @@ namespace ServerStandIn
 			lock (m_lock) { cAccount a = Account(0, strDeviceID, true); return a == null ? 0 : a.lSeq; }
 		}
 
+		// The account's team name now (the chat server names each message by it), or empty.
+		public string Nick(long lSeq)
+		{
+			lock (m_lock) { cAccount a = Account(lSeq, null, false); return a == null ? string.Empty : a.strNick; }
+		}
+
 		// The reply to one request, or null for an unknown cmd.
 		public List<List<string>> Handle(string strCmd, Dictionary<string, string> f, out string strSummary)
 		{

@@ -237,7 +237,8 @@ namespace ServerStandIn
 							break;
 						}
 						PackChatMessage m = new PackChatMessage();
-						m.strName.str = s.strName;
+						string strNick = m_store.Nick(s.lUserSeq);
+						m.strName.str = strNick.Length > 0 ? strNick : s.strName;
 						m.strMessage.str = strText.Length > LIMIT_CHAT ? strText.Substring(0, LIMIT_CHAT) : strText;
 						List<PackChatMessage> lstHistory = m_arrHistory[s.iChannel];
 						lstHistory.Add(m);

@@ -6,11 +6,12 @@ using Xunit;
 public class MiscTests
 {
 	// A new player up to the lobby, and a returning one.
-	static readonly string[] NewPlayer =
+	static readonly string[] NewPlayer = Named("Hunter");
+	static string[] Named(string strName)
 	{
-		"wait 6", "tap Btt_play", "tap Input_nick", "type Hunter", "tap Btt_nickname_ok", "tap Btt_popup_set_ok_no_ok9999",
-		"wait 2", "tap Btt_ok", "tap Btt_select", "wait 3",
-	};
+		return new[] { "wait 6", "tap Btt_play", "tap Input_nick", "type " + strName, "tap Btt_nickname_ok",
+			"tap Btt_popup_set_ok_no_ok9999", "wait 2", "tap Btt_ok", "tap Btt_select", "wait 3" };
+	}
 	static readonly string[] Returning = { "wait 6", "tap Btt_play", "wait 3" };
 
 	static string[] Then(string[] first, params string[] more)
@@ -64,5 +65,17 @@ public class MiscTests
 		string output = new Play().Run(Then(NewPlayer, "tap Btt_option", "wait 0.5", "tap Btt_coupon", "wait 0.5", "show"));
 		Assert.Contains("[IGAWorks stand-in] showCouponDialog", output);
 		Assert.Contains("scene Main", output);
+	}
+
+	[Fact]
+	public void ChatMessageGoesToTheChatServerAndComesBackOnTheChatWindow()
+	{
+		string output = new Play().Run(Then(Named("Chatter"), "tap Btt_chat", "wait 0.1", "sleep 0.3", "wait 0.1",
+			"tap Input_chat", "type Hello there", "tap Btt_chat_send", "wait 0.1", "sleep 0.3", "wait 0.1", "show",
+			"tap Btt_chat_close", "show"));
+		Assert.Contains("[SendBird stand-in] ActiveUI True", output);
+		Assert.Contains("popup_chat(Clone)/Label_chat_list: Chatter : Hello there", output);
+		Assert.DoesNotContain("popup_chat(Clone)/Input_chat/Label_chat_input: Hello", output);
+		Assert.Equal(1, output.Split("Label_chat_list").Length - 1);	// closed at the last show
 	}
 }
