@@ -68,6 +68,7 @@ public static class Program
 			case "wait":
 				Frames(Math.Max(1, (int)Math.Round(float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture) / Step)));
 				return true;
+			case "joypad": Input.HostSetJoystickNames(arg ?? string.Empty); break;	// a pad of that name plugged in, none without a name
 			case "sleep":	// real time passes with no frame, as replies over the network need
 				System.Threading.Thread.Sleep((int)(float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture) * 1000));
 				return true;

@@ -78,4 +78,28 @@ public class MiscTests
 		Assert.DoesNotContain("popup_chat(Clone)/Input_chat/Label_chat_input: Hello", output);
 		Assert.Equal(1, output.Split("Label_chat_list").Length - 1);	// closed at the last show
 	}
+
+	[Fact]
+	public void KeysCloseTheOptionsOpenTheChatAndAskToQuit()
+	{
+		string output = new Play().Run(Then(NewPlayer, "tap Btt_option", "wait 0.5", "key Escape", "wait 0.2", "show",
+			"key KeypadEnter", "wait 0.2", "show", "key Escape", "key Escape", "wait 0.2", "show"));
+		string[] shows = output.Split("scene Main");
+		Assert.DoesNotContain("demong_option_set(Clone)", shows[1]);
+		Assert.Contains("popup_chat(Clone)/Label_chat_list", shows[2]);
+		Assert.DoesNotContain("popup_chat(Clone)", shows[3]);
+		Assert.Contains("popup_quit_Panel(Clone)0/Label_quit0: Quit the game?", shows[3]);
+	}
+
+	[Fact]
+	public void JoypadPointsAtAButtonAndItsBackButtonAsksToQuit()
+	{
+		string output = new Play().Run(Then(NewPlayer, "joypad Pad", "wait 0.5", "show", "key JoystickButton1", "wait 0.5",
+			"show", "key JoystickButton1", "joypad", "wait 0.5", "show"));
+		string[] shows = output.Split("scene Main");
+		Assert.Contains("Btt_select_mission/demong_joypad_point(Clone)/demong_joypad_point_local: joypad_point", shows[1]);
+		Assert.Contains("Label_quit0: Quit the game?", shows[2]);
+		Assert.DoesNotContain("Label_quit0", shows[3]);
+		Assert.DoesNotContain("demong_joypad_point", shows[3]);
+	}
 }
