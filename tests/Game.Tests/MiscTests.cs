@@ -102,4 +102,23 @@ public class MiscTests
 		Assert.DoesNotContain("Label_quit0", shows[3]);
 		Assert.DoesNotContain("demong_joypad_point", shows[3]);
 	}
+
+	[Fact]
+	public void ShareLeaderboardsAndAdsReachTheirStandInsAndTheGameGoesOn()
+	{
+		string output = new Play().Run("wait 6", "tap Btt_play", "tap Input_nick", "type Sharer", "tap Btt_nickname_ok",
+			"tap Btt_popup_set_ok_no_ok9999", "wait 2", "tap Btt_ok", "tap Btt_screenshot", "wait 0.5",
+			"tap Btt_popup_ScreenShot_facebook", "tap Btt_popup_ScreenShot_etc", "tap Btt_close_ScreenShot", "tap Btt_select",
+			"wait 3", "tap Btt_show_googleplay_menu", "wait 0.5", "show", "tap Btt_google_ShowLeaderboardUI", "wait 0.5",
+			"tap Btt_google_ShowAchievementsUI", "wait 0.5", "tap Btt_googleplay_close", "key Escape", "wait 0.5", "show");
+		Assert.Contains("requestScreenShot(My hunters, My hunters, Hunting monsters with my team!", output);
+		Assert.Contains(".png, com.facebook.katana)", output);
+		Assert.Contains("requestShare(My hunters", output);
+		Assert.Contains("[Tapjoy stand-in] ShowContent Main1", output);
+		Assert.Contains("demong_googleplay_set(Clone)/Btt_google_ShowLeaderboardUI/image_google_leader", output);
+		Assert.Contains("SetGoogleApiClientShowLeaderboards()", output);
+		Assert.Contains("SetGoogleApiClientShowAchievements()", output);
+		Assert.Contains("[Tapjoy stand-in] ShowContent Exit", output);
+		Assert.Contains("Label_quit0: Quit the game?", output);
+	}
 }

@@ -32,6 +32,11 @@ namespace UnityEngine
 			Debug.Log("Application.Quit");
 			EngineHost.QuitRequested = true;
 		}
-		public static void CaptureScreenshot(string filename) => Debug.Log("Application.CaptureScreenshot: " + filename);
+		// Headless there is no picture: a blank screen-sized PNG, written where a phone writes a bare file name.
+		public static void CaptureScreenshot(string filename)
+		{
+			Debug.Log("Application.CaptureScreenshot: " + filename);
+			File.WriteAllBytes(Path.IsPathRooted(filename) ? filename : Path.Combine(persistentDataPath, filename), new Texture2D(Screen.width, Screen.height).EncodeToPNG());
+		}
 	}
 }
