@@ -106,14 +106,14 @@ public class CMapManager : CManager
                 if (wwwUrl.error != null)
                     CDefine.DebugLog("error : " + wwwUrl.error);
 
-                Stream ms = new MemoryStream(CEncryptor.DecryptByteToByte(wwwUrl.bytes, "KEY_PLACEHOLDER" + Path.GetFileName(strFile)));
+                Stream ms = new MemoryStream(CEncryptor.DecryptByteToByte(wwwUrl.bytes, "SALT_PLACEHOLDER" + Path.GetFileName(strFile)));
                 XmlReader reader = XmlReader.Create(ms);
                 Xmldoc = XElement.Load(reader);
             }
         }
         else
         {
-            Stream ms = new MemoryStream(CEncryptor.DecryptFileToByte(strFilePath, "KEY_PLACEHOLDER" + Path.GetFileName(strFile)));
+            Stream ms = new MemoryStream(CEncryptor.DecryptFileToByte(strFilePath, "SALT_PLACEHOLDER" + Path.GetFileName(strFile)));
             XmlReader reader = XmlReader.Create(ms);
             Xmldoc = XElement.Load(reader);
         }
