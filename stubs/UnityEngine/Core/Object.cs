@@ -105,6 +105,7 @@ namespace UnityEngine
 
 		static object RemapValue(object v, Dictionary<Object, Object> map)
 		{
+			if (v == null) return null;
 			if (v is Object o) return map.TryGetValue(o, out var r) ? r : v;
 			Type t = v.GetType();
 			if (v is Array arr && t.GetArrayRank() == 1)

@@ -65,10 +65,13 @@ namespace UnityEngine
 
 		public static AsyncOperation UnloadUnusedAssets() { var op = new AsyncOperation(); op.Complete(); return op; }
 
-		// A VIEW: one object a line, two spaces of indentation a level, "!name" starts inactive, then component types and key=value settings.
+		// A VIEW: one object a line, two spaces of indentation a level, "!name" starts inactive (a quoted name may hold spaces), then component
+		// types and key=value settings;
+		// a GameObject or Component member's value names an object of the same view (set once the whole view is built).
 		static GameObject BuildView(string file, string viewName)
 		{
 			GameObject root = null;
+			var refs = new List<Action<GameObject>>();
 			var stack = new List<GameObject>();
 			int lineNo = 0;
 			foreach (var raw in File.ReadAllLines(file, Encoding.UTF8))
@@ -78,8 +81,10 @@ namespace UnityEngine
 				string body = line.TrimStart(' ');
 				if (body.Length == 0 || body.StartsWith("#")) continue;
 				int level = (line.Length - body.Length) / 2;
-				var tokens = body.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
-				string name = tokens[0];
+				// A name holding spaces is written in double quotes: "Bip01 Spine" Transform.
+				int q = body.StartsWith("\"") ? body.IndexOf('"', 1) : -1;
+				var tokens = (q > 0 ? "_" + body.Substring(q + 1) : body).Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
+				string name = q > 0 ? body.Substring(1, q - 1) : tokens[0];
 				bool inactive = name.StartsWith("!");
 				if (inactive) name = name.Substring(1);
 				var go = new GameObject(name, false);
@@ -96,16 +101,17 @@ namespace UnityEngine
 				for (int i = 1; i < tokens.Length; i++)
 				{
 					int eq = tokens[i].IndexOf('=');
-					if (eq > 0) { SetMember(target, tokens[i].Substring(0, eq), tokens[i].Substring(eq + 1), file, lineNo); continue; }
+					if (eq > 0) { SetMember(target, tokens[i].Substring(0, eq), tokens[i].Substring(eq + 1), file, lineNo, refs); continue; }
 					var type = EngineHost.FindType(tokens[i]);
 					if (type == null) { Debug.LogWarning("View " + file + ":" + lineNo + ": unknown component type " + tokens[i]); target = null; continue; }
 					target = go.GetComponent(type) is Transform tr ? tr : go.AddComponent(type);
 				}
 			}
+			foreach (var resolve in refs) resolve(root);
 			return root ?? new GameObject(viewName, false);
 		}
 
-		static void SetMember(object target, string key, string value, string file, int lineNo)
+		static void SetMember(object target, string key, string value, string file, int lineNo, List<Action<GameObject>> refs)
 		{
 			if (target == null) return;
 			Type t = target.GetType();
@@ -115,6 +121,17 @@ namespace UnityEngine
 			Type mt = f?.FieldType ?? (p != null && p.CanWrite ? p.PropertyType : null);
 			if (mt == null) { Debug.LogWarning("View " + file + ":" + lineNo + ": " + t.Name + " has no settable member " + key); return; }
 			object v;
+			if (mt == typeof(GameObject) || typeof(Component).IsAssignableFrom(mt))
+			{
+				refs.Add(root =>
+				{
+					var go = root.GetComponentsInChildren<Transform>(true).FirstOrDefault(x => x.name == value)?.gameObject;
+					object r = go == null ? null : mt == typeof(GameObject) ? go : (object)go.GetComponent(mt);
+					if (r == null) Debug.LogWarning("View " + file + ":" + lineNo + ": no " + mt.Name + " named " + value);
+					else if (f != null) f.SetValue(target, r); else p.SetValue(target, r);
+				});
+				return;
+			}
 			if (mt == typeof(string)) v = key == "text" ? value.Replace('_', ' ') : value;
 			else if (mt.IsEnum) v = Enum.Parse(mt, value, true);
 			else v = Convert.ChangeType(value, mt, CultureInfo.InvariantCulture);
