@@ -212,8 +212,8 @@ public class CAnimatorController : MonoBehaviour
 
     /// <summary>
     /// 미뤄둔 사망 모션(SetDoDieMotion)은 부활이 끝났는데 여전히 죽어 있으면 재생한다.
-    /// 상태 기계(컨트롤러)가 없는 애니메이터는 요청한 상태로 바로 넘어가고, 요청이 지워진(None) 상태는
-    /// 한번 다 재생되면 Idle 로 돌아간다.
+    /// 상태 기계(컨트롤러)가 없는 애니메이터는 요청한 상태로 바로 넘어가고, 머물지 않는 상태는
+    /// 한번 다 재생되면 Idle 로 돌아간다 (영웅의 Idle/Run 은 이동 속도를 따른다).
     /// </summary>
     protected void baseUpdate()
     {
@@ -229,15 +229,45 @@ public class CAnimatorController : MonoBehaviour
         AnimatorStateInfo sInfo = pAnimator.GetCurrentAnimatorStateInfo(0);
         e_State eCurrent = GetStateToHash(sInfo.tagHash);
 
-        if (m_eInputState != e_State.None)
+        if (m_pUnit != null && m_pUnit.eUnitType == CUnit.e_UnitType.user && (eCurrent == e_State.Idle || eCurrent == e_State.Run) &&
+            (m_eInputState == e_State.None || m_eInputState == e_State.Idle || m_eInputState == e_State.Run))
+        {
+            // 영웅은 "fMoveSpeed" 로 Idle 과 Run 을 오가고, Run 의 루트 모션으로 바라보는 쪽으로 에이전트 속도만큼 나아간다.
+            float fMove = pAnimator.GetFloat("fMoveSpeed");
+            if ((fMove > 0f) != (eCurrent == e_State.Run))
+                pAnimator.Play((fMove > 0f ? e_State.Run : e_State.Idle).ToString());
+            if (fMove > 0f && pNavMeshAgent != null)
+                transform.position += transform.forward * (fMove * pNavMeshAgent.speed * pAnimator.speed * Time.deltaTime);
+        }
+        else if (m_eInputState != e_State.None)
         {
             if (m_eInputState != eCurrent)
                 pAnimator.Play(m_eInputState.ToString());
+            else if (sInfo.normalizedTime >= 1f && HoldState(eCurrent) == false)
+            {
+                // 한번 다 재생된 요청 상태는 종료 시간 전이처럼 Idle 로 돌아가고 요청은 지워진다.
+                m_eInputState = e_State.None;
+                pAnimator.Play(e_State.Idle.ToString());
+            }
         }
         else if (eCurrent == e_State.None || (eCurrent != e_State.Idle && sInfo.normalizedTime >= 1f && eCurrent != e_State.Die && eCurrent != e_State.common_die))
         {
             pAnimator.Play(e_State.Idle.ToString());
         }
+    }
+
+    /// <summary>
+    /// 다 재생되어도 머무는 상태 (서기, 걷기, 뛰기, 조준, 사망, 결과).
+    /// </summary>
+    static bool HoldState(e_State eState)
+    {
+        switch (eState)
+        {
+            case e_State.Idle: case e_State.Walk: case e_State.Run: case e_State.AttackReady: case e_State.AttackIdle:
+            case e_State.Die: case e_State.common_die: case e_State.Win: case e_State.Lose: case e_State.ResultWinLose: case e_State.Store: case e_State.wait:
+                return true;
+        }
+        return false;
     }
 
     public CManager Manager(CManager.EManagerID eManagerID)

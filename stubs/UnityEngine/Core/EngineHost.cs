@@ -53,6 +53,7 @@ namespace UnityEngine
 				foreach (var b in Live()) if (b is MonoBehaviour && b.m_started) CallMessage(b, "FixedUpdate", null, false);
 			}
 			Time.SetDelta(dt0);
+			Safe(Physics.DispatchTriggers);
 			foreach (var b in Live()) Safe(b.EngineTick);
 			foreach (var b in Live()) if (b is MonoBehaviour) { if (!b.m_started) Start(b); if (IsLive(b)) CallMessage(b, "Update", null, false); }
 			foreach (var c in s_coroutines.ToArray()) if (c.Ready(false)) c.Step();

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine (UnityEngine): colliders, Rigidbody, LayerMask and Physics queries answered from the
-// active colliders' shapes (positions, sizes, radii) by signed distances; no simulation.
+// active colliders' shapes (positions, sizes, radii) by signed distances, and trigger messages from overlapping bounds; no simulation.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -235,5 +235,36 @@ namespace UnityEngine
             if (ignore) s_ignoredPairs.Add(k); else s_ignoredPairs.Remove(k);
         }
         public static bool GetIgnoreCollision(Collider a, Collider b) => s_ignoredPairs.Contains(Pair(a.GetInstanceID(), b.GetInstanceID()));
+
+        static Dictionary<long, (Collider, Collider)> s_touching = new Dictionary<long, (Collider, Collider)>();
+
+        // Once a frame after the fixed steps: two enabled colliders of active objects, one a trigger and one with a Rigidbody,
+        // get OnTriggerEnter(other) when their bounds start to overlap, OnTriggerStay while they do, OnTriggerExit when they part.
+        internal static void DispatchTriggers()
+        {
+            var all = Object.FindObjectsOfType<Collider>().Where(c => c.enabled).ToArray();
+            var now = new Dictionary<long, (Collider, Collider)>();
+            var events = new List<(Collider, Collider, string)>();
+            for (int i = 0; i < all.Length; i++)
+                for (int j = i + 1; j < all.Length; j++)
+                {
+                    Collider a = all[i], b = all[j];
+                    if (!(a.isTrigger || b.isTrigger)) continue;
+                    Rigidbody ra = a.attachedRigidbody, rb = b.attachedRigidbody;
+                    if ((ra == null && rb == null) || (ra != null && ra == rb)) continue;
+                    long k = Pair(a.GetInstanceID(), b.GetInstanceID());
+                    if (s_ignoredPairs.Contains(k) || !a.bounds.Intersects(b.bounds)) continue;
+                    now[k] = (a, b);
+                    events.Add((a, b, s_touching.ContainsKey(k) ? "OnTriggerStay" : "OnTriggerEnter"));
+                }
+            foreach (var kv in s_touching)
+                if (!now.ContainsKey(kv.Key) && kv.Value.Item1 && kv.Value.Item2) events.Add((kv.Value.Item1, kv.Value.Item2, "OnTriggerExit"));
+            s_touching = now;
+            foreach (var (a, b, message) in events)
+            {
+                if (a) a.gameObject.SendMessage(message, b, SendMessageOptions.DontRequireReceiver);
+                if (b && a) b.gameObject.SendMessage(message, a, SendMessageOptions.DontRequireReceiver);
+            }
+        }
     }
 }
