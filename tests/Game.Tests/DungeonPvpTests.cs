@@ -39,13 +39,15 @@ public class DungeonPvpTests
 		Assert.NotEqual("", map);
 
 		string[] ready = Shows(play.Run("wait 6", "tap Btt_play", "wait 3", "tap Btt_select_Dungeon", "tap Btt_dungeon_type_week", "wait 1",
-			"tap Btt_dungeon_week" + map, "wait 1", "show", "tap Btt_auto_fomation", "show", "tap Btt_select_stage", "wait 1", "show"));
+			"tap Btt_dungeon_week" + map, "wait 1", "show", "tap Btt_auto_fomation", "show", "tap Btt_select_stage", "wait 5", "show"));
 		Assert.Equal(day + " (Day Dungeon)", Label(ready[0], "txt_stage_name"));
 		Assert.Equal("3/3", Label(ready[0], "txt_Clear_nm"));
 		Assert.Null(Label(ready[0], "slot_image01"));
 		Assert.Equal("icon_lucy", Label(ready[1], "slot_image01"));
 		Assert.Equal("icon_irene", Label(ready[1], "slot_image03"));
-		Assert.DoesNotContain("scene Main", ready[2]);
+		// The battle starts with the day-of-week team.
+		Assert.Contains("scene GamePlay", ready[2]);
+		Assert.Equal("icon_irene", Label(ready[2], "team_hp_bar_sprite2"));
 	}
 
 	[Fact]
@@ -109,7 +111,7 @@ public class DungeonPvpTests
 		Assert.Equal(3, mirrored.Distinct().Count());
 		Assert.Equal("Slime King", Label(shows[1], "Label_tab_boss_name100601"));
 		Assert.Equal("Battle 1", Label(shows[2], "Label_tab_challenge1"));
-		Assert.Equal("Boss Chest", Label(shows[2], "Label_tab_challenge2"));
+		Assert.Equal("Battle 2", Label(shows[2], "Label_tab_challenge3"));
 		Assert.Equal("Bronze League 5 Rounds", Label(shows[3], "txt_dungeon_week"));
 		Assert.Equal("Round 5", Label(shows[3], "Label_tab_week4"));
 		Assert.Equal("Round 1", Label(shows[4], "txt_tournament_vspvp_ready"));
