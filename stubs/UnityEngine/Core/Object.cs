@@ -154,9 +154,8 @@ namespace UnityEngine
 		{
 			GameObject go = target as GameObject ?? (target as Component)?.gameObject;
 			if (go == null) return;
-			var t = go.transform;
-			while (t.m_parent != null) t = t.m_parent;
-			t.gameObject.m_dontDestroy = true;
+			if (go.transform.m_parent != null) { Debug.LogWarning("DontDestroyOnLoad only works for root GameObjects or components on root GameObjects."); return; }
+			go.m_dontDestroy = true;
 		}
 
 		// ---- Find ----
