@@ -117,4 +117,18 @@ public class DungeonPvpTests
 		Assert.Equal("Round 1", Label(shows[4], "txt_tournament_vspvp_ready"));
 		Assert.NotNull(Label(shows[4], "txt_enemy_namepvp_ready"));
 	}
+
+	[Fact]
+	public void ItemStageShowsWhereAMissingHerosPartsAreGot()
+	{
+		string[] shows = Shows(new Play().Run(NewPlayer.Concat(new[]
+		{
+			"tap Btt_new_hunter", "wait 1", "tap character_slot2", "wait 1", "tap Btt_cha_find", "wait 1", "show", "tap Btn_go_map0", "wait 1", "show",
+		}).ToArray()));
+		Assert.Equal("Freyja Part", Label(shows[0], "txt_get_item_name"));
+		Assert.Equal("part_freyja", Label(shows[0], "slot_get_sprite_part"));
+		Assert.Equal("Ruby Shop", Label(shows[0], "txt_get_map_name0"));
+		// Going there opens the shop that sells it.
+		Assert.Equal("Freyja Part", Label(shows[1], "txt_item_name01"));
+	}
 }
