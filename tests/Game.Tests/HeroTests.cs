@@ -63,6 +63,23 @@ public class HeroTests
 	}
 
 	[Fact]
+	public void WelcomeRubiesBuyPotionsThatLevelTheHeroAndSell()
+	{
+		string output = Play("tap Btt_mail_menu", "wait 2", "tap Btt_mail_receive", "wait 3", "tap Btt_close_ok", "tap Btt_close",
+			"tap Btt_new_hunter", "wait 1", "tap Tab_cha_levelup", "tap Btt_use_exp_Slot01", "tap Btt_plus_buy", "tap Btt_shop_potion_buy",
+			"tap Btt_buy_item_Q_ok_item", "wait 1", "tap Btt_use_exp_Slot01", "wait 1", "show",
+			"tap Btt_GoMain", "wait 1", "tap Btt_inventory", "wait 1", "tap Btt_inven_item_info_sell", "tap Btt_shop_sell_item_sell", "wait 1", "show");
+		// Two potions bought with two of the hundred welcome rubies; one used: its 100 exp stop one short of level 2,
+		// since a hero may not pass the team's rank (1).
+		Assert.Contains("ui_cha_level_upgrade_set/exp_levelup_count: 99 / 100", output);
+		Assert.Contains("Btt_use_exp_Slot01/Equip_use_exp_num01: 1", output);
+		Assert.Contains("Character_Panel/txt_character_Lv: Lv.1", output);
+		// The last potion sold in the inventory for its 10 gold.
+		Assert.Contains("Main_Panel/txt_gold_image001: 10,010", output);
+		Assert.Contains("Main_Panel/txt_ruby_image001: 98", output);
+	}
+
+	[Fact]
 	public void AnEmptyTeamIsNotSaved()
 	{
 		string output = Play("tap Btt_formation", "wait 1", "tap Btt_Character0formationUI", "tap Btt_Character1formationUI",
