@@ -109,7 +109,7 @@ public class DungeonPvpTests
 		Assert.Equal(3, mirrored.Distinct().Count());
 		Assert.Equal("Slime King", Label(shows[1], "Label_tab_boss_name100601"));
 		Assert.Equal("Battle 1", Label(shows[2], "Label_tab_challenge1"));
-		Assert.Equal("Boss Chest", Label(shows[2], "Label_tab_challenge2"));
+		Assert.Equal("Reward", Label(shows[2], "Label_tab_challenge2"));
 		Assert.Equal("Bronze League 5 Rounds", Label(shows[3], "txt_dungeon_week"));
 		Assert.Equal("Round 5", Label(shows[3], "Label_tab_week4"));
 		Assert.Equal("Round 1", Label(shows[4], "txt_tournament_vspvp_ready"));
