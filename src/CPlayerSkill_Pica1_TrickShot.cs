@@ -7,7 +7,7 @@ using System.Collections.Generic;
 //==================================================
 public class CPlayerSkill_Pica1_TrickShot : CPlayerSkill
 {
-	private CAnimatorController.e_State m_eState = CAnimatorController.e_State.Skill1;
+	protected CAnimatorController.e_State m_eState = CAnimatorController.e_State.Skill1;
 	private bool m_bMotion = false;
 	private int m_iShotCount = 0;
 	private float m_fNextShotTime = 0f;
