@@ -314,6 +314,8 @@ public class CMissileManager : CManager
             for (int i = 0; i < pMissile.pVisual.lstCollisionProcess.Count; ++i)
             {
                 pMissile.pVisual.lstCollisionProcess[i].SetMissile(pMissile);
+                if (pUnit != null)
+                    pMissile.pVisual.lstCollisionProcess[i].SetUnit(pUnit);
                 pMissile.AddCollisionProcess(pMissile.pVisual.lstCollisionProcess[i]);
             }
         }
