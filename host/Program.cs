@@ -68,6 +68,10 @@ public static class Program
 			case "wait":
 				Frames(Math.Max(1, (int)Math.Round(float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture) / Step)));
 				return true;
+			case "joypad": Input.HostSetJoystickNames(arg ?? string.Empty); break;	// a pad of that name plugged in, none without a name
+			case "sleep":	// real time passes with no frame, as replies over the network need
+				System.Threading.Thread.Sleep((int)(float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture) * 1000));
+				return true;
 			case "show": Console.Write(Show()); return true;
 			case "quit": return false;
 			default: Console.WriteLine("unknown command: " + words[0]); return true;
@@ -106,7 +110,7 @@ public static class Program
 		}
 	}
 
-	/// What the player sees: every active label's text and sprite's name, by the object's path.
+	/// What the player sees: every active label's text, sprite's name and check box's state, by the object's path.
 	public static string Show()
 	{
 		var text = new System.Text.StringBuilder("scene " + SceneManager.GetActiveScene().name + "\n");
@@ -114,6 +118,8 @@ public static class Program
 			text.AppendLine("label " + PathOf(label.transform) + ": " + label.text);
 		foreach (var sprite in Object.FindObjectsOfType<UISprite>().Where(s => s.gameObject.activeInHierarchy && s.enabled))
 			text.AppendLine("sprite " + PathOf(sprite.transform) + ": " + sprite.spriteName);
+		foreach (var toggle in Object.FindObjectsOfType<UIToggle>().Where(t => t.gameObject.activeInHierarchy))
+			text.AppendLine("toggle " + PathOf(toggle.transform) + ": " + (toggle.value ? "on" : "off"));
 		return text.ToString();
 	}
 
