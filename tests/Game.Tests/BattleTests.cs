@@ -1,0 +1,58 @@
+// Mission select and play ready (job 5), the battle (job 6) and the auto clear of a cleared stage (job 7), played through
+// the host with the server stand-in.
+using Xunit;
+
+[Collection("game")]
+public class BattleTests
+{
+	// A new player in the lobby, then stage 1-1 (1010) from the mission select and its play ready popup, and the fight:
+	// the stick, then the attack button; two slimes come down to the heroes, the team kills them and wins.
+	static readonly string[] FirstStage =
+	{
+		"wait 6", "tap Btt_play", "tap Input_nick", "type Hunter", "tap Btt_nickname_ok", "tap Btt_popup_set_ok_no_ok9999",
+		"wait 2", "tap Btt_ok", "tap Btt_select", "wait 3",
+		"tap Btt_select_mission", "tap Btt_mission1_10", "tap Btt_select_stage", "wait 8", "show",
+		"stick 0 1", "wait 0.5", "stick 0 0", "press Joystick_attack0", "wait 0.3", "release Joystick_attack0", "wait 15",
+	};
+
+	static string Play(params string[] commands)
+	{
+		var all = new System.Collections.Generic.List<string>(FirstStage);
+		all.AddRange(commands);
+		return new Play().Run(all.ToArray());
+	}
+
+	[Fact]
+	public void FirstStageIsWonAndTheResultShown()
+	{
+		string output = Play("show");
+		Assert.Contains("scene GamePlay", output);
+		Assert.Contains("hp_bar/Btt_team_hp1/team_uilabel_hp0: 1103/1103", output);
+		Assert.Contains("ChangeEventState : ESTATE_RESULT", output);
+		Assert.DoesNotContain("Exception", output);
+		// The result: the stage, three stars, gold and exp, a line a hero, the drops and the energy spent.
+		Assert.Contains("demong_result_Panel/txt_result_map_num: Forest Gate", output);
+		Assert.Contains("demong_result_Panel/Total_clear_rank03: star", output);
+		Assert.Contains("demong_result_Panel/txt_result_reward_get_gold_num: + 100", output);
+		Assert.Contains("hunter_rank/txt_hunter_rank_exp_num: + 10", output);
+		Assert.Contains("character_element(Clone)1/character1/sprite_char_image1: icon_lucy", output);
+		Assert.Contains("txt_reward_item_slot0: x ", output);
+		Assert.Contains("demong_result_Panel/txt_result_reward_life_num: 25/30", output);
+	}
+
+	[Fact]
+	public void ClearedStageIsClearedAutomatically()
+	{
+		string output = Play("tap Btt_result_back_home", "wait 3", "tap Btt_select_mission", "wait 1", "show",
+			"tap Btt_mission1_10", "wait 1", "show", "tap Btt_select_auto_clear_stage", "wait 2", "show");
+		// The mission select shows the cleared stage with its stars, the play ready popup unlocks the auto clear.
+		Assert.Contains("Btt_mission1_10/txt_mission1_10: Forest Gate", output);
+		Assert.Contains("Btt_mission1_10/image_star03_1_10: star", output);
+		Assert.Contains("demong_map_stage_detail_Panel/txt_Cleared: Cleared", output);
+		Assert.Contains("demong_map_stage_detail_Panel/stage_Total_clear_rank03: star", output);
+		// One clear's rewards without a battle.
+		Assert.Contains("element_result_reward_set(Clone)auto0/result_reward_count_numauto0: 1", output);
+		Assert.Contains("element_result_reward_set(Clone)auto0/txt_result_reward_get_gold_numauto0: + 100", output);
+		Assert.DoesNotContain("Exception", output);
+	}
+}
