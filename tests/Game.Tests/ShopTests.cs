@@ -12,9 +12,22 @@ public class ShopTests
 		"wait 2", "tap Btt_ok", "tap Btt_select", "wait 3", "tap Btt_calendar_menu", "wait 3", "tap Btt_close",
 	};
 
+	// A new player reaches the lobby and takes the server's welcome mails (10,000 gold and 100 ruby).
+	static readonly string[] LobbyWithWelcomeMail =
+	{
+		"wait 6", "tap Btt_play", "tap Input_nick", "type Hunter", "tap Btt_nickname_ok", "tap Btt_popup_set_ok_no_ok9999",
+		"wait 2", "tap Btt_ok", "tap Btt_select", "wait 3", "tap Btt_mail_menu", "wait 1", "tap Btt_mail_receive", "wait 1",
+		"tap Btt_receive_item_ok", "wait 1", "tap Btt_close", "wait 1",
+	};
+
 	static string Run(params string[] commands)
 	{
 		return new Play().Run(LobbyWith500Gold.Concat(commands).ToArray());
+	}
+
+	static string RunWithMail(params string[] commands)
+	{
+		return new Play().Run(LobbyWithWelcomeMail.Concat(commands).ToArray());
 	}
 
 	// What the last `show` printed.
@@ -65,5 +78,42 @@ public class ShopTests
 		Assert.Contains("Btt_shop_gold01/gold01: 1,000", output);
 		Assert.Contains("gold_get_time01: 00:09:5", output);
 		Assert.Contains("txt_gold_shop: 500", output);
+	}
+
+	[Fact]
+	public void ShopResetCostsRubyAndPutsBackTheSoldSlot()
+	{
+		string all = RunWithMail("tap Btt_shop_gold", "wait 1", "tap Btt_shop_tab_gold", "wait 1", "tap Btt_item01",
+			"tap Btt_shop_buy_item_item", "wait 1", "show", "tap Btt_reset_shop_set", "show", "tap Btt_buy_item_Q_ok_item", "wait 1", "show");
+		string[] shows = all.Split("> show");
+		Assert.Contains("Btt_item01/txt_item_sell_ok01: SOLD", shows[1]);
+		Assert.Contains("txt_gold_shop: 9,500", shows[1]);
+		Assert.Contains("popup_txt_goods_item: Shop Reset", shows[2]);
+		Assert.Contains("cash_group_item/cash_price_item: 20", shows[2]);
+		Assert.Contains("txt_ruby_shop: 80", shows[3]);
+		Assert.DoesNotContain("txt_item_sell_ok01", shows[3]);
+		Assert.Contains("Btt_item01/txt_item_price01: 500", shows[3]);
+	}
+
+	[Fact]
+	public void RubyExchangesForGoldUpToTheDailyLimit()
+	{
+		string output = LastShow(RunWithMail("tap Btt_plus_gold", "wait 1", "tap Btt_popup_buy_gold", "wait 1", "show"));
+		Assert.Contains("shop_gold_count: 11,000", output);
+		Assert.Contains("shop_ruby_count: 90", output);
+		Assert.Contains("txt_popup_buy_gold_max: (Today 4/5 times)", output);
+		Assert.Contains("core_mix_set(Clone)/txt_core_mix: Gold x 1,000", output);
+	}
+
+	[Fact]
+	public void GoldTenDrawGivesTenGoodsWithAtLeastTwoHeroParts()
+	{
+		string output = LastShow(RunWithMail("tap Btt_shop_gold", "wait 1", "tap Btt_shop_gold02", "wait 2", "show"));
+		Assert.Contains("txt_buy_EXP_name_result: Gold Draw x10", output);
+		Assert.Contains("txt_gold_shop: 1,000", output);
+		for (int i = 1; i <= 10; i++)
+			Assert.Contains("buy_slot" + (i < 10 ? "0" + i : "10") + "_result/", output);
+		int parts = output.Split('\n').Count(line => line.Contains("/sprite_item_part") && line.Contains("_result: part_"));
+		Assert.True(parts >= 2, "hero parts in a ten draw: " + parts);
 	}
 }
