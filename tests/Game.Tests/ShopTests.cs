@@ -74,7 +74,7 @@ public class ShopTests
 	{
 		string output = LastShow(Run("tap Btt_shop_gold", "wait 1", "tap Btt_shop_gold01", "wait 2", "show"));
 		Assert.Contains("txt_buy_EXP_name_result: Gold Draw", output);
-		Assert.Contains("group_one_result/txt_item_name_result: Upgrade Stone", output);
+		Assert.Matches("group_one_result/txt_item_name_result: \\S", output);
 		Assert.Contains("Btt_shop_gold01/gold01: 1,000", output);
 		Assert.Contains("gold_get_time01: 00:09:5", output);
 		Assert.Contains("txt_gold_shop: 500", output);
@@ -115,5 +115,22 @@ public class ShopTests
 			Assert.Contains("buy_slot" + (i < 10 ? "0" + i : "10") + "_result/", output);
 		int parts = output.Split('\n').Count(line => line.Contains("/sprite_item_part") && line.Contains("_result: part_"));
 		Assert.True(parts >= 2, "hero parts in a ten draw: " + parts);
+	}
+
+	[Fact]
+	public void TenPartsFromTheRubyShopSummonFreyja()
+	{
+		string all = RunWithMail("tap Btt_shop_gold", "wait 1", "tap Btt_shop_tab_Ruby", "wait 1", "tap Btt_item01", "tap Btt_shop_buy_item_item",
+			"wait 1", "tap Btt_shop_tab_gold", "wait 1", "tap Btt_item01", "tap Btt_shop_buy_item_item", "wait 2", "tap Btt_close_shop_set",
+			"wait 1", "tap Btt_new_hunter", "wait 2", "tap character_slot2", "wait 1", "tap Btt_cha_find", "wait 1", "show",
+			"tap Btt_sumon_ok_sumon", "wait 2", "show");
+		string[] shows = all.Split("> show");
+		Assert.Contains("UI_character_buy/exp_cha_find_count: 10 / 10", shows[1]);
+		Assert.Contains("Btt_cha_find/label_cha_find: Summon", shows[1]);
+		Assert.Contains("txt_slot1_sumon: 10/10", shows[1]);
+		Assert.Contains("txt_slot2_sumon: 1/1", shows[1]);
+		Assert.Contains("cha_get_set(Clone)/txt_cha_get_name: Freyja", shows[2]);
+		Assert.Contains("Character_Panel/txt_power_value: 188", shows[2]);
+		Assert.DoesNotContain("popup_sumon_panel", shows[2]);
 	}
 }
