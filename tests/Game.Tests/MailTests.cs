@@ -108,4 +108,26 @@ public class MailTests
 		Assert.Contains("first_event_element_title1: First Purchase Reward", shows[4]);
 		Assert.Contains("first_event_element_cash1: 1.99", shows[4]);
 	}
+
+	// The first time in the lobby, once the five main ads of the ad network have played (6 s of real time each), the
+	// guide's talk (tutorial step 1) runs; when it is done, the day's notice shows, and after it the daily login reward.
+	[Fact]
+	public void GuideTalkThenNoticeThenDailyLogin()
+	{
+		var commands = new System.Collections.Generic.List<string>();
+		for (int i = 0; i < 5; i++) { commands.Add("sleep 6.1"); commands.Add("wait 0.2"); }
+		commands.AddRange(new[] { "wait 3", "show", "tap Btt_next_talktalkBox", "wait 3", "show", "tap Btt_next_talktalkBox", "wait 1", "show",
+			"tap Btt_attention_ok", "wait 2", "show" });
+		string[] shows = new Play().Run(Then(commands.ToArray())).Split("> show");
+		Assert.Contains("popup_talk_set(Clone)talkBox/event_txt0: Guide", shows[1]);
+		Assert.Contains("event_txt0: Welcome to the lobby, hunter!", shows[1]);
+		Assert.Contains("event_txt0: Your mail and missions hold rewards for you.", shows[2]);
+		Assert.DoesNotContain("talkBox", shows[3]);
+		Assert.Contains("txt_attention: Notice: thank you for playing!", shows[3]);
+		Assert.DoesNotContain("popup_daily_panel", shows[3]);
+		Assert.DoesNotContain("popup_attention_Panel", shows[4]);
+		Assert.Contains("popup_item_num1: x500", shows[4]);
+		Assert.Contains("popup_login_check1: check", shows[4]);
+		Assert.Contains("txt_gold_image001: 500", shows[4]);
+	}
 }
