@@ -130,4 +130,20 @@ public class MailTests
 		Assert.Contains("popup_login_check1: check", shows[4]);
 		Assert.Contains("txt_gold_image001: 500", shows[4]);
 	}
+
+	// Spending the first day's 500 gold in the gold shop clears today's quest: its reward pops up, is taken, and a
+	// system message tells what was got, then goes.
+	[Fact]
+	public void ClearedQuestRewardPopsUpWithASystemMessage()
+	{
+		string[] shows = new Play().Run(Then("tap Btt_calendar_menu", "wait 3", "tap Btt_close", "tap Btt_shop_gold", "tap Btt_shop_tab_gold",
+			"tap Btt_item01", "tap Btt_shop_buy_item_item", "wait 1", "show", "tap Btt_quest_reward_getreservReward", "wait 0.5", "show",
+			"wait 3", "show")).Split("> show");
+		Assert.Contains("Quest_namereservReward: Spend 500 gold today.", shows[1]);
+		Assert.Contains("reward01_numreservReward: 10", shows[1]);
+		Assert.DoesNotContain("popup_quest_reward_Panel", shows[2]);
+		Assert.Contains("txt_ruby_image001: 10", shows[2]);
+		Assert.Contains("ui_item_message(Clone)0/event_txt0: Got Ruby x10", shows[2]);
+		Assert.DoesNotContain("ui_item_message", shows[3]);
+	}
 }
