@@ -28,6 +28,7 @@ internal class AndroidActivity : AndroidJavaObject
 			case "requestCheckSign": Send("onCheckSign", string.Empty); break;
 			case "requestCheckApp": Send("onCheckApp", "NO"); break;
 			case "checkPermissionStorage": Send("onCheckPermissionStorage", "YES"); break;
+			case "checkPermissionMovie": Send("onCheckPermissionMovie", "YES"); break;
 			case "SetGoogleApiClientLogin": s_bSignedIn = true; Send("ResultSetGoogleApiClientLogin", Account); break;
 			case "SetGoogleApiClientLogout": s_bSignedIn = false; break;
 			case "checkPermissionCloud": Send("onCheckPermissionCloud", s_bSignedIn ? Account : "NO"); break;
