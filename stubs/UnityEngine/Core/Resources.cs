@@ -65,7 +65,8 @@ namespace UnityEngine
 
 		public static AsyncOperation UnloadUnusedAssets() { var op = new AsyncOperation(); op.Complete(); return op; }
 
-		// A VIEW: one object a line, two spaces of indentation a level, "!name" starts inactive, then component types and key=value settings.
+		// A VIEW: one object a line, two spaces of indentation a level, "!name" starts inactive, then component types and key=value settings
+		// (a Vector3 as x,y,z: "Btt_ok Transform localPosition=0,-1,0").
 		static GameObject BuildView(string file, string viewName)
 		{
 			GameObject root = null;
@@ -117,6 +118,7 @@ namespace UnityEngine
 			object v;
 			if (mt == typeof(string)) v = key == "text" ? value.Replace('_', ' ') : value;
 			else if (mt.IsEnum) v = Enum.Parse(mt, value, true);
+			else if (mt == typeof(Vector3)) { float[] a = value.Split(',').Select(x => float.Parse(x, CultureInfo.InvariantCulture)).ToArray(); v = new Vector3(a[0], a[1], a[2]); }
 			else v = Convert.ChangeType(value, mt, CultureInfo.InvariantCulture);
 			if (f != null) f.SetValue(target, v); else p.SetValue(target, v);
 		}
