@@ -126,4 +126,17 @@ public class MiscTests
 		Assert.Contains("[Tapjoy stand-in] ShowContent Exit", output);
 		Assert.Contains("Label_quit0: Quit the game?", output);
 	}
+
+	[Fact]
+	public void VideoAdPlaysOnItsStandInAndGivesActionPoints()
+	{
+		// The game drops an ad asked for within a second of the screen opening; the video lasts six seconds.
+		string output = new Play().Run(Then(NewPlayer, "tap Btt_plus_action", "wait 0.5", "sleep 1", "tap Btt_show_ADpop_menu04",
+			"wait 0.5", "sleep 6.2", "wait 1", "show", "tap Btt_popup_Adpopadpop", "wait 0.5", "show"));
+		Assert.Contains("[AdMob stand-in] RewardBasedVideoAd.Show", output);
+		string[] shows = output.Split("scene Main");
+		Assert.Contains("popup_Adpop(Clone)adpop/ruby_numadpop: 50 Action Points", shows[1]);
+		Assert.Contains("Main_Panel/txt_action_image001: 80/30", shows[1]);
+		Assert.DoesNotContain("popup_Adpop", shows[2]);
+	}
 }
