@@ -75,6 +75,14 @@ namespace ServerStandIn
 			lock (m_lock) { cAccount a = Account(0, strDeviceID, true); return a == null ? 0 : a.lSeq; }
 		}
 
+		// The operator's mail to the teams of a name: an item each takes from its mail box.
+		public void SendMail(string strNick, string strMessage, int iItemIndex, int iItemCount)
+		{
+			lock (m_lock)
+				foreach (cAccount a in m_dicAccount.Values.Where(x => x.strNick == strNick))
+					a.lstMail.Add(new cMail { lSeq = m_lNextMailSeq++, strMessage = strMessage, iItemIndex = iItemIndex, iItemCount = iItemCount, dtLimit = DateTime.Now.AddDays(30) });
+		}
+
 		// The account's team name now (the chat server names each message by it), or empty.
 		public string Nick(long lSeq)
 		{

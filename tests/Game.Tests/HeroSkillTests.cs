@@ -4,6 +4,9 @@ using Xunit;
 [Collection("game")]
 public class HeroSkillTests
 {
+	readonly ServerFixture m_server;
+	public HeroSkillTests(ServerFixture server) { m_server = server; }
+
 	// A new player from the title to the lobby, then the hero screen.
 	static readonly string[] NewPlayer =
 	{
@@ -29,5 +32,30 @@ public class HeroSkillTests
 		Assert.Contains("skill_levelup_set/txt_use_gold_num: 100", output);
 		// Lucy is level 1: her skill may not pass it, no point or gold is spent.
 		Assert.Contains("ItemUILabel0: A skill cannot pass the hero's level.", output);
+	}
+
+	[Fact]
+	public void MailedPartsAndStonesRaiseTheHerosRankByATenth()
+	{
+		var play = new Play();
+		play.Run(NewPlayer[0], NewPlayer[1], NewPlayer[2], "type Ranker", NewPlayer[4], NewPlayer[5], NewPlayer[6],
+			NewPlayer[7], NewPlayer[8], NewPlayer[9]);
+		// The operator mails Lucy's parts and upgrade stones; the player takes them with the welcome gold.
+		m_server.Server.pStore.SendMail("Ranker", "Rank", 600100, 4);
+		m_server.Server.pStore.SendMail("Ranker", "Rank", 300001, 2);
+		string[] shows = play.Run("wait 6", "tap Btt_play", "wait 5", "tap Btt_mail_menu", "wait 2", "tap Btt_mail_receive", "wait 3",
+			"tap Btt_close_ok", "tap Btt_close", "tap Btt_new_hunter", "wait 1", "tap Tab_cha_rank", "wait 1",
+			"press Btt_change_star_rank_up_plus", "release Btt_change_star_rank_up_plus", "show", "tap Btt_star_rank_up", "wait 3", "show",
+			"tap Btt_star_rank_upgrade_result_rank", "tap Btt_GoMain", "wait 1", "show").Split("> show");
+		// One tenth of grade 2: two parts, one stone and 4,000 gold.
+		Assert.Contains("star_rank_up_Slot01/star_rank_up_01: part_lucy", shows[1]);
+		Assert.Contains("star_rank_up_num01: 4/2", shows[1]);
+		Assert.Contains("star_rank_up_num02: 2/1", shows[1]);
+		Assert.Contains("txt_star_rank_up_need_gold_num: 4,000", shows[1]);
+		Assert.Contains("uisprite_star_rank_up_exp_count: 10/100", shows[2]);
+		Assert.Contains("star_rank_up_num01: 2/0", shows[2]);
+		Assert.Contains("star_rank_up_num02: 1/0", shows[2]);
+		Assert.Contains("popup_star_rank_upgrade_result_Panel(Clone)_rank/cha02_change_name_rank: Lucy", shows[2]);
+		Assert.Contains("Main_Panel/txt_gold_image001: 6,000", shows[3]);
 	}
 }
