@@ -34,12 +34,39 @@ public class HeroSkillTests
 		Assert.Contains("ItemUILabel0: A skill cannot pass the hero's level.", output);
 	}
 
+	// A new player of its own team name (the operator's mail finds the team by it), left in the lobby.
+	static Play NewTeam(string strNick)
+	{
+		var play = new Play();
+		play.Run(NewPlayer[0], NewPlayer[1], NewPlayer[2], "type " + strNick, NewPlayer[4], NewPlayer[5], NewPlayer[6],
+			NewPlayer[7], NewPlayer[8], NewPlayer[9]);
+		return play;
+	}
+
+	[Fact]
+	public void AMailedSkillBookRaisesTheSkillsGrade()
+	{
+		var play = NewTeam("Scholar");
+		m_server.Server.pStore.SendMail("Scholar", "Book", 300101, 1);
+		string[] shows = play.Run("wait 6", "tap Btt_play", "wait 5", "tap Btt_mail_menu", "wait 2", "tap Btt_mail_receive", "wait 3",
+			"tap Btt_close_ok", "tap Btt_close", "tap Btt_new_hunter", "wait 1", "tap Btt_menu_skill", "wait 1", "tap Tab_skill_rankup",
+			"wait 1", "show", "tap Btt_skill_detail_upgrade_item", "wait 1", "show", "tap Btt_star_rank_upgrade_result", "tap Btt_GoMain",
+			"wait 1", "show").Split("> show");
+		Assert.Contains("skill_detail_resource_image01: icon_skill_book", shows[1]);
+		Assert.Contains("skill_detail_resource_add_num: 1/1", shows[1]);
+		Assert.Contains("skill_rankup_set/txt_use_skill_rank_gold_num: 1,000", shows[1]);
+		// Grade 1 taken: the book and 1,000 gold spent; grade 2 asks for two books and 3,000 gold, and the hero's mastery.
+		Assert.Contains("popup_skill_up_result_panel(Clone)/skill2_name: Triple Shock Wave", shows[2]);
+		Assert.Contains("skill_detail_resource_add_num: 0/2", shows[2]);
+		Assert.Contains("skill_rankup_set/txt_use_skill_rank_gold_num: 3,000", shows[2]);
+		Assert.Contains("UI_Skill/skill_mastery_Lock: lock", shows[2]);
+		Assert.Contains("Main_Panel/txt_gold_image001: 9,000", shows[3]);
+	}
+
 	[Fact]
 	public void MailedPartsAndStonesRaiseTheHerosRankByATenth()
 	{
-		var play = new Play();
-		play.Run(NewPlayer[0], NewPlayer[1], NewPlayer[2], "type Ranker", NewPlayer[4], NewPlayer[5], NewPlayer[6],
-			NewPlayer[7], NewPlayer[8], NewPlayer[9]);
+		var play = NewTeam("Ranker");
 		// The operator mails Lucy's parts and upgrade stones; the player takes them with the welcome gold.
 		m_server.Server.pStore.SendMail("Ranker", "Rank", 600100, 4);
 		m_server.Server.pStore.SendMail("Ranker", "Rank", 300001, 2);
