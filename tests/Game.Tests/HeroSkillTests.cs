@@ -85,4 +85,24 @@ public class HeroSkillTests
 		Assert.Contains("popup_star_rank_upgrade_result_Panel(Clone)_rank/cha02_change_name_rank: Lucy", shows[2]);
 		Assert.Contains("Main_Panel/txt_gold_image001: 6,000", shows[3]);
 	}
+
+	[Fact]
+	public void AMailedCoreIsListedByItsGearAndSold()
+	{
+		var play = NewTeam("Corer");
+		m_server.Server.pStore.SendMail("Corer", "Core", 500001, 1);
+		string[] shows = play.Run("wait 6", "tap Btt_play", "wait 5", "tap Btt_mail_menu", "wait 2", "tap Btt_mail_receive", "wait 3",
+			"tap Btt_close_ok", "tap Btt_close", "tap Btt_new_hunter", "wait 1", "tap Btt_EquipSlot01", "wait 1", "tap Btt_core_inven_open",
+			"wait 1", "show", "tap demong3_rune_item_reuse(Clone)0_coreList", "tap Btt_core_sell_core", "wait 1", "show",
+			"tap Btt_core_sell_coresell", "wait 1", "show", "tap btt_core_inven_close_core", "tap Btt_GoMain", "wait 1", "show").Split("> show");
+		// The weapon's cores: the attack core the mail brought.
+		Assert.Contains("demong3_rune_item_reuse(Clone)0_coreList/slot_sprite0_coreList: icon_core_attack", shows[1]);
+		Assert.DoesNotContain("slot_select0_coreList", shows[1]);
+		// Marked and put up for sale: its 30 gold.
+		Assert.Contains("slot_select0_coreList: select", shows[2]);
+		Assert.Contains("popup_core_sell_Panel(Clone)_coresell/txt_use_core_sell_gold_num_coresell: 30", shows[2]);
+		Assert.DoesNotContain("popup_core_sell_Panel", shows[3]);
+		Assert.DoesNotContain("slot_sprite0_coreList", shows[3]);
+		Assert.Contains("Main_Panel/txt_gold_image001: 10,030", shows[4]);
+	}
 }
