@@ -105,4 +105,29 @@ public class HeroSkillTests
 		Assert.DoesNotContain("slot_sprite0_coreList", shows[3]);
 		Assert.Contains("Main_Panel/txt_gold_image001: 10,030", shows[4]);
 	}
+
+	[Fact]
+	public void AMailedRelicGoesInTheSlotLucysMasteryOpens()
+	{
+		var play = NewTeam("Relic");
+		// Team rank 10 (9,000 team exp), an XL exp potion, the stones of two mastery steps and a relic.
+		foreach (var item in new[] { new[] { 899996, 9000 }, new[] { 400004, 1 }, new[] { 300001, 5 }, new[] { 510001, 1 } })
+			m_server.Server.pStore.SendMail("Relic", "Relic", item[0], item[1]);
+		string[] shows = play.Run("wait 6", "tap Btt_play", "wait 5", "tap Btt_mail_menu", "wait 2", "tap Btt_mail_receive", "wait 3",
+			"tap Btt_close_ok", "tap Btt_close", "tap Btt_new_hunter", "wait 1", "tap Tab_cha_levelup", "tap Btt_use_exp_Slot04", "wait 1",
+			"tap Tab_cha_mastery", "wait 1", "tap Btt_mastery_up", "wait 3", "tap Btt_mastery_upgrade_result_mastery", "tap Btt_mastery_up",
+			"wait 3", "tap Btt_mastery_upgrade_result_mastery", "tap Tab_cha_base", "wait 1", "show", "tap Btt_Equip_ruin_Slot01", "wait 1",
+			"show", "tap Btt_Relic0_arti", "tap Btt_artifact_inven_setting_arti", "wait 1", "show").Split("> show");
+		// Level 10 and mastery 3 open the first relic slot.
+		Assert.Contains("Character_Panel/txt_character_Lv: Lv.10", shows[1]);
+		Assert.Contains("Btt_Equip_ruin_Slot01/Equip_ruin01_add: add", shows[1]);
+		Assert.Contains("Btt_Equip_ruin_Slot02/Equip_ruin_lock02: lock", shows[1]);
+		Assert.Contains("ui_cha_info_set/playAtt: 251", shows[1]);
+		Assert.Contains("relic_sprite0_arti: icon_relic_emblem", shows[2]);
+		Assert.Contains("txt_relic0_arti: x1", shows[2]);
+		// Set: its attack +10 counts.
+		Assert.Contains("Btt_Equip_ruin_Slot01/Equip_ruin01: icon_relic_emblem", shows[3]);
+		Assert.Contains("ui_cha_info_set/playAtt: 261", shows[3]);
+		Assert.DoesNotContain("relic_sprite0_arti", shows[3]);
+	}
 }
