@@ -130,4 +130,28 @@ public class HeroSkillTests
 		Assert.Contains("ui_cha_info_set/playAtt: 261", shows[3]);
 		Assert.DoesNotContain("relic_sprite0_arti", shows[3]);
 	}
+
+	[Fact]
+	public void AMailedCoreGoesInTheSlotTheSixthWeaponLevelOpens()
+	{
+		var play = NewTeam("Setter");
+		// Team rank 10, an XL exp potion (Lucy to level 10), stones for the weapon's fifth level and a core.
+		foreach (var item in new[] { new[] { 899996, 9000 }, new[] { 400004, 1 }, new[] { 300001, 3 }, new[] { 500001, 1 } })
+			m_server.Server.pStore.SendMail("Setter", "Core", item[0], item[1]);
+		var commands = new System.Collections.Generic.List<string> { "wait 6", "tap Btt_play", "wait 5", "tap Btt_mail_menu", "wait 2",
+			"tap Btt_mail_receive", "wait 3", "tap Btt_close_ok", "tap Btt_close", "tap Btt_new_hunter", "wait 1", "tap Tab_cha_levelup",
+			"tap Btt_use_exp_Slot04", "wait 1", "tap Btt_EquipSlot01", "wait 1" };
+		for (int i = 0; i < 4; i++) commands.AddRange(new[] { "tap Btt_upgrade_item", "wait 1" });
+		commands.AddRange(new[] { "tap Btt_expansion_item", "wait 1", "show", "tap Btt_core_inven_open", "wait 1", "tap Btt_Rune0_core",
+			"tap demong3_rune_item_reuse(Clone)0_coreList", "tap Btt_core_setting_core", "wait 1", "show" });
+		string[] shows = play.Run(commands.ToArray()).Split("> show");
+		// Weapon level 6 (the fifth step takes a stone) opens one core slot.
+		Assert.Contains("item_info_slot_detail/item_info_Lv01: Lv.6", shows[1]);
+		Assert.Contains("group_equip_core_setting/txt_set_core_slot_num: 0/1", shows[1]);
+		// The core set in it: attack +5, gone from the held cores.
+		Assert.Contains("group_equip_core_setting/txt_set_core_slot_num: 1/1", shows[2]);
+		Assert.Contains("slot_sprite0_core: icon_core_attack", shows[2]);
+		Assert.Contains("popup_core_inven_panel(Clone)_core/txt_set_core_total_num_core: Attack + 5", shows[2]);
+		Assert.DoesNotContain("slot_sprite0_coreList", shows[2]);
+	}
 }
