@@ -184,7 +184,7 @@ public static class CDefine
     {
         double dCoef = System.Math.Pow(10, iDigits);
 
-        return dValue > 0 ? System.Math.Floor((dValue * dCoef) + 0.5) / dCoef
+        return dValue >= 0 ? System.Math.Floor((dValue * dCoef) + 0.5) / dCoef
                           : System.Math.Ceiling((dValue * dCoef) - 0.5) / dCoef;
     }
 

@@ -154,4 +154,31 @@ public class HeroSkillTests
 		Assert.Contains("popup_core_inven_panel(Clone)_core/txt_set_core_total_num_core: Attack + 5", shows[2]);
 		Assert.DoesNotContain("slot_sprite0_coreList", shows[2]);
 	}
+
+	[Fact]
+	public void AtTheTopRankPotentialTakesItsStonesAndFillsABar()
+	{
+		var play = NewTeam("Potent");
+		// Gold, Lucy's parts and upgrade stones for six grades, a star and a potential stone.
+		foreach (var item in new[] { new[] { 899998, 600000 }, new[] { 600100, 300 }, new[] { 300001, 60 }, new[] { 600001, 1 }, new[] { 600030, 1 } })
+			m_server.Server.pStore.SendMail("Potent", "Potential", item[0], item[1]);
+		var commands = new System.Collections.Generic.List<string> { "wait 6", "tap Btt_play", "wait 5", "tap Btt_mail_menu", "wait 2",
+			"tap Btt_mail_receive", "wait 3", "tap Btt_close_ok", "tap Btt_close", "tap Btt_new_hunter", "wait 1", "tap Tab_cha_rank", "wait 1" };
+		for (int i = 0; i < 6; i++)
+			commands.AddRange(new[] { "press Btt_change_star_rank_up_max", "release Btt_change_star_rank_up_max", "tap Btt_star_rank_up", "wait 3",
+				"tap Btt_star_rank_upgrade_result_rank" });
+		commands.AddRange(new[] { "tap Btt_star_potential_up", "wait 1", "show", "tap Btt_potential_item_potential", "wait 3", "show" });
+		string[] shows = play.Run(commands.ToArray()).Split("> show");
+		Assert.Contains("ui_cha_star_rank_upgrade_set/cha_rank_stars07: star", shows[1]);
+		Assert.Contains("mastery_resource01_potential: part_lucy", shows[1]);
+		Assert.Contains("mastery_resource_num01_potential: 30/1", shows[1]);
+		Assert.Contains("mastery_resource_num03_potential: 1/1", shows[1]);
+		Assert.Contains("txt_use_potential_gold_num_potential: 1,000", shows[1]);
+		Assert.Contains("potential_count_potential: 0 / 100%", shows[1]);
+		Assert.Contains("popup_potential_Panel(Clone)_potential/playAtt_potential: + 0", shows[1]);
+		// One try: a part, the star and the stone spent, 30 of the 100 potential exp.
+		Assert.Contains("popup_potential_result_Panel(Clone)_potential_result/potential_count_potential_result: 30 / 100%", shows[2]);
+		Assert.Contains("mastery_resource_num01_potential: 29/1", shows[2]);
+		Assert.Contains("mastery_resource_num03_potential: 0/1", shows[2]);
+	}
 }
