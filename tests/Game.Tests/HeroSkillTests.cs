@@ -181,4 +181,22 @@ public class HeroSkillTests
 		Assert.Contains("mastery_resource_num01_potential: 29/1", shows[2]);
 		Assert.Contains("mastery_resource_num03_potential: 0/1", shows[2]);
 	}
+
+	[Fact]
+	public void AtLevel40TheAwakeningPopupAwakensASkill()
+	{
+		var play = NewTeam("Awaker");
+		// Team rank 40 (156,000 team exp) and two XXL exp potions: Lucy to level 40.
+		m_server.Server.pStore.SendMail("Awaker", "Awaken", 899996, 156000);
+		m_server.Server.pStore.SendMail("Awaker", "Awaken", 400005, 2);
+		string[] shows = play.Run("wait 6", "tap Btt_play", "wait 5", "tap Btt_mail_menu", "wait 2", "tap Btt_mail_receive", "wait 3",
+			"tap Btt_close_ok", "tap Btt_close", "tap Btt_new_hunter", "wait 1", "tap Tab_cha_levelup", "tap Btt_use_exp_Slot05", "wait 3",
+			"tap Btt_use_exp_Slot05", "wait 1", "tap Btt_menu_skill", "wait 1", "tap Btt_awaken_point", "wait 1", "show",
+			"tap slot_awakeing_1awaken", "wait 1", "show", "tap Btt_popup_set_ok_no_ok9999", "wait 1", "show").Split("> show");
+		Assert.Contains("Character_Panel/txt_character_Lv: Lv.40", shows[1]);
+		Assert.Contains("popup_skill_Awakening_Panel(Clone)awaken/Awakening_pointawaken: Awaken points: 1", shows[1]);
+		Assert.Contains("slot_awakeing_1awaken/popup_txt_slot_Awakening_1awaken: Triple Shock Wave", shows[1]);
+		Assert.Contains("txt_popup_set_ok_no_contents9999: Awaken this skill?", shows[2]);
+		Assert.Contains("txt_popup_set_ok_contents9999: The skill awakened.", shows[3]);
+	}
 }
