@@ -133,4 +133,29 @@ public class ShopTests
 		Assert.Contains("Character_Panel/txt_power_value: 188", shows[2]);
 		Assert.DoesNotContain("popup_sumon_panel", shows[2]);
 	}
+
+	// Eight attack cores from the gold shop, the first upgraded with the cores auto chosen for it.
+	static readonly string[] EightCoresInTheCorePopup =
+	{
+		"tap Btt_shop_gold", "wait 1", "tap Btt_shop_tab_gold", "wait 1", "tap Btt_item02", "tap Btt_shop_buy_item_item", "wait 2",
+		"tap Btt_item03", "tap Btt_shop_buy_item_item", "wait 2", "tap Btt_close_shop_set", "wait 1", "tap Btt_new_hunter", "wait 2",
+		"tap Btt_menu_Upgrade", "wait 1", "tap Btt_core_inven_open", "wait 1", "show",
+		"tap demong3_rune_item_reuse(Clone)0_coreList", "wait 1", "tap Btt_core_upgrade02_core", "wait 1",
+		"tap Btt_core_auto_set_upgrade", "wait 1", "show", "tap Btt_core_upgrade_upgrade", "wait 3", "show",
+	};
+
+	[Fact]
+	public void CoreUpgradeFeedsFiveCoresToLevelFive()
+	{
+		string[] shows = RunWithMail(EightCoresInTheCorePopup).Split("> show");
+		Assert.Contains("demong3_rune_item_reuse(Clone)7_coreList/slot_sprite7_coreList: icon_core_1_1", shows[1]);
+		Assert.DoesNotContain("demong3_rune_item_reuse(Clone)8_coreList/slot_sprite8", shows[1]);
+		Assert.Contains("popup_core_upgrade_item_name_upgrade: Attack Core", shows[2]);
+		Assert.Contains("popup_txt_core_upgrade_stat01_pre_num_upgrade: 0", shows[2]);
+		Assert.Contains("popup_txt_core_upgrade_stat01_next_num_upgrade: 5", shows[2]);
+		Assert.Contains("txt_use_core_upgrade_gold_num_upgrade: 500", shows[2]);
+		Assert.Contains("popup_txt_core_upgrade_stat01_pre_num_upgrade: 5", shows[3]);
+		Assert.Contains("popup_txt_core_upgrade_stat02_pre_num_upgrade: +15", shows[3]);
+		Assert.DoesNotContain("demong3_rune_item_reuse(Clone)3_coreList/slot_sprite3_coreList: icon_core", shows[3]);
+	}
 }
