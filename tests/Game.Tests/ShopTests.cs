@@ -158,4 +158,27 @@ public class ShopTests
 		Assert.Contains("popup_txt_core_upgrade_stat02_pre_num_upgrade: +15", shows[3]);
 		Assert.DoesNotContain("demong3_rune_item_reuse(Clone)3_coreList/slot_sprite3_coreList: icon_core", shows[3]);
 	}
+
+	[Fact]
+	public void TwoLevelFiveCoresMixIntoOneOfTheNextGrade()
+	{
+		string[] upgrade = { "tap Btt_core_upgrade02_core", "wait 1", "tap Btt_core_auto_set_upgrade", "wait 1", "tap Btt_core_upgrade_upgrade",
+			"wait 3", "tap btt_core_upgrade_close_upgrade", "wait 1" };
+		var commands = new System.Collections.Generic.List<string> { "tap Btt_shop_gold", "wait 1", "tap Btt_shop_tab_gold", "wait 1" };
+		foreach (string slot in new[] { "Btt_item02", "Btt_item03", "Btt_item04" })
+			commands.AddRange(new[] { "tap " + slot, "tap Btt_shop_buy_item_item", "wait 2" });
+		commands.AddRange(new[] { "tap Btt_close_shop_set", "wait 1", "tap Btt_new_hunter", "wait 2", "tap Btt_menu_Upgrade", "wait 1",
+			"tap Btt_core_inven_open", "wait 1", "tap demong3_rune_item_reuse(Clone)0_coreList", "wait 1" });
+		commands.AddRange(upgrade);
+		// the level 5 core sorts last: unmark it, mark a new one and upgrade that too
+		commands.AddRange(new[] { "tap demong3_rune_item_reuse(Clone)6_coreList", "wait 1", "tap demong3_rune_item_reuse(Clone)0_coreList", "wait 1" });
+		commands.AddRange(upgrade);
+		commands.AddRange(new[] { "tap Btt_core_mix02_core", "wait 1", "tap Btt_Rune0_list", "wait 1", "show", "tap Btt_mix_core_mix", "show", "wait 2", "show" });
+		string[] shows = RunWithMail(commands.ToArray()).Split("> show");
+		Assert.Contains("Btt_Rune0_list/rune_grade_num0_list: +5", shows[1]);
+		Assert.Contains("popup_use_core_mix_price_mix: 1,000", shows[1]);
+		Assert.Matches("core_mix_set\\(Clone\\)/txt_core_mix: Attack Core\\+|Critical Core\\+", shows[2]);
+		Assert.Contains("demong3_rune_item_reuse(Clone)0_coreList/slot_sprite0_coreList: icon_core_1_2", shows[3]);
+		Assert.DoesNotContain("demong3_rune_item_reuse(Clone)1_coreList/slot_sprite1_coreList: icon", shows[3]);
+	}
 }
