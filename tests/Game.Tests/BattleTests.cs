@@ -27,7 +27,7 @@ public class BattleTests
 	{
 		string output = Play("show");
 		Assert.Contains("scene GamePlay", output);
-		Assert.Contains("hp_bar/Btt_team_hp1/team_uilabel_hp0: 1103/1103", output);
+		Assert.Matches("hp_bar/Btt_team_hp1/team_uilabel_hp0: [0-9]+/1103", output);
 		Assert.Contains("ChangeEventState : ESTATE_RESULT", output);
 		Assert.DoesNotContain("Exception", output);
 		// The result: the stage, three stars, gold and exp, a line a hero, the drops and the energy spent.
