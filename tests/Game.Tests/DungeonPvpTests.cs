@@ -39,13 +39,15 @@ public class DungeonPvpTests
 		Assert.NotEqual("", map);
 
 		string[] ready = Shows(play.Run("wait 6", "tap Btt_play", "wait 3", "tap Btt_select_Dungeon", "tap Btt_dungeon_type_week", "wait 1",
-			"tap Btt_dungeon_week" + map, "wait 1", "show", "tap Btt_auto_fomation", "show", "tap Btt_select_stage", "wait 1", "show"));
+			"tap Btt_dungeon_week" + map, "wait 1", "show", "tap Btt_auto_fomation", "show", "tap Btt_select_stage", "wait 5", "show"));
 		Assert.Equal(day + " (Day Dungeon)", Label(ready[0], "txt_stage_name"));
 		Assert.Equal("3/3", Label(ready[0], "txt_Clear_nm"));
 		Assert.Null(Label(ready[0], "slot_image01"));
 		Assert.Equal("icon_lucy", Label(ready[1], "slot_image01"));
 		Assert.Equal("icon_irene", Label(ready[1], "slot_image03"));
-		Assert.DoesNotContain("scene Main", ready[2]);
+		// The battle starts with the day-of-week team.
+		Assert.Contains("scene GamePlay", ready[2]);
+		Assert.Equal("icon_irene", Label(ready[2], "team_hp_bar_sprite2"));
 	}
 
 	[Fact]
@@ -109,10 +111,25 @@ public class DungeonPvpTests
 		Assert.Equal(3, mirrored.Distinct().Count());
 		Assert.Equal("Slime King", Label(shows[1], "Label_tab_boss_name100601"));
 		Assert.Equal("Battle 1", Label(shows[2], "Label_tab_challenge1"));
+		Assert.Equal("Battle 2", Label(shows[2], "Label_tab_challenge3"));
 		Assert.Equal("Reward", Label(shows[2], "Label_tab_challenge2"));
 		Assert.Equal("Bronze League 5 Rounds", Label(shows[3], "txt_dungeon_week"));
 		Assert.Equal("Round 5", Label(shows[3], "Label_tab_week4"));
 		Assert.Equal("Round 1", Label(shows[4], "txt_tournament_vspvp_ready"));
 		Assert.NotNull(Label(shows[4], "txt_enemy_namepvp_ready"));
+	}
+
+	[Fact]
+	public void ItemStageShowsWhereAMissingHerosPartsAreGot()
+	{
+		string[] shows = Shows(new Play().Run(NewPlayer.Concat(new[]
+		{
+			"tap Btt_new_hunter", "wait 1", "tap character_slot2", "wait 1", "tap Btt_cha_find", "wait 1", "show", "tap Btn_go_map0", "wait 1", "show",
+		}).ToArray()));
+		Assert.Equal("Freyja Part", Label(shows[0], "txt_get_item_name"));
+		Assert.Equal("part_freyja", Label(shows[0], "slot_get_sprite_part"));
+		Assert.Equal("Ruby Shop", Label(shows[0], "txt_get_map_name0"));
+		// Going there opens the shop that sells it.
+		Assert.Equal("Freyja Part", Label(shows[1], "txt_item_name01"));
 	}
 }
