@@ -395,7 +395,7 @@ public class CAIManager : CManager
             return false;
 
         string strType = pEquipSkill.sSkillInfo.eType.ToString();
-        Type typeSkill = typeof(CPlayerSkill).Assembly.GetType("CPlayerSkill_" + char.ToUpper(strType[0]) + strType.Substring(1));
+        Type typeSkill = GetPlayerSkillType(strType);
         if (typeSkill == null || typeSkill.IsSubclassOf(typeof(CPlayerSkill)) == false)
         {
             CDefine.DebugLog("CAIManager : no player skill " + strType);
@@ -414,6 +414,29 @@ public class CAIManager : CManager
         pPlayerSkill.Start();
 
         return true;
+    }
+
+    // 다른 영웅의 스킬 클래스를 쓰는 스킬 (CCollisionProcess 등이 그 클래스로 캐스팅한다)
+    static readonly Dictionary<string, string> m_dicSharedSkillClass = new Dictionary<string, string>
+    {
+        { "alcarid2", "Shura5" }, { "engi1", "Huma5_FireKnife" }, { "gang7_MagicShield", "Irene7_MagicShield" },
+        { "ginger7", "Huma4_Illusion" }, { "huma7_Attribute", "Huma4_Illusion" }, { "megrez1", "Freyja3_JudgementOfGod" },
+        { "slimemong7_Attribute", "Slime7_Attribute" }, { "common3_fury_explosion", "FuryExplosion" },
+    };
+
+    /// <summary>
+    /// 스킬 종류의 클래스: CPlayerSkill_ + 종류 이름(첫 글자 대문자), 없으면 그 이름으로 시작하는 클래스 (dami1 -> CPlayerSkill_Dami1_Heal).
+    /// </summary>
+    static Type GetPlayerSkillType(string strType)
+    {
+        string strName;
+        if (!m_dicSharedSkillClass.TryGetValue(strType, out strName)) strName = char.ToUpper(strType[0]) + strType.Substring(1);
+        Type[] arrType = typeof(CPlayerSkill).Assembly.GetTypes();
+        foreach (Type type in arrType)
+            if (type.Name == "CPlayerSkill_" + strName) return type;
+        foreach (Type type in arrType)
+            if (type.Name.StartsWith("CPlayerSkill_" + strName + "_")) return type;
+        return null;
     }
 
     /// <summary>
