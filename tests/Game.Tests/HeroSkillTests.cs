@@ -90,20 +90,20 @@ public class HeroSkillTests
 	public void AMailedCoreIsListedByItsGearAndSold()
 	{
 		var play = NewTeam("Corer");
-		m_server.Server.pStore.SendMail("Corer", "Core", 500001, 1);
+		m_server.Server.pStore.SendMail("Corer", "Core", 500101, 1);
 		string[] shows = play.Run("wait 6", "tap Btt_play", "wait 5", "tap Btt_mail_menu", "wait 2", "tap Btt_mail_receive", "wait 3",
 			"tap Btt_close_ok", "tap Btt_close", "tap Btt_new_hunter", "wait 1", "tap Btt_EquipSlot01", "wait 1", "tap Btt_core_inven_open",
 			"wait 1", "show", "tap demong3_rune_item_reuse(Clone)0_coreList", "tap Btt_core_sell_core", "wait 1", "show",
 			"tap Btt_core_sell_coresell", "wait 1", "show", "tap btt_core_inven_close_core", "tap Btt_GoMain", "wait 1", "show").Split("> show");
 		// The weapon's cores: the attack core the mail brought.
-		Assert.Contains("demong3_rune_item_reuse(Clone)0_coreList/slot_sprite0_coreList: icon_core_attack", shows[1]);
+		Assert.Contains("demong3_rune_item_reuse(Clone)0_coreList/slot_sprite0_coreList: icon_core_1_1", shows[1]);
 		Assert.DoesNotContain("slot_select0_coreList", shows[1]);
-		// Marked and put up for sale: its 30 gold.
+		// Marked and put up for sale: its 50 gold.
 		Assert.Contains("slot_select0_coreList: select", shows[2]);
-		Assert.Contains("popup_core_sell_Panel(Clone)_coresell/txt_use_core_sell_gold_num_coresell: 30", shows[2]);
+		Assert.Contains("popup_core_sell_Panel(Clone)_coresell/txt_use_core_sell_gold_num_coresell: 50", shows[2]);
 		Assert.DoesNotContain("popup_core_sell_Panel", shows[3]);
 		Assert.DoesNotContain("slot_sprite0_coreList", shows[3]);
-		Assert.Contains("Main_Panel/txt_gold_image001: 10,030", shows[4]);
+		Assert.Contains("Main_Panel/txt_gold_image001: 10,050", shows[4]);
 	}
 
 	[Fact]
@@ -136,7 +136,7 @@ public class HeroSkillTests
 	{
 		var play = NewTeam("Setter");
 		// Team rank 10, an XL exp potion (Lucy to level 10), stones for the weapon's fifth level and a core.
-		foreach (var item in new[] { new[] { 899996, 9000 }, new[] { 400004, 1 }, new[] { 300001, 3 }, new[] { 500001, 1 } })
+		foreach (var item in new[] { new[] { 899996, 9000 }, new[] { 400004, 1 }, new[] { 300001, 3 }, new[] { 500101, 1 } })
 			m_server.Server.pStore.SendMail("Setter", "Core", item[0], item[1]);
 		var commands = new System.Collections.Generic.List<string> { "wait 6", "tap Btt_play", "wait 5", "tap Btt_mail_menu", "wait 2",
 			"tap Btt_mail_receive", "wait 3", "tap Btt_close_ok", "tap Btt_close", "tap Btt_new_hunter", "wait 1", "tap Tab_cha_levelup",
@@ -148,10 +148,10 @@ public class HeroSkillTests
 		// Weapon level 6 (the fifth step takes a stone) opens one core slot.
 		Assert.Contains("item_info_slot_detail/item_info_Lv01: Lv.6", shows[1]);
 		Assert.Contains("group_equip_core_setting/txt_set_core_slot_num: 0/1", shows[1]);
-		// The core set in it: attack +5, gone from the held cores.
+		// The core set in it: attack +10, gone from the held cores.
 		Assert.Contains("group_equip_core_setting/txt_set_core_slot_num: 1/1", shows[2]);
-		Assert.Contains("slot_sprite0_core: icon_core_attack", shows[2]);
-		Assert.Contains("popup_core_inven_panel(Clone)_core/txt_set_core_total_num_core: Attack + 5", shows[2]);
+		Assert.Contains("slot_sprite0_core: icon_core_1_1", shows[2]);
+		Assert.Contains("popup_core_inven_panel(Clone)_core/txt_set_core_total_num_core: Attack + 10", shows[2]);
 		Assert.DoesNotContain("slot_sprite0_coreList", shows[2]);
 	}
 
