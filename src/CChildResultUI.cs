@@ -224,6 +224,8 @@ public class CChildResultUI : CChildUI
 		int iMapNum = CSingleton<CClient>.Instance.pGameMode.iSelectMap;
 		m_iNowSelectMap = iMapNum;
 		stMapInfo info = pMapControl.GetMapInfo(m_iNowSelectMap);
+		// 마지막 일반 스테이지를 이기면 결과 화면에서 엔딩을 볼 수 있다
+		m_bEnding = CSingleton<CClient>.Instance.pGameMode.bWin && info.eType == stMapInfo.e_Type.normal && m_iNowSelectMap == pMapControl.GetLastStageIndex(m_iNowSelectMap);
 		
 		if (info.eType == stMapInfo.e_Type.challenge)
 		{
