@@ -85,7 +85,8 @@ public class MailTests
 		Assert.Contains("txt_ruby_image001: 10", shows[7]);
 	}
 
-	// The login event counts the day's login; its ruby is claimed once. The first purchase pack is listed.
+	// The login event counts the day's login; its ruby is claimed once. The first purchase pack is listed; buying it
+	// through the store answers unpaid and gives nothing.
 	[Fact]
 	public void LoginEventRewardIsClaimedOnce()
 	{
@@ -93,7 +94,7 @@ public class MailTests
 			"tap Btt_event_menu", "wait 1", "tap special_group_event1", "wait 1", "show", "tap Btt_close_event",
 			"tap Btt_calendar_menu", "wait 2", "tap Btt_close", "tap Btt_event_menu", "wait 1", "tap special_group_event1", "wait 1",
 			"tap Btt_item_get", "wait 1", "show", "tap Btt_receive_item_event_reward", "tap Btt_item_get", "wait 1", "show",
-			"tap first_event_set", "wait 1", "show"));
+			"tap first_event_set", "wait 1", "show", "tap btn_first_event_element1", "wait 1", "show"));
 		string[] shows = output.Split("> show");
 		Assert.Contains("txt_group_one: Login Event", shows[1]);
 		Assert.Contains("txt_count_one: Log in 1 day(s) and get the reward.", shows[1]);
@@ -107,5 +108,46 @@ public class MailTests
 		Assert.DoesNotContain("receive_item_name0", shows[3]);
 		Assert.Contains("first_event_element_title1: First Purchase Reward", shows[4]);
 		Assert.Contains("first_event_element_cash1: 1.99", shows[4]);
+		Assert.Contains("txt_popup_set_ok_contents9999: The purchase was not completed.", shows[5]);
+		Assert.Contains("txt_ruby_image001: 50", shows[5]);
+		Assert.DoesNotContain("first_event_element_buy_check1", shows[5]);
+	}
+
+	// The first time in the lobby, once the five main ads of the ad network have played (6 s of real time each), the
+	// guide's talk (tutorial step 1) runs; when it is done, the day's notice shows, and after it the daily login reward.
+	[Fact]
+	public void GuideTalkThenNoticeThenDailyLogin()
+	{
+		var commands = new System.Collections.Generic.List<string>();
+		for (int i = 0; i < 5; i++) { commands.Add("sleep 6.1"); commands.Add("wait 0.2"); }
+		commands.AddRange(new[] { "wait 3", "show", "tap Btt_next_talktalkBox", "wait 3", "show", "tap Btt_next_talktalkBox", "wait 1", "show",
+			"tap Btt_attention_ok", "wait 2", "show" });
+		string[] shows = new Play().Run(Then(commands.ToArray())).Split("> show");
+		Assert.Contains("popup_talk_set(Clone)talkBox/event_txt0: Guide", shows[1]);
+		Assert.Contains("event_txt0: Welcome to the lobby, hunter!", shows[1]);
+		Assert.Contains("event_txt0: Your mail and missions hold rewards for you.", shows[2]);
+		Assert.DoesNotContain("talkBox", shows[3]);
+		Assert.Contains("txt_attention: Notice: thank you for playing!", shows[3]);
+		Assert.DoesNotContain("popup_daily_panel", shows[3]);
+		Assert.DoesNotContain("popup_attention_Panel", shows[4]);
+		Assert.Contains("popup_item_num1: x500", shows[4]);
+		Assert.Contains("popup_login_check1: check", shows[4]);
+		Assert.Contains("txt_gold_image001: 500", shows[4]);
+	}
+
+	// Spending the first day's 500 gold in the gold shop clears today's quest: its reward pops up, is taken, and a
+	// system message tells what was got, then goes.
+	[Fact]
+	public void ClearedQuestRewardPopsUpWithASystemMessage()
+	{
+		string[] shows = new Play().Run(Then("tap Btt_calendar_menu", "wait 3", "tap Btt_close", "tap Btt_shop_gold", "tap Btt_shop_tab_gold",
+			"tap Btt_item01", "tap Btt_shop_buy_item_item", "wait 1", "show", "tap Btt_quest_reward_getreservReward", "wait 0.5", "show",
+			"wait 3", "show")).Split("> show");
+		Assert.Contains("Quest_namereservReward: Spend 500 gold today.", shows[1]);
+		Assert.Contains("reward01_numreservReward: 10", shows[1]);
+		Assert.DoesNotContain("popup_quest_reward_Panel", shows[2]);
+		Assert.Contains("txt_ruby_image001: 10", shows[2]);
+		Assert.Contains("ui_item_message(Clone)0/event_txt0: Got Ruby x10", shows[2]);
+		Assert.DoesNotContain("ui_item_message", shows[3]);
 	}
 }
