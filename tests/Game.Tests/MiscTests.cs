@@ -161,4 +161,29 @@ public class MiscTests
 		Assert.Contains("scene main_ver2", output);
 		Assert.Contains("Main_Panel/txt_player_name: Ender", output);
 	}
+
+	static readonly string[] FirstStage = { "tap Btt_select_mission", "tap Btt_mission1_10", "tap Btt_select_stage", "wait 8" };
+
+	[Fact]
+	public void BattleIsPausedByKeyAndWonWithThePad()
+	{
+		string output = new Play().Run(Then(Then(Named("Padder"), FirstStage), "key Escape", "wait 0.5", "show", "key Escape",
+			"wait 0.5", "show", "joypad Pad", "wait 0.5", "stick 0 1", "wait 0.5", "stick 0 0", "key JoystickButton0", "wait 15", "show"));
+		string[] shows = output.Split("scene GamePlay");
+		Assert.Contains("popup_stop_Panel(Clone)stop/txt_stopstop: Paused", shows[1]);
+		Assert.DoesNotContain("popup_stop_Panel", shows[2]);
+		Assert.Contains("demong_result_Panel/txt_result_map_num: Forest Gate", shows[3]);
+		Assert.Contains("demong_result_Panel/Total_clear_rank03: star", shows[3]);
+	}
+
+	[Fact]
+	public void BattleSpeedAndAutoSkillAreKeptAfterARestart()
+	{
+		Play play = new Play();
+		play.Run(Then(Then(Named("Setter"), FirstStage), "tap Checkbox_gamespeed", "tap full_auto_Checkbox", "wait 0.5"));
+		string output = play.Run(Then(Then(Returning, FirstStage), "show"));
+		Assert.Contains("play_base_panel/Checkbox_gamespeed/txt_gamespeed: x2", output);
+		Assert.Contains("play_base_panel/Checkbox_gamespeed: on", output);
+		Assert.Contains("play_base_panel/full_auto_Checkbox: off", output);
+	}
 }
