@@ -16,7 +16,7 @@ public static class SceneTable
 		("strSceneMain", "Scenes/Main", new[] { "CMainUI" }),
 		("strSceneCharacter", "Scenes/Character", new[] { "CCharacterUI" }),
 		("strSceneLoading", "Scenes/Loading", new[] { "CLoadingUI" }),
-		("strSceneGamePlay", "Scenes/GamePlay", new[] { "CGamePlay", "CGamePlayUI" }),
+		("strSceneGamePlay", "Scenes/GamePlay", new[] { "CGamePlay textureBlack=Atlas/blackDot", "CGamePlayUI" }),
 		("strSceneEnding", "Scenes/Ending", new[] { "CEndingUI" }),
 	};
 
@@ -29,7 +29,7 @@ public static class SceneTable
 	}
 
 	/// Builds the scene: its UI root from the view, then an object holding its root scripts, whose m_goUIRoot
-	/// is set before Awake as the scene file would. A scene not in the table (a stage's 3D map) holds nothing.
+	/// and the assets the scene file names (`field=resource path`) are set before Awake as the scene file would. A scene not in the table (a stage's 3D map) holds nothing.
 	public static bool Load(string name)
 	{
 		var scene = Scenes.FirstOrDefault(s => NameOf(s.field) == name);
@@ -45,7 +45,13 @@ public static class SceneTable
 		holder.SetActive(false);
 		foreach (var script in scene.scripts)
 		{
-			var component = holder.AddComponent(Game.GetType(script));
+			var words = script.Split(' ');
+			var component = holder.AddComponent(Game.GetType(words[0]));
+			foreach (var asset in words.Skip(1).Select(w => w.Split('=')))
+			{
+				var assetField = component.GetType().GetField(asset[0]);
+				assetField.SetValue(component, Resources.Load(asset[1], assetField.FieldType));
+			}
 			var field = component.GetType().GetField("m_goUIRoot");
 			if (field != null) field.SetValue(component, root);
 		}
