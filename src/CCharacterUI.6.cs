@@ -253,9 +253,9 @@ public partial class CCharacterUI : CUI
         if (pCharacter == null) return;
 
         // The awakening is applied to the character's own skill and to the working copy, so the
-        // redrawn popup and a later EH_btn_swap_skill both see level 1.
-        pCharacter.dicSkillInfo[iSkillIndex].btSkillLevel = 1;
-        m_dicSelectSkill[iCharacter][iSkillIndex].btSkillLevel = 1;
+        // redrawn popup and a later EH_btn_swap_skill both see level 2 (awakened).
+        pCharacter.dicSkillInfo[iSkillIndex].btSkillLevel = 2;
+        m_dicSelectSkill[iCharacter][iSkillIndex].btSkillLevel = 2;
 	
 		CLanguageControl pLanguageControl = CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_LANG_CONTROL) as CLanguageControl;		
 		CSingleton<CGlobalUI>.Instance.NGUIPopupSetOk(pLanguageControl.GetText(10010659), null, "RemovePopupUI", this);

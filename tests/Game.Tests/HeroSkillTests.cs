@@ -198,5 +198,7 @@ public class HeroSkillTests
 		Assert.Contains("slot_awakeing_1awaken/popup_txt_slot_Awakening_1awaken: Triple Shock Wave", shows[1]);
 		Assert.Contains("txt_popup_set_ok_no_contents9999: Awaken this skill?", shows[2]);
 		Assert.Contains("txt_popup_set_ok_contents9999: The skill awakened.", shows[3]);
+		// The awakened skill spends the point.
+		Assert.Contains("Awakening_pointawaken: Awaken points: 0", shows[3]);
 	}
 }
