@@ -34,7 +34,7 @@ public static class Program
 
 	public static void Frames(int count)
 	{
-		for (int i = 0; i < count; i++) EngineHost.Frame(Step);
+		for (int i = 0; i < count; i++) { WWW.HostWaitReplies(5000); EngineHost.Frame(Step); }
 	}
 
 	/// Does one command of the player's (type TEXT: the keyboard types into the input last tapped); false on quit.

@@ -19,6 +19,10 @@ namespace UnityEngine
 		string m_error;
 		Dictionary<string, string> m_headers = new Dictionary<string, string>();
 		Texture2D m_texture;
+		static int s_pending;	// requests to the local stand-ins not answered yet
+
+		/// For the host: lets the local stand-ins' replies land before the next frame, as they would within a real frame's time.
+		public static bool HostWaitReplies(int ms) => System.Threading.SpinWait.SpinUntil(() => System.Threading.Volatile.Read(ref s_pending) == 0, ms);
 
 		public WWW(string url) : this(url, (byte[])null, null) { }
 		public WWW(string url, WWWForm form) : this(url, form.data, form.headers) { }
@@ -26,6 +30,11 @@ namespace UnityEngine
 		{
 			m_url = url;
 			if (url.StartsWith("file://", StringComparison.OrdinalIgnoreCase)) Task.Run(() => ReadFile());
+			else if (Uri.TryCreate(url, UriKind.Absolute, out Uri uri) && uri.IsLoopback)
+			{
+				System.Threading.Interlocked.Increment(ref s_pending);
+				Task.Run(async () => { try { await Fetch(postData, headers); } finally { System.Threading.Interlocked.Decrement(ref s_pending); } });
+			}
 			else Task.Run(() => Fetch(postData, headers));
 		}
 
