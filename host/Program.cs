@@ -27,6 +27,8 @@ public static class Program
 	/// Loads the first scene as Unity would at launch: the patch scene (logos, version check, login), which goes on to the title.
 	public static void Start()
 	{
+		UnityEngine.Random.InitState(1);	// a run plays the same each time
+		CDefine.randSeed = new System.Random(1);
 		EngineHost.SceneLoader = SceneTable.Load;
 		SceneManager.LoadScene(SceneTable.NameOf("strScenePatch"));
 		Frames(1);
