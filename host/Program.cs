@@ -27,6 +27,8 @@ public static class Program
 	/// Loads the first scene as Unity would at launch: the patch scene (logos, version check, login), which goes on to the title.
 	public static void Start()
 	{
+		UnityEngine.Random.InitState(1);	// a run plays the same each time
+		CDefine.randSeed = new System.Random(1);
 		EngineHost.SceneLoader = SceneTable.Load;
 		SceneManager.LoadScene(SceneTable.NameOf("strScenePatch"));
 		Frames(1);
@@ -34,7 +36,7 @@ public static class Program
 
 	public static void Frames(int count)
 	{
-		for (int i = 0; i < count; i++) EngineHost.Frame(Step);
+		for (int i = 0; i < count; i++) { WWW.HostWaitReplies(5000); EngineHost.Frame(Step); }
 	}
 
 	/// Does one command of the player's (type TEXT: the keyboard types into the input last tapped); false on quit.
