@@ -134,10 +134,10 @@ public class HeroSkillTests
 	[Fact]
 	public void AMailedCoreGoesInTheSlotTheSixthWeaponLevelOpens()
 	{
-		var play = NewTeam("Setter");
+		var play = NewTeam("Socketer");
 		// Team rank 10, an XL exp potion (Lucy to level 10), stones for the weapon's fifth level and a core.
 		foreach (var item in new[] { new[] { 899996, 9000 }, new[] { 400004, 1 }, new[] { 300001, 3 }, new[] { 500101, 1 } })
-			m_server.Server.pStore.SendMail("Setter", "Core", item[0], item[1]);
+			m_server.Server.pStore.SendMail("Socketer", "Core", item[0], item[1]);
 		var commands = new System.Collections.Generic.List<string> { "wait 6", "tap Btt_play", "wait 5", "tap Btt_mail_menu", "wait 2",
 			"tap Btt_mail_receive", "wait 3", "tap Btt_close_ok", "tap Btt_close", "tap Btt_new_hunter", "wait 1", "tap Tab_cha_levelup",
 			"tap Btt_use_exp_Slot04", "wait 1", "tap Btt_EquipSlot01", "wait 1" };
