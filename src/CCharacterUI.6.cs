@@ -161,6 +161,10 @@ public partial class CCharacterUI : CUI
 			EditButtonLinkFunction("group_skill0" + (i+1), "EH_btn_skillinfo_active");
 			SetUIData("group_skill0" + (i+1), sCharacterInfo.iIndex);
 			SetUIData2("group_skill0" + (i+1), sSkillInfo.iIndex);
+			EditButtonLinkScript("Btt_select_skill_slot0" + (i+1), this);
+			EditButtonLinkFunction("Btt_select_skill_slot0" + (i+1), "EH_btn_select_skill_slot");
+			SetUIData("Btt_select_skill_slot0" + (i+1), sSkillInfo.iIndex);
+			SetUIData2("Btt_select_skill_slot0" + (i+1), i+1);
             // pHaveCharacter is dereferenced here before the null check below, so this loop needs
             // an owned character.
             CCharacter.cSkillInfo pInfo = pHaveCharacter.GetSkill(sSkillInfo.iIndex);
@@ -358,6 +362,7 @@ public partial class CCharacterUI : CUI
         // them.
         m_dicSelectSkill[iCharacter][iIndex].SetSlot(m_dicSelectSkill[iCharacter][iSkillIndex]);
         m_dicSelectSkill[iCharacter][iSkillIndex].SetSlot(pOldSkillInfo);
+        bSameSkillSetting = false;
 
 		RemovePopupUI("popup_skill_select_slot_Panel(Clone)", true);
         swap_character(CItem.e_ItemPart.weapon);

@@ -201,4 +201,19 @@ public class HeroSkillTests
 		// The awakened skill spends the point.
 		Assert.Contains("Awakening_pointawaken: Awaken points: 0", shows[3]);
 	}
+
+	[Fact]
+	public void ASkillSwappedIntoAnotherSlotIsKeptAfterARestart()
+	{
+		var play = new Play();
+		var commands = new System.Collections.Generic.List<string>(NewPlayer) { "tap Btt_menu_skill", "wait 1", "tap Btt_select_skill_slot01",
+			"wait 1", "tap slot_2select_skill", "wait 1", "tap Btt_GoMain", "wait 1", "show", "tap Btt_popup_set_ok_no_ok9999", "wait 1" };
+		string first = play.Run(commands.ToArray());
+		// The swap is asked to be saved on leaving the skill view.
+		Assert.Contains("txt_popup_set_ok_no_contents9999: Save the skill settings?", first);
+		string second = play.Run("wait 6", "tap Btt_play", "wait 5", "tap Btt_new_hunter", "wait 1", "tap Btt_menu_skill", "wait 1",
+			"tap Btt_select_skill_slot01", "wait 1", "show");
+		Assert.Contains("popup_txt_name_1select_skill: Hurricane Cutter", second);
+		Assert.Contains("popup_txt_name_2select_skill: Triple Shock Wave", second);
+	}
 }
