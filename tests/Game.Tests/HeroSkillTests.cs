@@ -216,4 +216,21 @@ public class HeroSkillTests
 		Assert.Contains("popup_txt_name_1select_skill: Hurricane Cutter", second);
 		Assert.Contains("popup_txt_name_2select_skill: Triple Shock Wave", second);
 	}
+
+	[Fact]
+	public void CrowPastLevel10KeepsRaisingHisStats()
+	{
+		var play = NewTeam("Leveler");
+		// Team rank 40 and an XL exp potion.
+		m_server.Server.pStore.SendMail("Leveler", "Level", 899996, 156000);
+		m_server.Server.pStore.SendMail("Leveler", "Level", 400004, 1);
+		string[] shows = play.Run("wait 6", "tap Btt_play", "wait 5", "tap Btt_mail_menu", "wait 2", "tap Btt_mail_receive", "wait 3",
+			"tap Btt_close_ok", "tap Btt_close", "tap Btt_new_hunter", "wait 1", "tap character_slot1", "wait 1", "show", "tap Tab_cha_levelup",
+			"tap Btt_use_exp_Slot04", "wait 1", "tap Tab_cha_base", "wait 1", "show").Split("> show");
+		Assert.Contains("Character_Panel/txt_character: Crow", shows[1]);
+		Assert.Contains("ui_cha_info_set/playAtt: 111", shows[1]);
+		// The potion's 10,000 exp take him to level 14: his level's attack (230) and the passive's.
+		Assert.Contains("Character_Panel/txt_character_Lv: Lv.14", shows[2]);
+		Assert.Contains("ui_cha_info_set/playAtt: 241", shows[2]);
+	}
 }
