@@ -47,7 +47,8 @@ public class HeroTests
 		Assert.Contains("main_char_set_1/cha_name_label_1: Irene", output);
 		Assert.DoesNotContain("cha_name_label_2:", output);
 		Assert.Contains("txt_buff_name0: Two Partners", output);
-		Assert.Contains("txt_buff_content0: Attack +5%", output);
+		// The buff adds 5% HP (Lucy's 1,102 in the hero status), as it reads.
+		Assert.Contains("txt_buff_content0: HP +5%", output);
 	}
 
 	[Fact]
