@@ -89,4 +89,18 @@ public class HeroTests
 		Assert.Contains("main_char_set_0/cha_name_label_0: Lucy", output);
 		Assert.Contains("main_char_set_2/cha_name_label_2: Irene", output);
 	}
+
+	[Fact]
+	public void FoodFromTheGoldShopFeedsLucysFirstSkill()
+	{
+		string output = Play("tap Btt_mail_menu", "wait 2", "tap Btt_mail_receive", "wait 3", "tap Btt_close_ok", "tap Btt_close",
+			"tap Btt_shop_gold", "wait 1", "tap Btt_shop_tab_gold", "wait 1", "tap Btt_item09", "tap Btt_shop_buy_item_item", "wait 2",
+			"tap Btt_close_shop_set", "wait 1", "tap Btt_inventory", "wait 1", "tap Btt_inven_item_info_use", "wait 1",
+			"tap Btt_food_element0foodUI", "wait 1", "show");
+		// Five foods for 500 gold; one fed to the strongest hero fills her first skill's gauge by 10%.
+		Assert.Contains("Main_Panel/txt_gold_image001: 9,500", output);
+		Assert.Contains("txt_skill_name_num01foodUI: Triple Shock Wave", output);
+		Assert.Contains("txt_skill_exp_num01foodUI: 10%", output);
+		Assert.Contains("txt_food_num0foodUI: x4", output);
+	}
 }
