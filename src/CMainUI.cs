@@ -1759,6 +1759,11 @@ public class CMainUI : CUI
 		}
 	}
 
+	void EH_btn_ChangeTeamName()
+	{
+		Nickname_Change("NicknameChangeResult");
+	}
+
 	//-----------------------------
 	// EH_btn_TeamName
 	//-----------------------------
@@ -1776,6 +1781,8 @@ public class CMainUI : CUI
 
 		EditButtonLinkScript("Btt_close_team", this);
 		EditButtonLinkFunction("Btt_close_team", "RemovePopupUI", UIButtonMessage.Trigger.OnClick);
+		EditButtonLinkScript("Btt_change_team_name", this);
+		EditButtonLinkFunction("Btt_change_team_name", "EH_btn_ChangeTeamName", UIButtonMessage.Trigger.OnClick);
 		EditUILabelText("Label_team_name", pUserInfo.strName);
 		EditUILabelText("Label_team_Lv_num", "" + pUserInfo.sHunterRank);
 

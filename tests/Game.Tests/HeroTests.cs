@@ -103,4 +103,15 @@ public class HeroTests
 		Assert.Contains("txt_skill_exp_num01foodUI: 10%", output);
 		Assert.Contains("txt_food_num0foodUI: x4", output);
 	}
+
+	[Fact]
+	public void TheTeamSetRenamesTheTeam()
+	{
+		string[] shows = Play("tap Btt_team_name_back", "wait 1", "tap Btt_change_team_name", "wait 1", "show", "tap Input_nick", "type Renamed",
+			"tap Btt_nickname_ok", "tap Btt_popup_set_ok_no_ok9999", "wait 1", "tap Btt_close_team", "wait 1", "tap Btt_team_name_back", "wait 1",
+			"show").Split("> show");
+		Assert.Contains("popup_nickname_Panel(Clone)/popup_txt_nick_Title: Change team name", shows[1]);
+		Assert.Contains("Main_Panel/txt_player_name: Renamed", shows[2]);
+		Assert.Contains("demong_team_set(Clone)/Label_team_name: Renamed", shows[2]);
+	}
 }
