@@ -47,7 +47,8 @@ public class HeroTests
 		Assert.Contains("main_char_set_1/cha_name_label_1: Irene", output);
 		Assert.DoesNotContain("cha_name_label_2:", output);
 		Assert.Contains("txt_buff_name0: Two Partners", output);
-		Assert.Contains("txt_buff_content0: Attack +5%", output);
+		// The buff adds 5% HP (Lucy's 1,102 in the hero status), as it reads.
+		Assert.Contains("txt_buff_content0: HP +5%", output);
 	}
 
 	[Fact]
@@ -87,5 +88,30 @@ public class HeroTests
 			"wait 1", "show");
 		Assert.Contains("main_char_set_0/cha_name_label_0: Lucy", output);
 		Assert.Contains("main_char_set_2/cha_name_label_2: Irene", output);
+	}
+
+	[Fact]
+	public void FoodFromTheGoldShopFeedsLucysFirstSkill()
+	{
+		string output = Play("tap Btt_mail_menu", "wait 2", "tap Btt_mail_receive", "wait 3", "tap Btt_close_ok", "tap Btt_close",
+			"tap Btt_shop_gold", "wait 1", "tap Btt_shop_tab_gold", "wait 1", "tap Btt_item09", "tap Btt_shop_buy_item_item", "wait 2",
+			"tap Btt_close_shop_set", "wait 1", "tap Btt_inventory", "wait 1", "tap Btt_inven_item_info_use", "wait 1",
+			"tap Btt_food_element0foodUI", "wait 1", "show");
+		// Five foods for 500 gold; one fed to the strongest hero fills her first skill's gauge by 10%.
+		Assert.Contains("Main_Panel/txt_gold_image001: 9,500", output);
+		Assert.Contains("txt_skill_name_num01foodUI: Triple Shock Wave", output);
+		Assert.Contains("txt_skill_exp_num01foodUI: 10%", output);
+		Assert.Contains("txt_food_num0foodUI: x4", output);
+	}
+
+	[Fact]
+	public void TheTeamSetRenamesTheTeam()
+	{
+		string[] shows = Play("tap Btt_team_name_back", "wait 1", "tap Btt_change_team_name", "wait 1", "show", "tap Input_nick", "type Renamed",
+			"tap Btt_nickname_ok", "tap Btt_popup_set_ok_no_ok9999", "wait 1", "tap Btt_close_team", "wait 1", "tap Btt_team_name_back", "wait 1",
+			"show").Split("> show");
+		Assert.Contains("popup_nickname_Panel(Clone)/popup_txt_nick_Title: Change team name", shows[1]);
+		Assert.Contains("Main_Panel/txt_player_name: Renamed", shows[2]);
+		Assert.Contains("demong_team_set(Clone)/Label_team_name: Renamed", shows[2]);
 	}
 }
