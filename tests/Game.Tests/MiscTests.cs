@@ -44,6 +44,15 @@ public class MiscTests
 	}
 
 	[Fact]
+	public void SpanishChosenInTheOptionsReadsTheLobbyInSpanish()
+	{
+		string output = new Play().Run(Then(NewPlayer, "tap Btt_option", "wait 0.5", "tap Btt_langage", "wait 0.5",
+			"tap Btt_langage_esp_lang", "wait 0.5", "show"));
+		Assert.Contains("Main_Panel/txt_Rank: Rango", output);	// text 10000004 of the esp block
+		Assert.Contains("Btt_langage/image_flag: spain", output);
+	}
+
+	[Fact]
 	public void OptionsAreKeptAfterARestart()
 	{
 		Play play = new Play();
