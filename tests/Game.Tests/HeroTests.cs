@@ -94,7 +94,7 @@ public class HeroTests
 	public void FoodFromTheGoldShopFeedsLucysFirstSkill()
 	{
 		string output = Play("tap Btt_mail_menu", "wait 2", "tap Btt_mail_receive", "wait 3", "tap Btt_close_ok", "tap Btt_close",
-			"tap Btt_shop_gold", "wait 1", "tap Btt_shop_tab_gold", "wait 1", "tap Btt_item09", "tap Btt_shop_buy_item_item", "wait 2",
+			"tap Btt_shop_gold", "wait 1", "tap Btt_shop_tab_gold", "wait 1", "tap Btt_item08", "tap Btt_shop_buy_item_item", "wait 2",
 			"tap Btt_close_shop_set", "wait 1", "tap Btt_inventory", "wait 1", "tap Btt_inven_item_info_use", "wait 1",
 			"tap Btt_food_element0foodUI", "wait 1", "show");
 		// Five foods for 500 gold; one fed to the strongest hero fills her first skill's gauge by 10%.
