@@ -94,7 +94,7 @@ public class MailTests
 			"tap Btt_event_menu", "wait 1", "tap special_group_event1", "wait 1", "show", "tap Btt_close_event",
 			"tap Btt_calendar_menu", "wait 2", "tap Btt_close", "tap Btt_event_menu", "wait 1", "tap special_group_event1", "wait 1",
 			"tap Btt_item_get", "wait 1", "show", "tap Btt_receive_item_event_reward", "tap Btt_item_get", "wait 1", "show",
-			"tap first_event_set", "wait 1", "show", "tap btn_first_event_element1", "wait 1", "show"));
+			"tap first_event_set", "wait 1", "show", "tap btn_first_event_element611", "wait 1", "show"));
 		string[] shows = output.Split("> show");
 		Assert.Contains("txt_group_one: Login Event", shows[1]);
 		Assert.Contains("txt_count_one: Log in 1 day(s) and get the reward.", shows[1]);
@@ -106,11 +106,13 @@ public class MailTests
 		Assert.Contains("item_reward_ok_one: reward_ok", shows[2]);
 		Assert.Contains("txt_ruby_image001: 50", shows[3]);
 		Assert.DoesNotContain("receive_item_name0", shows[3]);
-		Assert.Contains("first_event_element_title1: First Purchase Reward", shows[4]);
-		Assert.Contains("first_event_element_cash1: 1.99", shows[4]);
+		Assert.Contains("first_event_element_title611: First Purchase Reward", shows[4]);
+		Assert.Contains("first_event_element_cash611: 1.99", shows[4]);
+		// The store is asked for the pack by the index a paid answer credits (611..613 give the first purchase reward).
+		Assert.Contains("doPurchase(611, firstbuy_1,", shows[4]);
 		Assert.Contains("txt_popup_set_ok_contents9999: The purchase was not completed.", shows[5]);
 		Assert.Contains("txt_ruby_image001: 50", shows[5]);
-		Assert.DoesNotContain("first_event_element_buy_check1", shows[5]);
+		Assert.DoesNotContain("first_event_element_buy_check611", shows[5]);
 	}
 
 	// The first time in the lobby, once the five main ads of the ad network have played (6 s of real time each), the

@@ -52,7 +52,10 @@ public class ShopTests
 	[Fact]
 	public void StorePurchaseOfRubyAnswersUnpaid()
 	{
-		string output = LastShow(Run("tap Btt_plus_ruby", "wait 1", "tap Btt_buy_ruby01", "wait 1", "show"));
+		string all = Run("tap Btt_plus_ruby", "wait 1", "tap Btt_buy_ruby01", "wait 1", "show");
+		// The store is asked for the pack by the index a paid answer credits (601..606 add the pack's ruby).
+		Assert.Contains("doPurchase(601, ruby_100,", all);
+		string output = LastShow(all);
 		Assert.Contains("Btt_buy_ruby01/num_buy_ruby01: 100", output);
 		Assert.Contains("txt_popup_set_ok_contents9999: The purchase was not completed.", output);
 		Assert.Contains("demong_ui_buy_point_set(Clone)/shop_ruby_count: 0", output);
