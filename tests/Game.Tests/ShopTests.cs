@@ -61,6 +61,23 @@ public class ShopTests
 		Assert.Contains("demong_ui_buy_point_set(Clone)/shop_ruby_count: 0", output);
 	}
 
+	// The extra exchanges and the paid ruby draw confirm with the good they sell.
+	[Fact]
+	public void ExtraExchangesAndThePaidRubyDrawShowWhatTheySell()
+	{
+		string[] shows = RunWithMail("tap Btt_plus_gold", "wait 1",
+			"tap Btt_popup_buy_gold_add", "wait 1", "show", "tap Btt_close_item", "tap Btt_buy_point_action", "wait 1",
+			"tap Btt_popup_buy_action_point_add", "wait 1", "show", "tap Btt_close_item", "tap Btt_buy_point_close", "wait 1",
+			"tap Btt_shop_gold", "wait 1", "tap Btt_shop_cash01", "wait 3", "tap Btt_shop_cash01", "wait 1", "show").Split("> show");
+		Assert.Contains("txt_item_name_item: Gold", shows[1]);
+		Assert.Contains("txt_slot_num_item: x1000", shows[1]);
+		Assert.Contains("txt_item_name_item: Action Points", shows[2]);
+		Assert.Contains("txt_slot_num_item: x30", shows[2]);
+		Assert.Contains("txt_item_name_item: Ruby Draw", shows[3]);
+		Assert.Contains("txt_item_ex_item: Draws goods, hero parts or a hero.", shows[3]);
+		Assert.Contains("popup_txt_cost_buy_item_num_item: 30", shows[3]);
+	}
+
 	[Fact]
 	public void GoldExchangeWithoutRubyAsksToBuyRuby()
 	{
