@@ -5,6 +5,9 @@ using Xunit;
 [Collection("game")]
 public class ShopTests
 {
+	readonly ServerFixture m_server;
+	public ShopTests(ServerFixture server) { m_server = server; }
+
 	// A new player reaches the lobby and takes the first daily login reward (500 gold).
 	static readonly string[] LobbyWith500Gold =
 	{
@@ -76,6 +79,27 @@ public class ShopTests
 		Assert.Contains("txt_item_name_item: Ruby Draw", shows[3]);
 		Assert.Contains("txt_item_ex_item: Draws goods, hero parts or a hero.", shows[3]);
 		Assert.Contains("popup_txt_cost_buy_item_num_item: 30", shows[3]);
+	}
+
+	// The core draws open at the weapon's sixth level; each button shows its own count.
+	[Fact]
+	public void CoreDrawButtonsShowTheirOwnCounts()
+	{
+		var play = new Play();
+		play.Run(LobbyWith500Gold[0], LobbyWith500Gold[1], LobbyWith500Gold[2], "type Drawer", LobbyWith500Gold[4], LobbyWith500Gold[5],
+			LobbyWith500Gold[6], LobbyWith500Gold[7], LobbyWith500Gold[8], LobbyWith500Gold[9]);
+		// Team rank 10, an XL exp potion (Lucy to level 10) and stones for the weapon's fifth level.
+		foreach (var item in new[] { new[] { 899996, 9000 }, new[] { 400004, 1 }, new[] { 300001, 3 } })
+			m_server.Server.pStore.SendMail("Drawer", "Draw", item[0], item[1]);
+		var commands = new System.Collections.Generic.List<string> { "wait 6", "tap Btt_play", "wait 5", "tap Btt_mail_menu", "wait 2",
+			"tap Btt_mail_receive", "wait 3", "tap Btt_close_ok", "tap Btt_close", "tap Btt_new_hunter", "wait 1", "tap Tab_cha_levelup",
+			"tap Btt_use_exp_Slot04", "wait 1", "tap Btt_EquipSlot01", "wait 1" };
+		for (int i = 0; i < 4; i++) commands.AddRange(new[] { "tap Btt_upgrade_item", "wait 1" });
+		commands.AddRange(new[] { "tap Btt_expansion_item", "wait 1", "tap Btt_core_gacha", "wait 1", "show" });
+		string output = LastShow(play.Run(commands.ToArray()));
+		Assert.Contains("Btt_core_gacha_gold01/txt_core_gacha_spc: 1 draw", output);
+		Assert.Contains("Btt_core_gacha_cash01/txt_core_gacha_spc3: 1 draw", output);
+		Assert.Contains("Btt_core_gacha_gold02/txt_core_gacha_spc02: 10  times", output);
 	}
 
 	[Fact]
