@@ -1,5 +1,6 @@
 // Mail (job 15), quests and daily login (job 16), special events (job 17), tutorial and notices (job 21), played
 // through the host with the server stand-in.
+using System.IO;
 using Xunit;
 
 [Collection("game")]
@@ -151,5 +152,23 @@ public class MailTests
 		Assert.Contains("txt_ruby_image001: 10", shows[2]);
 		Assert.Contains("ui_item_message(Clone)0/event_txt0: Got Ruby x10", shows[2]);
 		Assert.DoesNotContain("ui_item_message", shows[3]);
+	}
+
+	// A game older than the server's version stops at the patch screen with the update popup, which opens the store.
+	[Fact]
+	public void ANewerVersionOnTheServerAsksForTheUpdate()
+	{
+		var play = new Play { Root = ServerFixture.Root + "-old" };
+		foreach (string file in Directory.GetFiles(ServerFixture.Root, "*", SearchOption.AllDirectories))
+		{
+			string copy = Path.Combine(play.Root, Path.GetRelativePath(ServerFixture.Root, file));
+			Directory.CreateDirectory(Path.GetDirectoryName(copy));
+			File.Copy(file, copy, true);
+		}
+		string settings = Path.Combine(play.Root, "Assets", "StreamingAssets", "DefaultSetting.xml");
+		File.WriteAllText(settings, File.ReadAllText(settings).Replace("code=\"1\"", "code=\"0\""));
+		string output = play.Run("wait 6", "show", "tap Btt_version_update", "wait 1");
+		Assert.Contains("popup_version_update(Clone)/txt_version_update: A new version is out.", output);
+		Assert.Contains("Application.OpenURL: market://details?id=", output);
 	}
 }

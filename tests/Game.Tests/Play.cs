@@ -55,6 +55,8 @@ public class Play
 {
 	/// The save folder of this player; a new Play is a new device.
 	public readonly string Persistent = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+	/// The folder holding the Assets/ copy the game runs from.
+	public string Root = ServerFixture.Root;
 
 	/// Starts the game, runs the commands, quits, and returns what the game printed.
 	public string Run(params string[] commands)
@@ -66,7 +68,7 @@ public class Play
 			RedirectStandardError = true,
 		};
 		start.Environment["GAME_PERSISTENT"] = Persistent;
-		start.Environment["GAME_ROOT"] = ServerFixture.Root;
+		start.Environment["GAME_ROOT"] = Root;
 		using (var host = Process.Start(start))
 		{
 			var error = host.StandardError.ReadToEndAsync();
