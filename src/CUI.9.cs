@@ -1191,7 +1191,8 @@ public partial class CUI : MonoBehaviour
 
 	protected void EH_btn_Notice_Open()
 	{
-		GetNoticeControl().ActiveNoticeList();
+		GetNoticeControl().ShowNoticePopup(GetNoticeControl().m_lstWebNotice.Count);
+		GetNoticeControl().ActiveInWebNotice();
 	}
 
 	// 공지 상세의 "목록보기"

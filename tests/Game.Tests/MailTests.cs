@@ -154,6 +154,24 @@ public class MailTests
 		Assert.DoesNotContain("ui_item_message", shows[3]);
 	}
 
+	// The lobby's community button and the battle pause's open the community page in the web view over the notice
+	// frame; Escape or the frame's close button closes it.
+	[Fact]
+	public void CommunityPageOpensFromTheLobbyAndThePause()
+	{
+		string[] shows = new Play().Run(Then("tap Btt_community_menu", "wait 0.5", "show", "key Escape", "wait 0.5", "show",
+			"tap Btt_select_mission", "tap Btt_mission1_10", "tap Btt_select_stage", "wait 8", "key Escape", "wait 0.5",
+			"tap Btt_stop_Communitystop", "wait 0.5", "show", "tap Btt_notice_close", "wait 0.5", "show")).Split("> show");
+		Assert.Contains("[WebMediator stand-in] Show http", shows[0]);
+		Assert.DoesNotContain("[WebMediator stand-in] Hide", shows[0]);
+		Assert.Contains("[WebMediator stand-in] Hide", shows[1]);
+		Assert.Contains("[WebMediator stand-in] Show http", shows[2]);
+		Assert.DoesNotContain("[WebMediator stand-in] Hide", shows[2]);
+		// shown over the pause, then closed
+		Assert.Contains("txt_stopstop: Paused", shows[3]);
+		Assert.Contains("[WebMediator stand-in] Hide", shows[3]);
+	}
+
 	// A game older than the server's version stops at the patch screen with the update popup, which opens the store.
 	[Fact]
 	public void ANewerVersionOnTheServerAsksForTheUpdate()
