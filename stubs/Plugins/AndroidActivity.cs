@@ -1,5 +1,5 @@
 // Stand-in for the game's Android activity (the Java side AndroidManager reaches as UnityPlayer.currentActivity):
-// a phone with a network, storage permission, this build installed and a Google account that signs in when asked,
+// a phone with a network, storage and account permissions, this build installed and a Google account that signs in when asked,
 // whose saved games are kept beside the device's files, and whose store answers every purchase unpaid (failed) and
 // finds no earlier purchase. Direct calls answer at once; the others answer on a later
 // frame through UnitySendMessage to the AndroidManager object (the store: to BillingManager), as the activity does.
@@ -30,6 +30,7 @@ internal class AndroidActivity : AndroidJavaObject
 			case "requestCheckApp": Send("onCheckApp", "NO"); break;
 			case "checkPermissionStorage": Send("onCheckPermissionStorage", "YES"); break;
 			case "checkPermissionMovie": Send("onCheckPermissionMovie", "YES"); break;
+			case "checkPermissionAccount": Send("onCheckPermissionAccount", "YES"); break;
 			case "SetGoogleApiClientLogin": s_bSignedIn = true; Send("ResultSetGoogleApiClientLogin", Account); break;
 			case "SetGoogleApiClientLogout": s_bSignedIn = false; break;
 			case "checkPermissionCloud": Send("onCheckPermissionCloud", s_bSignedIn ? Account : "NO"); break;

@@ -64,14 +64,16 @@ public class ShopTests
 		Assert.Contains("demong_ui_buy_point_set(Clone)/shop_ruby_count: 0", output);
 	}
 
-	// The extra exchanges and the paid ruby draw confirm with the good they sell.
+	// The extra exchanges and the paid ruby draw confirm with the good they sell; the offer wall opens once the phone
+	// grants the account permission.
 	[Fact]
-	public void ExtraExchangesAndThePaidRubyDrawShowWhatTheySell()
+	public void OfferWallOpensAndExtraExchangesAndThePaidRubyDrawShowWhatTheySell()
 	{
-		string[] shows = RunWithMail("tap Btt_plus_gold", "wait 1",
+		string[] shows = RunWithMail("tap Btt_plus_ruby", "wait 1", "tap Btt_show_ADpop_menu01", "wait 1", "tap Btt_buy_point_gold", "wait 1",
 			"tap Btt_popup_buy_gold_add", "wait 1", "show", "tap Btt_close_item", "tap Btt_buy_point_action", "wait 1",
 			"tap Btt_popup_buy_action_point_add", "wait 1", "show", "tap Btt_close_item", "tap Btt_buy_point_close", "wait 1",
 			"tap Btt_shop_gold", "wait 1", "tap Btt_shop_cash01", "wait 3", "tap Btt_shop_cash01", "wait 1", "show").Split("> show");
+		Assert.Contains("[IGAWorks stand-in] openOfferwall", shows[0]);
 		Assert.Contains("txt_item_name_item: Gold", shows[1]);
 		Assert.Contains("txt_slot_num_item: x1000", shows[1]);
 		Assert.Contains("txt_item_name_item: Action Points", shows[2]);
