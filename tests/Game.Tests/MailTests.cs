@@ -1,5 +1,6 @@
 // Mail (job 15), quests and daily login (job 16), special events (job 17), tutorial and notices (job 21), played
 // through the host with the server stand-in.
+using System.IO;
 using Xunit;
 
 [Collection("game")]
@@ -94,7 +95,7 @@ public class MailTests
 			"tap Btt_event_menu", "wait 1", "tap special_group_event1", "wait 1", "show", "tap Btt_close_event",
 			"tap Btt_calendar_menu", "wait 2", "tap Btt_close", "tap Btt_event_menu", "wait 1", "tap special_group_event1", "wait 1",
 			"tap Btt_item_get", "wait 1", "show", "tap Btt_receive_item_event_reward", "tap Btt_item_get", "wait 1", "show",
-			"tap first_event_set", "wait 1", "show", "tap btn_first_event_element1", "wait 1", "show"));
+			"tap first_event_set", "wait 1", "show", "tap btn_first_event_element611", "wait 1", "show"));
 		string[] shows = output.Split("> show");
 		Assert.Contains("txt_group_one: Login Event", shows[1]);
 		Assert.Contains("txt_count_one: Log in 1 day(s) and get the reward.", shows[1]);
@@ -106,11 +107,13 @@ public class MailTests
 		Assert.Contains("item_reward_ok_one: reward_ok", shows[2]);
 		Assert.Contains("txt_ruby_image001: 50", shows[3]);
 		Assert.DoesNotContain("receive_item_name0", shows[3]);
-		Assert.Contains("first_event_element_title1: First Purchase Reward", shows[4]);
-		Assert.Contains("first_event_element_cash1: 1.99", shows[4]);
+		Assert.Contains("first_event_element_title611: First Purchase Reward", shows[4]);
+		Assert.Contains("first_event_element_cash611: 1.99", shows[4]);
+		// The store is asked for the pack by the index a paid answer credits (611..613 give the first purchase reward).
+		Assert.Contains("doPurchase(611, firstbuy_1,", shows[4]);
 		Assert.Contains("txt_popup_set_ok_contents9999: The purchase was not completed.", shows[5]);
 		Assert.Contains("txt_ruby_image001: 50", shows[5]);
-		Assert.DoesNotContain("first_event_element_buy_check1", shows[5]);
+		Assert.DoesNotContain("first_event_element_buy_check611", shows[5]);
 	}
 
 	// The first time in the lobby, once the five main ads of the ad network have played (6 s of real time each), the
@@ -149,5 +152,41 @@ public class MailTests
 		Assert.Contains("txt_ruby_image001: 10", shows[2]);
 		Assert.Contains("ui_item_message(Clone)0/event_txt0: Got Ruby x10", shows[2]);
 		Assert.DoesNotContain("ui_item_message", shows[3]);
+	}
+
+	// The lobby's community button and the battle pause's open the community page in the web view over the notice
+	// frame; Escape or the frame's close button closes it.
+	[Fact]
+	public void CommunityPageOpensFromTheLobbyAndThePause()
+	{
+		string[] shows = new Play().Run(Then("tap Btt_community_menu", "wait 0.5", "show", "key Escape", "wait 0.5", "show",
+			"tap Btt_select_mission", "tap Btt_mission1_10", "tap Btt_select_stage", "wait 8", "key Escape", "wait 0.5",
+			"tap Btt_stop_Communitystop", "wait 0.5", "show", "tap Btt_notice_close", "wait 0.5", "show")).Split("> show");
+		Assert.Contains("[WebMediator stand-in] Show http", shows[0]);
+		Assert.DoesNotContain("[WebMediator stand-in] Hide", shows[0]);
+		Assert.Contains("[WebMediator stand-in] Hide", shows[1]);
+		Assert.Contains("[WebMediator stand-in] Show http", shows[2]);
+		Assert.DoesNotContain("[WebMediator stand-in] Hide", shows[2]);
+		// shown over the pause, then closed
+		Assert.Contains("txt_stopstop: Paused", shows[3]);
+		Assert.Contains("[WebMediator stand-in] Hide", shows[3]);
+	}
+
+	// A game older than the server's version stops at the patch screen with the update popup, which opens the store.
+	[Fact]
+	public void ANewerVersionOnTheServerAsksForTheUpdate()
+	{
+		var play = new Play { Root = ServerFixture.Root + "-old" };
+		foreach (string file in Directory.GetFiles(ServerFixture.Root, "*", SearchOption.AllDirectories))
+		{
+			string copy = Path.Combine(play.Root, Path.GetRelativePath(ServerFixture.Root, file));
+			Directory.CreateDirectory(Path.GetDirectoryName(copy));
+			File.Copy(file, copy, true);
+		}
+		string settings = Path.Combine(play.Root, "Assets", "StreamingAssets", "DefaultSetting.xml");
+		File.WriteAllText(settings, File.ReadAllText(settings).Replace("code=\"1\"", "code=\"0\""));
+		string output = play.Run("wait 6", "show", "tap Btt_version_update", "wait 1");
+		Assert.Contains("popup_version_update(Clone)/txt_version_update: A new version is out.", output);
+		Assert.Contains("Application.OpenURL: market://details?id=", output);
 	}
 }

@@ -5,6 +5,9 @@ using Xunit;
 [Collection("game")]
 public class ShopTests
 {
+	readonly ServerFixture m_server;
+	public ShopTests(ServerFixture server) { m_server = server; }
+
 	// A new player reaches the lobby and takes the first daily login reward (500 gold).
 	static readonly string[] LobbyWith500Gold =
 	{
@@ -52,10 +55,53 @@ public class ShopTests
 	[Fact]
 	public void StorePurchaseOfRubyAnswersUnpaid()
 	{
-		string output = LastShow(Run("tap Btt_plus_ruby", "wait 1", "tap Btt_buy_ruby01", "wait 1", "show"));
+		string all = Run("tap Btt_plus_ruby", "wait 1", "tap Btt_buy_ruby01", "wait 1", "show");
+		// The store is asked for the pack by the index a paid answer credits (601..606 add the pack's ruby).
+		Assert.Contains("doPurchase(601, ruby_100,", all);
+		string output = LastShow(all);
 		Assert.Contains("Btt_buy_ruby01/num_buy_ruby01: 100", output);
 		Assert.Contains("txt_popup_set_ok_contents9999: The purchase was not completed.", output);
 		Assert.Contains("demong_ui_buy_point_set(Clone)/shop_ruby_count: 0", output);
+	}
+
+	// The extra exchanges and the paid ruby draw confirm with the good they sell; the offer wall opens once the phone
+	// grants the account permission.
+	[Fact]
+	public void OfferWallOpensAndExtraExchangesAndThePaidRubyDrawShowWhatTheySell()
+	{
+		string[] shows = RunWithMail("tap Btt_plus_ruby", "wait 1", "tap Btt_show_ADpop_menu01", "wait 1", "tap Btt_buy_point_gold", "wait 1",
+			"tap Btt_popup_buy_gold_add", "wait 1", "show", "tap Btt_close_item", "tap Btt_buy_point_action", "wait 1",
+			"tap Btt_popup_buy_action_point_add", "wait 1", "show", "tap Btt_close_item", "tap Btt_buy_point_close", "wait 1",
+			"tap Btt_shop_gold", "wait 1", "tap Btt_shop_cash01", "wait 3", "tap Btt_shop_cash01", "wait 1", "show").Split("> show");
+		Assert.Contains("[IGAWorks stand-in] openOfferwall", shows[0]);
+		Assert.Contains("txt_item_name_item: Gold", shows[1]);
+		Assert.Contains("txt_slot_num_item: x1000", shows[1]);
+		Assert.Contains("txt_item_name_item: Action Points", shows[2]);
+		Assert.Contains("txt_slot_num_item: x30", shows[2]);
+		Assert.Contains("txt_item_name_item: Ruby Draw", shows[3]);
+		Assert.Contains("txt_item_ex_item: Draws goods, hero parts or a hero.", shows[3]);
+		Assert.Contains("popup_txt_cost_buy_item_num_item: 30", shows[3]);
+	}
+
+	// The core draws open at the weapon's sixth level; each button shows its own count.
+	[Fact]
+	public void CoreDrawButtonsShowTheirOwnCounts()
+	{
+		var play = new Play();
+		play.Run(LobbyWith500Gold[0], LobbyWith500Gold[1], LobbyWith500Gold[2], "type Drawer", LobbyWith500Gold[4], LobbyWith500Gold[5],
+			LobbyWith500Gold[6], LobbyWith500Gold[7], LobbyWith500Gold[8], LobbyWith500Gold[9]);
+		// Team rank 10, an XL exp potion (Lucy to level 10) and stones for the weapon's fifth level.
+		foreach (var item in new[] { new[] { 899996, 9000 }, new[] { 400004, 1 }, new[] { 300001, 3 } })
+			m_server.Server.pStore.SendMail("Drawer", "Draw", item[0], item[1]);
+		var commands = new System.Collections.Generic.List<string> { "wait 6", "tap Btt_play", "wait 5", "tap Btt_mail_menu", "wait 2",
+			"tap Btt_mail_receive", "wait 3", "tap Btt_close_ok", "tap Btt_close", "tap Btt_new_hunter", "wait 1", "tap Tab_cha_levelup",
+			"tap Btt_use_exp_Slot04", "wait 1", "tap Btt_EquipSlot01", "wait 1" };
+		for (int i = 0; i < 4; i++) commands.AddRange(new[] { "tap Btt_upgrade_item", "wait 1" });
+		commands.AddRange(new[] { "tap Btt_expansion_item", "wait 1", "tap Btt_core_gacha", "wait 1", "show" });
+		string output = LastShow(play.Run(commands.ToArray()));
+		Assert.Contains("Btt_core_gacha_gold01/txt_core_gacha_spc: 1 draw", output);
+		Assert.Contains("Btt_core_gacha_cash01/txt_core_gacha_spc3: 1 draw", output);
+		Assert.Contains("Btt_core_gacha_gold02/txt_core_gacha_spc02: 10  times", output);
 	}
 
 	[Fact]
