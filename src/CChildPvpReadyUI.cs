@@ -899,9 +899,10 @@ public class CChildPvpReadyUI : CChildUI {
         pUser.pUserInfo.sHunterRank = CSingleton<CClient>.Instance.pUser.pUserInfo.sHunterRank;
         pUser.pUserInfo.btPVPTeam = 1;
 
-        cTeamInfo pTeam = CSingleton<CClient>.Instance.pUser.pUserInfo.GetTeam(e_TeamType.pvp);
-        // Enemy slots follow the keys of the player's saved pvp team, even for a tournament. The
-        // enemy list therefore needs an entry at every key the player uses, or the index fails.
+        cTeamInfo pTeam = CSingleton<CClient>.Instance.pUser.pUserInfo.GetTeam(eType == stMapInfo.e_Type.tournament ? e_TeamType.tournament : e_TeamType.pvp);
+        // Enemy slots follow the keys of the player's saved team for this match (pvp or
+        // tournament). The enemy list therefore needs an entry at every key the player uses, or
+        // the index fails.
         foreach (byte iKey in pTeam.dicTeamCharacter.Keys)
         {
             CCharacter pCharacter = CSingleton<CClient>.Instance.pUser.pUserInfo.GetCharacter(pTeam.dicTeamCharacter[iKey].iCharacterIndex);

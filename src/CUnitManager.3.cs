@@ -36,8 +36,9 @@ public partial class CUnitManager : CManager
                     // && binds tighter than ||, so this reads (bSearchRange && fDis <
                     // fSearchRange) || !bSearchRange. For example, with a search range of 8 and a
                     // distance of 10, the unit is skipped when bSearchRange is true and taken when
-                    // it is false. The same reading holds in every search method here.
-                    if (bSearchRange && fDis < pUnit.sCardInfo.fSearchRange || !bSearchRange)
+                    // it is false. The same reading holds in every search method here. The
+                    // searcher is a hero (AutoCharacter), so its range is its own 탐색범위.
+                    if (bSearchRange && fDis < pUnit.pPlayerInfo.fSearchRange || !bSearchRange)
                     {
                         fNear = fDis;
                         pReturn = pUnitTemp;
