@@ -1,4 +1,5 @@
-// Dungeons (job 18) and PvP (job 19), played from the lobby through the host with the server stand-in.
+// Dungeons (job 18), PvP and tournament (19), the pad in a paused battle (24), the last stage and its ending (22), hard
+// mode and quick clear (5, 7), played from the lobby through the host with the server stand-in.
 using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
@@ -131,5 +132,118 @@ public class DungeonPvpTests
 		Assert.Equal("Ruby Shop", Label(shows[0], "txt_get_map_name0"));
 		// Going there opens the shop that sells it.
 		Assert.Equal("Freyja Part", Label(shows[1], "txt_item_name01"));
+	}
+
+	static string[] Named(string strName)
+	{
+		return NewPlayer.Select(c => c == "type Hunter" ? "type " + strName : c).ToArray();
+	}
+
+	// The welcome mail's ruby buys ten Freyja and ten Jcob parts, the gold their upgrade stones: five heroes.
+	static readonly string[] FiveHeroes =
+	{
+		"tap Btt_mail_menu", "wait 1", "tap Btt_mail_receive", "wait 1", "tap Btt_receive_item_ok", "wait 1", "tap Btt_close", "wait 1",
+		"tap Btt_shop_gold", "wait 1", "tap Btt_shop_tab_Ruby", "wait 1", "tap Btt_item01", "tap Btt_shop_buy_item_item", "wait 1",
+		"tap Btt_item02", "tap Btt_shop_buy_item_item", "wait 1", "tap Btt_shop_tab_gold", "wait 1", "tap Btt_item05",
+		"tap Btt_shop_buy_item_item", "wait 2", "tap Btt_close_shop_set", "wait 1", "tap Btt_new_hunter", "wait 2",
+		"tap character_slot2", "wait 1", "tap Btt_cha_find", "wait 1", "tap Btt_sumon_ok_sumon", "wait 2", "tap cha_get_bg02", "wait 1",
+		"tap character_slot3", "wait 1", "tap Btt_cha_find", "wait 1", "tap Btt_sumon_ok_sumon", "wait 2", "tap cha_get_bg02", "wait 1",
+		"tap Btt_GoMain", "wait 3",
+	};
+
+	// A match from its start: the HUD at once and every two seconds for twelve, then (40 s in) the result.
+	static readonly string[] Fight = Enumerable.Repeat(new[] { "wait 2", "show" }, 6).SelectMany(c => c)
+		.Prepend("show").Prepend("wait 5").Prepend("tap Btt_PvP_startpvp_ready").Concat(new[] { "wait 20", "show" }).ToArray();
+
+	/// Each HUD HP label of a side ("team_" or "enemy_") in a show: (left, max).
+	static (int, int)[] Hp(string show, string side)
+	{
+		return Regex.Matches(show, side + @"uilabel_hp\d: (\d+)/(\d+)").Select(m => (int.Parse(m.Groups[1].Value), int.Parse(m.Groups[2].Value))).ToArray();
+	}
+
+	static void AssertFought(string[] match, string name, string enemy)
+	{
+		Assert.Equal(name, Label(match[0], "player_name"));
+		Assert.Equal(enemy, Label(match[0], "enemy_name"));
+		Assert.Equal(5, Hp(match[0], "team_").Count(h => h.Item1 == h.Item2 && h.Item2 > 0));
+		Assert.Equal(5, Hp(match[0], "enemy_").Count(h => h.Item1 == h.Item2 && h.Item2 > 0));
+		// Both sides close in and hit; the match ends when one side has fallen, long before the time-out.
+		string fight = string.Join("", match.Take(7));
+		Assert.Contains(Hp(fight, "team_").Concat(Hp(fight, "enemy_")), h => h.Item1 < h.Item2);
+		Assert.NotNull(Label(match[7], "txt_result_map_num"));
+	}
+
+	[Fact]
+	public void TournamentRoundAndPvpMatchAreFoughtToTheirEnd()
+	{
+		string[] shows = Shows(new Play().Run(Named("Arena").Concat(FiveHeroes).Concat(new[]
+		{
+			"tap Btt_select_Dungeon", "tap Btt_dungeon_type_tournament", "wait 1", "tap Btt_select_stage", "wait 1", "tap Btt_dungeon_week0",
+			"wait 1", "show",
+		}).Concat(Fight).Concat(new[] { "wait 5", "tap Btt_result_back_home", "wait 3", "tap Btt_select_Dungeon",
+			"tap Btt_dungeon_type_arena", "wait 2", "show", "tap Btt_play_pvp0" }).Concat(Fight).Concat(new[]
+		{
+			"wait 5", "tap Btt_result_back_home", "wait 3", "tap Btt_select_Dungeon", "tap Btt_dungeon_type_arena", "wait 2", "show",
+		}).ToArray()));
+		// The tournament's first round, before any PvP match: the opponent fields a team.
+		Assert.Equal("Round 1", Label(shows[0], "txt_tournament_vspvp_ready"));
+		AssertFought(shows.Skip(1).ToArray(), "Arena", Label(shows[0], "txt_enemy_namepvp_ready"));
+		AssertFought(shows.Skip(10).ToArray(), "Arena", Label(shows[9], "name_pvp0"));
+		// The result is the fight's: a win (the other side all down) gives 100 rank points, a loss 50.
+		string last = shows.Skip(10).Take(7).Last(show => Hp(show, "enemy_").Length == 5);
+		bool won = Hp(last, "enemy_").All(h => h.Item1 == 0);
+		Assert.True(won || Hp(last, "team_").All(h => h.Item1 == 0));
+		Assert.Equal(won ? "1,100" : "1,050", Label(shows[18], "fight_total_num_count"));
+	}
+
+	[Fact]
+	public void PadResumesAPausedBattleAndCancelsTheGiveUp()
+	{
+		string[] shows = Shows(new Play().Run(Named("Pauser").Concat(new[]
+		{
+			"tap Btt_select_mission", "tap Btt_mission1_10", "tap Btt_select_stage", "wait 4", "joypad Pad", "wait 0.3",
+			"key JoystickButton6", "wait 0.5", "show", "key JoystickButton0", "wait 0.5", "show",
+			"key JoystickButton4", "wait 0.5", "show", "key JoystickButton0", "wait 0.5", "show",
+		}).ToArray()));
+		// The pointer goes to the popup's buttons, not to the battle panel's behind them.
+		Assert.Contains("popup_stop_Panel(Clone)stop/Btt_stop_okstop/demong_joypad_point(Clone)", shows[0]);
+		Assert.DoesNotContain("popup_stop_Panel", shows[1]);
+		Assert.Contains("popup_giveup_Panel(Clone)OpenGiveUp/Btt_giveup_cancelOpenGiveUp/demong_joypad_point(Clone)", shows[2]);
+		Assert.DoesNotContain("popup_giveup_Panel", shows[3]);
+		Assert.Contains("scene GamePlay", shows[3]);
+	}
+
+	[Fact]
+	public void LastStageLeadsToTheEndingAndHardModeToQuickClear()
+	{
+		// Stages 1-1 to 1-8 in a row (rubies buy the action points), the ending after the last one, then hard
+		// stages H1-1 to H3-1: zone 4 is reached and quick clear opens.
+		var commands = Named("Clearer").Concat(FiveHeroes.Take(8)).Concat(new[]
+		{
+			"tap Btt_plus_action", "wait 1", "tap Btt_popup_buy_action_point", "wait 1", "tap Btt_buy_point_close", "wait 1",
+			"tap Btt_select_mission", "wait 1", "show", "tap Btt_mission1_10", "tap Btt_select_stage", "wait 15",
+		}).Concat(Enumerable.Repeat(new[] { "tap Btt_result_next", "wait 15" }, 7).SelectMany(c => c)).Concat(new[]
+		{
+			"show", "tap Btt_result_view_ending", "wait 3", "show", "wait 20", "show",
+			"tap Btt_select_mission", "wait 1", "tap Btt_select_hard", "wait 1", "tap Btt_mission1_10", "tap Btt_select_stage", "wait 15",
+			"tap Btt_result_next", "wait 15", "tap Btt_result_next", "wait 15", "tap Btt_result_back_home", "wait 3",
+			"tap Btt_select_mission", "wait 1", "tap Btt_select_hard", "wait 1", "show", "tap Btt_quick_clear_set", "wait 1", "show",
+			"tap Btt_quick_clearquick501010", "wait 2", "show",
+		});
+		string[] shows = Shows(new Play().Run(commands.ToArray()));
+		Assert.Equal("Dark Gate", Label(shows[0], "txt_mission1_80"));
+		Assert.Equal("Dark Gate", Label(shows[1], "txt_result_map_num"));
+		Assert.Contains("scene Ending", shows[2]);
+		Assert.Equal("The demon lord has fallen.", Label(shows[2], "txt_ending"));
+		Assert.Equal("Staff", Label(shows[2], "txt_staff"));
+		Assert.Contains("scene main_ver2", shows[3]);
+		Assert.Equal("Clearer", Label(shows[3], "txt_player_name"));
+		// Hard mode with zone 4 open; H1-1, cleared with three stars, is quick cleared without a battle.
+		Assert.Equal("Quiet Lake", Label(shows[4], "txt_mission4_10"));
+		Assert.Equal("2/3", Label(shows[5], "quick_clear_nmquick501010"));
+		Assert.Equal("lock", Label(shows[5], "quick_clear_stage_lockquick504010"));
+		Assert.Equal("1", Label(shows[6], "result_reward_count_numauto0"));
+		Assert.Equal("+ 100", Label(shows[6], "txt_result_reward_get_gold_numauto0"));
+		Assert.Equal("1/3", Label(shows[6], "quick_clear_nmquick501010"));
 	}
 }

@@ -1,4 +1,4 @@
-// Language (job 2), options (3), chat (20), ads/social/leaderboards (23), keys and joypad (24) and the ending (22),
+// Language (job 2), options (3), chat (20), ads/social/leaderboards (23), keys and joypad (24),
 // played through the host with the server stand-in.
 using Xunit;
 
@@ -140,29 +140,7 @@ public class MiscTests
 		Assert.DoesNotContain("popup_Adpop", shows[2]);
 	}
 
-	[Fact]
-	public void EndingFollowsTheLastStageAndLeadsBackToTheLobby()
-	{
-		// Stages 1-1, 1-2 and 1-3 (the last one) in a row: the stick, the attack button, the result's next stage.
-		string[] fight = { "stick 0 1", "wait 0.5", "stick 0 0", "press Joystick_attack0", "wait 0.3", "release Joystick_attack0", "wait 15" };
-		var commands = new System.Collections.Generic.List<string>(Named("Ender"));
-		commands.AddRange(new[] { "tap Btt_select_mission", "tap Btt_mission1_10", "tap Btt_select_stage", "wait 8" });
-		commands.AddRange(fight);
-		commands.AddRange(new[] { "tap Btt_result_next", "wait 8" });
-		commands.AddRange(fight);
-		commands.AddRange(new[] { "tap Btt_result_next", "wait 8" });
-		commands.AddRange(fight);
-		commands.AddRange(new[] { "show", "tap Btt_result_view_ending", "wait 3", "show", "wait 20", "show" });
-		string output = new Play().Run(commands.ToArray());
-		Assert.Contains("demong_result_Panel/txt_result_map_num: Old Ruins", output);
-		Assert.Contains("scene Ending", output);
-		Assert.Contains("Ending_Panel/txt_ending: The demon lord has fallen.", output);
-		Assert.Contains("Ending_Panel/txt_staff: Staff", output);
-		Assert.Contains("scene main_ver2", output);
-		Assert.Contains("Main_Panel/txt_player_name: Ender", output);
-	}
-
-	static readonly string[] FirstStage = { "tap Btt_select_mission", "tap Btt_mission1_10", "tap Btt_select_stage", "wait 8" };
+	static readonly string[] FirstStage = { "tap Btt_select_mission", "tap Btt_mission1_10", "tap Btt_select_stage", "wait 4" };
 
 	[Fact]
 	public void BattleIsPausedByKeyAndWonWithThePad()
