@@ -38,6 +38,23 @@ public class BattleTests
 		Assert.Contains("character_element(Clone)1/character1/sprite_char_image1: icon_lucy", output);
 		Assert.Contains("txt_reward_item_slot0: x ", output);
 		Assert.Contains("demong_result_Panel/txt_result_reward_life_num: 25/30", output);
+		// The auto skill box is on: Lucy casts her skill once it is ready and its shock waves hit a slime.
+		Assert.Contains("TripleShockWave : hit Slime", output);
+		Assert.DoesNotContain("no player skill", output);
+		// The gold drop stays in stage 1010's row, 50..100.
+		int iGold = int.Parse(System.Text.RegularExpressions.Regex.Match(output, "txt_reward_item_slot0: x ([0-9]+)").Groups[1].Value);
+		Assert.InRange(iGold, 50, 100);
+	}
+
+	[Fact]
+	public void StandingStillTheTeamFallsToStage1_3()
+	{
+		// 1-1 and 1-2 are won, then the team stands in 1-3 until the great slime has felled it: the lose result.
+		string output = Play("tap Btt_result_next", "wait 8", "stick 0 1", "wait 0.5", "stick 0 0", "wait 15", "tap Btt_result_next",
+			"wait 8", "wait 90", "show").Split("> show")[2];
+		Assert.Contains("demong_result_Panel/txt_result_map_num: Old Ruins", output);
+		Assert.Contains("demong_result_Panel/txt_result_reward_get_gold_num: + 0", output);
+		Assert.DoesNotContain("Total_clear_rank01", output);
 	}
 
 	[Fact]
@@ -54,5 +71,19 @@ public class BattleTests
 		Assert.Contains("element_result_reward_set(Clone)auto0/result_reward_count_numauto0: 1", output);
 		Assert.Contains("element_result_reward_set(Clone)auto0/txt_result_reward_get_gold_numauto0: + 100", output);
 		Assert.DoesNotContain("Exception", output);
+	}
+
+	[Fact]
+	public void WithNoActionPointsTheNeedPopupOpensAndCloses()
+	{
+		// Four more auto clears spend the last 20 action points; the fifth asks for more.
+		var commands = new System.Collections.Generic.List<string> { "tap Btt_result_back_home", "wait 3", "tap Btt_select_mission", "wait 1",
+			"tap Btt_mission1_10", "wait 1", "tap Btt_select_auto_clear_stage", "wait 2" };
+		for (int i = 0; i < 4; i++) commands.AddRange(new[] { "tap Btt_result_reward_againauto", "wait 2" });
+		commands.AddRange(new[] { "tap Btt_result_reward_againauto", "wait 1", "show", "tap Btt_need_auto_cancel3", "wait 1", "show" });
+		string[] shows = Play(commands.ToArray()).Split("> show");
+		Assert.Contains("Main_Panel/txt_action_image001: 0/30", shows[2]);
+		Assert.Contains("popup_need_auto_Panel(Clone)3/auto_num3: 0", shows[2]);
+		Assert.DoesNotContain("popup_need_auto_Panel", shows[3]);
 	}
 }
