@@ -5,6 +5,9 @@ using Xunit;
 [Collection("game")]
 public class MiscTests
 {
+	readonly ServerFixture m_server;
+	public MiscTests(ServerFixture server) { m_server = server; }
+
 	// A new player up to the lobby, and a returning one.
 	static readonly string[] NewPlayer = Named("Hunter");
 	static string[] Named(string strName)
@@ -143,17 +146,25 @@ public class MiscTests
 	[Fact]
 	public void EndingFollowsTheLastStageAndLeadsBackToTheLobby()
 	{
-		// Stages 1-1, 1-2 and 1-3 (the last one) in a row: the stick, the attack button, the result's next stage.
+		// Stages 1-1, 1-2 and 1-3 (the last one, whose great slime fells a new team) in a row: the stick, the attack button,
+		// the result's next stage. Lucy is first raised to level 40 (team rank 40 and two XXL exp potions mailed).
+		Play play = new Play();
+		play.Run(Named("Ender"));
+		m_server.Server.pStore.SendMail("Ender", "Ending", 899996, 156000);
+		m_server.Server.pStore.SendMail("Ender", "Ending", 400005, 2);
 		string[] fight = { "stick 0 1", "wait 0.5", "stick 0 0", "press Joystick_attack0", "wait 0.3", "release Joystick_attack0", "wait 15" };
-		var commands = new System.Collections.Generic.List<string>(Named("Ender"));
+		var commands = new System.Collections.Generic.List<string>(Returning);
+		commands.AddRange(new[] { "wait 2", "tap Btt_mail_menu", "wait 2", "tap Btt_mail_receive", "wait 3", "tap Btt_close_ok", "tap Btt_close",
+			"tap Btt_new_hunter", "wait 1", "tap Tab_cha_levelup", "tap Btt_use_exp_Slot05", "wait 3", "tap Btt_use_exp_Slot05", "wait 1",
+			"tap Btt_GoMain", "wait 1" });
 		commands.AddRange(new[] { "tap Btt_select_mission", "tap Btt_mission1_10", "tap Btt_select_stage", "wait 8" });
 		commands.AddRange(fight);
-		commands.AddRange(new[] { "tap Btt_result_next", "wait 8" });
+		commands.AddRange(new[] { "wait 3", "tap Btt_result_next", "wait 8" });
 		commands.AddRange(fight);
-		commands.AddRange(new[] { "tap Btt_result_next", "wait 8" });
+		commands.AddRange(new[] { "wait 3", "tap Btt_result_next", "wait 8" });
 		commands.AddRange(fight);
-		commands.AddRange(new[] { "show", "tap Btt_result_view_ending", "wait 3", "show", "wait 20", "show" });
-		string output = new Play().Run(commands.ToArray());
+		commands.AddRange(new[] { "wait 60", "show", "tap Btt_result_view_ending", "wait 3", "show", "wait 20", "show" });
+		string output = play.Run(commands.ToArray());
 		Assert.Contains("demong_result_Panel/txt_result_map_num: Old Ruins", output);
 		Assert.Contains("scene Ending", output);
 		Assert.Contains("Ending_Panel/txt_ending: The demon lord has fallen.", output);
