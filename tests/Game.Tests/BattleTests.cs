@@ -38,8 +38,6 @@ public class BattleTests
 		Assert.Contains("character_element(Clone)1/character1/sprite_char_image1: icon_lucy", output);
 		Assert.Contains("txt_reward_item_slot0: x ", output);
 		Assert.Contains("demong_result_Panel/txt_result_reward_life_num: 25/30", output);
-		// The auto skill box is on: Lucy casts her skill once it is ready and its shock waves hit a slime.
-		Assert.Contains("TripleShockWave : hit Slime", output);
 		Assert.DoesNotContain("no player skill", output);
 		// The gold drop stays in stage 1010's row, 50..100.
 		int iGold = int.Parse(System.Text.RegularExpressions.Regex.Match(output, "txt_reward_item_slot0: x ([0-9]+)").Groups[1].Value);
@@ -50,8 +48,11 @@ public class BattleTests
 	public void StandingStillTheTeamFallsToStage1_3()
 	{
 		// 1-1 and 1-2 are won, then the team stands in 1-3 until the great slime has felled it: the lose result.
-		string output = Play("tap Btt_result_next", "wait 8", "stick 0 1", "wait 0.5", "stick 0 0", "wait 15", "tap Btt_result_next",
-			"wait 8", "wait 90", "show").Split("> show")[2];
+		string[] shows = Play("tap Btt_result_next", "wait 8", "stick 0 1", "wait 0.5", "stick 0 0", "wait 15", "tap Btt_result_next",
+			"wait 8", "wait 90", "show").Split("> show");
+		string output = shows[2];
+		// The auto skill box is on: Lucy casts her skill once it is ready (1-1 is won before) and its shock waves hit a slime.
+		Assert.Contains("TripleShockWave : hit Slime", shows[1]);
 		Assert.Contains("demong_result_Panel/txt_result_map_num: Old Ruins", output);
 		Assert.Contains("demong_result_Panel/txt_result_reward_get_gold_num: + 0", output);
 		Assert.DoesNotContain("Total_clear_rank01", output);

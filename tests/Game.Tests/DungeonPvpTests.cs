@@ -7,6 +7,9 @@ using Xunit;
 [Collection("game")]
 public class DungeonPvpTests
 {
+	readonly ServerFixture m_server;
+	public DungeonPvpTests(ServerFixture server) { m_server = server; }
+
 	static readonly string[] NewPlayer =
 	{
 		"wait 6", "tap Btt_play", "tap Input_nick", "type Hunter", "tap Btt_nickname_ok", "tap Btt_popup_set_ok_no_ok9999",
@@ -151,8 +154,10 @@ public class DungeonPvpTests
 		"tap Btt_GoMain", "wait 3",
 	};
 
-	// A match from its start: the HUD at once and every two seconds for twelve, then (40 s in) the result.
-	static readonly string[] Fight = Enumerable.Repeat(new[] { "wait 2", "show" }, 6).SelectMany(c => c)
+	// A match from its start: the HUD at once and every three seconds for 36 (a fallen side's HUD stays over four), then
+	// (61 s in) the result.
+	const int iHudShows = 13;
+	static readonly string[] Fight = Enumerable.Repeat(new[] { "wait 3", "show" }, iHudShows - 1).SelectMany(c => c)
 		.Prepend("show").Prepend("wait 5").Prepend("tap Btt_PvP_startpvp_ready").Concat(new[] { "wait 20", "show" }).ToArray();
 
 	/// Each HUD HP label of a side ("team_" or "enemy_") in a show: (left, max).
@@ -168,9 +173,9 @@ public class DungeonPvpTests
 		Assert.Equal(5, Hp(match[0], "team_").Count(h => h.Item1 == h.Item2 && h.Item2 > 0));
 		Assert.Equal(5, Hp(match[0], "enemy_").Count(h => h.Item1 == h.Item2 && h.Item2 > 0));
 		// Both sides close in and hit; the match ends when one side has fallen, long before the time-out.
-		string fight = string.Join("", match.Take(7));
+		string fight = string.Join("", match.Take(iHudShows));
 		Assert.Contains(Hp(fight, "team_").Concat(Hp(fight, "enemy_")), h => h.Item1 < h.Item2);
-		Assert.NotNull(Label(match[7], "txt_result_map_num"));
+		Assert.NotNull(Label(match[iHudShows], "txt_result_map_num"));
 	}
 
 	[Fact]
@@ -188,12 +193,12 @@ public class DungeonPvpTests
 		// The tournament's first round, before any PvP match: the opponent fields a team.
 		Assert.Equal("Round 1", Label(shows[0], "txt_tournament_vspvp_ready"));
 		AssertFought(shows.Skip(1).ToArray(), "Arena", Label(shows[0], "txt_enemy_namepvp_ready"));
-		AssertFought(shows.Skip(10).ToArray(), "Arena", Label(shows[9], "name_pvp0"));
+		AssertFought(shows.Skip(iHudShows + 3).ToArray(), "Arena", Label(shows[iHudShows + 2], "name_pvp0"));
 		// The result is the fight's: a win (the other side all down) gives 100 rank points, a loss 50.
-		string last = shows.Skip(10).Take(7).Last(show => Hp(show, "enemy_").Length == 5);
+		string last = shows.Skip(iHudShows + 3).Take(iHudShows).Last(show => Hp(show, "enemy_").Length == 5);
 		bool won = Hp(last, "enemy_").All(h => h.Item1 == 0);
 		Assert.True(won || Hp(last, "team_").All(h => h.Item1 == 0));
-		Assert.Equal(won ? "1,100" : "1,050", Label(shows[18], "fight_total_num_count"));
+		Assert.Equal(won ? "1,100" : "1,050", Label(shows[2 * iHudShows + 4], "fight_total_num_count"));
 	}
 
 	[Fact]
@@ -217,12 +222,21 @@ public class DungeonPvpTests
 	public void LastStageLeadsToTheEndingAndHardModeToQuickClear()
 	{
 		// Stages 1-1 to 1-8 in a row (rubies buy the action points), the ending after the last one, then hard
-		// stages H1-1 to H3-1: zone 4 is reached and quick clear opens.
-		var commands = Named("Clearer").Concat(FiveHeroes.Take(8)).Concat(new[]
+		// stages H1-1 to H3-1: zone 4 is reached and quick clear opens. Lucy is first raised to level 40 (team rank 40
+		// and two XXL exp potions mailed): 1-3's great slime fells a new team, and takes her a minute.
+		Play play = new Play();
+		play.Run(Named("Clearer"));
+		m_server.Server.pStore.SendMail("Clearer", "Level", 899996, 156000);
+		m_server.Server.pStore.SendMail("Clearer", "Level", 400005, 2);
+		var commands = new[]
 		{
+			"wait 6", "tap Btt_play", "wait 5", "tap Btt_mail_menu", "wait 2", "tap Btt_mail_receive", "wait 3", "tap Btt_close_ok",
+			"tap Btt_close", "tap Btt_new_hunter", "wait 1", "tap Tab_cha_levelup", "tap Btt_use_exp_Slot05", "wait 3",
+			"tap Btt_use_exp_Slot05", "wait 1", "tap Btt_GoMain", "wait 1",
 			"tap Btt_plus_action", "wait 1", "tap Btt_popup_buy_action_point", "wait 1", "tap Btt_buy_point_close", "wait 1",
 			"tap Btt_select_mission", "wait 1", "show", "tap Btt_mission1_10", "tap Btt_select_stage", "wait 15",
-		}).Concat(Enumerable.Repeat(new[] { "tap Btt_result_next", "wait 15" }, 7).SelectMany(c => c)).Concat(new[]
+			"tap Btt_result_next", "wait 15", "tap Btt_result_next", "wait 60",
+		}.Concat(Enumerable.Repeat(new[] { "tap Btt_result_next", "wait 15" }, 5).SelectMany(c => c)).Concat(new[]
 		{
 			"show", "tap Btt_result_view_ending", "wait 3", "show", "wait 20", "show",
 			"tap Btt_select_mission", "wait 1", "tap Btt_select_hard", "wait 1", "tap Btt_mission1_10", "tap Btt_select_stage", "wait 15",
@@ -230,7 +244,7 @@ public class DungeonPvpTests
 			"tap Btt_select_mission", "wait 1", "tap Btt_select_hard", "wait 1", "show", "tap Btt_quick_clear_set", "wait 1", "show",
 			"tap Btt_quick_clearquick501010", "wait 2", "show",
 		});
-		string[] shows = Shows(new Play().Run(commands.ToArray()));
+		string[] shows = Shows(play.Run(commands.ToArray()));
 		Assert.Equal("Dark Gate", Label(shows[0], "txt_mission1_80"));
 		Assert.Equal("Dark Gate", Label(shows[1], "txt_result_map_num"));
 		Assert.Contains("scene Ending", shows[2]);

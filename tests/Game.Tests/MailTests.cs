@@ -160,7 +160,7 @@ public class MailTests
 	public void CommunityPageOpensFromTheLobbyAndThePause()
 	{
 		string[] shows = new Play().Run(Then("tap Btt_community_menu", "wait 0.5", "show", "key Escape", "wait 0.5", "show",
-			"tap Btt_select_mission", "tap Btt_mission1_10", "tap Btt_select_stage", "wait 8", "key Escape", "wait 0.5",
+			"tap Btt_select_mission", "tap Btt_mission1_10", "tap Btt_select_stage", "wait 4", "key Escape", "wait 0.5",
 			"tap Btt_stop_Communitystop", "wait 0.5", "show", "tap Btt_notice_close", "wait 0.5", "show")).Split("> show");
 		Assert.Contains("[WebMediator stand-in] Show http", shows[0]);
 		Assert.DoesNotContain("[WebMediator stand-in] Hide", shows[0]);
