@@ -612,11 +612,12 @@ public class CInputManager : CManager
                             bool bAutoShortRhythm = pUnit.sCardInfo.iIndex != 0 || pUnit.lUserSeq != CSingleton<CClient>.Instance.pUser.lUserSeq? true: false;
                             if (pUnit.sCharacterInfo.iButtonSkill == pEquipSkill.sSkillInfo.iIndex || pEquipSkill.sSkillInfo.eInvokeType == stSkillInfo.e_InvokeType.fury)
                             {
-                                // A ready button or fury skill fires when the auto skill box is on,
-                                // when it is reserved (pressed by hand), when an early-firing unit has
-                                // a gauge of at least 3, or when an early-firing unit is on the weaker
-                                // side in PvP. All other ready skills fire right away.
-                                if (pOptionControl.bCheckAutoSkill || pEquipSkill.bReserve == true || 
+                                // A button or fury skill fires when its gauge is over the maximum
+                                // and the auto skill box is on, when it is reserved (pressed by hand),
+                                // when an early-firing unit has a gauge of at least 3, or when an
+                                // early-firing unit is on the weaker side in PvP. All other ready
+                                // skills fire right away.
+                                if ((pOptionControl.bCheckAutoSkill && pEquipSkill.fMaxRhythm < pEquipSkill.fRhythm) || pEquipSkill.bReserve == true || 
                                     (bAutoShortRhythm == true && 3f <= pEquipSkill.fRhythm) || (bAutoShortRhythm == true && bHighPowerFLag == true))
                                 {
                                     bSkillUse = true;

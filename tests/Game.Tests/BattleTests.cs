@@ -48,11 +48,14 @@ public class BattleTests
 	public void StandingStillTheTeamFallsToStage1_3()
 	{
 		// 1-1 and 1-2 are won, then the team stands in 1-3 until the great slime has felled it: the lose result.
+		// The auto skill box is off in 1-3, then on when it is tried once more.
 		string[] shows = Play("tap Btt_result_next", "wait 8", "stick 0 1", "wait 0.5", "stick 0 0", "wait 15", "tap Btt_result_next",
-			"wait 8", "wait 90", "show").Split("> show");
-		string output = shows[2];
-		// The auto skill box is on: Lucy casts her skill once it is ready (1-1 is won before) and its shock waves hit a slime.
-		Assert.Contains("TripleShockWave : hit Slime", shows[1]);
+			"wait 8", "tap full_auto_Checkbox", "wait 90", "show", "tap Btt_result_onemore", "wait 8", "tap full_auto_Checkbox", "wait 30", "show")
+			.Split("> tap full_auto_Checkbox");
+		string output = shows[1];
+		// Off, Lucy's ready skill waits for her hand; on, she casts it and its shock waves hit a slime.
+		Assert.DoesNotContain("TripleShockWave", output);
+		Assert.Contains("TripleShockWave : hit Slime", shows[2]);
 		Assert.Contains("demong_result_Panel/txt_result_map_num: Old Ruins", output);
 		Assert.Contains("demong_result_Panel/txt_result_reward_get_gold_num: + 0", output);
 		Assert.DoesNotContain("Total_clear_rank01", output);
