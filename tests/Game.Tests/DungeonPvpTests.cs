@@ -223,7 +223,7 @@ public class DungeonPvpTests
 	{
 		// Stages 1-1 to 1-8 in a row (rubies buy the action points), the ending after the last one, then hard
 		// stages H1-1 to H3-1: zone 4 is reached and quick clear opens. Lucy is first raised to level 40 (team rank 40
-		// and two XXL exp potions mailed): 1-3's great slime fells a new team, and takes her a minute.
+		// and two XXL exp potions mailed): 1-3's great slime fells a new team; she fells it in about half a minute.
 		Play play = new Play();
 		play.Run(Named("Clearer"));
 		m_server.Server.pStore.SendMail("Clearer", "Level", 899996, 156000);

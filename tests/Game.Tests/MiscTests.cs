@@ -5,9 +5,6 @@ using Xunit;
 [Collection("game")]
 public class MiscTests
 {
-	readonly ServerFixture m_server;
-	public MiscTests(ServerFixture server) { m_server = server; }
-
 	// A new player up to the lobby, and a returning one.
 	static readonly string[] NewPlayer = Named("Hunter");
 	static string[] Named(string strName)
