@@ -509,7 +509,7 @@ public class CGamePlayUI : CUI
 		if (isUicantBack == true)
 			return;
 
-        if (ExistProcessEscape() == false)
+        if (IsExistPopUIName("popup_notice(Clone)") || ExistProcessEscape() == false)
         {
             GamePlayEscProcess();            
         }

@@ -207,15 +207,19 @@ public class DungeonPvpTests
 		string[] shows = Shows(new Play().Run(Named("Pauser").Concat(new[]
 		{
 			"tap Btt_select_mission", "tap Btt_mission1_10", "tap Btt_select_stage", "wait 4", "joypad Pad", "wait 0.3",
-			"key JoystickButton6", "wait 0.5", "show", "key JoystickButton0", "wait 0.5", "show",
-			"key JoystickButton4", "wait 0.5", "show", "key JoystickButton0", "wait 0.5", "show",
+			"key JoystickButton6", "wait 0.5", "show", "stick 0 -1", "wait 0.1", "stick 0 0", "wait 0.1", "stick 0 -1", "wait 0.1",
+			"stick 0 0", "wait 0.1", "show", "key JoystickButton0", "wait 0.5", "show", "key JoystickButton4", "wait 0.5", "show",
+			"stick -1 0", "wait 0.1", "stick 0 0", "wait 0.1", "show", "stick 1 0", "wait 0.1", "stick 0 0", "key JoystickButton0", "wait 0.5", "show",
 		}).ToArray()));
-		// The pointer goes to the popup's buttons, not to the battle panel's behind them.
+		// The pointer goes to the popup's buttons, not to the battle panel's behind them, and the stick moves it
+		// down the pause's buttons (resume, community, close) and between give up and cancel.
 		Assert.Contains("popup_stop_Panel(Clone)stop/Btt_stop_okstop/demong_joypad_point(Clone)", shows[0]);
-		Assert.DoesNotContain("popup_stop_Panel", shows[1]);
-		Assert.Contains("popup_giveup_Panel(Clone)OpenGiveUp/Btt_giveup_cancelOpenGiveUp/demong_joypad_point(Clone)", shows[2]);
-		Assert.DoesNotContain("popup_giveup_Panel", shows[3]);
-		Assert.Contains("scene GamePlay", shows[3]);
+		Assert.Contains("popup_stop_Panel(Clone)stop/Btt_stop_closestop/demong_joypad_point(Clone)", shows[1]);
+		Assert.DoesNotContain("popup_stop_Panel", shows[2]);
+		Assert.Contains("popup_giveup_Panel(Clone)OpenGiveUp/Btt_giveup_cancelOpenGiveUp/demong_joypad_point(Clone)", shows[3]);
+		Assert.Contains("popup_giveup_Panel(Clone)OpenGiveUp/Btt_giveup_okOpenGiveUp/demong_joypad_point(Clone)", shows[4]);
+		Assert.DoesNotContain("popup_giveup_Panel", shows[5]);
+		Assert.Contains("scene GamePlay", shows[5]);
 	}
 
 	[Fact]
