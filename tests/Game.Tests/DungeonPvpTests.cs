@@ -137,6 +137,21 @@ public class DungeonPvpTests
 		Assert.Equal("Freyja Part", Label(shows[1], "txt_item_name01"));
 	}
 
+	[Fact]
+	public void GoldDungeonBarAndStepsFollowTheDamage()
+	{
+		// The gold dungeon's boss revives once; its bar shows the step the team's damage is in (steps of 1,000, 2,000, 3,000,
+		// 5,000 and 9,000 damage) and each step crossed pays its gold (200, 400, 800, 1,600, 3,200) on top of the fixed 100.
+		string[] shows = Shows(new Play().Run(NewPlayer.Concat(new[]
+		{
+			"tap Btt_select_Dungeon", "tap Btt_dungeon_type_gold", "wait 1", "tap Btt_auto_fomation", "tap Btt_select_stage", "wait 20",
+			"show", "wait 50", "show",
+		}).ToArray()));
+		Assert.Matches(@"^Gold x[\d,]+$", Label(shows[0], "uilabel_namegold"));
+		Assert.Contains(Label(shows[0], "txt_targetgold"), new[] { "1,000", "2,000", "3,000", "5,000", "9,000" });
+		Assert.Contains(Label(shows[1], "txt_result_reward_get_gold_num"), new[] { "+ 700", "+ 1,500", "+ 3,100", "+ 6,300" });
+	}
+
 	static string[] Named(string strName)
 	{
 		return NewPlayer.Select(c => c == "type Hunter" ? "type " + strName : c).ToArray();
