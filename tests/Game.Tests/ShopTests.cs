@@ -74,10 +74,10 @@ public class ShopTests
 			"tap Btt_popup_buy_action_point_add", "wait 1", "show", "tap Btt_close_item", "tap Btt_buy_point_close", "wait 1",
 			"tap Btt_shop_gold", "wait 1", "tap Btt_shop_cash01", "wait 3", "tap Btt_shop_cash01", "wait 1", "show").Split("> show");
 		Assert.Contains("[IGAWorks stand-in] openOfferwall", shows[0]);
-		Assert.Contains("txt_item_name_item: Gold", shows[1]);
-		Assert.Contains("txt_slot_num_item: x1000", shows[1]);
-		Assert.Contains("txt_item_name_item: Action Points", shows[2]);
-		Assert.Contains("txt_slot_num_item: x30", shows[2]);
+		Assert.Contains("txt_item_name_item: Extra Gold Purchase", shows[1]);
+		Assert.Contains("txt_item_ex_item: Buy gold one more time today.", shows[1]);
+		Assert.Contains("txt_item_name_item: Extra Action Point Purchase", shows[2]);
+		Assert.Contains("txt_slot_num_item: x1", shows[2]);
 		Assert.Contains("txt_item_name_item: Ruby Draw", shows[3]);
 		Assert.Contains("txt_item_ex_item: Draws goods, hero parts or a hero.", shows[3]);
 		Assert.Contains("popup_txt_cost_buy_item_num_item: 30", shows[3]);
