@@ -31,7 +31,7 @@ public class BattleTests
 		Assert.Contains("ChangeEventState : ESTATE_RESULT", output);
 		Assert.DoesNotContain("Exception", output);
 		// The result: the stage, three stars, gold and exp, a line a hero, the drops and the energy spent.
-		Assert.Contains("demong_result_Panel/txt_result_map_num: Forest Gate", output);
+		Assert.Contains("demong_result_Panel/txt_result_map_num: Great Forest (Forest Gate)", output);
 		Assert.Contains("demong_result_Panel/Total_clear_rank03: star", output);
 		Assert.Contains("demong_result_Panel/txt_result_reward_get_gold_num: + 100", output);
 		Assert.Contains("hunter_rank/txt_hunter_rank_exp_num: + 10", output);
@@ -56,7 +56,7 @@ public class BattleTests
 		// Off, Lucy's ready skill waits for her hand; on, she casts it and its shock waves hit a slime.
 		Assert.DoesNotContain("TripleShockWave", output);
 		Assert.Contains("TripleShockWave : hit Slime", shows[2]);
-		Assert.Contains("demong_result_Panel/txt_result_map_num: Old Ruins", output);
+		Assert.Contains("demong_result_Panel/txt_result_map_num: Great Forest (Old Ruins)", output);
 		Assert.Contains("demong_result_Panel/txt_result_reward_get_gold_num: + 0", output);
 		Assert.DoesNotContain("Total_clear_rank01", output);
 	}

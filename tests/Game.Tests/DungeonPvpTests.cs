@@ -246,7 +246,7 @@ public class DungeonPvpTests
 		});
 		string[] shows = Shows(play.Run(commands.ToArray()));
 		Assert.Equal("Dark Gate", Label(shows[0], "txt_mission1_80"));
-		Assert.Equal("Dark Gate", Label(shows[1], "txt_result_map_num"));
+		Assert.Equal("Great Forest (Dark Gate)", Label(shows[1], "txt_result_map_num"));
 		Assert.Contains("scene Ending", shows[2]);
 		Assert.Equal("The demon lord has fallen.", Label(shows[2], "txt_ending"));
 		Assert.Equal("Staff", Label(shows[2], "txt_staff"));

@@ -159,7 +159,7 @@ public class MiscTests
 		string[] shows = output.Split("scene GamePlay");
 		Assert.Contains("popup_stop_Panel(Clone)stop/txt_stopstop: Paused", shows[1]);
 		Assert.DoesNotContain("popup_stop_Panel", shows[2]);
-		Assert.Contains("demong_result_Panel/txt_result_map_num: Forest Gate", shows[3]);
+		Assert.Contains("demong_result_Panel/txt_result_map_num: Great Forest (Forest Gate)", shows[3]);
 		Assert.Contains("demong_result_Panel/Total_clear_rank03: star", shows[3]);
 	}
 
