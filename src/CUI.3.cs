@@ -37,7 +37,7 @@ public partial class CUI : MonoBehaviour
     }
     EditUILabelText(SbString("popup_txt_cash_help", strIndex), strMessage);
     EditButtonLinkScript(SbString("Btt_buy_cash_ok", strIndex), this, UIButtonMessage.Trigger.OnClick);
-    EditButtonLinkFunction(SbString("Btt_buy_cash_ok", strIndex), "EH_btn_GoBuyCash", UIButtonMessage.Trigger.OnClick);
+    EditButtonLinkFunction(SbString("Btt_buy_cash_ok", strIndex), "EH_btn_NeedBuyCash", UIButtonMessage.Trigger.OnClick);
     EditButtonLinkScript(SbString("Btt_need_cash_cancel", strIndex), this, UIButtonMessage.Trigger.OnClick);
     EditButtonLinkFunction(SbString("Btt_need_cash_cancel", strIndex), "RemovePopupUI", UIButtonMessage.Trigger.OnClick);
   }
@@ -67,7 +67,7 @@ public partial class CUI : MonoBehaviour
     AddPopupUI(objUI.name);
 
     EditButtonLinkScript(SbString("Btt_buy_gold_ok", strIndex), this, UIButtonMessage.Trigger.OnClick);
-    EditButtonLinkFunction(SbString("Btt_buy_gold_ok", strIndex), "EH_btn_GoBuyGold", UIButtonMessage.Trigger.OnClick);
+    EditButtonLinkFunction(SbString("Btt_buy_gold_ok", strIndex), "EH_btn_NeedBuyGold", UIButtonMessage.Trigger.OnClick);
     EditButtonLinkScript(SbString("Btt_need_gold_cancel", strIndex), this, UIButtonMessage.Trigger.OnClick);
     EditButtonLinkFunction(SbString("Btt_need_gold_cancel", strIndex), "RemovePopupUI", UIButtonMessage.Trigger.OnClick);
   }
@@ -84,7 +84,7 @@ public partial class CUI : MonoBehaviour
 
     EditUILabelText(SbString("auto_num", strIndex), CSingleton<CClient>.Instance.pUser.pUserInfo.iLife.ToString());
     EditButtonLinkScript(SbString("Btt_buy_auto_ok", strIndex), this, UIButtonMessage.Trigger.OnClick);
-    EditButtonLinkFunction(SbString("Btt_buy_auto_ok", strIndex), "EH_btn_GoBuyPoint", UIButtonMessage.Trigger.OnClick);
+    EditButtonLinkFunction(SbString("Btt_buy_auto_ok", strIndex), "EH_btn_NeedBuyPoint", UIButtonMessage.Trigger.OnClick);
     EditButtonLinkScript(SbString("Btt_need_auto_cancel", strIndex), this, UIButtonMessage.Trigger.OnClick);
     EditButtonLinkFunction(SbString("Btt_need_auto_cancel", strIndex), "RemovePopupUI", UIButtonMessage.Trigger.OnClick);
   }
