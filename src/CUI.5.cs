@@ -662,7 +662,7 @@ public partial class CUI : MonoBehaviour
 		EditButtonLinkFunction("Btt_nickname_ok", "EH_btn_Nickname");
 		SetUIData("Btt_nickname_ok", strFunc);
 
-		ActiveUI("Btt_close_nick", null != CSingletonMono<CTitleUI>.Instance, false);
+		ActiveUI("Btt_close_nick", true, false);
 		EditButtonLinkScript("Btt_close_nick", this);
 		EditButtonLinkFunction("Btt_close_nick", "EH_btn_CloseNickName");
 
@@ -751,6 +751,7 @@ public partial class CUI : MonoBehaviour
 
 		CSingleton<CClient>.Instance.pUser.pUserInfo.strName = CDefine.strTemp3;
 		CSingleton<CGlobalUI>.Instance.SetMainUI(this);
+		EditUILabelText("Label_team_name", CSingleton<CClient>.Instance.pUser.pUserInfo.strName);
 		CSingleton<CFileControl>.Instance.SaveFile();
 		CDefine.strTemp3 = string.Empty;
 
