@@ -55,10 +55,21 @@ public class BattleTests
 		string output = shows[1];
 		// Off, Lucy's ready skill waits for her hand; on, she casts it and its shock waves hit a slime.
 		Assert.DoesNotContain("TripleShockWave", output);
+		Assert.DoesNotContain("requestVibrate", output);	// vibration is off for a new player
 		Assert.Contains("TripleShockWave : hit Slime", shows[2]);
 		Assert.Contains("demong_result_Panel/txt_result_map_num: Old Ruins", output);
 		Assert.Contains("demong_result_Panel/txt_result_reward_get_gold_num: + 0", output);
 		Assert.DoesNotContain("Total_clear_rank01", output);
+	}
+
+	[Fact]
+	public void WithVibrationOnTheGreatSlimesBlowsVibrateThePhone()
+	{
+		// Vibration on in the options, then 1-1 and 1-2 won and the team standing in 1-3: the great slime strikes it.
+		var commands = new System.Collections.Generic.List<string>(FirstStage);
+		commands.InsertRange(10, new[] { "tap Btt_option", "wait 0.5", "tap Vibration_Checkbox01", "tap Btt_close" });
+		commands.AddRange(new[] { "tap Btt_result_next", "wait 8", "stick 0 1", "wait 0.5", "stick 0 0", "wait 15", "tap Btt_result_next", "wait 45" });
+		Assert.Contains("currentActivity.requestVibrate(50)", new Play().Run(commands.ToArray()));
 	}
 
 	[Fact]
