@@ -374,10 +374,10 @@ public class CAIManager : CManager
     //------------------------------------------------------------------------------------------
 
     /// <summary>
-    /// 장착 슬롯의 스킬을 만들어 시작한다. bCheckPossible 이면 게이지나 충전이 차 있어야 한다.
+    /// 장착 슬롯의 스킬을 만들어 시작한다. 게이지나 충전이 차 있어야 한다 (bIgnoreGage 이면 보지 않는다).
     /// 스킬 클래스는 스킬 종류 이름(CPlayerSkill_ + 첫 글자 대문자)으로 찾는다.
     /// </summary>
-    public bool CreatePlayerSkill(CUnit pUnit, byte btSlot, bool bCheckPossible = true)
+    public bool CreatePlayerSkill(CUnit pUnit, byte btSlot, bool bIgnoreGage = false)
     {
         if (pUnit == null || pUnit.pPlayerInfo == null)
             return false;
@@ -387,7 +387,7 @@ public class CAIManager : CManager
         if (pEquipSkill == null)
             return false;
 
-        if (bCheckPossible && pPlayerInfo.IsPossibleActiveSkill(btSlot) == false)
+        if (bIgnoreGage == false && pPlayerInfo.IsPossibleActiveSkill(btSlot) == false)
             return false;
 
         CPlayerSkill pHave = pPlayerInfo.GetHavePlayerSkill(btSlot);

@@ -245,9 +245,9 @@ public class CAnimatorController : MonoBehaviour
                 pAnimator.Play(m_eInputState.ToString());
             else if (sInfo.normalizedTime >= 1f && HoldState(eCurrent) == false)
             {
-                // 한번 다 재생된 요청 상태는 종료 시간 전이처럼 Idle 로 돌아가고 요청은 지워진다.
-                m_eInputState = e_State.None;
-                pAnimator.Play(e_State.Idle.ToString());
+                // 한번 다 재생된 요청 상태는 종료 시간 전이처럼 Idle 로 돌아가고 요청은 지워진다 (준비 상태는 그 스킬 상태로 넘어간다).
+                m_eInputState = eCurrent == e_State.Skill1_Ready ? e_State.Skill1 : e_State.None;
+                pAnimator.Play((m_eInputState == e_State.None ? e_State.Idle : m_eInputState).ToString());
             }
         }
         else if (eCurrent == e_State.None || (eCurrent != e_State.Idle && sInfo.normalizedTime >= 1f && eCurrent != e_State.Die && eCurrent != e_State.common_die))
