@@ -410,6 +410,7 @@ public class CAIManager : CManager
         pPlayerInfo.RemoveSkillLeaveMaxSkillSlot();
         pPlayerInfo.btUseSkillSlot = btSlot;
 
+        CDefine.DebugLog("CAIManager : player skill " + strType);
         pPlayerSkill.StartEffect();
         pPlayerSkill.Start();
 

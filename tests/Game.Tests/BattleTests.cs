@@ -1,5 +1,6 @@
 // Mission select and play ready (job 5), the battle (job 6) and the auto clear of a cleared stage (job 7), played through
 // the host with the server stand-in.
+using System.Linq;
 using Xunit;
 
 [Collection("game")]
@@ -59,6 +60,24 @@ public class BattleTests
 		Assert.Contains("demong_result_Panel/txt_result_map_num: Old Ruins", output);
 		Assert.Contains("demong_result_Panel/txt_result_reward_get_gold_num: + 0", output);
 		Assert.DoesNotContain("Total_clear_rank01", output);
+	}
+
+	[Fact]
+	public void ASkillWaitsForItsGaugeAndIrenesSecondSkillIsCastByHerself()
+	{
+		// Irene's second skill, Magic Shield, chosen into her first slot; Lucy's button pressed 4 s into 1-1, then 15 s into 1-3
+		// with the auto skill box off.
+		var commands = new System.Collections.Generic.List<string>(FirstStage.Take(10)) { "tap Btt_new_hunter", "wait 1", "tap character_slot5",
+			"wait 1", "tap Btt_menu_skill", "wait 1", "tap Btt_select_skill_slot01", "wait 1", "tap slot_2select_skill", "wait 1", "tap Btt_GoMain",
+			"wait 1", "tap Btt_popup_set_ok_no_ok9999", "wait 1", "tap Btt_popup_set_ok9999", "tap Btt_GoMain", "wait 3" };
+		commands.AddRange(FirstStage.Skip(10).Take(3).Concat(new[] { "wait 4", "press btt_skill_set0", "release btt_skill_set0", "wait 11",
+			"tap Btt_result_next", "wait 20", "tap Btt_result_next", "wait 8", "tap full_auto_Checkbox", "wait 15", "press btt_skill_set0",
+			"release btt_skill_set0", "wait 20" }));
+		string[] stages = new Play().Run(commands.ToArray()).Split("> tap Btt_result_next");
+		// Its gauge empty, the press casts nothing; full, it casts. The shield is cast by Irene's own AI.
+		Assert.DoesNotContain("player skill", stages[0]);
+		Assert.Contains("CAIManager : player skill luci1_TripleShockWave", stages[2]);
+		Assert.Contains("CAIManager : player skill irene7_MagicShield", stages[2]);
 	}
 
 	[Fact]
