@@ -1,5 +1,6 @@
 // Mission select and play ready (job 5), the battle (job 6) and the auto clear of a cleared stage (job 7), played through
 // the host with the server stand-in.
+using System.Linq;
 using Xunit;
 
 [Collection("game")]
@@ -70,6 +71,24 @@ public class BattleTests
 		commands.InsertRange(10, new[] { "tap Btt_option", "wait 0.5", "tap Vibration_Checkbox01", "tap Btt_close" });
 		commands.AddRange(new[] { "tap Btt_result_next", "wait 8", "stick 0 1", "wait 0.5", "stick 0 0", "wait 15", "tap Btt_result_next", "wait 45" });
 		Assert.Contains("currentActivity.requestVibrate(50)", new Play().Run(commands.ToArray()));
+	}
+
+	[Fact]
+	public void ASkillWaitsForItsGaugeAndIrenesSecondSkillIsCastByHerself()
+	{
+		// Irene's second skill, Magic Shield, chosen into her first slot; Lucy's button pressed 4 s into 1-1, then 15 s into 1-3
+		// with the auto skill box off.
+		var commands = new System.Collections.Generic.List<string>(FirstStage.Take(10)) { "tap Btt_new_hunter", "wait 1", "tap character_slot5",
+			"wait 1", "tap Btt_menu_skill", "wait 1", "tap Btt_select_skill_slot01", "wait 1", "tap slot_2select_skill", "wait 1", "tap Btt_GoMain",
+			"wait 1", "tap Btt_popup_set_ok_no_ok9999", "wait 1", "tap Btt_popup_set_ok9999", "tap Btt_GoMain", "wait 3" };
+		commands.AddRange(FirstStage.Skip(10).Take(3).Concat(new[] { "wait 4", "press btt_skill_set0", "release btt_skill_set0", "wait 11",
+			"tap Btt_result_next", "wait 20", "tap Btt_result_next", "wait 8", "tap full_auto_Checkbox", "wait 15", "press btt_skill_set0",
+			"release btt_skill_set0", "wait 20" }));
+		string[] stages = new Play().Run(commands.ToArray()).Split("> tap Btt_result_next");
+		// Its gauge empty, the press casts nothing; full, it casts. The shield is cast by Irene's own AI.
+		Assert.DoesNotContain("player skill", stages[0]);
+		Assert.Contains("CAIManager : player skill luci1_TripleShockWave", stages[2]);
+		Assert.Contains("CAIManager : player skill irene7_MagicShield", stages[2]);
 	}
 
 	[Fact]
