@@ -980,6 +980,7 @@ public class CMapControl : CControl
         // release it.
         GameObject.DontDestroyOnLoad(m_goGamePlayScene);
 
+        m_pGamePlayScene = null;
         m_lstGamePlayScene.Clear();
     }
 

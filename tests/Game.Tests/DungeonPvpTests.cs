@@ -124,6 +124,21 @@ public class DungeonPvpTests
 	}
 
 	[Fact]
+	public void ChallengeBattleTwoFollowsTheChestAndEndsInItsResult()
+	{
+		string[] shows = Shows(new Play().Run(NewPlayer.Concat(new[]
+		{
+			"tap Btt_select_Dungeon", "tap Btt_dungeon_type_challenge", "wait 1", "tap Btt_dungeon_challenge1", "wait 1",
+			"tap Btt_auto_fomation", "tap Btt_select_stage", "wait 20", "tap Btt_result_next", "wait 3", "tap Btt_dungeon_challenge_reward2",
+			"wait 1", "show", "tap Btt_popup_challenge_reward_ok", "tap Btt_dungeon_challenge3", "wait 1", "tap Btt_select_stage", "wait 25", "show",
+		}).ToArray()));
+		Assert.Equal("x 200", Label(shows[0], "txt_reward_item_slot899998"));
+		// Battle 2 (round 3) is won: its result takes the second battle's action points.
+		Assert.Equal("Challenge", Label(shows[1], "txt_result_map_num"));
+		Assert.Equal("20/30", Label(shows[1], "txt_result_reward_life_num"));
+	}
+
+	[Fact]
 	public void ItemStageShowsWhereAMissingHerosPartsAreGot()
 	{
 		string[] shows = Shows(new Play().Run(NewPlayer.Concat(new[]
