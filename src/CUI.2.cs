@@ -714,6 +714,9 @@ public partial class CUI : MonoBehaviour
 		}
 		int iMap = (int)this.GetUIData(((GameObject)data).name, UIButtonMessage.Trigger.OnClick);
 		CSingleton<CClient>.Instance.pGameMode.iSelectMap = CSingleton<CGlobalUI>.Instance.iSelectMap = iMap;
+		// A mirror list button also carries its map number, the round the mirror's map plays (as the result's retry sets it).
+		if (this.GetUIData2(((GameObject)data).name, UIButtonMessage.Trigger.OnClick) != null)
+			CSingleton<CClient>.Instance.pGameMode.iSelectRound = (int)this.GetUIData2(((GameObject)data).name, UIButtonMessage.Trigger.OnClick);
 		this.EH_btn_GoChallengeReady();
 	}
 

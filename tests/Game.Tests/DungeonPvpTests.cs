@@ -139,6 +139,19 @@ public class DungeonPvpTests
 	}
 
 	[Fact]
+	public void MirrorAndItsRetryEndInTheirResults()
+	{
+		// A mirror plays the round of its map number (10), from the list and from the result's retry.
+		string show = Shows(new Play().Run(NewPlayer.Concat(new[]
+		{
+			"tap Btt_select_Dungeon", "tap Btt_dungeon_type_mirror", "wait 1", "tap Btt_dungeon_mirror_list0", "wait 1", "tap Btt_auto_fomation",
+			"tap Btt_select_stage", "wait 25", "tap Btt_result_onemore", "wait 2", "tap Btt_select_stage", "wait 25", "show",
+		}).ToArray()))[0];
+		Assert.StartsWith("Reflection I (", Label(show, "txt_result_map_num"));
+		Assert.Equal("20/30", Label(show, "txt_result_reward_life_num"));
+	}
+
+	[Fact]
 	public void ItemStageShowsWhereAMissingHerosPartsAreGot()
 	{
 		string[] shows = Shows(new Play().Run(NewPlayer.Concat(new[]
