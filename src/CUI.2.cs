@@ -651,8 +651,7 @@ public partial class CUI : MonoBehaviour
 		this.RemovePopupUI();
 		this.EH_btn_GoBuyPoint();
 	}
-	// The need popups' buy buttons: the question closes, then the buy tab opens
-	protected void EH_btn_NeedBuyPoint()	{ this.RemovePopupUI(); this.EH_btn_GoBuyPoint(); }
+	// The need popups' buy buttons, as EH_btn_GoShopLife: the question closes, then the buy tab opens
 	protected void EH_btn_NeedBuyGold()		{ this.RemovePopupUI(); this.EH_btn_GoBuyGold(); }
 	protected void EH_btn_NeedBuyCash()		{ this.RemovePopupUI(); this.EH_btn_GoBuyCash(); }
 

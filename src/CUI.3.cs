@@ -84,7 +84,7 @@ public partial class CUI : MonoBehaviour
 
     EditUILabelText(SbString("auto_num", strIndex), CSingleton<CClient>.Instance.pUser.pUserInfo.iLife.ToString());
     EditButtonLinkScript(SbString("Btt_buy_auto_ok", strIndex), this, UIButtonMessage.Trigger.OnClick);
-    EditButtonLinkFunction(SbString("Btt_buy_auto_ok", strIndex), "EH_btn_NeedBuyPoint", UIButtonMessage.Trigger.OnClick);
+    EditButtonLinkFunction(SbString("Btt_buy_auto_ok", strIndex), "EH_btn_GoShopLife", UIButtonMessage.Trigger.OnClick);
     EditButtonLinkScript(SbString("Btt_need_auto_cancel", strIndex), this, UIButtonMessage.Trigger.OnClick);
     EditButtonLinkFunction(SbString("Btt_need_auto_cancel", strIndex), "RemovePopupUI", UIButtonMessage.Trigger.OnClick);
   }
