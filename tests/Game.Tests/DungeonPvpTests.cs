@@ -130,12 +130,18 @@ public class DungeonPvpTests
 		{
 			"tap Btt_select_Dungeon", "tap Btt_dungeon_type_challenge", "wait 1", "tap Btt_dungeon_challenge1", "wait 1",
 			"tap Btt_auto_fomation", "tap Btt_select_stage", "wait 20", "tap Btt_result_next", "wait 3", "tap Btt_dungeon_challenge_reward2",
-			"wait 1", "show", "tap Btt_popup_challenge_reward_ok", "tap Btt_dungeon_challenge3", "wait 1", "tap Btt_select_stage", "wait 25", "show",
+			"wait 1", "show", "tap Btt_popup_challenge_reward_ok", "tap Btt_dungeon_challenge3", "wait 1",
+			"tap Btt_total_point_reward", "wait 1", "tap Btt_get_ok0", "wait 1", "show", "tap Btt_receive_item_pvp", "tap Btt_close_pvp_reward",
+			"tap Btt_select_stage", "wait 25", "show",
 		}).ToArray()));
 		Assert.Equal("x 200", Label(shows[0], "txt_reward_item_slot899998"));
+		// Battle 1's 15 points reach the first points reward, 10 rubies: claimed, it goes last with its claimed mark.
+		Assert.Equal("x10", Label(shows[1], "receive_item_count0"));
+		Assert.Equal("15", Label(shows[1], "pvp_reward_explain3"));
+		Assert.Equal("check", Label(shows[1], "Check3"));
 		// Battle 2 (round 3) is won: its result takes the second battle's action points.
-		Assert.Equal("Challenge", Label(shows[1], "txt_result_map_num"));
-		Assert.Equal("20/30", Label(shows[1], "txt_result_reward_life_num"));
+		Assert.Equal("Challenge", Label(shows[2], "txt_result_map_num"));
+		Assert.Equal("20/30", Label(shows[2], "txt_result_reward_life_num"));
 	}
 
 	[Fact]
