@@ -122,12 +122,12 @@ public class HeroSkillTests
 		Assert.Contains("Character_Panel/txt_character_Lv: Lv.10", shows[1]);
 		Assert.Contains("Btt_Equip_ruin_Slot01/Equip_ruin01_add: add", shows[1]);
 		Assert.Contains("Btt_Equip_ruin_Slot02/Equip_ruin_lock02: lock", shows[1]);
-		Assert.Contains("ui_cha_info_set/playAtt: 251", shows[1]);
+		Assert.Contains("ui_cha_info_set/playCri: 5%", shows[1]);
 		Assert.Contains("relic_sprite0_arti: icon_relic_emblem", shows[2]);
 		Assert.Contains("txt_relic0_arti: x1", shows[2]);
-		// Set: its attack +10 counts.
+		// Set: its critical +5% counts.
 		Assert.Contains("Btt_Equip_ruin_Slot01/Equip_ruin01: icon_relic_emblem", shows[3]);
-		Assert.Contains("ui_cha_info_set/playAtt: 261", shows[3]);
+		Assert.Contains("ui_cha_info_set/playCri: 10%", shows[3]);
 		Assert.DoesNotContain("relic_sprite0_arti", shows[3]);
 	}
 
