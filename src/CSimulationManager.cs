@@ -55,6 +55,7 @@ public class CSimulationManager : CManager
 		CMapManager cmapManager = (CMapManager)this.Manager(CManager.EManagerID.MI_MAP_MANAGER);
 		CUIManager cuimanager = (CUIManager)this.Manager(CManager.EManagerID.MI_UI_MANAGER);
 		cuimanager.pGamePlayUI.SetUIBaseSet();
+		cuimanager.UpdateGold();
 		CUnitManager cunitManager = (CUnitManager)this.Manager(CManager.EManagerID.MI_UNIT_MANAGER);
 		CUser cuser = null;
 		// Running spawn slot shared by both PVP sides. GetRegenIndexPosition(num) therefore gives

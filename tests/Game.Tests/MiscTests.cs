@@ -105,16 +105,18 @@ public class MiscTests
 	{
 		string output = new Play().Run(Then(NewPlayer, "joypad Pad", "wait 0.5", "show", "stick -1 0", "wait 0.1", "stick 0 0",
 			"stick -1 0", "wait 0.1", "stick 0 0", "wait 0.1", "show", "key JoystickButton0", "wait 0.5", "show",
-			"key JoystickButton1", "wait 0.5", "show", "key JoystickButton1", "wait 0.5", "show", "key JoystickButton1",
-			"joypad", "wait 0.5", "show"));
+			"key JoystickButton1", "wait 0.5", "show", "key JoystickButton1", "wait 0.5", "show", "stick -1 0", "wait 0.1",
+			"stick 0 0", "wait 0.1", "show", "key JoystickButton0", "wait 0.5", "joypad", "wait 0.5", "show"));
 		string[] shows = output.Split("scene Main");
 		Assert.Contains("Btt_select_mission/demong_joypad_point(Clone)/demong_joypad_point_local: joypad_point", shows[1]);
 		Assert.Contains("Btt_option/demong_joypad_point(Clone)", shows[2]);
 		Assert.Contains("demong_option_set(Clone)/Label_option: Options", shows[3]);
 		Assert.DoesNotContain("demong_option_set(Clone)", shows[4]);
 		Assert.Contains("Label_quit0: Quit the game?", shows[5]);
-		Assert.DoesNotContain("Label_quit0", shows[6]);
-		Assert.DoesNotContain("demong_joypad_point", shows[6]);
+		// The stick moves among the quit question's buttons, not the lobby's behind it; pad 0 cancels.
+		Assert.Contains("popup_quit_Panel(Clone)0/Btt_quit_cancel0/demong_joypad_point(Clone)", shows[6]);
+		Assert.DoesNotContain("Label_quit0", shows[7]);
+		Assert.DoesNotContain("demong_joypad_point", shows[7]);
 	}
 
 	[Fact]
