@@ -57,6 +57,8 @@ public class HeroSkillTests
 		Assert.Contains("skill_rankup_set/txt_use_skill_rank_gold_num: 1,000", shows[1]);
 		// Grade 1 taken: the book and 1,000 gold spent; grade 2 asks for two books and 3,000 gold, and the hero's mastery.
 		Assert.Contains("popup_skill_up_result_panel(Clone)/skill2_name: Triple Shock Wave", shows[2]);
+		// The grade adds a tenth of the skill's damage (121 + 12).
+		Assert.Contains("popup_skill_up_result_panel(Clone)/skill2_add_status: (+12)", shows[2]);
 		Assert.Contains("skill_detail_resource_add_num: 0/2", shows[2]);
 		Assert.Contains("skill_rankup_set/txt_use_skill_rank_gold_num: 3,000", shows[2]);
 		Assert.Contains("UI_Skill/skill_mastery_Lock: lock", shows[2]);
