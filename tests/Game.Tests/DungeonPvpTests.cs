@@ -180,6 +180,34 @@ public class DungeonPvpTests
 		Assert.Contains(Label(shows[1], "txt_result_reward_get_gold_num"), new[] { "+ 700", "+ 1,500", "+ 3,100", "+ 6,300" });
 	}
 
+	[Fact]
+	public void HellGateBossKeepsItsHpFromTryToTryAndItsDamagePaysByMailWhenTheGateCloses()
+	{
+		// The gate is open the first half hour of each hour of the game's clock (the server's time, then the frames run): a
+		// start too late in it waits for the next one, and the end waits in the lobby until it closes.
+		string[] tries =
+		{
+			"tap Btt_select_hellgate", "wait 1", "tap Btt_dungeon_hellgate101201", "wait 1", "tap Btt_auto_fomation", "tap Btt_select_stage",
+			"wait 40", "tap Btt_result_map", "wait 1", "tap Btt_dungeon_hellgate101201", "wait 1", "tap Btt_total_point_reward", "wait 1",
+			"show", "tap Btt_close_pvp_reward", "tap Btt_select_stage", "wait 30", "tap Btt_result_map", "wait 1", "show",
+			"tap Btt_result_back_home", "wait 3",
+		};
+		int played = NewPlayer.Concat(tries).Where(c => c.StartsWith("wait ")).Sum(c => int.Parse(c.Substring(5)));
+		int now = System.DateTime.UtcNow.Minute * 60 + System.DateTime.UtcNow.Second;
+		int early = now + played + 180 < 1800 ? 0 : 3600 - now;
+		int close = 1830 - (now + early + played) % 3600;
+		string[] shows = Shows(new Play().Run(NewPlayer.Append("wait " + early).Concat(tries)
+			.Concat(new[] { "wait " + close, "tap Btt_mail_menu", "wait 1", "show" }).ToArray()));
+		// The first try's 30 s take most of the Slime King's HP, not all; the second try fells the rest before its time-out.
+		Assert.InRange(int.Parse(Label(shows[0], "txt_my_point_num").TrimEnd('%')), 50, 99);
+		Assert.InRange(int.Parse(Regex.Match(Label(shows[1], "txt_playTime"), @":(\d\d)\]").Groups[1].Value), 1, 29);
+		Assert.Equal("clear", Label(shows[1], "image_clear_Boss_cha101201"));
+		// Its rows 10%, 30%, 60% and 100% (the boss fallen) pay 500 gold, 2 stones and 10 + 20 rubies.
+		string[] mail = Regex.Matches(shows[2], @"mail_element\(Clone\)(\d)/txt_mail\d: .* - Hell Gate reward")
+			.Select(m => Label(shows[2], "reward_count" + m.Groups[1].Value)).ToArray();
+		Assert.Equal(new[] { "x500", "x2", "x30" }, mail);
+	}
+
 	static string[] Named(string strName)
 	{
 		return NewPlayer.Select(c => c == "type Hunter" ? "type " + strName : c).ToArray();
