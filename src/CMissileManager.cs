@@ -31,9 +31,7 @@ public class CMissileManager : CManager
 
     public override void OnDestroy()
     {
-        List<int> lstIndex = new List<int>(m_dicMissile.Keys);
-        for (int i = 0; i < lstIndex.Count; ++i)
-            RemoveMissile(lstIndex[i]);
+        m_dicMissile.Clear();
 
         m_dicMissileInfo.Clear();
     }

@@ -51,6 +51,7 @@ public class CPlayerSkill_Slime7_Attribute : CPlayerSkill
 			pUnit.pUnitInfo.fMaxHP = m_pUnit.pUnitInfo.fMaxHP / iCount;
 			pUnit.pUnitInfo.fHP = Mathf.Max(1f, m_pUnit.pUnitInfo.fHP / iCount);
 			pUnit.pVisual.pTransform.localScale = pUnit.pVisual.pTransform.localScale * 0.7f;
+			pUnit.sCardInfo.fModelSize = 0.7f;
 			m_lstUnit.Add(pUnit);
 
 			pUIManager.AddDamageFX("Prefabs/FX/FX_teleport2", v3Position, 0f, 2f, false, false);

@@ -16,6 +16,9 @@ public class BattleTests
 		"stick 0 1", "wait 0.5", "stick 0 0", "press Joystick_attack0", "wait 0.3", "release Joystick_attack0", "wait 15",
 	};
 
+	readonly ServerFixture m_server;
+	public BattleTests(ServerFixture server) { m_server = server; }
+
 	static string Play(params string[] commands)
 	{
 		var all = new System.Collections.Generic.List<string>(FirstStage);
@@ -89,6 +92,32 @@ public class BattleTests
 		Assert.DoesNotContain("player skill", stages[0]);
 		Assert.Contains("CAIManager : player skill luci1_TripleShockWave", stages[2]);
 		Assert.Contains("CAIManager : player skill irene7_MagicShield", stages[2]);
+	}
+
+	[Fact]
+	public void WithSlimemongsDivisionStage1_3Ends()
+	{
+		// Slimemong summoned from the operator's parts in Irene's place; 1-1 and 1-2 won, then in 1-3 each skill pressed as its
+		// gauge fills: the great slime's blows reach the shrunken division units, and the stage ends.
+		var play = new Play();
+		play.Run(FirstStage.Take(10).Select(c => c == "type Hunter" ? "type Divider" : c).ToArray());
+		m_server.Server.pStore.SendMail("Divider", "Part", 600004, 10);
+		m_server.Server.pStore.SendMail("Divider", "Stone", 300001, 1);
+		var commands = new System.Collections.Generic.List<string> { "wait 6", "tap Btt_play", "wait 5", "tap Btt_mail_menu", "wait 2",
+			"tap Btt_mail_receive", "wait 3", "tap Btt_close_ok", "tap Btt_close", "tap Btt_new_hunter", "wait 2", "tap character_slot4", "wait 1",
+			"tap Btt_cha_find", "wait 1", "tap Btt_sumon_ok_sumon", "wait 2", "tap cha_get_bg02", "wait 1", "tap Btt_GoMain", "wait 3",
+			"tap Btt_formation", "wait 1", "tap Btt_Character5formationUI", "tap Btt_Character4formationUI", "tap Btt_save_formationformationUI",
+			"wait 1" };
+		commands.AddRange(FirstStage.Skip(10).Concat(new[] { "tap Btt_result_next", "wait 8", "stick 0 1", "wait 0.5", "stick 0 0", "wait 15",
+			"tap Btt_result_next", "wait 8", "tap full_auto_Checkbox", "wait 0.85" }));
+		for (int i = 0; i < 14; i++)
+			commands.AddRange(new[] { "press btt_skill_set0", "release btt_skill_set0", "press btt_skill_set1", "release btt_skill_set1",
+				"press btt_skill_set2", "release btt_skill_set2", "wait 1" });
+		commands.AddRange(new[] { "wait 25", "show" });
+		string output = play.Run(commands.ToArray());
+		Assert.Contains("CAIManager : player skill slimemong7_Attribute", output);
+		Assert.Contains("demong_result_Panel/txt_result_map_num: Great Forest (Old Ruins)", output.Substring(output.LastIndexOf("> show")));
+		Assert.DoesNotContain("Exception", output);
 	}
 
 	[Fact]
