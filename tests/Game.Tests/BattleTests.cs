@@ -32,6 +32,8 @@ public class BattleTests
 		string output = Play("show");
 		Assert.Contains("scene GamePlay", output);
 		Assert.Matches("hp_bar/Btt_team_hp1/team_uilabel_hp0: [0-9]+/1103", output);
+		// The goal row: the win condition's text and the slimes killed of its two.
+		Assert.Matches(@"txt_time_limit1: Defeat the slimes\s+label \S+/time_limit1: [0-2] / 2", output);
 		Assert.Contains("ChangeEventState : ESTATE_RESULT", output);
 		Assert.DoesNotContain("Exception", output);
 		// The result: the stage, three stars, gold and exp, a line a hero, the drops and the energy spent.
