@@ -149,4 +149,31 @@ public class BattleTests
 		Assert.Contains("popup_need_auto_Panel(Clone)3/auto_num3: 0", shows[2]);
 		Assert.DoesNotContain("popup_need_auto_Panel", shows[3]);
 	}
+
+	[Fact]
+	public void AZonesStarRewardPaysOnceAndNotShortOfStars()
+	{
+		// Lucy raised to level 40 by mail (1-3's great slime fells a new team), then 1-1 to 1-3 won with three stars each:
+		// zone 1's nine stars claim its first star reward (10 rubies) once; its second, at 18 stars, pays nothing.
+		var play = new Play();
+		play.Run(FirstStage.Take(10).Select(c => c == "type Hunter" ? "type Starer" : c).ToArray());
+		m_server.Server.pStore.SendMail("Starer", "Level", 899996, 156000);
+		m_server.Server.pStore.SendMail("Starer", "Level", 400005, 2);
+		string[] shows = play.Run("wait 6", "tap Btt_play", "wait 5", "tap Btt_mail_menu", "wait 2", "tap Btt_mail_receive", "wait 3",
+			"tap Btt_close_ok", "tap Btt_close", "tap Btt_new_hunter", "wait 1", "tap Tab_cha_levelup", "tap Btt_use_exp_Slot05", "wait 3",
+			"tap Btt_use_exp_Slot05", "wait 1", "tap Btt_GoMain", "wait 1", "tap Btt_select_mission", "wait 1", "tap Btt_mission1_10",
+			"tap Btt_select_stage", "wait 15", "tap Btt_result_next", "wait 15", "tap Btt_result_next", "wait 60", "tap Btt_result_back_home",
+			"wait 3", "tap Btt_select_mission", "wait 1", "tap Btt_normal_reward_1", "wait 1", "show", "tap Btt_area_reward", "wait 1",
+			"tap Btt_receive_item_areareward", "tap Btt_normal_reward_1", "wait 1", "tap Btt_area_reward", "wait 1", "show", "tap Btt_close_area",
+			"tap Btt_normal_reward_2", "wait 1", "tap Btt_area_reward", "wait 1", "show").Split("> show");
+		System.Func<string, string, int> Count = (show, name) => int.Parse(System.Text.RegularExpressions.Regex.Match(show, name + ": ([0-9,]+)").Groups[1].Value.Replace(",", ""));
+		Assert.Contains("demong_area_reward_set(Clone)/txt_area_reward_number: 9/9", shows[1]);
+		Assert.Contains("demong_reward_item_slot(Clone)_area0/Btt_reward_item_area0/reward_item_slot_sprite_etc_area0: icon_ruby", shows[1]);
+		// Claimed, then tapped again: paid once, and the popup shows it claimed.
+		Assert.Equal(Count(shows[1], "txt_ruby_image001") + 10, Count(shows[2], "txt_ruby_image001"));
+		Assert.Contains("demong_area_reward_set(Clone)/area_reward_clear: reward_clear", shows[2]);
+		Assert.Contains("Btt_normal_reward_1/reward_normal_clear_1: reward_clear", shows[2]);
+		Assert.Contains("demong_area_reward_set(Clone)/txt_area_reward_number: 9/18", shows[3]);
+		Assert.Equal(Count(shows[2], "txt_gold_image001"), Count(shows[3], "txt_gold_image001"));
+	}
 }
