@@ -2691,7 +2691,7 @@ public class CChildResultUI : CChildUI
 	{
 		string strIndex = "deal_damage";
 		
-		if (m_CUI.GetUI("popup_deal_progress(Clone)") == null)
+		if (m_CUI.GetUI(m_CUI.SbString("popup_deal_progress(Clone)", strIndex)) == null)
 	  	{
 			GameObject result = (GameObject)Instantiate(ResourceSwitcher.Load("Prefabs/UI/popup_deal_progress"));
 			m_CUI.AddDynamicUI(result.transform, "Anchor", strIndex);

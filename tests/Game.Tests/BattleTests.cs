@@ -29,7 +29,7 @@ public class BattleTests
 	[Fact]
 	public void FirstStageIsWonAndTheResultShown()
 	{
-		string output = Play("show");
+		string output = Play("show", "tap Btt_hunter_deal", "tap Btt_hunter_deal", "wait 2", "show", "tap Btt_closedeal_damage", "show");
 		Assert.Contains("scene GamePlay", output);
 		Assert.Matches("hp_bar/Btt_team_hp1/team_uilabel_hp0: [0-9]+/1103", output);
 		Assert.Contains("ChangeEventState : ESTATE_RESULT", output);
@@ -46,6 +46,12 @@ public class BattleTests
 		// The gold drop stays in stage 1010's row, 50..100.
 		int iGold = int.Parse(System.Text.RegularExpressions.Regex.Match(output, "txt_reward_item_slot0: x ([0-9]+)").Groups[1].Value);
 		Assert.InRange(iGold, 50, 100);
+		// The damage chart: one copy however often its button is tapped, each hero's dealt and taken, closed by its button.
+		string[] shows = output.Split("> show");
+		Assert.Single(System.Text.RegularExpressions.Regex.Matches(shows[3], "/txt_deal_num01deal_damage: "));
+		Assert.Matches("/txt_deal_num01deal_damage: [1-9]", shows[3]);
+		Assert.Matches("/txt_dam_num01deal_damage: [0-9]", shows[3]);
+		Assert.DoesNotContain("popup_deal_progress", shows[4]);
 	}
 
 	[Fact]
