@@ -388,6 +388,7 @@ public partial class CUI :MonoBehaviour
 
 		}
 
+		CSingletonMono<JoypadManager>.newInstance.SetUI(this);
 		// These coroutines start with a 0.1 second delay, which lets the components registered
 		// above settle before joypad and tutorial checks read them.
 		StartCoroutine(CSingletonMono<JoypadManager>.newInstance.InputJoyPadUpdateTry(0.1f, JoypadManager.e_TryType.init, m_goUIRoot.name));
@@ -415,7 +416,6 @@ public partial class CUI :MonoBehaviour
 		
 		CSingletonMono<TapjoyManager>.newInstance.SetUI(this);
 		CSingletonMono<IgaworksManager>.newInstance.SetUI(this);
-		CSingletonMono<JoypadManager>.newInstance.SetUI(this);
 		CSingletonMono<FacebookManager>.newInstance.SetUI(this);
 		CSingletonMono<WebTextureManager>.newInstance.SetUI(this);
 		CSingletonMono<PvpRankManager>.newInstance.SetUI(this);

@@ -149,4 +149,15 @@ public class BattleTests
 		Assert.Contains("popup_need_auto_Panel(Clone)3/auto_num3: 0", shows[2]);
 		Assert.DoesNotContain("popup_need_auto_Panel", shows[3]);
 	}
+
+	[Fact]
+	public void AfterTheBattleThePadMovesThePointerInTheLobby()
+	{
+		// The pad plugged in the lobby, 1-1 won and back home: the stick moves the lobby's pointer at once.
+		var commands = new System.Collections.Generic.List<string>(FirstStage);
+		commands.Insert(10, "joypad Pad");
+		commands.AddRange(new[] { "tap Btt_result_back_home", "wait 8", "stick -1 0", "wait 0.1", "stick 0 0", "wait 0.1", "show" });
+		string output = new Play().Run(commands.ToArray()).Split("> tap Btt_result_back_home")[1];
+		Assert.Contains("Main_Panel/Btt_shop_gold/demong_joypad_point(Clone)", output);
+	}
 }
