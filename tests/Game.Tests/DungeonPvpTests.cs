@@ -117,8 +117,8 @@ public class DungeonPvpTests
 		Assert.Equal("Battle 1", Label(shows[2], "Label_tab_challenge1"));
 		Assert.Equal("Battle 2", Label(shows[2], "Label_tab_challenge3"));
 		Assert.Equal("Reward", Label(shows[2], "Label_tab_challenge2"));
-		Assert.Equal("Bronze League 5 Rounds", Label(shows[3], "txt_dungeon_week"));
-		Assert.Equal("Round 5", Label(shows[3], "Label_tab_week4"));
+		Assert.Equal("Bronze League 6 Rounds", Label(shows[3], "txt_dungeon_week"));
+		Assert.Equal("Round 6", Label(shows[3], "Label_tab_week5"));
 		Assert.Equal("Round 1", Label(shows[4], "txt_tournament_vspvp_ready"));
 		Assert.NotNull(Label(shows[4], "txt_enemy_namepvp_ready"));
 	}
