@@ -194,8 +194,8 @@ public class DungeonPvpTests
 		string[] tries =
 		{
 			"tap Btt_select_hellgate", "wait 1", "tap Btt_dungeon_hellgate101201", "wait 1", "tap Btt_auto_fomation", "tap Btt_select_stage",
-			"wait 40", "tap Btt_result_map", "wait 1", "tap Btt_dungeon_hellgate101201", "wait 1", "tap Btt_total_point_reward", "wait 1",
-			"show", "tap Btt_close_pvp_reward", "tap Btt_select_stage", "wait 30", "tap Btt_result_map", "wait 1", "show",
+			"wait 50", "tap Btt_result_map", "wait 1", "tap Btt_dungeon_hellgate101201", "wait 1", "tap Btt_total_point_reward", "wait 1",
+			"show", "tap Btt_close_pvp_reward", "tap Btt_select_stage", "wait 40", "tap Btt_result_map", "wait 1", "show",
 			"tap Btt_result_back_home", "wait 3",
 		};
 		int played = NewPlayer.Concat(tries).Where(c => c.StartsWith("wait ")).Sum(c => int.Parse(c.Substring(5)));
