@@ -26,6 +26,23 @@ public class BattleTests
 		return new Play().Run(all.ToArray());
 	}
 
+	// A new player named strName, then the operator's mail (item index, count): the returned play goes on from the
+	// title with ReceiveMail, which takes the mail and opens the hero screen.
+	Play Mailed(string strName, params (int iItem, int iCount)[] items)
+	{
+		var play = new Play();
+		play.Run(FirstStage.Take(10).Select(c => c == "type Hunter" ? "type " + strName : c).ToArray());
+		foreach (var item in items)
+			m_server.Server.pStore.SendMail(strName, "Mail", item.iItem, item.iCount);
+		return play;
+	}
+
+	static readonly string[] ReceiveMail =
+	{
+		"wait 6", "tap Btt_play", "wait 5", "tap Btt_mail_menu", "wait 2", "tap Btt_mail_receive", "wait 3", "tap Btt_close_ok",
+		"tap Btt_close", "tap Btt_new_hunter",
+	};
+
 	[Fact]
 	public void FirstStageIsWonAndTheResultShown()
 	{
@@ -107,12 +124,8 @@ public class BattleTests
 	{
 		// Slimemong summoned from the operator's parts in Irene's place; 1-1 and 1-2 won, then in 1-3 each skill pressed as its
 		// gauge fills: the great slime's blows reach the shrunken division units, and the stage ends.
-		var play = new Play();
-		play.Run(FirstStage.Take(10).Select(c => c == "type Hunter" ? "type Divider" : c).ToArray());
-		m_server.Server.pStore.SendMail("Divider", "Part", 600004, 10);
-		m_server.Server.pStore.SendMail("Divider", "Stone", 300001, 1);
-		var commands = new System.Collections.Generic.List<string> { "wait 6", "tap Btt_play", "wait 5", "tap Btt_mail_menu", "wait 2",
-			"tap Btt_mail_receive", "wait 3", "tap Btt_close_ok", "tap Btt_close", "tap Btt_new_hunter", "wait 2", "tap character_slot4", "wait 1",
+		Play play = Mailed("Divider", (600004, 10), (300001, 1));
+		var commands = new System.Collections.Generic.List<string>(ReceiveMail) { "wait 2", "tap character_slot4", "wait 1",
 			"tap Btt_cha_find", "wait 1", "tap Btt_sumon_ok_sumon", "wait 2", "tap cha_get_bg02", "wait 1", "tap Btt_GoMain", "wait 3",
 			"tap Btt_formation", "wait 1", "tap Btt_Character5formationUI", "tap Btt_Character4formationUI", "tap Btt_save_formationformationUI",
 			"wait 1" };
@@ -163,17 +176,13 @@ public class BattleTests
 	{
 		// Lucy raised to level 40 by mail (1-3's great slime fells a new team), then 1-1 to 1-3 won with three stars each:
 		// zone 1's nine stars claim its first star reward (10 rubies) once; its second, at 18 stars, pays nothing.
-		var play = new Play();
-		play.Run(FirstStage.Take(10).Select(c => c == "type Hunter" ? "type Starer" : c).ToArray());
-		m_server.Server.pStore.SendMail("Starer", "Level", 899996, 156000);
-		m_server.Server.pStore.SendMail("Starer", "Level", 400005, 2);
-		string[] shows = play.Run("wait 6", "tap Btt_play", "wait 5", "tap Btt_mail_menu", "wait 2", "tap Btt_mail_receive", "wait 3",
-			"tap Btt_close_ok", "tap Btt_close", "tap Btt_new_hunter", "wait 1", "tap Tab_cha_levelup", "tap Btt_use_exp_Slot05", "wait 3",
+		string[] shows = Mailed("Starer", (899996, 156000), (400005, 2)).Run(ReceiveMail.Concat(new[] {
+			"wait 1", "tap Tab_cha_levelup", "tap Btt_use_exp_Slot05", "wait 3",
 			"tap Btt_use_exp_Slot05", "wait 1", "tap Btt_GoMain", "wait 1", "tap Btt_select_mission", "wait 1", "tap Btt_mission1_10",
 			"tap Btt_select_stage", "wait 15", "tap Btt_result_next", "wait 15", "tap Btt_result_next", "wait 60", "tap Btt_result_back_home",
 			"wait 3", "tap Btt_select_mission", "wait 1", "tap Btt_normal_reward_1", "wait 1", "show", "tap Btt_area_reward", "wait 1",
 			"tap Btt_receive_item_areareward", "tap Btt_normal_reward_1", "wait 1", "tap Btt_area_reward", "wait 1", "show", "tap Btt_close_area",
-			"tap Btt_normal_reward_2", "wait 1", "tap Btt_area_reward", "wait 1", "show").Split("> show");
+			"tap Btt_normal_reward_2", "wait 1", "tap Btt_area_reward", "wait 1", "show" }).ToArray()).Split("> show");
 		System.Func<string, string, int> Count = (show, name) => int.Parse(System.Text.RegularExpressions.Regex.Match(show, name + ": ([0-9,]+)").Groups[1].Value.Replace(",", ""));
 		Assert.Contains("demong_area_reward_set(Clone)/txt_area_reward_number: 9/9", shows[1]);
 		Assert.Contains("demong_reward_item_slot(Clone)_area0/Btt_reward_item_area0/reward_item_slot_sprite_etc_area0: icon_ruby", shows[1]);
