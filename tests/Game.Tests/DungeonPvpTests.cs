@@ -114,6 +114,7 @@ public class DungeonPvpTests
 		string[] mirrored = Regex.Matches(shows[0], @"/sprite_mirror_image\d+: (\w+)").Select(m => m.Groups[1].Value).ToArray();
 		Assert.Equal(3, mirrored.Distinct().Count());
 		Assert.Equal("Slime King", Label(shows[1], "Label_tab_boss_name100601"));
+		Assert.Equal("Every day", Label(shows[1], "Label_boss_day100601"));
 		Assert.Equal("Battle 1", Label(shows[2], "Label_tab_challenge1"));
 		Assert.Equal("Battle 2", Label(shows[2], "Label_tab_challenge3"));
 		Assert.Equal("Reward", Label(shows[2], "Label_tab_challenge2"));
@@ -208,6 +209,7 @@ public class DungeonPvpTests
 		Assert.InRange(int.Parse(Label(shows[0], "txt_my_point_num").TrimEnd('%')), 50, 99);
 		Assert.InRange(int.Parse(Regex.Match(Label(shows[1], "txt_playTime"), @":(\d\d)\]").Groups[1].Value), 1, 29);
 		Assert.Equal("clear", Label(shows[1], "image_clear_Boss_cha101201"));
+		Assert.Equal("Every day", Label(shows[1], "Label_hellgate_day101201"));
 		// Its rows 10%, 30%, 60% and 100% (the boss fallen) pay 500 gold, 2 stones and 10 + 20 rubies.
 		string[] mail = Regex.Matches(shows[2], @"mail_element\(Clone\)(\d)/txt_mail\d: .* - Hell Gate reward")
 			.Select(m => Label(shows[2], "reward_count" + m.Groups[1].Value)).ToArray();
