@@ -117,15 +117,18 @@ public class MailTests
 	}
 
 	// The first time in the lobby, once the five main ads of the ad network have played (6 s of real time each), the
-	// guide's talk (tutorial step 1) runs; when it is done, the day's notice shows, and after it the daily login reward.
+	// guide's talk (tutorial step 1) runs; when it is done, the day's notice shows, then (in an EU region) the privacy
+	// choice, and after it the daily login reward.
 	[Fact]
 	public void GuideTalkThenNoticeThenDailyLogin()
 	{
 		var commands = new System.Collections.Generic.List<string>();
 		for (int i = 0; i < 5; i++) { commands.Add("sleep 6.1"); commands.Add("wait 0.2"); }
 		commands.AddRange(new[] { "wait 3", "show", "tap Btt_next_talktalkBox", "wait 3", "show", "tap Btt_next_talktalkBox", "wait 1", "show",
-			"tap Btt_attention_ok", "wait 2", "show" });
-		string[] shows = new Play().Run(Then(commands.ToArray())).Split("> show");
+			"tap Btt_attention_ok", "wait 2", "show", "tap Btt_privacy_ok", "wait 2", "show" });
+		var play = new Play();
+		play.Environment["LANG"] = "en_IE.UTF-8";
+		string[] shows = play.Run(Then(commands.ToArray())).Split("> show");
 		Assert.Contains("popup_talk_set(Clone)talkBox/event_txt0: Guide", shows[1]);
 		Assert.Contains("event_txt0: Welcome to the lobby, hunter!", shows[1]);
 		Assert.Contains("event_txt0: Your mail and missions hold rewards for you.", shows[2]);
@@ -133,9 +136,16 @@ public class MailTests
 		Assert.Contains("txt_attention: Notice: thank you for playing!", shows[3]);
 		Assert.DoesNotContain("popup_daily_panel", shows[3]);
 		Assert.DoesNotContain("popup_attention_Panel", shows[4]);
-		Assert.Contains("popup_item_num1: x500", shows[4]);
-		Assert.Contains("popup_login_check1: check", shows[4]);
-		Assert.Contains("txt_gold_image001: 500", shows[4]);
+		Assert.Contains("txt_privacy: May we and our ad partners use your data to show you personalised ads?", shows[4]);
+		Assert.Contains("privacy_Checkbox/txt_privacy_agree: I agree", shows[4]);
+		Assert.DoesNotContain("popup_daily_panel", shows[4]);
+		// OK with the box left unticked: no consent, told to the ad networks.
+		Assert.Contains("[Tapjoy stand-in] SetUserConsent 0", shows[4]);
+		Assert.Contains("[AppLovin stand-in] SetHasUserConsent FALSE", shows[4]);
+		Assert.DoesNotContain("popup_privacy_Panel", shows[5]);
+		Assert.Contains("popup_item_num1: x500", shows[5]);
+		Assert.Contains("popup_login_check1: check", shows[5]);
+		Assert.Contains("txt_gold_image001: 500", shows[5]);
 	}
 
 	// Spending the first day's 500 gold in the gold shop clears today's quest: its reward pops up, is taken, and a

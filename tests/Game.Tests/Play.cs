@@ -57,6 +57,8 @@ public class Play
 	public readonly string Persistent = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
 	/// The folder holding the Assets/ copy the game runs from.
 	public string Root = ServerFixture.Root;
+	/// More environment entries for the host, e.g. LANG (the activity stand-in's language and country).
+	public readonly System.Collections.Generic.Dictionary<string, string> Environment = new System.Collections.Generic.Dictionary<string, string>();
 
 	/// Starts the game, runs the commands, quits, and returns what the game printed.
 	public string Run(params string[] commands)
@@ -69,6 +71,7 @@ public class Play
 		};
 		start.Environment["GAME_PERSISTENT"] = Persistent;
 		start.Environment["GAME_ROOT"] = Root;
+		foreach (var entry in Environment) start.Environment[entry.Key] = entry.Value;
 		using (var host = Process.Start(start))
 		{
 			var error = host.StandardError.ReadToEndAsync();
