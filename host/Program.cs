@@ -27,6 +27,9 @@ public static class Program
 	/// Loads the first scene as Unity would at launch: the patch scene (logos, version check, login), which goes on to the title.
 	public static void Start()
 	{
+		// The scripts parse the tables' numbers ("0.2") in the current culture: they run in the invariant one, and the
+		// phone's language and region stay in the UI culture, where the activity stand-in reads them.
+		System.Globalization.CultureInfo.CurrentCulture = System.Globalization.CultureInfo.DefaultThreadCurrentCulture = System.Globalization.CultureInfo.InvariantCulture;
 		UnityEngine.Random.InitState(1);	// a run plays the same each time
 		CDefine.randSeed = new System.Random(1);
 		EngineHost.SceneLoader = SceneTable.Load;

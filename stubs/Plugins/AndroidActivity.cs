@@ -84,7 +84,8 @@ internal class AndroidActivity : AndroidJavaObject
 
 	static string Country()
 	{
-		string code = RegionInfo.CurrentRegion.TwoLetterISORegionName;
+		string name = CultureInfo.CurrentUICulture.Name;
+		string code = name.Contains("-") ? new RegionInfo(name).TwoLetterISORegionName : "IV";
 		return code == "IV" ? "US" : code;
 	}
 
