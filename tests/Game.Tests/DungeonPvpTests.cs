@@ -305,6 +305,8 @@ public class DungeonPvpTests
 		// Stages 1-1 to 1-8 in a row (rubies buy the action points), the ending after the last one, then hard
 		// stages H1-1 to H3-1: zone 4 is reached and quick clear opens. Lucy is first raised to level 40 (team rank 40
 		// and two XXL exp potions mailed): 1-3's great slime fells a new team; she fells it in about half a minute.
+		// Then zone 4's five hard stages, each opened by the one before, won with three stars: its star reward pays
+		// nothing at 12 stars and 30 rubies once at 15.
 		Play play = new Play();
 		play.Run(Named("Clearer"));
 		m_server.Server.pStore.SendMail("Clearer", "Level", 899996, 156000);
@@ -324,6 +326,14 @@ public class DungeonPvpTests
 			"tap Btt_result_next", "wait 15", "tap Btt_result_next", "wait 15", "tap Btt_result_back_home", "wait 3",
 			"tap Btt_select_mission", "wait 1", "tap Btt_select_hard", "wait 1", "show", "tap Btt_quick_clear_set", "wait 1", "show",
 			"tap Btt_quick_clearquick501010", "wait 2", "show",
+			"tap Btt_result_reward_okauto", "tap Btt_close_quick_clear_set", "wait 1", "tap Btt_map_work", "wait 1",
+			"tap Btt_popup_buy_action_point", "wait 1", "tap Btt_buy_point_close", "wait 1", "tap Btt_mission4_10", "tap Btt_select_stage",
+			"wait 15", "tap Btt_result_next", "wait 15", "tap Btt_result_next", "wait 15", "tap Btt_result_next", "wait 15",
+			"tap Btt_result_back_home", "wait 3", "tap Btt_select_mission", "wait 1", "tap Btt_hard_reward_1", "wait 1", "show",
+			"tap Btt_area_reward", "wait 1", "tap Btt_close_area", "tap Btt_mission4_50", "tap Btt_select_stage", "wait 15",
+			"tap Btt_result_back_home", "wait 3", "tap Btt_select_mission", "wait 1", "tap Btt_hard_reward_1", "wait 1", "show",
+			"tap Btt_area_reward", "wait 1", "tap Btt_receive_item_areareward", "tap Btt_hard_reward_1", "wait 1", "tap Btt_area_reward",
+			"wait 1", "show",
 		});
 		string[] shows = Shows(play.Run(commands.ToArray()));
 		Assert.Equal("Dark Gate", Label(shows[0], "txt_mission1_80"));
@@ -340,5 +350,18 @@ public class DungeonPvpTests
 		Assert.Equal("1", Label(shows[6], "result_reward_count_numauto0"));
 		Assert.Equal("+ 100", Label(shows[6], "txt_result_reward_get_gold_numauto0"));
 		Assert.Equal("1/3", Label(shows[6], "quick_clear_nmquick501010"));
+		// H4-2 stays locked until H4-1 is cleared; after H4-1 to H4-4, H4-5 is open.
+		Assert.Null(Label(shows[4], "txt_count4_20"));
+		Assert.Equal("Cleared", Label(shows[7], "txt_clear4_40"));
+		Assert.Equal("star", Label(shows[7], "image_star03_4_40"));
+		Assert.Equal("3/3", Label(shows[7], "txt_count4_50"));
+		System.Func<string, int> Rubies = show => int.Parse(Label(show, "txt_ruby_image001").Replace(",", ""));
+		Assert.Equal("12/15", Label(shows[7], "txt_area_reward_number"));
+		Assert.Equal("15/15", Label(shows[8], "txt_area_reward_number"));
+		Assert.Equal(Rubies(shows[7]), Rubies(shows[8]));
+		Assert.Null(Label(shows[8], "area_reward_clear"));
+		// Claimed, then tapped again: paid once, and the popup shows it claimed.
+		Assert.Equal(Rubies(shows[8]) + 30, Rubies(shows[9]));
+		Assert.Equal("reward_clear", Label(shows[9], "area_reward_clear"));
 	}
 }
