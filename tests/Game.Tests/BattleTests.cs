@@ -174,11 +174,13 @@ public class BattleTests
 	[Fact]
 	public void AZonesStarRewardPaysOnceAndNotShortOfStars()
 	{
-		// Lucy raised to level 40 by mail (1-3's great slime fells a new team), then 1-1 to 1-3 won with three stars each:
-		// zone 1's nine stars claim its first star reward (10 rubies) once; its second, at 18 stars, pays nothing.
-		string[] shows = Mailed("Starer", (899996, 156000), (400005, 2)).Run(ReceiveMail.Concat(new[] {
-			"wait 1", "tap Tab_cha_levelup", "tap Btt_use_exp_Slot05", "wait 3",
-			"tap Btt_use_exp_Slot05", "wait 1", "tap Btt_GoMain", "wait 1", "tap Btt_select_mission", "wait 1", "tap Btt_mission1_10",
+		// The team (Lucy, then the heroes in slots 1 and 5) raised to level 40 by mail (1-3's great slime fells a new team),
+		// then 1-1 to 1-3 won with three stars each (no hero down): zone 1's nine stars claim its first star reward
+		// (10 rubies) once; its second, at 18 stars, pays nothing.
+		string[] shows = Mailed("Starer", (899996, 156000), (400005, 6)).Run(ReceiveMail.Concat(new[] {
+			"wait 1", "tap Tab_cha_levelup", "tap Btt_use_exp_Slot05", "wait 3", "tap Btt_use_exp_Slot05", "wait 1",
+			"tap character_slot1", "wait 1", "tap Btt_use_exp_Slot05", "wait 3", "tap Btt_use_exp_Slot05", "wait 1",
+			"tap character_slot5", "wait 1", "tap Btt_use_exp_Slot05", "wait 3", "tap Btt_use_exp_Slot05", "wait 1", "tap Btt_GoMain", "wait 1", "tap Btt_select_mission", "wait 1", "tap Btt_mission1_10",
 			"tap Btt_select_stage", "wait 15", "tap Btt_result_next", "wait 15", "tap Btt_result_next", "wait 60", "tap Btt_result_back_home",
 			"wait 3", "tap Btt_select_mission", "wait 1", "tap Btt_normal_reward_1", "wait 1", "show", "tap Btt_area_reward", "wait 1",
 			"tap Btt_receive_item_areareward", "tap Btt_normal_reward_1", "wait 1", "tap Btt_area_reward", "wait 1", "show", "tap Btt_close_area",
