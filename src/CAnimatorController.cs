@@ -232,7 +232,7 @@ public class CAnimatorController : MonoBehaviour
         if (m_pUnit != null && m_pUnit.eUnitType == CUnit.e_UnitType.user && (eCurrent == e_State.Idle || eCurrent == e_State.Run) &&
             (m_eInputState == e_State.None || m_eInputState == e_State.Idle || m_eInputState == e_State.Run))
         {
-            // 영웅은 "fMoveSpeed" 로 Idle 과 Run 을 오가고, Run 의 루트 모션으로 바라보는 쪽으로 에이전트 속도만큼 나아간다.
+            // 영웅은 "fMoveSpeed" 로 Idle 과 Run 을 오가고, Run 의 루트 모션으로 바라보는 쪽으로 에이전트 속도에 재생 속도(이동 속도)를 곱한 만큼 나아간다.
             float fMove = pAnimator.GetFloat("fMoveSpeed");
             if ((fMove > 0f) != (eCurrent == e_State.Run))
                 pAnimator.Play((fMove > 0f ? e_State.Run : e_State.Idle).ToString());
