@@ -85,8 +85,7 @@ internal class AndroidActivity : AndroidJavaObject
 	static string Country()
 	{
 		string name = CultureInfo.CurrentUICulture.Name;
-		string code = name.Contains("-") ? new RegionInfo(name).TwoLetterISORegionName : "IV";
-		return code == "IV" ? "US" : code;
+		return name.Contains("-") ? new RegionInfo(name).TwoLetterISORegionName : "US";
 	}
 
 	static string SavedGames()
