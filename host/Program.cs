@@ -1,5 +1,6 @@
 // The start: does Unity's part for the game's scripts. Loads the first scene (Title), runs frames at a fixed step
-// and reads the player's commands, one a line, from standard input or the file given as the argument.
+// and reads the player's commands, one a line, from standard input or the file given as the argument, until they end,
+// `quit` or the game asks to quit (Application.Quit), which ends the program as a phone's game ends.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -17,7 +18,7 @@ public static class Program
 		TextReader input = args.Length > 0 ? new StreamReader(args[0]) : Console.In;
 		Start();
 		string line;
-		while ((line = input.ReadLine()) != null)
+		while (!EngineHost.QuitRequested && (line = input.ReadLine()) != null)
 		{
 			if (!Run(line)) break;
 		}
@@ -39,7 +40,7 @@ public static class Program
 
 	public static void Frames(int count)
 	{
-		for (int i = 0; i < count; i++) { WWW.HostWaitReplies(5000); EngineHost.Frame(Step); }
+		for (int i = 0; i < count && !EngineHost.QuitRequested; i++) { WWW.HostWaitReplies(5000); EngineHost.Frame(Step); }
 	}
 
 	/// Does one command of the player's (type TEXT: the keyboard types into the input last tapped); false on quit.

@@ -92,12 +92,16 @@ public class MiscTests
 	public void KeysCloseTheOptionsOpenTheChatAndAskToQuit()
 	{
 		string output = new Play().Run(Then(NewPlayer, "tap Btt_option", "wait 0.5", "key Escape", "wait 0.2", "show",
-			"key KeypadEnter", "wait 0.2", "show", "key Escape", "key Escape", "wait 0.2", "show"));
+			"key KeypadEnter", "wait 0.2", "show", "key Escape", "key Escape", "wait 0.2", "show",
+			"tap Btt_quit_ok0", "show"));
 		string[] shows = output.Split("scene Main");
 		Assert.DoesNotContain("demong_option_set(Clone)", shows[1]);
 		Assert.Contains("popup_chat(Clone)/Label_chat_list", shows[2]);
 		Assert.DoesNotContain("popup_chat(Clone)", shows[3]);
 		Assert.Contains("popup_quit_Panel(Clone)0/Label_quit0: Quit the game?", shows[3]);
+		// Quit ends the game: no command after it runs.
+		Assert.Contains("> tap Btt_quit_ok0\nApplication.Quit\n", output);
+		Assert.DoesNotContain("> show", output.Split("Application.Quit")[1]);
 	}
 
 	[Fact]
