@@ -805,6 +805,7 @@ public class CChildInventoryUI : CChildUI
             m_CUI.SetUIData2("Btt_inven_item_info_find", pItem.iItemIndex, UIButtonMessage.Trigger.OnClick);
 
         m_CUI.ActiveUI("Btt_inven_item_info_use", false);
+        m_CUI.SetUIButtonEnabled("Btt_inven_item_info_use", true);
 
         m_CUI.EditButtonLinkScript("Btt_inven_item_info", m_CUI, UIButtonMessage.Trigger.OnPress);
         m_CUI.EditButtonLinkFunction("Btt_inven_item_info", "EH_btn_PressItemDetail", UIButtonMessage.Trigger.OnPress);
@@ -1004,8 +1005,7 @@ public class CChildInventoryUI : CChildUI
                 break;
         }
 
-        // The use button is forced on and enabled here. This replaces the disabled state set in
-        // the parts branch whenever btUseType is above 0.
+        // The use button is forced on and enabled here whenever btUseType is above 0.
         if (btUseType > 0)
         {
             m_CUI.ActiveUI("Btt_inven_item_info_use", true);

@@ -94,11 +94,16 @@ public class HeroTests
 	public void FoodFromTheGoldShopFeedsLucysFirstSkill()
 	{
 		string output = Play("tap Btt_mail_menu", "wait 2", "tap Btt_mail_receive", "wait 3", "tap Btt_close_ok", "tap Btt_close",
-			"tap Btt_shop_gold", "wait 1", "tap Btt_shop_tab_gold", "wait 1", "tap Btt_item08", "tap Btt_shop_buy_item_item", "wait 2",
-			"tap Btt_close_shop_set", "wait 1", "tap Btt_inventory", "wait 1", "tap Btt_inven_item_info_use", "wait 1",
+			"tap Btt_shop_gold", "wait 1", "tap Btt_shop_tab_Ruby", "wait 1", "tap Btt_item01", "tap Btt_shop_buy_item_item", "wait 1",
+			"tap Btt_item05", "tap Btt_shop_buy_item_item", "wait 1", "tap Btt_shop_tab_gold", "wait 1", "tap Btt_item01",
+			"tap Btt_shop_buy_item_item", "wait 2", "tap Btt_item08", "tap Btt_shop_buy_item_item", "wait 2",
+			"tap Btt_close_shop_set", "wait 1", "tap Btt_new_hunter", "wait 2", "tap character_slot2", "wait 1", "tap Btt_cha_find", "wait 1",
+			"tap Btt_sumon_ok_sumon", "wait 2", "tap Btt_GoMain", "wait 1", "tap Btt_inventory", "wait 1",
+			"tap inven_element_all(Clone)1", "tap inven_element_all(Clone)0", "tap Btt_inven_item_info_use", "wait 1",
 			"tap Btt_food_element0foodUI", "wait 1", "show");
-		// Five foods for 500 gold; one fed to the strongest hero fills her first skill's gauge by 10%.
-		Assert.Contains("Main_Panel/txt_gold_image001: 9,500", output);
+		// Freyja summoned with ten parts and a stone (500 gold); her two parts left cannot rank her up, and are chosen
+		// before the food. Five foods for 500 gold; one fed to the strongest hero fills her first skill's gauge by 10%.
+		Assert.Contains("Main_Panel/txt_gold_image001: 9,000", output);
 		Assert.Contains("txt_skill_name_num01foodUI: Triple Shock Wave", output);
 		Assert.Contains("txt_skill_exp_num01foodUI: 10%", output);
 		Assert.Contains("txt_food_num0foodUI: x4", output);
