@@ -1,10 +1,16 @@
 // Hero management (job 8), formation and team buff (job 9), inventory (job 10), played through the host with the
 // server stand-in.
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.RegularExpressions;
 using Xunit;
 
 [Collection("game")]
 public class HeroTests
 {
+	readonly ServerFixture m_server;
+	public HeroTests(ServerFixture server) { m_server = server; }
+
 	// A new player from the title to the lobby: team name, first heroes (Lucy, Crow, Irene), team rank 1, no rubies.
 	static readonly string[] NewPlayer =
 	{
@@ -54,13 +60,46 @@ public class HeroTests
 	[Fact]
 	public void InventoryOpensOnEveryItemTab()
 	{
-		string output = Play("tap Btt_inventory", "wait 1", "show", "tap Btt_inven_material", "show", "tap Btt_inven_close", "show");
+		var play = new Play();
+		string output = play.Run(NewPlayer.Select(c => c == "type Hunter" ? "type Opener" : c).Concat(new[] { "tap Btt_inventory", "wait 1",
+			"show", "tap Btt_inven_material", "show", "tap Btt_inven_close", "show" }).ToArray());
 		Assert.Contains("demong_ui_inven_set(Clone)/Btt_inven_all/sprite_select_all: select_tab", output);
 		Assert.Contains("demong_ui_inven_set(Clone)/Btt_inven_material/sprite_select_material: select_tab", output);
 		// A new player holds no items: nothing is selected.
 		Assert.Contains("demong_ui_inven_set(Clone)/txt_Inven_item_info_num: No item selected.", output);
 		string closed = output.Substring(output.LastIndexOf("> show"));
 		Assert.DoesNotContain("demong_ui_inven_set", closed);
+
+		// Twenty mailed stars swapped for two star boxes; the box chosen is a box to open, both opened at once.
+		m_server.Server.pStore.SendMail("Opener", "Stars", 600001, 20);
+		string[] shows = play.Run("wait 6", "tap Btt_play", "wait 5", "tap Btt_mail_menu", "wait 2", "tap Btt_mail_receive", "wait 3",
+			"tap Btt_close_ok", "tap Btt_close", "tap Btt_inventory", "wait 1", "tap inven_element_all(Clone)0", "tap Btt_inven_item_info_use",
+			"wait 1", "press Btt_change_star_max_swap", "release Btt_change_star_max_swap", "tap Btt_change_star_swap", "wait 3",
+			"tap inven_element_all(Clone)0", "tap Btt_inven_item_info_use", "wait 1", "show", "press Btt_plus_sell", "release Btt_plus_sell",
+			"show", "tap Btt_shop_sell_item_sell", "wait 3", "show").Split("> show");
+		Assert.Contains("Btt_inven_etc/new_mark_inven_etc: new_mark", shows[1]);
+		Assert.Contains("Btt_inven_item_info_use/new_mark_inven_item_info_use: new_mark", shows[1]);
+		Assert.Contains("popup_sell_item_Panel(Clone)_sell/txt_popup_name_sell: Open boxes", shows[1]);
+		Assert.Contains("popup_sell_item_Panel(Clone)_sell/popup_txt_num_sell: 1 / 2", shows[1]);
+		Assert.Contains("popup_sell_item_Panel(Clone)_sell/popup_txt_num_sell: 2 / 2", shows[2]);
+		Assert.Contains("Btt_shop_sell_item_sell/txt_shop_sell_item_sell: Open", shows[2]);
+		// The roll is the box's own random table (a new key a player): whatever it gave, the boxes are gone and the
+		// inventory holds just what is listed, after a restart too.
+		var listed = new Dictionary<string, string>();
+		foreach (Match m in Regex.Matches(shows[3], @"receive_image_\d(\d+): (\w+)"))
+			listed[m.Groups[2].Value] = Regex.Match(shows[3], "receive_item_count" + m.Groups[1].Value + @": (x\d+)").Groups[1].Value;
+		Assert.NotEmpty(listed);
+		Assert.Equal(listed, Held(shows[3]));
+		Assert.Equal(listed, Held(play.Run("wait 6", "tap Btt_play", "wait 5", "tap Btt_inventory", "wait 1", "show")));
+	}
+
+	// The inventory's slots: each item's icon and count.
+	static Dictionary<string, string> Held(string show)
+	{
+		var held = new Dictionary<string, string>();
+		foreach (Match m in Regex.Matches(show, @"inven_element_all\(Clone\)(\d+)/slot_sprite_[a-z]+\d+: (\w+)"))
+			held[m.Groups[2].Value] = Regex.Match(show, @"inven_element_all\(Clone\)" + m.Groups[1].Value + @"/txt_item_count\d+: (x\d+)").Groups[1].Value;
+		return held;
 	}
 
 	[Fact]
