@@ -58,7 +58,7 @@ namespace ServerStandIn
 			string strPath = ctx.Request.Url.AbsolutePath;
 			if (strPath.StartsWith("/time"))
 			{
-				string strDate = DateTime.UtcNow.ToString("R");
+				string strDate = (DateTime.UtcNow + m_store.tsClockOffset).ToString("R");
 				res.Headers["Date"] = strDate;
 				Write(res, 200, "text/plain", Encoding.ASCII.GetBytes(strDate), false);
 				Log(strPath.TrimStart('/') + " -> " + strDate);

@@ -45,6 +45,7 @@ namespace ServerStandIn
 		readonly int m_iVersionCode;
 		long m_lNextSeq = 1, m_lNextMailSeq = 1;
 		public bool bBillingPaid;
+		public TimeSpan tsClockOffset;
 
 		public AccountStore(string strVersionName, int iVersionCode)
 		{

@@ -52,6 +52,8 @@ namespace ServerStandIn
 
 		// A store's answer is unpaid unless a test's own call sets this.
 		public bool BillingPaid { get { return pStore.bBillingPaid; } set { pStore.bBillingPaid = value; } }
+		// The time server's clock runs this far from real time (zero unless a test's own call sets it).
+		public TimeSpan ClockOffset { get { return pStore.tsClockOffset; } set { pStore.tsClockOffset = value; } }
 
 		public void Stop()
 		{

@@ -74,6 +74,27 @@ public class BattleTests
 	}
 
 	[Fact]
+	public void OnItsDayTheRubyBoxIn1_1BreaksIntoFiftyRubiesOnce()
+	{
+		// On 2026-12-18 the day's normal box falls on 1-1: randomTable[20261218 % 1000] = 776, and 776 % 8 normal stages = 0,
+		// 1-1's place. Broken, its 50 rubies are picked up; the next 1-1 that day has no box.
+		m_server.Server.ClockOffset = new System.DateTime(2026, 12, 18, 10, 0, 0, System.DateTimeKind.Utc) - System.DateTime.UtcNow;
+		try
+		{
+			var commands = new System.Collections.Generic.List<string>(FirstStage);
+			commands.Insert(10, "show");
+			commands.AddRange(new[] { "tap Btt_result_back_home", "wait 3", "show", "tap Btt_select_mission", "tap Btt_mission1_10",
+				"tap Btt_select_stage", "wait 8", "show", "wait 15", "tap Btt_result_back_home", "wait 3", "show" });
+			string[] shows = new Play().Run(commands.ToArray()).Split("> show");
+			System.Func<string, int> Rubies = show => int.Parse(System.Text.RegularExpressions.Regex.Match(show, "txt_ruby_image001: ([0-9]+)").Groups[1].Value);
+			Assert.Equal(Rubies(shows[1]) + 50, Rubies(shows[3]));
+			Assert.DoesNotContain("A treasure box appeared!", shows[4] + shows[5]);
+			Assert.Equal(Rubies(shows[3]), Rubies(shows[5]));
+		}
+		finally { m_server.Server.ClockOffset = System.TimeSpan.Zero; }
+	}
+
+	[Fact]
 	public void StandingStillTheTeamFallsToStage1_3()
 	{
 		// 1-1 and 1-2 are won, then the team stands in 1-3 until the great slime has felled it: the lose result.
