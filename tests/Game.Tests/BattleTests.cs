@@ -74,22 +74,46 @@ public class BattleTests
 	}
 
 	[Fact]
-	public void OnItsDayTheRubyBoxIn1_1BreaksIntoFiftyRubiesOnce()
+	public void OnItsDayTheRubyBoxIn1_3BreaksIntoFiftyRubiesOnce()
 	{
-		// On 2026-12-18 the day's normal box falls on 1-1: randomTable[20261218 % 1000] = 776, and 776 % 8 normal stages = 0,
-		// 1-1's place. Broken, its 50 rubies are picked up; the next 1-1 that day has no box.
-		m_server.Server.ClockOffset = new System.DateTime(2026, 12, 18, 10, 0, 0, System.DateTimeKind.Utc) - System.DateTime.UtcNow;
+		// On 2026-12-30 the day's normal box falls on 1-3: randomTable[20261230 % 1000] = 1522, and 1522 % 8 normal stages = 2,
+		// 1-3's place (1-1 and 1-2 end before a box 3-9 s in would come). Broken, its 50 rubies are picked up; the next 1-3
+		// that day has no box.
+		m_server.Server.ClockOffset = new System.DateTime(2026, 12, 30, 10, 0, 0, System.DateTimeKind.Utc) - System.DateTime.UtcNow;
 		try
 		{
-			var commands = new System.Collections.Generic.List<string>(FirstStage);
-			commands.Insert(10, "show");
-			commands.AddRange(new[] { "tap Btt_result_back_home", "wait 3", "show", "tap Btt_select_mission", "tap Btt_mission1_10",
-				"tap Btt_select_stage", "wait 8", "show", "wait 15", "tap Btt_result_back_home", "wait 3", "show" });
-			string[] shows = new Play().Run(commands.ToArray()).Split("> show");
+			var commands = new System.Collections.Generic.List<string>(FirstStage.Take(10));
+			commands.AddRange(new[] { "show", "tap Btt_select_mission", "tap Btt_mission1_10", "tap Btt_select_stage", "wait 15", "tap Btt_result_next",
+				"wait 15", "tap Btt_result_next", "wait 60", "tap Btt_result_back_home", "wait 3", "show", "tap Btt_select_mission", "wait 1",
+				"tap Btt_mission1_30", "tap Btt_select_stage", "wait 60", "show", "tap Btt_result_back_home", "wait 3", "show" });
+			string output = new Play().Run(commands.ToArray());
+			string[] shows = output.Split("> show");
 			System.Func<string, int> Rubies = show => int.Parse(System.Text.RegularExpressions.Regex.Match(show, "txt_ruby_image001: ([0-9]+)").Groups[1].Value);
-			Assert.Equal(Rubies(shows[1]) + 50, Rubies(shows[3]));
-			Assert.DoesNotContain("A treasure box appeared!", shows[4] + shows[5]);
-			Assert.Equal(Rubies(shows[3]), Rubies(shows[5]));
+			Assert.Contains("TrackEvent Stage Ruby normal", shows[1]);
+			Assert.Equal(Rubies(shows[1]) + 50, Rubies(shows[2]));
+			Assert.DoesNotContain("TrackEvent Stage Ruby", shows[2]);
+			Assert.Equal(Rubies(shows[2]), Rubies(shows[4]));
+		}
+		finally { m_server.Server.ClockOffset = System.TimeSpan.Zero; }
+	}
+
+	[Fact]
+	public void TheGoblinsGoldPilesAddToTheBattlesGold()
+	{
+		// 1-1 played four times on a day whose box falls elsewhere: the fourth brings the goblin, and the heroes' hits
+		// break it into gold piles, picked up into the battle's gold label and the result's gold (1-1's own 100 besides).
+		m_server.Server.ClockOffset = new System.DateTime(2026, 12, 30, 10, 0, 0, System.DateTimeKind.Utc) - System.DateTime.UtcNow;
+		try
+		{
+			var commands = new System.Collections.Generic.List<string>(FirstStage.Take(10));
+			commands.AddRange(new[] { "tap Btt_select_mission", "tap Btt_mission1_10", "tap Btt_select_stage", "wait 28", "show", "tap Btt_result_onemore", "wait 28",
+				"show", "tap Btt_result_onemore", "wait 28", "show", "tap Btt_result_onemore", "wait 40", "show" });
+			string[] shows = new Play().Run(commands.ToArray()).Split("> show");
+			System.Func<string, int> Gold = show => int.Parse(System.Text.RegularExpressions.Regex.Match(show, "txt_result_reward_get_gold_num: \\+ ([0-9]+)").Groups[1].Value);
+			Assert.Equal(100, Gold(shows[1]));
+			Assert.Contains("TrackEvent Stage Goblin", shows[3]);
+			// The piles share the stage's gold over the goblin's HP: more than 1-1's own 100 in all.
+			Assert.True(Gold(shows[4]) > 200, "the fourth 1-1's gold: " + Gold(shows[4]));
 		}
 		finally { m_server.Server.ClockOffset = System.TimeSpan.Zero; }
 	}
