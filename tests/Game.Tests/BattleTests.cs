@@ -85,14 +85,13 @@ public class BattleTests
 			var commands = new System.Collections.Generic.List<string>(FirstStage.Take(10));
 			commands.AddRange(new[] { "show", "tap Btt_select_mission", "tap Btt_mission1_10", "tap Btt_select_stage", "wait 15", "tap Btt_result_next",
 				"wait 15", "tap Btt_result_next", "wait 60", "tap Btt_result_back_home", "wait 3", "show", "tap Btt_select_mission", "wait 1",
-				"tap Btt_mission1_30", "tap Btt_select_stage", "wait 60", "show", "tap Btt_result_back_home", "wait 3", "show" });
-			string output = new Play().Run(commands.ToArray());
-			string[] shows = output.Split("> show");
+				"tap Btt_mission1_30", "tap Btt_select_stage", "wait 60", "tap Btt_result_back_home", "wait 3", "show" });
+			string[] shows = new Play().Run(commands.ToArray()).Split("> show");
 			System.Func<string, int> Rubies = show => int.Parse(System.Text.RegularExpressions.Regex.Match(show, "txt_ruby_image001: ([0-9]+)").Groups[1].Value);
 			Assert.Contains("TrackEvent Stage Ruby normal", shows[1]);
 			Assert.Equal(Rubies(shows[1]) + 50, Rubies(shows[2]));
 			Assert.DoesNotContain("TrackEvent Stage Ruby", shows[2]);
-			Assert.Equal(Rubies(shows[2]), Rubies(shows[4]));
+			Assert.Equal(Rubies(shows[2]), Rubies(shows[3]));
 		}
 		finally { m_server.Server.ClockOffset = System.TimeSpan.Zero; }
 	}
