@@ -14,6 +14,7 @@ public class AdMobManager : MonoBehaviour {
     private RewardBasedVideoAd rewardBasedVideo;
     private AdRequest adRequest;
     private int m_iRequestBannerCount;
+    private int m_iRequestBannerCount2;
 
     private void OnDestroy() {
         DestroyBanner1();
@@ -124,8 +125,11 @@ public class AdMobManager : MonoBehaviour {
     }
 
     public void DestroyBanner1() {
-        if (bannerView != null && m_bBannerViewHandle)
+        if (bannerView != null && m_bBannerViewHandle) {
             bannerView.Destroy();
+            bannerView = null;
+            m_bBannerViewHandle = false;
+        }
     }
 
     public void DestroyBanner2() {
@@ -216,6 +220,7 @@ public class AdMobManager : MonoBehaviour {
 
     public void HandleOnAdLoaded2(object sender, EventArgs args) {
         m_bBannerViewHandle2 = true;
+        m_iRequestBannerCount2 = 0;
 
         if (m_bHide2) {
             bannerView2.Hide();
@@ -223,6 +228,8 @@ public class AdMobManager : MonoBehaviour {
     }
 
     public void HandleOnAdFailedToLoad2(object sender, AdFailedToLoadEventArgs args) {
+        if (m_iRequestBannerCount2 >= 5) return;
+        ++m_iRequestBannerCount2;
         RequestBanner2(true);
     }
 
