@@ -586,9 +586,9 @@ public class CCharacter
             // Partial progress uses the next grade's per-part values, multiplied by the number of
             // parts earned.
             stRank stRank = pAdvance.GetRankInfo((byte)(btGrade + 1));
-            pPlayerInfo.fOpHPInc += stRank.iHpPerPart * btGradePart / 10000;
-            pPlayerInfo.fOpAttackInc += stRank.iAttackPerPart * btGradePart / 10000;
-            pPlayerInfo.fOpDeffenceInc += stRank.iDeffencePerPart * btGradePart / 10000;
+            pPlayerInfo.fOpHPInc += stRank.iHpPerPart * btGradePart / 10000.0f;
+            pPlayerInfo.fOpAttackInc += stRank.iAttackPerPart * btGradePart / 10000.0f;
+            pPlayerInfo.fOpDeffenceInc += stRank.iDeffencePerPart * btGradePart / 10000.0f;
             pPlayerInfo.fOpHP += stRank.iHpPlusPart * btGradePart;
             pPlayerInfo.fOpAttack += stRank.iAttackPlusPart * btGradePart;
             pPlayerInfo.fOpDeffence += stRank.iDeffencePlusPart * btGradePart;
