@@ -346,6 +346,9 @@ public class CCharacterStartUI : CUI
 
 		for(int i = 0; i < m_lstUnit.Count; ++i)
 		{
+			if(m_lstXBack.Count <= i)
+				m_lstXBack.Add(0);
+
 			m_lstXBack[i] /= 1.2f;
 			
 			if(i < m_lstUnit.Count)
