@@ -399,10 +399,9 @@ public partial class CCharacterUI : CUI
 		int iUseGold = sNextRankRes.iGold * m_iGradeUpCount;
 
 		CSingleton<CClient>.Instance.pUser.pUserInfo.UseItem(sPartInfo.iIndex, iUsePart);
-		// The material item comes from sNextRank, the grade after this commit, while its count
-		// comes from the grade above the current one; when no star is gained the two ranks are the
-		// same record.
-		CSingleton<CClient>.Instance.pUser.pUserInfo.UseItem(sNextRank.iMaterial, iUseMaterial);
+		// The material item and its count both come from the grade above the current one, the
+		// star being worked toward.
+		CSingleton<CClient>.Instance.pUser.pUserInfo.UseItem(sNextRankRes.iMaterial, iUseMaterial);
 
 		// The grade is taken from the rank record rather than from btRankAfter, so the saved grade
 		// is whatever that record holds.
