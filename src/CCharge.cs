@@ -51,6 +51,8 @@ public class CCharge : MonoBehaviour {
 			return;
 		}
 		
+		if(target == null)	return;
+		
 		// Reapplies the stored offset before rotating so the effect follows the target, then
 		// stores the new offset for the next step.
 		transform.position = target.position + relativeDistance;
