@@ -472,6 +472,7 @@ public class CChildAutoResultUI : CChildUI
             {
                 cMapInfoOut.iClearCount = cCMapControl.dicClearMapInfo[iIndex].iClearCount;
                 cMapInfoOut.iDayTryCount = cCMapControl.dicClearMapInfo[iIndex].iDayTryCount;
+                cMapInfoOut.iDayRewardPartCount = cCMapControl.dicClearMapInfo[iIndex].iDayRewardPartCount;
             }
 
             // Gold, exp and illusion dungeons use up a clear and a daily try even without a win.
@@ -730,6 +731,7 @@ public class CChildAutoResultUI : CChildUI
 
             if (iLoopCount <= i && i < iLoopCount + lstDropItem.Count && lstDropItem.Count != 0)
             {
+                m_CUI.ActiveUI(m_CUI.SbString("demong_reward_item_slot", i, m_strIndex, iClearCount), true);
                 ++iItemCounter;
 
                 int iItemIndex = lstDropItem[iItemCounter - 1];
