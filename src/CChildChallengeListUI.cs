@@ -316,7 +316,8 @@ public class CChildChallengeListUI : CChildUI
         
         // The second delayed check runs after the grid is in place. Its flag makes it act only
         // once for this screen, even though InitScroll runs again after every reward.
-        StartCoroutine(CheckChallengeAutoPlay(1f));
+        if (!m_bYesterDayReward)
+            StartCoroutine(CheckChallengeAutoPlay(1f));
     }
 
     private IEnumerator CheckChallengeAutoPlay(float fDelay)
