@@ -369,7 +369,11 @@ public class CChildFoodUI : CChildUI
 
         CCharacter cs_char = CSingleton<CClient>.Instance.pUser.pUserInfo.GetCharacter(m_iCharacter);
         // Luck slots are tied to the first two active skills, so characters with fewer than two
-        // show no luck items. A slot whose lucky item index is 0 or less is left as it was.
+        // show no luck items. A slot whose lucky item index is 0 or less keeps no usable item.
+        for (int i = 0; i < 2; i++)
+        {
+            m_CUI.SetUIData(m_CUI.SbString("Btt_food02_element", i, m_strIndex), null, UIButtonMessage.Trigger.OnClick);
+        }
         if (cs_char.sCharacterInfo.lstSkillActive.Count < 2) return;
 
         if(cs_char.sCharacterInfo.iLuckyItem1 > 0) disp_luck_elem(0, cs_char.sCharacterInfo.iLuckyItem1);
