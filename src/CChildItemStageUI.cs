@@ -152,11 +152,9 @@ public class CChildItemStageUI : CChildUI
         List<stMapInfo> listFirstItemMap = pMapControl.GetListFirstItem(iItemIndex);
         foreach (stDropSet infoSet in listParentDropSet)
         {
-            // Compares the whole list against a single drop set, so this test is true for every
-            // entry and parent or group drop sets are always appended, duplicates included. Later
-            // passes tolerate this because stage rows are filtered by map type and dungeon rows go
-            // through AddListItemUnique.
-            if (listDropStage.Equals(infoSet) == false)
+            // Parent or group drop sets are appended only when no drop set with the same stage
+            // index and map type is already listed, so shared stages are counted once.
+            if (listDropStage.Exists(x => x.iIndex == infoSet.iIndex && x.btMapType == infoSet.btMapType) == false)
                 listDropStage.Add(infoSet);
         }
 
