@@ -310,7 +310,7 @@ public class CChildMailUI : CChildUI
 
         if (0 == mailInfo.btItemType)
         {
-            CSingleton<CClient>.Instance.pUser.pUserInfo.AddItem(mailInfo.iItemIndex, mailInfo.iItemCount);
+            CSingleton<CClient>.Instance.pUser.pUserInfo.AddItem(item.iItemIndex, item.iItemCount);
         }
         else
         {
