@@ -386,12 +386,13 @@ public class CChildMissionMarkUI : CChildUI
 		CQuestControl.e_QuestType eQuestType = CQuestControl.e_QuestType.all;
 		List<stNewCharacter> m_lstCharacter = new List<stNewCharacter>();
 		// This first pass gathers character intros from every listed quest that has a process
-		// record, whether or not it is cleared or already rewarded.
+		// record and is cleared but not yet rewarded.
 		for (int i = 0; i < lstQuest.Count; i++)
 		{
 			// i번째 퀘스트에 대한 정보
 			stQuestProcess ListInfo = CSingleton<CClient>.Instance.pUser.pUserInfo.QuestProcessInfo(lstQuest[i].iIndex);
 			if( ListInfo == null ) continue;
+			if( ListInfo.bClear == false || ListInfo.bReward == true ) continue;
 			stQuest		QuestInfo = pQuestControl.GetQuestInfo(ListInfo.iIndex);
 
 			// Every reward of the quest is checked, and only character items are collected.
