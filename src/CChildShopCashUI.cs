@@ -329,10 +329,10 @@ public class CChildShopCashUI : CChildUI
 					tiltFloorToInt,
 					"%"
 				}));
-				// Integer division happens before the float cast, so the cut is num / tilt rounded
-				// down. With price 300 and tilt 20: 300 / 20 = 15, shown price 285. With price 15
-				// and tilt 20 the cut is 0 and the price stays 15.
-				num -= UnityEngine.Mathf.FloorToInt((float)(num / tiltFloorToInt));
+				// The cut is tilt percent of num, rounded down. With price 300 and tilt 20:
+				// 300 * 20 / 100 = 60, shown price 240. With price 15 and tilt 20 the cut is 3
+				// and the price is 12.
+				num -= UnityEngine.Mathf.FloorToInt((float)num * tiltFloorToInt / 100f);
 			}
 			this.m_CUI.EditUILabelText(this.m_CUI.SbString(new object[]
 			{
@@ -589,8 +589,8 @@ public class CChildShopCashUI : CChildUI
 				"%"
 			}));
 			// Same reduction as the slot list, so the popup shows the same figure as the slot.
-			// Price 300 with tilt 20 gives 285.
-			num -= UnityEngine.Mathf.FloorToInt((float)(num / tiltFloorToInt));
+			// Price 300 with tilt 20 gives 240.
+			num -= UnityEngine.Mathf.FloorToInt((float)num * tiltFloorToInt / 100f);
 		}
 		this.m_CUI.EditUILabelText(this.m_CUI.SbString(new object[]
 		{
@@ -1095,7 +1095,7 @@ public class CChildShopCashUI : CChildUI
 		{
 			// The charge is recomputed here from the current event value rather than taken from
 			// the label. If the event ends while the popup is open, the full price is charged.
-			num -= UnityEngine.Mathf.FloorToInt((float)(num / tiltFloorToInt));
+			num -= UnityEngine.Mathf.FloorToInt((float)num * tiltFloorToInt / 100f);
 		}
 		// When cash is short, the need-cash popup opens and nothing is stamped, granted or saved.
 		if (num > CSingleton<CClient>.Instance.pUser.pUserInfo.iCash)
