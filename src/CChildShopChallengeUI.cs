@@ -347,7 +347,7 @@ public class CChildShopChallengeUI : CChildUI
             {
                 m_CUI.EditUILabelText(m_CUI.SbString("txt_event_shop0", lstShopTab[index].btSlot),
                                       m_CUI.SbString("EVENT SALE\n", iSale, "%"));
-                iPrice -= Mathf.FloorToInt(iPrice / iSale);
+                iPrice -= Mathf.FloorToInt(iPrice * iSale / 100f);
             }
             //////////////////////////////////////////이벤트////////////////////////////////////////////
             m_CUI.EditUILabelText(m_CUI.SbString("txt_item_price0", lstShopTab[index].btSlot), 
@@ -494,7 +494,7 @@ public class CChildShopChallengeUI : CChildUI
         if (iSale > 0)
         {
             m_CUI.EditUILabelText(m_CUI.SbString("txt_event_sale", sPostfix), m_CUI.SbString("EVENT SALE ", iSale, "%"));
-            iPrice -= Mathf.FloorToInt(iPrice / iSale);
+            iPrice -= Mathf.FloorToInt(iPrice * iSale / 100f);
         }
         m_CUI.EditUILabelText(m_CUI.SbString("popup_txt_cost_buy_item_num", sPostfix), m_CUI.InsertComma(iPrice.ToString()));
         //////////////////////////////////////////이벤트////////////////////////////////////////////
@@ -689,7 +689,7 @@ public class CChildShopChallengeUI : CChildUI
         int iPrice = sShopTab.iPrice;
         if (iSale > 0)
         {
-            iPrice -= Mathf.FloorToInt(iPrice / iSale);
+            iPrice -= Mathf.FloorToInt(iPrice * iSale / 100f);
         }
         //////////////////////////////////////////이벤트////////////////////////////////////////////
 
