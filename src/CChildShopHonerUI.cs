@@ -339,7 +339,7 @@ public class CChildShopHonerUI : CChildUI
 			if (iPercent > 0)
 			{
 				m_CUI.EditUILabelText(m_CUI.SbString("txt_event_shop0", lstShopTab[i].btSlot), m_CUI.SbString("EVENT SALE\n", iPercent, "%"));
-				sPrice -= Mathf.FloorToInt(sPrice / iPercent);
+				sPrice -= Mathf.FloorToInt(sPrice * iPercent / 100f);
 			}
 
 
@@ -469,7 +469,7 @@ public class CChildShopHonerUI : CChildUI
 		if (iPercent > 0)
 		{
 			m_CUI.EditUILabelText(m_CUI.SbString("txt_event_sale", strSub), m_CUI.SbString("EVENT SALE ", iPercent, "%"));
-			sPrice -= Mathf.FloorToInt(sPrice / iPercent);
+			sPrice -= Mathf.FloorToInt(sPrice * iPercent / 100f);
 		}
 		m_CUI.EditUILabelText(m_CUI.SbString("popup_txt_cost_buy_item_num", strSub), m_CUI.InsertComma(sPrice.ToString()));
 
@@ -660,7 +660,7 @@ public class CChildShopHonerUI : CChildUI
 		int sPrice = sShopTab.iPrice;
 		if (iPercent > 0)
 		{
-			sPrice -= Mathf.FloorToInt(sPrice / iPercent);
+			sPrice -= Mathf.FloorToInt(sPrice * iPercent / 100f);
 		}
 
 		// The balance is checked before the popup is closed. When there is not enough honor, the
