@@ -300,11 +300,11 @@ public class CChildShopWinnerUI : CChildUI
 			if (num > 0)
 			{
 				m_CUI.EditUILabelText(m_CUI.SbString("txt_event_shop0", list[i].btSlot), m_CUI.SbString("EVENT SALE\n", num, "%"));
-				// The shown price is reduced by price / num in integer division. With price 1000
-				// and value 20 this gives 1000 - 50 = 950. The same formula is repeated in
+				// The shown price is reduced by num percent of price, rounded down. With price 1000
+				// and value 20 this gives 1000 - 200 = 800. The same formula is repeated in
 				// EH_btn_BuyExChange and EH_btn_BuyExchangeOK, so the popup, the label and the
 				// amount charged agree.
-				num2 -= Mathf.FloorToInt(num2 / num);
+				num2 -= (int)((long)num2 * num / 100);
 			}
 			m_CUI.EditUILabelText(m_CUI.SbString("txt_item_price0", list[i].btSlot), m_CUI.InsertComma(num2.ToString()));
 			m_CUI.EditUILabelText(m_CUI.SbString("txt_item_count0", list[i].btSlot), m_CUI.SbString("x", m_CUI.InsertComma(list[i].iItemCount.ToString())));
@@ -417,7 +417,7 @@ public class CChildShopWinnerUI : CChildUI
 		if (num > 0)
 		{
 			m_CUI.EditUILabelText(m_CUI.SbString("txt_event_sale", strName), m_CUI.SbString("EVENT SALE ", num, "%"));
-			num2 -= Mathf.FloorToInt(num2 / num);
+			num2 -= (int)((long)num2 * num / 100);
 		}
 		m_CUI.EditUILabelText(m_CUI.SbString("popup_txt_cost_buy_item_num", strName), m_CUI.InsertComma(num2.ToString()));
 		CAdvanceControl cAdvanceControl = (CAdvanceControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_ADVANCE_CONTROL);
@@ -590,7 +590,7 @@ public class CChildShopWinnerUI : CChildUI
 		int num2 = sShopTab.iPrice;
 		if (num > 0)
 		{
-			num2 -= Mathf.FloorToInt(num2 / num);
+			num2 -= (int)((long)num2 * num / 100);
 		}
 		// If the player cannot afford the item, a message is shown and the popup stays open, so
 		// nothing is granted or charged.
