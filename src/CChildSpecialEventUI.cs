@@ -1186,9 +1186,9 @@ public class CChildSpecialEventUI : CChildUI {
 				m_CUI.SetUIData ( "Btt_item_get", sEvent.iGroupIndex, UIButtonMessage.Trigger.OnClick);
 				m_CUI.SetUIData2 ( "Btt_item_get", sEvent.iElemIndex, UIButtonMessage.Trigger.OnClick);
 				
-				// buycashitem is compared against iCondition2. Every other event in this branch is
+				// mapclearcount and buycashitem are compared against iCondition2. Every other event in this branch is
 				// compared against iCondition1, the same split as the sort and the new mark.
-				if(sEvent.eEvent == e_EventSpecial.buycashitem){
+				if(sEvent.eEvent == e_EventSpecial.mapclearcount || sEvent.eEvent == e_EventSpecial.buycashitem){
 					m_CUI.SetUIButtonEnabled("Btt_item_get", iAlreadyEvent >= sEvent.iCondition2 && !pShopSaveInfo.dicSpecialReward.ContainsKey(sEvent.iElemIndex));
 				} else {
 					m_CUI.SetUIButtonEnabled("Btt_item_get", iAlreadyEvent >= sEvent.iCondition1 && !pShopSaveInfo.dicSpecialReward.ContainsKey(sEvent.iElemIndex));
@@ -1555,7 +1555,7 @@ public class CChildSpecialEventUI : CChildUI {
 		// Rows are filled in the dictionary's key order, using a running index 0, 1, 2 for the row
 		// names.
 		foreach(int iItemKey in dicReward.Keys){
-			if ( m_CUI.GetUI ( m_CUI.SbString("receive_element(Clone)", iItemKey ) ) == null )
+			if ( m_CUI.GetUI ( m_CUI.SbString("receive_element(Clone)", iCount ) ) == null )
 			{
 				newColume							= Instantiate ( go ) as GameObject;
 				m_CUI.AddDynamicUI					( newColume.transform,  m_CUI.SbString("item_receive_grid",strName), iCount.ToString() );
