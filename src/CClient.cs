@@ -123,7 +123,10 @@ public class CClient
     {
         foreach (var kvp in m_dicControl)
         {
-            m_dicControl[kvp.Key].LoadFromFile();
+            if (m_dicControl[kvp.Key].pUI != null && !m_dicControl[kvp.Key].GetTryLoadFromFile())
+            {
+                m_dicControl[kvp.Key].pUI.StartCoroutine(m_dicControl[kvp.Key].LoadFromFile());
+            }
         }
     }
 
