@@ -463,6 +463,7 @@ public class CCollisionProcess : MonoBehaviour {
 			{
 				if(m_pMissile.sMissileInfo.eType == stMissileInfo.e_Type.laser &&
 					pCollisionProcess.m_pUnit.eUnitType != CUnit.e_UnitType.user &&
+					pCollisionProcess.m_pUnit.pMonsterInfo != null &&
 					pCollisionProcess.m_pUnit.pMonsterInfo.GetHaveMonsterSkill(stMonsterSkill.e_Type.laserStopOn) != null)
 				{
 					CMissileLaser pMissile = (CMissileLaser)m_pMissile;
