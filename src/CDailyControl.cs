@@ -321,12 +321,11 @@ public class CDailyControl : CControl
 						}
 
 						// A start later than the end is read as a range that wraps past New Year;
-						// adding 10000000 lifts the end above any same-year key, e.g. start
-						// 20241220, end 20240105 becomes 30240105, so the range stays open for
-						// every key from the start on.
+						// adding 10000 moves the end into the next year, e.g. start
+						// 20241220, end 20240105 becomes 20250105, so the range closes in January.
 						if(sSchedule.iDateKeyStart > sSchedule.iDateKeyEnd)
 						{
-							sSchedule.iDateKeyEnd += 10000000;
+							sSchedule.iDateKeyEnd += 10000;
 						}
 						
 						// At most ten group references are read, event1 to event10, stopping at
