@@ -639,9 +639,9 @@ public class CEventControl : CControl
         // With a unit, the unit index picks the slot.
         string strDynamicUIFormation = "0";
 
-        // Built before the unit index replaces the slot. For unit bubbles this name still ends in
-        // "0".
-        string strPrefabName = Path.GetFileName(sInfo.strPrefab) + @"(Clone)" + strDynamicUIFormation;
+        // For unit bubbles this name ends in the unit index, the same slot the unit's element
+        // uses.
+        string strPrefabName = Path.GetFileName(sInfo.strPrefab) + @"(Clone)" + (pUnit != null ? pUnit.iIndex.ToString() : strDynamicUIFormation);
         
         // 해당 Unit이랑 매칭 시킴.
         bool bCheck = false;
