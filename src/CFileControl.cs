@@ -931,7 +931,8 @@ public partial class CFileControl {
 
     /// <summary>
     /// Resolves a save conflict by dtSaveTime. The newer copy is loaded and returned, and a tie
-    /// goes to the server. Both copies are decrypted here without a plain-XML fallback.
+    /// goes to the server. The local copy is decrypted without a plain-XML fallback; the server
+    /// copy is parsed as plain XML first, then decrypted.
     /// </summary>
     public byte[] OnStateConflict(int slot, byte[] local, byte[] server)
     {
@@ -977,8 +978,18 @@ public partial class CFileControl {
             string strLoadPath = "save" + 1 + ".lkt";
             XmlDocument docServer = new XmlDocument();
 
-            Stream memory = new MemoryStream(CEncryptor.DecryptByteToByte(server, "linktown" + Path.GetFileName(strLoadPath)));
-            docServer.Load(memory);
+            try
+            {
+                docServer.Load(new MemoryStream(server));
+            }
+            catch (Exception ex)
+            {
+                CDefine.DebugLog(ex.Message);
+
+                Stream memory = new MemoryStream(CEncryptor.DecryptByteToByte(server, "linktown" + Path.GetFileName(strLoadPath)));
+                docServer.RemoveAll();
+                docServer.Load(memory);
+            }
 
             string strDecode = string.Empty;
 
