@@ -160,7 +160,7 @@ public class CGachaControl : CControl
 											stCoreMix.btGrade = byte.Parse(current3.Value);
 											break;
 										case "등업시도율":
-											stCoreMix.fPercent = float.Parse(current3.Value);
+											stCoreMix.fPercent = float.Parse(current3.Value, System.Globalization.CultureInfo.InvariantCulture);
 											break;
 										case "룬합성비용골드":
 											stCoreMix.iPrice = int.Parse(current3.Value);
