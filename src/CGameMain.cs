@@ -160,6 +160,7 @@ public class CGameMain : CManager {
                 // later stop can be measured.
                 if(m_fStopTime == 0.0f) {
                     m_fStopTime = Time.time;
+                    m_fResetGameTime = m_fStartGameTime;
                 }
                 // While the whole team is down, the start time is pushed forward by the stopped
                 // span, so GameTime stays frozen. Example: reset time 10, stop at 50, now 55, so
