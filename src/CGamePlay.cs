@@ -260,6 +260,7 @@ public class CGamePlay : MonoBehaviour {
             colors[i] = color;
         }
         textureBlack.SetPixels(0, 0, textureBlack.width, textureBlack.height, colors);
+        textureBlack.Apply();
 
         m_eBackColorMode    = eBackColorMode;
         m_fAccelerator      = fAccelerator;
