@@ -889,7 +889,7 @@ public class CItemControl : CControl {
 	/// Gold to upgrade a part from iLevel. Returns 0 when the level is past the loaded table.
 	/// </summary>
 	public int GetEquipGold(CItem.e_ItemPart ePart, int iLevel) {
-		if(m_dicEquipGold.ContainsKey (ePart) && iLevel < m_dicEquipGold[ePart].Count) 
+		if(m_dicEquipGold.ContainsKey (ePart) && iLevel > 0 && iLevel <= m_dicEquipGold[ePart].Count) 
 			return m_dicEquipGold [ePart] [iLevel - 1].value;
 
 		return 0;
