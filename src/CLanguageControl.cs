@@ -284,21 +284,32 @@ public class CLanguageControl : CControl
     }
 
     /// <summary>
-    /// The switch flag is set only when the language moves into or out of Thai. Only that move
-    /// changes the font chosen by SetLanFont. For example, Korean to Japanese leaves the flag
-    /// false, while Korean to Thai sets it true.
+    /// The switch flag is set when the language moves to one that SetLanFont gives a different
+    /// font. For example, Korean to Japanese sets the flag true, while Chinese to Taiwanese
+    /// leaves it false.
     /// </summary>
     public void SetDefaultLang(COptionControl.E_LANG eLang, string strCode)
     {
-        if (eLang == COptionControl.E_LANG.LANG_THA && m_eLang != COptionControl.E_LANG.LANG_THA)
-            m_bSwitch = true;
-        else if (eLang != COptionControl.E_LANG.LANG_THA && m_eLang == COptionControl.E_LANG.LANG_THA)
+        if (GetFontGroup(eLang) != GetFontGroup(m_eLang))
             m_bSwitch = true;
         else
             m_bSwitch = false;
 
         m_eLang = eLang;
         m_strLanguageCode = strCode;
+    }
+
+    int GetFontGroup(COptionControl.E_LANG eLang)
+    {
+        if (eLang == COptionControl.E_LANG.LANG_THA)
+            return 0;
+        if (eLang == COptionControl.E_LANG.LANG_JAP)
+            return 1;
+        if (eLang == COptionControl.E_LANG.LANG_CHI || eLang == COptionControl.E_LANG.LANG_TAI)
+            return 2;
+        if (eLang == COptionControl.E_LANG.LANG_KOR)
+            return 3;
+        return 4;
     }
 
     /// <summary>
