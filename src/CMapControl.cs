@@ -753,10 +753,9 @@ public class CMapControl : CControl
             stMapInfo sMapInfo = GetMapInfo(iMapIndex);
             if (sMapInfo.eType != stMapInfo.e_Type.normal) continue;
 
-            // This threshold uses 100000000/10000/100 weights, not the 10000/100/1 used for
-            // iCalcOrderZoneMapSubNo, so the two values are on different scales. With zone 1 the
-            // threshold is already 100000000, far above any stored key like 31205.
-            int iCalcOrderZoneMapSubNo = usZoneNo * 100000000 + usMapNo * 10000 + usSubNo * 100;
+            // This threshold uses the same 10000/100/1 weights as iCalcOrderZoneMapSubNo, so it is
+            // compared on the same scale as the stored keys, e.g. zone 3, map 12, sub 5 gives 31205.
+            int iCalcOrderZoneMapSubNo = usZoneNo * 10000 + usMapNo * 100 + usSubNo;
             if (sMapInfo.iCalcOrderZoneMapSubNo > iCalcOrderZoneMapSubNo)
             {
                 stMapInfo sClearMapInfo = GetMapInfo(iMapIndex);
