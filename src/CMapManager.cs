@@ -3037,7 +3037,8 @@ public class CMapManager : CManager
         {
             // The action keeps its own key, so the action and the dictionary always agree. Nothing
             // changes when the key is already taken.
-            pMapAction.m_iIndex = iIndex;
+            if (pMapAction != null)
+                pMapAction.m_iIndex = iIndex;
             m_dicMapAction.Add(iIndex, pMapAction);
 
             return true;
