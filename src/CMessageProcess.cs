@@ -31,6 +31,7 @@ public class CMessageProcess
             {
                 pUILabel.gameObject.SetActive(true);
                 pUILabel.color = Color.white;
+                pUILabel.transform.localScale = Vector3.one;
                 pUILabel.text = string.Empty;
                 pUILabel.lineWidth = 0;
             }
@@ -126,6 +127,7 @@ public class CMessageProcess
                     m_btSystemProgresLine = 0;
 
                     NextPage();
+                    m_pMessageText = GetEmptyMessageText(m_pMessageText);
                 }
                 return false;
             }
@@ -140,7 +142,7 @@ public class CMessageProcess
             if (option.eLang == COptionControl.E_LANG.LANG_KOR)
             {
                 // A hyphen is added only for Korean and only when the break falls inside a word.
-                if (m_strText[m_iTextCount - 1] != ' ' && m_strText[m_iTextCount] != ' ' && m_strText[m_iTextCount] != '\n')
+                if (m_iTextCount > 0 && m_strText[m_iTextCount - 1] != ' ' && m_strText[m_iTextCount] != ' ' && m_strText[m_iTextCount] != '\n')
                 {
                     m_strText = m_strText.Insert(m_iTextCount, "-");
                 }
@@ -151,7 +153,7 @@ public class CMessageProcess
             }
 
             // 앞의 빈칸 제거
-            if (m_strText[m_iTextCount] == ' ')
+            if (m_iTextCount < m_strText.Length && m_strText[m_iTextCount] == ' ')
             {
                 m_strText = m_strText.Remove(m_iTextCount, 1);
             }
@@ -329,6 +331,10 @@ public class CMessageProcess
             if (m_lstMessageText[i].bUse == false)
             {
                 m_lstMessageText[i].bUse = true;
+                if (pSourceMessageText != null && pSourceMessageText.pUILabel != null)
+                {
+                    m_lstMessageText[i].pUILabel.color = pSourceMessageText.pUILabel.color;
+                }
                 return m_lstMessageText[i];
             }
         }
@@ -529,9 +535,9 @@ public class CMessageProcess
 
         Vector3 v3Pos = m_v3BackSpritePosition;
         Vector2 v2Size = m_v2BackSpriteSize;
-        // byte subtraction wraps if m_btProgresLine exceeds MAX_LINE_COUNT.
+        // Lines past MAX_LINE_COUNT keep the background at full size.
         byte btIndex = MAX_LINE_COUNT;
-        btIndex -= m_btProgresLine;
+        btIndex = (m_btProgresLine < MAX_LINE_COUNT) ? (byte)(MAX_LINE_COUNT - m_btProgresLine) : (byte)0;
         v3Pos.y += (VERTICAL_INTERVAL / 2.0f) * btIndex;
         v2Size.y -= VERTICAL_INTERVAL * btIndex;
         m_uiSprite.transform.localPosition = v3Pos;
