@@ -457,7 +457,7 @@ public abstract class CMissile
         }
 
         CDefine.DebugLog(m_pMove.vPosition.y.ToString() + "  :  " + sHit.point.y + " : " + sHit.transform.name);
-        if (sHit.collider != null)
+        if (sHit.collider == null)
         {
             return false;
         }
