@@ -37,7 +37,7 @@ public class CMissileLaser : CMissile
             // A non-zero Target overrides the socket's forward direction.
             if( m_sMissileInfo.v3Target != Vector3.zero )
             {
-                v3Foward = m_sMissileInfo.v3Target - m_v3StartPos;
+                v3Foward = ( m_sMissileInfo.v3Target - m_v3StartPos ).normalized;
             }
 
             if( m_sMissileInfo.eDirection == stMissileInfo.e_Direction.target )
