@@ -502,10 +502,10 @@ public class CNoticeControl : CControl
             pUI.EditButtonLinkScript("Btt_event_close", pUI, UIButtonMessage.Trigger.OnClick);
             pUI.EditButtonLinkFunction("Btt_event_close", "EH_btn_Event_close", UIButtonMessage.Trigger.OnClick);
 
-            // The indexer throws KeyNotFoundException if the banner has not finished downloading
-            // or failed.
-            Texture2D texture = m_dicNoticeImage[m_lstWebEvent[iIndex].strImageKey];
-            pUI.EditUITexture("popup_bg_event", texture);
+            // The banner is left unset if it has not finished downloading or failed.
+            Texture2D texture;
+            if (m_dicNoticeImage.TryGetValue(m_lstWebEvent[iIndex].strImageKey, out texture))
+                pUI.EditUITexture("popup_bg_event", texture);
         }
     }
 #endregion
