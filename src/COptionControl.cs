@@ -636,7 +636,7 @@ public class COptionControl : CControl
         {
             // The result popup is matched by its instantiated name, including the "(Clone)" suffix
             // that Unity adds.
-            if (this.pUI.IsExistPopUIName("demong_result_set(Clone)"))
+            if ((UnityEngine.Object)this.pUI != (UnityEngine.Object)null && this.pUI.IsExistPopUIName("demong_result_set(Clone)"))
                 return 1f;
             CUIManager cuiManager = (CUIManager)this.Manager(CManager.EManagerID.MI_UI_MANAGER);
             // Before fFightUIStartTime the game keeps normal speed. With no UI manager this check
