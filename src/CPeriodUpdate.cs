@@ -73,7 +73,7 @@ public class CPeriodUpdate
     // 대체로 이 만을 쓰면 됨
     public bool IsNowUpdateTime()
     {
-        return IsNowUpdateTime(0.0f);
+        return IsNowUpdateTime(Time.time);
     }
 
     /// <summary>
