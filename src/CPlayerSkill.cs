@@ -16,6 +16,7 @@ public abstract class CPlayerSkill
 	protected bool m_bNoneBuffMotionEnd = true;
 	protected CPlayerInfo.cEquipSkill m_pEquipSkill = null;
 	protected bool m_bDestroyed = false;
+	protected bool m_bShot = false;
 	protected CUnit m_pOtherUnit = null; // 나와 충돌이 일어난 unit
 	
 	public abstract void Start();
@@ -41,8 +42,9 @@ public abstract class CPlayerSkill
 		}
 
 		// Runs the shared post-shot reset, so a skill destroyed before firing still returns its
-		// arrow visual and resets its gauge and UI highlights.
-		ShootAfterProcess();
+		// arrow visual and resets its gauge and UI highlights; a shot already spent them once.
+		if(m_bShot == false)
+			ShootAfterProcess();
 
 		// Weapon collision is switched off and its skill index cleared last, so later hits no
 		// longer count as this skill.
@@ -298,6 +300,7 @@ public abstract class CPlayerSkill
 
 	public void ShootAfterProcess()
 	{
+		m_bShot = true;
 		// The tap-skill ring and bar for this character are restored to their original colour,
 		// located by the team slot key of the first team.
 		CPlayerInfo.cEquipSkill pAttackEquipSkill = m_pUnit.pPlayerInfo.GetEquipSkillInfoByIndex(m_pUnit.sCharacterInfo.iButtonSkill);
