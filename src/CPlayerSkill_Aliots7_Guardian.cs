@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -13,6 +14,9 @@ public class CPlayerSkill_Aliots7_Guardian : CPlayerSkill
 
 	// 종료 시간
 	private float										m_fEndTime;
+
+	// 데미지 감소가 적용된 유닛
+	private List<CUnit>									m_listReducedUnit = new List<CUnit>();
 
 	//-------------------------------------------------------------------------------------------------------
 	// Constructor
@@ -74,6 +78,7 @@ public class CPlayerSkill_Aliots7_Guardian : CPlayerSkill
                 {
 		            // 데미지 감소 변경
 		            pUnit.pPlayerInfo.fDamageReduce += m_sSkillLevel.fAttackAddDamage;
+		            m_listReducedUnit.Add(pUnit);
 	            }
 	
                 // 버프 매니져에 추가
@@ -101,7 +106,7 @@ public class CPlayerSkill_Aliots7_Guardian : CPlayerSkill
         	CUnit pUnit											= pUnitManager.GetUnit(pTeamInfo.GetUnitIndex(i));
         	
         	// 유닛이 존재하는 경우
-	        if(pUnit != null)
+	        if(pUnit != null && m_listReducedUnit.Contains(pUnit))
 	        {
 		        // 데미지 감소 원위치
 		        pUnit.pPlayerInfo.fDamageReduce -= m_sSkillLevel.fAttackAddDamage;
