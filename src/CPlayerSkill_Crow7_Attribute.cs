@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Collections.Generic;
 
 /// <summary>
 /// Team damage buff: adds fAttackAddDamage to every living teammate for fAttackDelay seconds and
@@ -7,6 +8,7 @@ using UnityEngine;
 public class CPlayerSkill_Crow7_Attribute : CPlayerSkill
 {
     float m_fEndTime;
+    List<CUnit> m_listBuffedUnit = new List<CUnit>();
 
     public CPlayerSkill_Crow7_Attribute()
     {
@@ -30,6 +32,7 @@ public class CPlayerSkill_Crow7_Attribute : CPlayerSkill
             // Additive, so the matching subtraction in OnDestroy must use the same amount to
             // restore the value.
             pUnitTemp.pPlayerInfo.fDamageInc += m_sSkillLevel.fAttackAddDamage;
+            m_listBuffedUnit.Add(pUnitTemp);
             pUIManager.AddBuffUnit(pUnitTemp, 1, Time.time + m_sSkillLevel.fAttackDelay);
         }
         m_fEndTime = Time.time + m_sSkillLevel.fAttackDelay;
@@ -44,9 +47,9 @@ public class CPlayerSkill_Crow7_Attribute : CPlayerSkill
         foreach (byte btPos in sTeam.dicTeamCharacter.Keys)
         {
             CUnit pUnitTemp = pUnitManager.GetUnit(sTeam.GetUnitIndex(btPos));
-            // Died units are not skipped here, unlike in Start, so a unit that died during the
+            // Only units buffed in Start are restored; a unit that died during the
             // buff still has the bonus subtracted.
-            if (pUnitTemp == null)
+            if (pUnitTemp == null || !m_listBuffedUnit.Contains(pUnitTemp))
                 continue;
 
             pUnitTemp.pPlayerInfo.fDamageInc -= m_sSkillLevel.fAttackAddDamage;
