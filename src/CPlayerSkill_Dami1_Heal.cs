@@ -59,6 +59,7 @@ public class CPlayerSkill_Dami1_Heal : CPlayerSkill
 		// Start resets the phase flags so that a reused instance begins from the animation wait.
 		m_bMotion											= false;
 		m_bAttack											= false;
+		m_bAttack2											= false;
 		m_eState											= CAnimatorController.e_State.Skill1;
 	}
 
