@@ -54,6 +54,7 @@ public class CPlayerSkill_Dami2_Heal : CPlayerSkill
 		// Start resets the phase flags so that each cast begins from the animation wait.
 		m_bMotion											= false;
 		m_bAttack											= false;
+		m_bAttack2											= false;
 		m_eState											= CAnimatorController.e_State.Skill2;
 	}
 
