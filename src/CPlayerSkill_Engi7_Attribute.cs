@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Collections.Generic;
 
 /// <summary>
 /// Attack speed buff for the whole team or only the caster, depending on bTeamValue. It adds
@@ -13,6 +14,9 @@ public class CPlayerSkill_Engi7_Attribute : CPlayerSkill
 
 	// 종료 시간
 	private float										m_fEndTime;
+
+	// 버프를 받은 유닛
+	private List<CUnit>									m_listBuffUnit = new List<CUnit>();
 
 	//-------------------------------------------------------------------------------------------------------
 	// Constructor
@@ -60,6 +64,7 @@ public class CPlayerSkill_Engi7_Attribute : CPlayerSkill
 
 				    // 공격 속도 변경
                     pUnit.pPlayerInfo.fAttackSpeed += m_sSkillLevel.fAttackAddDamage * 0.01f;
+                    m_listBuffUnit.Add(pUnit);
                     
                     // 버프 매니져에 추가
                     pUIManager.AddBuffUnit(pUnit, 6, Time.time + m_sSkillLevel.fAttackDelay);
@@ -102,7 +107,7 @@ public class CPlayerSkill_Engi7_Attribute : CPlayerSkill
 	        	CUnit pUnit											= pUnitManager.GetUnit(pTeamInfo.GetUnitIndex(i));
 	        	
 	        	// 유닛이 존재하는 경우
-		        if(pUnit != null)
+		        if(pUnit != null && m_listBuffUnit.Contains(pUnit))
 		        {
 		            // 공격 속도 원위치
 		            pUnit.pPlayerInfo.fAttackSpeed                  -= m_sSkillLevel.fAttackAddDamage * 0.01f;
