@@ -28,6 +28,7 @@ public class CPlayerSkill_Freyja1_WrathOfGod : CPlayerSkill
         m_bMotion = false;
         m_bAttack = false;
         m_bShoot = false;
+        m_btMissileCount = 0;
         m_fFireTime = 0.0f;
 
         // Rolled once per cast in the 0 to 100 range, so every hit of this cast lands on the same
@@ -114,13 +115,13 @@ public class CPlayerSkill_Freyja1_WrathOfGod : CPlayerSkill
             m_bShoot = true;
 			ShootNormalMissile(m_ray);
 
-			// m_btMissileCount is never increased, so this re-arms the shot whenever
-			// btMissileCount is above 1 and firing repeats every fMissileDelay/fAnimSpeed until
-			// the state changes.
+			// Re-arms the shot every fMissileDelay/fAnimSpeed until btMissileCount missiles
+			// have been fired.
 			if (m_sSkillLevel.btMissileCount > m_btMissileCount + 1)
             {
                 m_fFireTime = Time.time + m_sSkillLevel.fMissileDelay / m_sSkillLevel.fAnimSpeed;
                 m_bShoot = false;
+                ++m_btMissileCount;
             }
         }
 
