@@ -29,6 +29,7 @@ public class CPlayerSkill_Freyja4_ThunderOfGod : CPlayerSkill
         m_bMotion = false;
         m_bAttack = false;
         m_bShoot = false;
+        m_btMissileCount = 0;
         m_fFireTime = 0.0f;
 
         m_eState = CAnimatorController.e_State.Skill4;
@@ -128,12 +129,12 @@ public class CPlayerSkill_Freyja4_ThunderOfGod : CPlayerSkill
             m_bShoot = true;
             ShootNormalMissile(m_ray);
 
-            // m_btMissileCount is never incremented here, so this re-arms on every shot whenever
-            // btMissileCount is 2 or more; with 1 it fires once.
+            // Re-arms until btMissileCount shots have been fired; with 1 it fires once.
             if (m_sSkillLevel.btMissileCount > m_btMissileCount + 1)
             {
                 m_fFireTime = Time.time + m_sSkillLevel.fMissileDelay / m_sSkillLevel.fAnimSpeed;
 
+                m_btMissileCount++;
                 m_bShoot = false;
             }
         }
