@@ -31,6 +31,7 @@ public class CPlayerSkill_Freyja6_FlyFireShoot : CPlayerSkill
         m_bMotion = false;
         m_bAttack = false;
         m_bShoot = false;
+        m_btMissileCount = 0;
         m_fFireTime = 0.0f;
 
         m_eState = CAnimatorController.e_State.Skill6;
@@ -120,9 +121,9 @@ public class CPlayerSkill_Freyja6_FlyFireShoot : CPlayerSkill
             // Launches from the "ArrowSocket" bone of the hero.
             pMissileManager.CreateMissile(m_pUnit, null, m_v3Target, pMissile.iIndex, pMissile.strLaunchSound, m_sSkillInfo.iIndex, Time.time, "ArrowSocket", Vector3.zero, Vector3.zero, CUnit.e_UnitType.user);
 
-            // m_btMissileCount stays 0, so any btMissileCount above 1 keeps firing every
-            // fMissileDelay until the Skill6 state ends.
-            if (m_sSkillLevel.btMissileCount > m_btMissileCount + 1)
+            // Fires again every fMissileDelay until btMissileCount missiles have been launched.
+            ++m_btMissileCount;
+            if (m_sSkillLevel.btMissileCount > m_btMissileCount)
             {
                 m_fFireTime = Time.time + m_sSkillLevel.fMissileDelay / m_sSkillLevel.fAnimSpeed;
 
