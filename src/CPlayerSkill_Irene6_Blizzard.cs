@@ -103,7 +103,10 @@ public class CPlayerSkill_Irene6_Blizzard : CPlayerSkill
 			CMissileManager pMissileMgr = ( CMissileManager )Manager( MI_MISSILE_MANAGER );
 			stMissileInfo stInfo = pMissileMgr.GetMissileInfo( m_sSkillLevel.iMissileIndex );
 			if( stInfo.iIndex == 0 )
+			{
+				OnDestroy();
 				return;
+			}
 
 			int iMissile = pMissileMgr.CreateMissile( m_pUnit, null, m_v3TargetPosition, stInfo.iIndex, stInfo.strLaunchSound, m_sSkillInfo.iIndex, Time.time );
 			CMissile pMissile = pMissileMgr.GetMissile( iMissile );
