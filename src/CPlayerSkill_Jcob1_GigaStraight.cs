@@ -56,6 +56,7 @@ public class CPlayerSkill_Jcob1_GigaStraight : CPlayerSkill
 
         m_bMotion = false;
         m_bAttack = false;
+        m_bDamage = false;
         
         
 
