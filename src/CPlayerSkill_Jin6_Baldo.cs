@@ -45,7 +45,7 @@ public class CPlayerSkill_Jin6_Baldo : CPlayerSkill
 		pTriggerManager.RemoveTrigger(typeof(CTriggerShakeCamera));
 		pTriggerManager.RemoveTrigger(typeof(CTriggerVibrate));
 		pTriggerManager.RemoveTrigger(typeof(CTriggerBackGroundShaderBlack));
-		pTriggerManager.RemoveTrigger(m_pUnit.iIndex, typeof(CTriggerDamageAreaAngle));
+		pTriggerManager.RemoveTrigger(m_pUnit.iIndex, typeof(CTriggerDamageAreaCircle));
 		pTriggerManager.RemoveTrigger(m_pUnit.iIndex, typeof(CTriggerDestroyMissileAtRange));
 		pTriggerManager.RemoveTrigger(m_pUnit.iIndex, typeof(CTriggerAddDamageFX));
 
@@ -76,6 +76,7 @@ public class CPlayerSkill_Jin6_Baldo : CPlayerSkill
 			if(m_pUnit.GetNextAnimState() == m_eState)
 			{
 				m_bMotion = true;
+				m_v3StartPos = m_pUnit.pMove.vPosition;
 				// The hit effect appears when the damage area fires, and the second motion waits
 				// 0.2 s longer, so hits from the area have been recorded before the target list is
 				// checked.
@@ -244,9 +245,8 @@ public class CPlayerSkill_Jin6_Baldo : CPlayerSkill
 			return;
 		}
 
-		// Without at least one repeat the finish never plays, and the skill then ends only by roll
-		// or OnDestroy from elsewhere.
-		if(m_iRepeatCount == 0)
+		// The finish plays only once every repeat has been used.
+		if(m_iRepeatCount < m_iMaxRepeatCount)
 		{
 			return;
 		}
