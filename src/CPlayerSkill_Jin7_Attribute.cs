@@ -1,9 +1,11 @@
 using UnityEngine;
+using System.Collections.Generic;
 
 //=================================================================
 public class CPlayerSkill_Jin7_Attribute : CPlayerSkill
 {
 	private float				m_fEndTime				= 0.0f;
+	private List<byte>			m_listBuffed			= new List<byte>();
 
 	//-------------------------------------------------------------
 	public override void Start()
@@ -27,6 +29,7 @@ public class CPlayerSkill_Jin7_Attribute : CPlayerSkill
 			// fAttackAddDamage is used here as a dodge percent; OnDestroy subtracts the same
 			// amount.
 			pPlayer.pPlayerInfo.fAvoidPercent += m_sSkillLevel.fAttackAddDamage;
+			m_listBuffed.Add(btCharacter);
 
 	        pUIManager.AddBuffUnit(pPlayer, 4, Time.time + m_sSkillLevel.fAttackDelay);
 		}
@@ -42,10 +45,9 @@ public class CPlayerSkill_Jin7_Attribute : CPlayerSkill
 		{
 			CUnit				pPlayer					= pUnitManager.GetUnit(pTeamInfo.GetUnitIndex(btCharacter), false);
 			
-			// Only absent members are skipped, so a member who died after Start still has the
-			// bonus removed; one that was dead at Start also loses it, which is not paired with an
-			// add.
-			if(pPlayer == null)
+			// Absent members and members that got no bonus at Start are skipped, so a member who
+			// died after Start still has the bonus removed.
+			if(pPlayer == null || m_listBuffed.Remove(btCharacter) == false)
 			{
 				continue;
 			}
