@@ -60,7 +60,7 @@ public class CPlayerSkill_Kayla7_Attribute : CPlayerSkill
                 CVisual pVisual                                 = pVisualManager.AddNotUseVisual(m_sSkillLevel.strEffect1, false, pUnit.pMove.vPosition, new Quaternion());
                 // The visual index is read here so it can be used by both the attach call and the
                 // later hide trigger.
-                short sVisualIdx                                = pVisual.sVisualIndex;
+                short sVisualIdx                                = pVisual != null ? pVisual.sVisualIndex : (short)0;
                 if(pVisual != null)
                 {
                     pVisualManager.Attach(pUnit.pVisual.sVisualIndex, sVisualIdx, pUnit.pVisual.pGameObject.name);
