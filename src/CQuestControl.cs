@@ -371,7 +371,7 @@ public class CQuestControl : CControl
 		System.DateTime dtServer = CSingletonMono<CWebManager>.newInstance.GetServerTime();
 		int iServerDate = int.Parse(dtServer.ToString("yyyyMMdd"));
 		//데일리는 2~7라면서 7을 표시하려면 7%7+1이므로 1이 되서 1로..!
-		int iDailyKey = (iServerDate % m_iQuestDailyGroupMax) + 1;		
+		int iDailyKey = (0 < m_iQuestDailyGroupMax) ? (iServerDate % m_iQuestDailyGroupMax) + 1 : 0;
 
 		foreach (int index in m_dicQuest.Keys)
 		{
@@ -423,7 +423,7 @@ public class CQuestControl : CControl
 		System.DateTime dtServer = CSingletonMono<CWebManager>.newInstance.GetServerTime();
 		int iServerDate = int.Parse(dtServer.ToString("yyyyMMdd"));
 		//데일리는 2~7라면서 7을 표시하려면 7%7+1이므로 1이 되서 1로..!
-		int iDailyKey = (iServerDate % m_iQuestDailyGroupMax) + 1;
+		int iDailyKey = (0 < m_iQuestDailyGroupMax) ? (iServerDate % m_iQuestDailyGroupMax) + 1 : 0;
 
 		foreach (int index in m_dicQuest.Keys)
 		{
@@ -511,7 +511,7 @@ public class CQuestControl : CControl
 		int iServerDate = int.Parse(dtServer.ToString("yyyyMMdd"));
 		// Must use the same formula as GetListQuest and GetListQuestDisplay, or a quest shown as
 		// today's daily would fail this check.
-		int iDailyKey = (iServerDate % m_iQuestDailyGroupMax) + 1;
+		int iDailyKey = (0 < m_iQuestDailyGroupMax) ? (iServerDate % m_iQuestDailyGroupMax) + 1 : 0;
 
 		return (m_dicQuest[iQuestIndex].btDailyKey == iDailyKey);
 	}
