@@ -139,7 +139,7 @@ public class CRandomTable
         }
         else
         {
-            iRandom = m_lstRandom[m_lstRandom.Count - m_iRandomSeed + iSelect];
+            iRandom = m_lstRandom[(m_iRandomSeed + iSelect) % m_lstRandom.Count];
         }
 
         iRandom = iRandom % (iMax - iMin);
@@ -175,7 +175,7 @@ public class CRandomTable
         }
         else
         {
-            fRandom = m_lstRandom[m_lstRandom.Count - m_iRandomSeed + iSelect];
+            fRandom = m_lstRandom[(m_iRandomSeed + iSelect) % m_lstRandom.Count];
         }
 
         // Table values are scaled by 0.01 before the range is applied. For example, 250 becomes
