@@ -835,8 +835,9 @@ public class CShopControl : CControl
 
         int iPlusIndex  =  iIndex;
         int iLoopCount  =  0;
+        HashSet<int> setUnusable    = new HashSet<int>();
 
-        while( iPlusIndex < 9 )
+        while( iPlusIndex < 9 && setUnusable.Count < iRandCount )
         {
             // The random pick is uniform over the pool. Max is exclusive, so the index stays below
             // iRandCount.
@@ -879,6 +880,14 @@ public class CShopControl : CControl
                     lstTab.Add( tShopTabItem );
                     iPlusIndex++; // 증가.
                 }
+                else
+                {
+                    setUnusable.Add( iCpuRand );
+                }
+            }
+            else
+            {
+                setUnusable.Add( iCpuRand );
             }
 
             iLoopCount++;
