@@ -263,10 +263,10 @@ public class CSoundManager : CManager
             pCopyAudioSource.priority = pAudioSource.priority;
             pCopyAudioSource.rolloffMode = pAudioSource.rolloffMode;
             pCopyAudioSource.spread = pAudioSource.spread;
-            // The playback position is copied as well, so a copy taken while the original is
-            // playing starts from that same point.
-            pCopyAudioSource.time = pAudioSource.time;
-            pCopyAudioSource.timeSamples = pAudioSource.timeSamples;
+            // The playback position is not copied, so a copy taken while the original is
+            // playing starts from the clip start.
+            pCopyAudioSource.time = 0.0f;
+            pCopyAudioSource.timeSamples = 0;
             pCopyAudioSource.velocityUpdateMode = pAudioSource.velocityUpdateMode;
             pCopyAudioSource.volume = pAudioSource.volume;
             pAudioSource = pCopyAudioSource;
