@@ -556,8 +556,8 @@ public class CTitleUI : CUI
             }
         }
 
-        // Any result other than 1 with no block calls RequestUserInfo again straight away, with no
-        // delay and no limit on retries.
+        // Any result other than 1 with no block does not retry the request and leaves the title
+        // buttons usable.
         if (iResult == 1 && bBlock == false)
         {
             // The local nickname is pushed to the server only when the player has already gone
@@ -590,7 +590,7 @@ public class CTitleUI : CUI
         }
         else
         {
-            RequestUserInfo();
+            load_main_enter();
         }
     }
 
