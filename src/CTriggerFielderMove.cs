@@ -50,8 +50,8 @@ public class CTriggerFielderMove : CTrigger
 		}
         // With a single ramp, only one triangle of area speed * ramp / 2 is lost, so d = v * (T -
         // ramp / 2). For example, d 10, T 3 and ramp 0.5 give 20 / 5.5, about 3.64. When both
-        // ramps are off this also replaces the value set just above.
-        if(!bNeedRunDec || !bNeedRunAcc)
+        // ramps are off the value set just above is kept.
+        if(bNeedRunDec != bNeedRunAcc)
         {
             m_fMaxSpeed = (2.0f * fDistance) / ((2.0f * (fEndTime - fStartTime)) - m_fRunAccTime);
 		}
