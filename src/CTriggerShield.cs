@@ -36,10 +36,11 @@ public class CTriggerShield : CTrigger
 		CVisualManager pVisualManager = (CVisualManager)Manager(EManagerID.MI_START_INIT);
 
 		CVisual pVisual = pVisualManager.AddNotUseVisual("Prefabs/FX/FX_UnbeatAbleOn", false, pUnit.pMove.vPosition, default(Quaternion));
-		// The index is read before the null check, so this line needs the visual to exist.
-		short sIndex = pVisual.sVisualIndex;
+		// The index is read only when the visual exists.
+		short sIndex = 0;
 		if(pVisual != null)
 		{
+			sIndex = pVisual.sVisualIndex;
 			pVisualManager.Attach(pUnit.pVisual.sVisualIndex, sIndex, pUnit.pVisual.pGameObject.name);	
 		}
 		// The tint is 60 percent alpha; the base color is read back into m_color afterwards.
