@@ -875,13 +875,17 @@ public class CTutorialControl : CControl
 		case eTutorialEvent.explain_shop:
 
 			eEventProcess = m_dicTutorial[_iKey].eEvent;
-			// The shop step needs more than 50 gold. Otherwise it returns false, but eEventProcess
-			// has already been set to explain_shop.
+			// The shop step needs more than 50 gold. Otherwise it returns false and eEventProcess
+			// is set back to none.
 			if(CSingleton<CClient>.Instance.pUser.pUserInfo.iGold > 50)
 			{
 				LoadTutorialPrefab(m_iTutorialIndex);
 			}
-			else return false;
+			else
+			{
+				eEventProcess = eTutorialEvent.none;
+				return false;
+			}
 			break;
 			
 		case eTutorialEvent.explain_move:
