@@ -404,12 +404,13 @@ public partial class CUI : MonoBehaviour
         RemoveDynamicUI(pPUI.strName);
         // Removes by reference, so only this entry goes even when another stacked name also
         // contains strUI.
+        int iRemoved = m_lstPopupUI.IndexOf(pPUI);
         m_lstPopupUI.Remove(pPUI);
 
         // After a removal the popups above it are re-layered from their saved original depths so
-        // there is no gap; iCount is the stack size when the removed popup was added, which is its
-        // old index, so the loop starts at the first popup that moved down.
-        for (int i = pPUI.iCount; i < m_lstPopupUI.Count; i++)
+        // there is no gap; iRemoved is the removed popup's index just before removal, so the loop
+        // starts at the first popup that moved down.
+        for (int i = iRemoved; i < m_lstPopupUI.Count; i++)
         {
           cPopupUI pTemp = m_lstPopupUI[i];
           Component com = GetUI(pTemp.strName);
