@@ -197,8 +197,8 @@ public class CUnitControl : CControl
 
 
 	/// <summary>
-	/// A level below 1 falls back to the first entry. The over-range check only catches sLevel
-	/// greater than Count + 1; at exactly Count + 1 the index equals Count and throws.
+	/// A level below 1 falls back to the first entry. A level past the table falls back to
+	/// the last entry.
 	/// </summary>
 	public int LevelNeedExp( Int16 sLevel )
 	{
@@ -207,7 +207,7 @@ public class CUnitControl : CControl
 			return m_lstExpToNextLevel[0];
 		}
 
-        if( m_lstExpToNextLevel.Count < sLevel - 1 )
+        if( m_lstExpToNextLevel.Count < sLevel )
         {
             return m_lstExpToNextLevel[m_lstExpToNextLevel.Count - 1];
         }
@@ -285,7 +285,7 @@ public class CUnitControl : CControl
 
 	/// <summary>
 	/// Gives the gap as a fractional number of levels. Source at level 2 and 50% progress, target
-	/// at level 4 and 25% progress: 2 - 1 + (0.75 + 0.5) = 2.25.
+	/// at level 4 and 25% progress: 2 - 1 + (0.5 + 0.25) = 1.75.
 	/// </summary>
 	public float DiffExpGrowUpPercent( Int32 iSourceExp, Byte btSourceLevel, Int32 iTargetExp, Byte btTargetLevel )
 	{
@@ -299,7 +299,7 @@ public class CUnitControl : CControl
 			return iLevelDiff + ( fGainPercentT - fGainPercentS );
 		}
 
-		return iLevelDiff - 1 + ( (1.0f - fGainPercentT) + fGainPercentS );
+		return iLevelDiff - 1 + ( (1.0f - fGainPercentS) + fGainPercentT );
 	}
 
 	public Int32 LevelNeedExpHunter( Int16 sLevel )
@@ -309,7 +309,7 @@ public class CUnitControl : CControl
 			return m_lstExpToNextLevelHunter[0];
 		}
 		
-		if( m_lstExpToNextLevelHunter.Count < sLevel - 1 )
+		if( m_lstExpToNextLevelHunter.Count < sLevel )
 		{
 			return m_lstExpToNextLevelHunter[m_lstExpToNextLevelHunter.Count - 1];
 		}
