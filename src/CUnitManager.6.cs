@@ -190,9 +190,9 @@ public partial class CUnitManager : CManager
                         CPlayerSkill pHaveSkill = pUnit.pPlayerInfo.GetHavePlayerSkill( stSkillInfo.e_Type.slimemong7_Attribute );
                         if( pHaveSkill != null ) {
                             CPlayerSkill_Slime7_Attribute pSkill = (CPlayerSkill_Slime7_Attribute)pHaveSkill;
-                            // This overwrites bAllDie. It can set the value back to true even
-                            // after an illusion set it to false.
-                            bAllDie = pSkill.IsAllDie( pOther );
+                            // This can only clear bAllDie. A value already set to false, such as
+                            // by an illusion, stays false.
+                            bAllDie = pSkill.IsAllDie( pOther ) && bAllDie;
                             if( bAllDie == false ) {
                                 break;
                             }
