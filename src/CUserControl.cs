@@ -155,12 +155,15 @@ public class CUserControl : CControl
 
 	public CUser GetUser( Int64 lUserSeq )
 	{
-		if( SetUser( lUserSeq ) == false )
+		lock( m_dicUser )
 		{
-			return null;
+			if( SetUser( lUserSeq ) == false )
+			{
+				return null;
+			}
+			
+			return m_pUser;
 		}
-		
-		return m_pUser;
 	}
 	
 	/// <summary>
@@ -251,6 +254,8 @@ public class CUserControl : CControl
 				m_dicUser[lstID[i]] = null;
 				m_dicUser.Remove( lstID[i] );
 			}
+
+			m_pUser = null;
 		}
 	}
 	
@@ -306,11 +311,11 @@ public class CUserControl : CControl
 	}
 	
 	/// <summary>
-	/// Not locked, and it never checks the dictionary for a sequence number already in use.
+	/// Atomic, but it never checks the dictionary for a sequence number already in use.
 	/// </summary>
 	public Int64 CreateUserSeq()
 	{
-		return ++ m_lUserCount;
+		return System.Threading.Interlocked.Increment( ref m_lUserCount );
 	}
 	
 	public Int32 UserCount()
@@ -322,12 +327,13 @@ public class CUserControl : CControl
 	}
 
 	/// <summary>
-	/// Lists users of friend type list, leaving out lUserSeq. The scan runs without a lock.
+	/// Lists users of friend type list, leaving out lUserSeq. The scan runs under the lock.
 	/// </summary>
 	public List< Int64 > GetFriendSeq( Int64 lUserSeq )
 	{
 		List< Int64 > lstFriend = new List<Int64>();
 
+		lock( m_dicUser )
 		if( SetUser( lUserSeq ) == true )
 		{
 			foreach( Int64 id in m_dicUser.Keys )
@@ -351,26 +357,26 @@ public class CUserControl : CControl
 
 	public CUser.e_FriendType GetFriendType( Int64 lUserSeq )
 	{
-		if( SetUser( lUserSeq ) == false )
-		{
-			return CUser.e_FriendType.none;
-		}
-		
 		lock( m_dicUser )
 		{
+			if( SetUser( lUserSeq ) == false )
+			{
+				return CUser.e_FriendType.none;
+			}
+			
 			return m_pUser.eFriendType;
 		}
 	}
 	
 	public void SetFriendType( Int64 lUserSeq, CUser.e_FriendType eFriendType )
 	{
-		if( SetUser( lUserSeq ) == false )
-		{
-			return;
-		}
-		
 		lock( m_dicUser )
 		{
+			if( SetUser( lUserSeq ) == false )
+			{
+				return;
+			}
+			
 			m_pUser.eFriendType = eFriendType;
 		}
 	}
