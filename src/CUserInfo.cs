@@ -2895,7 +2895,7 @@ public class CUserInfo
 					RequestQuestProcess(iQuestIndex, sHunterRank,
 					                    btSection, 
 					                    btType, 
-					                    (sHunterRank >= pQuestInfo.iConditionClear1), bNoReserveItem);
+					                    (sHunterRank >= pQuestInfo.iConditionCount), bNoReserveItem);
 
 					if( sHunterRank >= pQuestInfo.iConditionCount )
 					{
