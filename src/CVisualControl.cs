@@ -259,12 +259,13 @@ public class CVisualControl : CControl
                                 sAnimInfo				= new CAnimInfo();
                             }
 
-                            // Adds an empty index map for every state. If the same index appears
-                            // twice in A01anim, the reused entry already has these keys and Add
-                            // throws.
+                            // Adds an empty index map for every state that has none yet. If the
+                            // same index appears twice in A01anim, the reused entry keeps its
+                            // existing maps.
                             for ( int i = 0; i < ( int ) CAnimatorController.e_State.Count; i++ )
                             {
-                                sAnimInfo.dicAnimIndex.Add( ( CAnimatorController.e_State ) i, new Dictionary<string, int>() );
+                                if ( !sAnimInfo.dicAnimIndex.ContainsKey( ( CAnimatorController.e_State ) i ) )
+                                    sAnimInfo.dicAnimIndex.Add( ( CAnimatorController.e_State ) i, new Dictionary<string, int>() );
                             }
 
                             foreach ( XAttribute Att in Ele.Attributes() )
@@ -339,12 +340,13 @@ public class CVisualControl : CControl
                                 sAnimInfo				= new CAnimInfo();
                             }
 
-                            // Same rule for speeds: a repeated index in A02speed throws here. An
-                            // A02speed row whose index is already in A01anim reuses that object,
-                            // and its speed maps are still empty.
+                            // Same rule for speeds: a repeated index in A02speed keeps its existing
+                            // maps. An A02speed row whose index is already in A01anim reuses that
+                            // object, and its speed maps are still empty.
                             for ( int i = 0; i < ( int ) CAnimatorController.e_State.Count; i++ )
                             {
-                                sAnimInfo.dicAnimSpeed.Add( ( CAnimatorController.e_State ) i, new Dictionary<string, float>() );
+                                if ( !sAnimInfo.dicAnimSpeed.ContainsKey( ( CAnimatorController.e_State ) i ) )
+                                    sAnimInfo.dicAnimSpeed.Add( ( CAnimatorController.e_State ) i, new Dictionary<string, float>() );
                             }
 
                             foreach ( XAttribute Att in Ele.Attributes() )
