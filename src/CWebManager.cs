@@ -110,16 +110,16 @@ public class CWebManager : MonoBehaviour
                 yield break;
             }
 
-            // A server error code or zero rows resends right away, with no delay and no count.
-            // This repeats until the header changes.
+            // A server error code or zero rows is handled like a failed request, with the same
+            // delay and retry counting.
             if (www.responseHeaders.ContainsKey("PDO-ERRORCODE") && www.responseHeaders["PDO-ERRORCODE"] != "00000")
             {
-                StartCoroutine(Send(url, data, callback, bDecode, iProcessNum));
+                StartCoroutine(FailProcess(2f, url, data, callback, bDecode, iProcessNum));
                 yield break;
             }
             if (www.responseHeaders.ContainsKey("PDO-DATAROWS") && www.responseHeaders["PDO-DATAROWS"] == "0")
             {
-                StartCoroutine(Send(url, data, callback, bDecode, iProcessNum));
+                StartCoroutine(FailProcess(2f, url, data, callback, bDecode, iProcessNum));
                 yield break;
             }
 
