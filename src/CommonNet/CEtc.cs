@@ -155,12 +155,11 @@ namespace CommonNet
 		}
 
 		/// <summary>
-		/// "hh" is the 12-hour clock with no AM/PM marker, so 1 AM and 1 PM produce the same
-		/// string.
+		/// "HH" is the 24-hour clock, so 1 AM and 1 PM produce different strings.
 		/// </summary>
 		public static string GetCurQeuryTime()
 		{
-			return DateTime.Now.ToString("yyyy/MM/dd hh:mm:ss.fff");
+			return DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss.fff");
 		}
 
 		/// <summary>
