@@ -13,7 +13,7 @@ namespace IapError
         public string errorMessage;
 
 
-        public string ToString()
+        public override string ToString()
         {
             var sb = new System.Text.StringBuilder("[Error]\n");
             sb.Append("requestId: " + this.requestId + "\n");
