@@ -30,7 +30,7 @@ namespace IapResponse
         public string method;
         public Result result;
 
-        public string ToString()
+        public override string ToString()
         {
             var sb = new System.Text.StringBuilder("[Response]\n");
             sb.Append("api_version: " + api_version + "\n");
