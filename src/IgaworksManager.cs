@@ -87,7 +87,7 @@ public class IgaworksManager : MonoBehaviour
         string[] strCV = arrRewardRequestResult[2].Split('=');
         string sCV = strCV[1];
 
-        mOnGetRewardInfo(strCampaignname, strCampaignkey, strRewardkey, sCV, strQuantity);
+        mOnGetRewardInfo(strCampaignkey, strCampaignname, strQuantity, sCV, strRewardkey);
     }
     public void HandleOnRewardCompleteResult(string rewardCompleteResult)
     {
