@@ -56,15 +56,16 @@ public class JoypadManager : MonoBehaviour
 
     void Update()
     {
-        // Each connected slot overwrites the mode, so the last entry in the name list decides it.
+        // The mode is on while any slot in the name list holds a pad.
         // An empty name counts as no pad there.
+        bool bAnyJoypad = false;
         for( int i = 0; i < Input.GetJoystickNames().Length; ++i )
         {
-            if( string.IsNullOrEmpty(Input.GetJoystickNames()[i]) ) 
-                SetUseInputJoypadMode(false);
-            else
-                SetUseInputJoypadMode(true);
+            if( string.IsNullOrEmpty(Input.GetJoystickNames()[i]) == false )
+                bAnyJoypad = true;
         }
+        if( Input.GetJoystickNames().Length > 0 )
+            SetUseInputJoypadMode(bAnyJoypad);
 
         if( Input.GetKeyDown("joystick button 0") )
         {
