@@ -96,6 +96,8 @@ public class PvpRankManager : MonoBehaviour {
 		m_bListUpRank							= true;
 
 		m_lstPvpRank.Clear();
+		m_lstCharPvpInfo.Clear();
+		m_dicTournamentPvpRank.Clear();
 
 		CCharacterControl	pCharControl						= (CCharacterControl)(CSingleton<CClient>.Instance.Control( CControl.EControlID.CI_CHARACTER_CONTROL ));
 		CAdvanceControl  pAdvanceControl	 					= (CAdvanceControl)(CSingleton<CClient>.Instance.Control( CControl.EControlID.CI_ADVANCE_CONTROL ));
@@ -339,7 +341,7 @@ public class PvpRankManager : MonoBehaviour {
 		for( int i = 0; i < iListCount; i++ )
 		{
 			// Slots span centre-4 to centre+5, wrapped past the end.
-			int			iPvpRankPlus	= (iPVPRankIndex+(i-4))%m_lstPvpRank.Count;
+			int			iPvpRankPlus	= ((iPVPRankIndex+(i-4))%m_lstPvpRank.Count + m_lstPvpRank.Count)%m_lstPvpRank.Count;
 			// Jitter stays below 2% of the pool, 0 to 99 for 5000. iRefreshCount*10 moves the seed
 			// so a refresh gives another list.
 			int			iRandomSeed	= CSingleton<CRandomTable>.Instance.GetRandomNumber( iRanSeed+(i+1)+pUserInfo.sPvpInfo.iRefreshCount*10 )%(int)(m_lstPvpRank.Count*0.02);
@@ -445,8 +447,14 @@ public class PvpRankManager : MonoBehaviour {
 		}
 
 		// After a refresh, only the slot at iTournamentWinCount (the next match) is redrawn with a
-		// shifted seed. iTournamentWinCount must be below 6.
-		if( 0 < pUserInfo.sPvpInfo.iTournamentRefreshCount )
+		// shifted seed, when the bracket holds an opponent not yet listed. iTournamentWinCount must be below 6.
+		if( 0 < pUserInfo.sPvpInfo.iTournamentRefreshCount && true == lstDataRank.Exists((cPvpRank data) =>
+		                                 {
+			return false == lstPVPList.Exists((cPvpRank value) =>
+			                                 {
+				return ( data.lUserSeq == value.lUserSeq || data.strName == value.strName);
+			});
+		}) )
 		{
 			// 이전 대회의 정보와 다르게 하기 위해 리프레시 횟수 * 10 만큼 시드에 더해준다.
 			int		iTempAddSeed		= pUserInfo.sPvpInfo.iTournamentRefreshCount * 10;
