@@ -63,10 +63,10 @@ public class SimplePlane : MonoBehaviour
 
 		// Create the mesh data
 		this.mesh.vertices = new Vector3[] {
-			new Vector3(Mathf.FloorToInt(-this.width * 0.5f), Mathf.FloorToInt(this.height * 0.5f), 0),
-			new Vector3(Mathf.FloorToInt(this.width * 0.5f), Mathf.FloorToInt(this.height * 0.5f), 0),
-			new Vector3(Mathf.FloorToInt(-this.width * 0.5f), Mathf.FloorToInt(-this.height * 0.5f), 0),
-			new Vector3(Mathf.FloorToInt(this.width * 0.5f), Mathf.FloorToInt(-this.height * 0.5f), 0)
+			new Vector3(-this.width * 0.5f, this.height * 0.5f, 0),
+			new Vector3(this.width * 0.5f, this.height * 0.5f, 0),
+			new Vector3(-this.width * 0.5f, -this.height * 0.5f, 0),
+			new Vector3(this.width * 0.5f, -this.height * 0.5f, 0)
 		};
 		// UVs follow the vertex order: top-left, top-right, bottom-left, bottom-right.
 		this.mesh.uv = new Vector2[] {
@@ -89,10 +89,10 @@ public class SimplePlane : MonoBehaviour
 		// Only vertices change, so UVs and normals are kept. The collider is not resized; call
 		// UpdateCollider for that.
 		this.mesh.vertices = new Vector3[] {
-			new Vector3(Mathf.FloorToInt(-this.width * 0.5f), Mathf.FloorToInt(this.height * 0.5f), 0),
-			new Vector3(Mathf.FloorToInt(this.width * 0.5f), Mathf.FloorToInt(this.height * 0.5f), 0),
-			new Vector3(Mathf.FloorToInt(-this.width * 0.5f), Mathf.FloorToInt(-this.height * 0.5f), 0),
-			new Vector3(Mathf.FloorToInt(this.width * 0.5f), Mathf.FloorToInt(-this.height * 0.5f), 0)
+			new Vector3(-this.width * 0.5f, this.height * 0.5f, 0),
+			new Vector3(this.width * 0.5f, this.height * 0.5f, 0),
+			new Vector3(-this.width * 0.5f, -this.height * 0.5f, 0),
+			new Vector3(this.width * 0.5f, -this.height * 0.5f, 0)
 		};
 	}
 
