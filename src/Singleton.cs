@@ -13,7 +13,7 @@ public class CSingleton<T> where T : new()
     /// Created lazily on the first access to Instance, with no locking.
     /// </summary>
     static T instance = default(T);
-    private CSingleton() { }
+    protected CSingleton() { }
     public static T Instance
     {
         get
