@@ -48,7 +48,12 @@ public class cTeamInfo
     {
         cTeamCharacter pTeamCharacter = new cTeamCharacter();
         pTeamCharacter.iCharacterIndex = iCharacterIndex;
-        pTeamCharacter.btSlot = (byte)dicTeamCharacter.Count;
+        byte btFreeSlot = 0;
+        while (dicTeamCharacter.ContainsKey(btFreeSlot) == true)
+        {
+            btFreeSlot++;
+        }
+        pTeamCharacter.btSlot = btFreeSlot;
         pTeamCharacter.iUnitIndex = iUnitIndex;
         dicTeamCharacter.Add(pTeamCharacter.btSlot, pTeamCharacter);
     }
