@@ -177,7 +177,7 @@ public class CCharacterControl : CControl
 					sInfo.lstAttackStartDecisionTime = new List<float>();
 					while (xCharacter.Attribute(strAttributeName) != null)
 					{
-						sInfo.lstAttackStartDecisionTime.Add(float.Parse(xCharacter.Attribute(strAttributeName).Value));
+						sInfo.lstAttackStartDecisionTime.Add(float.Parse(xCharacter.Attribute(strAttributeName).Value, CultureInfo.InvariantCulture));
 						btNo++;
 						strAttributeName = "공격판정시작" + btNo;
 					}
@@ -190,7 +190,7 @@ public class CCharacterControl : CControl
 					sInfo.lstAttackEndDecisionTime = new List<float>();
 					while (xCharacter.Attribute(strAttributeName) != null)
 					{
-						sInfo.lstAttackEndDecisionTime.Add(float.Parse(xCharacter.Attribute(strAttributeName).Value));
+						sInfo.lstAttackEndDecisionTime.Add(float.Parse(xCharacter.Attribute(strAttributeName).Value, CultureInfo.InvariantCulture));
 						btNo++;
 						strAttributeName = "공격판정끝" + btNo;
 					}
@@ -256,17 +256,17 @@ public class CCharacterControl : CControl
 					{
 						case "Character": sStatus.iIndex = int.Parse(xAttr.Value); break;
 						case "Level": sStatus.sLevel = short.Parse(xAttr.Value); break;
-						case "체력": sStatus.fBaseHP = float.Parse(xAttr.Value); break;
-						case "공격력": sStatus.fBaseAttack = float.Parse(xAttr.Value); break;
-						case "방어력": sStatus.fBaseDeffence = float.Parse(xAttr.Value); break;
-						case "공격속도": sStatus.fAttackSpeed = float.Parse(xAttr.Value); break;
-						case "이동속도": sStatus.fMoveSpeed = float.Parse(xAttr.Value); break;
-						case "치명타율": sStatus.fCritical = float.Parse(xAttr.Value); break;
-						case "피하기거리": sStatus.fAvoidDistance = float.Parse(xAttr.Value); break;
-						case "피하기쿨타임": sStatus.fAvoidCoolTime = float.Parse(xAttr.Value); break;
-						case "회피율": sStatus.fAvoidPercent = float.Parse(xAttr.Value); break;
-						case "탐색범위": sStatus.fSearchRange = float.Parse(xAttr.Value); break;
-						case "오토범위": sStatus.fAutoRange = float.Parse(xAttr.Value); break;
+						case "체력": sStatus.fBaseHP = float.Parse(xAttr.Value, CultureInfo.InvariantCulture); break;
+						case "공격력": sStatus.fBaseAttack = float.Parse(xAttr.Value, CultureInfo.InvariantCulture); break;
+						case "방어력": sStatus.fBaseDeffence = float.Parse(xAttr.Value, CultureInfo.InvariantCulture); break;
+						case "공격속도": sStatus.fAttackSpeed = float.Parse(xAttr.Value, CultureInfo.InvariantCulture); break;
+						case "이동속도": sStatus.fMoveSpeed = float.Parse(xAttr.Value, CultureInfo.InvariantCulture); break;
+						case "치명타율": sStatus.fCritical = float.Parse(xAttr.Value, CultureInfo.InvariantCulture); break;
+						case "피하기거리": sStatus.fAvoidDistance = float.Parse(xAttr.Value, CultureInfo.InvariantCulture); break;
+						case "피하기쿨타임": sStatus.fAvoidCoolTime = float.Parse(xAttr.Value, CultureInfo.InvariantCulture); break;
+						case "회피율": sStatus.fAvoidPercent = float.Parse(xAttr.Value, CultureInfo.InvariantCulture); break;
+						case "탐색범위": sStatus.fSearchRange = float.Parse(xAttr.Value, CultureInfo.InvariantCulture); break;
+						case "오토범위": sStatus.fAutoRange = float.Parse(xAttr.Value, CultureInfo.InvariantCulture); break;
 					}
 				}
 				if (m_dicCharacterInfo.ContainsKey(sStatus.iIndex))
