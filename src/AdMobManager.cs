@@ -133,7 +133,11 @@ public class AdMobManager : MonoBehaviour {
     }
 
     public void DestroyBanner2() {
-        if (bannerView2 != null && m_bBannerViewHandle2) bannerView2.Destroy();
+        if (bannerView2 != null && m_bBannerViewHandle2) {
+            bannerView2.Destroy();
+            bannerView2 = null;
+            m_bBannerViewHandle2 = false;
+        }
     }
 
     public void DestroyInterstitial() {
