@@ -971,7 +971,7 @@ public class CChildChallengeReadyUI:CChildUI
     #region# 2.인터페이스 상에 세부 목록 분류 체크.
     foreach (int iKey in dicRewardItem.Keys)
     {
-      if (m_CUI.GetUI(m_CUI.SbString("receive_element(Clone)", iKey)) == null)//인스턴스한 리스트가 없을 경우
+      if (m_CUI.GetUI(m_CUI.SbString("receive_element(Clone)", curCnt)) == null)//인스턴스한 리스트가 없을 경우
       {
         copyIcon = Instantiate(resIcon);
         m_CUI.AddDynamicUI(copyIcon.transform, m_CUI.SbString("item_receive_grid", name), curCnt.ToString());
@@ -1168,7 +1168,7 @@ public class CChildChallengeReadyUI:CChildUI
     //구조면 리스트를 돌면서 미인스턴스 되어있으면 유지하고. 또 가변하게 될 경우 해당 로직을 이어줌. CSingletonUI 새로운 UI가 생길 경우 해당 UI에 대한 연출.
     foreach (int iKey in dicTotalRewardItem.Keys)
     {
-      if (m_CUI.GetUI(m_CUI.SbString("receive_element(Clone)", iKey)) == null)//인스턴스한 리스트가 없을 경우
+      if (m_CUI.GetUI(m_CUI.SbString("receive_element(Clone)", curCnt)) == null)//인스턴스한 리스트가 없을 경우
       {
         copyIcon = Instantiate(resIcon);
         m_CUI.AddDynamicUI(copyIcon.transform, m_CUI.SbString("item_receive_grid", name), curCnt.ToString());
