@@ -609,7 +609,7 @@ public class CChildPvpMatchUI : CChildUI
         {
             // Existing receive rows are reused by name, so reopening the popup does not stack
             // duplicates.
-            if (m_CUI.GetUI("receive_element(Clone)" + iKey) == null)
+            if (m_CUI.GetUI("receive_element(Clone)" + iCellCount) == null)
             {
                 newObjectElement = GameObject.Instantiate(goElement) as GameObject;
                 m_CUI.AddDynamicUI(newObjectElement.transform, "item_receive_grid" + strIndex, iCellCount.ToString());
@@ -781,7 +781,7 @@ public class CChildPvpMatchUI : CChildUI
 
         foreach (int iKey in dicReward.Keys)
         {
-            if (m_CUI.GetUI("receive_element(Clone)" + iKey) == null)
+            if (m_CUI.GetUI("receive_element(Clone)" + iCellCount) == null)
             {
                 newObjectElement = GameObject.Instantiate(goElement) as GameObject;
                 m_CUI.AddDynamicUI(newObjectElement.transform, "item_receive_grid" + strIndex, iCellCount.ToString());
