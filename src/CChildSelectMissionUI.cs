@@ -491,9 +491,8 @@ public class CChildSelectMissionUI : CChildUI
 		int iElement = 0;
 		foreach(int key in dicDrop.Keys)
 		{
-			// This existence check uses the item key, but new elements are registered under
-			// iElement. The two names differ in general.
-			if(null == m_CUI.GetUI(m_CUI.SbString("receive_element(Clone)",key)))
+			// The existence check uses iElement, the same index new elements are registered under.
+			if(null == m_CUI.GetUI(m_CUI.SbString("receive_element(Clone)",iElement)))
 			{
 				newColume = Instantiate(goRewardElement) as GameObject;
 				m_CUI.AddDynamicUI(newColume.transform, m_CUI.SbString("item_receive_grid",strIndex), iElement.ToString());
