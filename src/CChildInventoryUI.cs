@@ -2021,9 +2021,9 @@ public class CChildInventoryUI : CChildUI
 
         foreach (int iItemIndex in dicItem.Keys)
         {
-            // The element is looked up by item index but attached under the running position
-            // iCount. The widgets inside are then addressed by iCount.
-            if (m_CUI.GetUI(m_CUI.SbString("receive_element(Clone)", iItemIndex)) == null)
+            // The element is looked up and attached under the running position iCount. The widgets
+            // inside are then addressed by iCount.
+            if (m_CUI.GetUI(m_CUI.SbString("receive_element(Clone)", iCount)) == null)
             {
                 newColume = Instantiate(newElement);
                 m_CUI.AddDynamicUI(newColume.transform, m_CUI.SbString("item_receive_grid", strIndex), iCount.ToString());
