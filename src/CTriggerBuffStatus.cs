@@ -33,10 +33,11 @@ public class CTriggerBuffStatus : CTrigger
 		CVisualManager pVisualManager = (CVisualManager)Manager(EManagerID.MI_START_INIT);
 		
 		CVisual pVisual = pVisualManager.AddNotUseVisual("Prefabs/FX/FX_buff_sample", false, pUnit.pMove.vPosition, default(Quaternion));
-		// The index is read before the null check, so this line needs the visual to exist.
-		short sIndex = pVisual.sVisualIndex;
+		// The index is read only when the visual exists.
+		short sIndex = 0;
 		if(pVisual != null)
 		{
+			sIndex = pVisual.sVisualIndex;
 			pVisualManager.Attach(pUnit.pVisual.sVisualIndex, pVisual.sVisualIndex, pUnit.pVisual.pGameObject.name);
 		}
 
