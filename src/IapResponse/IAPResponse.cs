@@ -12,7 +12,7 @@ namespace IapResponse
         public string code;
         public string message;
 
-        public string ToString()
+        public override string ToString()
         {
             var sb = new System.Text.StringBuilder("[Status]\n");
             sb.Append("code: " + this.code + "\n");
