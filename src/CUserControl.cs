@@ -194,12 +194,15 @@ public class CUserControl : CControl
 	
 	public CUser GetUser( string strID )
 	{
-		if( SetUser( strID ) == false )
+		lock( m_dicUser )
 		{
-			return null;
+			if( SetUser( strID ) == false )
+			{
+				return null;
+			}
+			
+			return m_pUser;
 		}
-		
-		return m_pUser;
 	}
 	
 	/// <summary>
