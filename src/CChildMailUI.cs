@@ -517,7 +517,7 @@ public class CChildMailUI : CChildUI
 
         foreach (var item in outGameDic.Keys)
         {
-            if (m_CUI.GetUI(m_CUI.SbString("receive_element(Clone)",item)) == null)
+            if (m_CUI.GetUI(m_CUI.SbString("receive_element(Clone)",iCount)) == null)
             {
                 newColume = Instantiate(go);
                 m_CUI.AddDynamicUI(newColume.transform, m_CUI.SbString("item_receive_grid", strPopupSuffix), iCount.ToString());
