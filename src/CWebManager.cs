@@ -639,7 +639,10 @@ public class CWebManager : MonoBehaviour
                             // Reward elements already listed in dicSpecialReward are skipped.
                             if (_pShopSaveInfo.dicSpecialReward.ContainsKey(_pDailyControl.dicSpecialEvent[nEventKey][nRewardIdx].iElemIndex))
                                 continue;
-                            if (_pDailyControl.dicSpecialEvent[nEventKey][nRewardIdx].iCondition1 > 0)
+                            // mapclearcount and buycashitem are compared against iCondition2, as on the event screen.
+                            if (_pDailyControl.dicSpecialEvent[nEventKey][nRewardIdx].iCondition1 > 0
+                                && _pDailyControl.dicSpecialEvent[nEventKey][nRewardIdx].eEvent != e_EventSpecial.mapclearcount
+                                && _pDailyControl.dicSpecialEvent[nEventKey][nRewardIdx].eEvent != e_EventSpecial.buycashitem)
                             {
                                 nLimitCount = _pDailyControl.dicSpecialEvent[nEventKey][nRewardIdx].iCondition1;
                             }
