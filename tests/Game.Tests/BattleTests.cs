@@ -1,5 +1,5 @@
-// Mission select and play ready (job 5), the battle (job 6) and the auto clear of a cleared stage (job 7), played through
-// the host with the server stand-in.
+// Mission select and play ready, the battle and the auto clear of a cleared stage, played through the host with the
+// server stand-in.
 using System.Linq;
 using Xunit;
 

@@ -1,5 +1,5 @@
-// Dungeons (job 18), PvP and tournament (19), the pad in a paused battle (24), the last stage and its ending (22), hard
-// mode and quick clear (5, 7), played from the lobby through the host with the server stand-in.
+// Dungeons, PvP and tournament, the pad in a paused battle, the last stage and its ending, hard mode and quick clear,
+// played from the lobby through the host with the server stand-in.
 using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;

@@ -1,4 +1,4 @@
-// Hero management's skills, gear and rank (job 8, the rest), played through the host with the server stand-in.
+// Hero management's skills, gear and rank, played through the host with the server stand-in.
 using Xunit;
 
 [Collection("game")]

@@ -1,5 +1,4 @@
-// Hero management (job 8), formation and team buff (job 9), inventory (job 10), played through the host with the
-// server stand-in.
+// Hero management, formation and team buff, inventory, played through the host with the server stand-in.
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;

@@ -1,5 +1,5 @@
-// Mail (job 15), quests and daily login (job 16), special events (job 17), tutorial and notices (job 21), played
-// through the host with the server stand-in.
+// Mail, quests and daily login, special events, tutorial and notices, played through the host with the server
+// stand-in.
 using System.IO;
 using Xunit;
 

@@ -1,5 +1,5 @@
-// Language (job 2), options (3), chat (20), ads/social/leaderboards (23), keys and joypad (24),
-// played through the host with the server stand-in.
+// Language, options, chat, ads/social/leaderboards, keys and joypad, played through the host with the server
+// stand-in.
 using Xunit;
 
 [Collection("game")]

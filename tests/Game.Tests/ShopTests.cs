@@ -1,4 +1,4 @@
-// Shops (job 11), buying currency (job 12), gacha (job 13) and cores (job 14), played through the host from the lobby.
+// Shops, buying currency, gacha and cores, played through the host from the lobby.
 using System.Linq;
 using Xunit;
 

@@ -1,4 +1,4 @@
-// The start (job 1) and the local save file (job 4), played through the host with the server stand-in.
+// The start and the local save file, played through the host with the server stand-in.
 using Xunit;
 
 [Collection("game")]
