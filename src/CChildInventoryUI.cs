@@ -601,35 +601,35 @@ public class CChildInventoryUI : CChildUI
         m_CUI.EditButtonLinkFunction("gold_image001", "EH_btn_PressItemDetail", UIButtonMessage.Trigger.OnPress);
         // The gold and ruby icons pass these fixed indexes to the shared item detail popup, in the
         // same way the other icons pass item indexes.
-        m_CUI.SetUIData("gold_image001", (int)899998, UIButtonMessage.Trigger.OnPress);
+        m_CUI.SetUIData("gold_image001", 899998, UIButtonMessage.Trigger.OnPress);
 
         m_CUI.EditButtonLinkScript("gold_image001", m_CUI, UIButtonMessage.Trigger.OnRelease);
         m_CUI.EditButtonLinkFunction("gold_image001", "EH_btn_ReleaseItemDetail", UIButtonMessage.Trigger.OnRelease);
 
         m_CUI.EditButtonLinkScript("ruby_image001", m_CUI, UIButtonMessage.Trigger.OnPress);
         m_CUI.EditButtonLinkFunction("ruby_image001", "EH_btn_PressItemDetail", UIButtonMessage.Trigger.OnPress);
-        m_CUI.SetUIData("ruby_image001", (int)899999, UIButtonMessage.Trigger.OnPress);
+        m_CUI.SetUIData("ruby_image001", 899999, UIButtonMessage.Trigger.OnPress);
 
         m_CUI.EditButtonLinkScript("ruby_image001", m_CUI, UIButtonMessage.Trigger.OnRelease);
         m_CUI.EditButtonLinkFunction("ruby_image001", "EH_btn_ReleaseItemDetail", UIButtonMessage.Trigger.OnRelease);
 
         m_CUI.EditButtonLinkScript("honer_image001", m_CUI, UIButtonMessage.Trigger.OnPress);
         m_CUI.EditButtonLinkFunction("honer_image001", "EH_btn_PressItemDetail", UIButtonMessage.Trigger.OnPress);
-        m_CUI.SetUIData("honer_image001", (int)400007, UIButtonMessage.Trigger.OnPress);
+        m_CUI.SetUIData("honer_image001", 400007, UIButtonMessage.Trigger.OnPress);
 
         m_CUI.EditButtonLinkScript("honer_image001", m_CUI, UIButtonMessage.Trigger.OnRelease);
         m_CUI.EditButtonLinkFunction("honer_image001", "EH_btn_ReleaseItemDetail", UIButtonMessage.Trigger.OnRelease);
 
         m_CUI.EditButtonLinkScript("winner_image001", m_CUI, UIButtonMessage.Trigger.OnPress);
         m_CUI.EditButtonLinkFunction("winner_image001", "EH_btn_PressItemDetail", UIButtonMessage.Trigger.OnPress);
-        m_CUI.SetUIData("winner_image001", (int)400006, UIButtonMessage.Trigger.OnPress);
+        m_CUI.SetUIData("winner_image001", 400006, UIButtonMessage.Trigger.OnPress);
 
         m_CUI.EditButtonLinkScript("winner_image001", m_CUI, UIButtonMessage.Trigger.OnRelease);
         m_CUI.EditButtonLinkFunction("winner_image001", "EH_btn_ReleaseItemDetail", UIButtonMessage.Trigger.OnRelease);
 
         m_CUI.EditButtonLinkScript("challenge_image001", m_CUI, UIButtonMessage.Trigger.OnPress);
         m_CUI.EditButtonLinkFunction("challenge_image001", "EH_btn_PressItemDetail", UIButtonMessage.Trigger.OnPress);
-        m_CUI.SetUIData("challenge_image001", (int)400008, UIButtonMessage.Trigger.OnPress);
+        m_CUI.SetUIData("challenge_image001", 400008, UIButtonMessage.Trigger.OnPress);
 
         m_CUI.EditButtonLinkScript("challenge_image001", m_CUI, UIButtonMessage.Trigger.OnRelease);
         m_CUI.EditButtonLinkFunction("challenge_image001", "EH_btn_ReleaseItemDetail", UIButtonMessage.Trigger.OnRelease);

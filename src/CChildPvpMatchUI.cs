@@ -108,7 +108,7 @@ public class CChildPvpMatchUI : CChildUI
 
         m_CUI.EditButtonLinkScript("ruby_image007", m_CUI, UIButtonMessage.Trigger.OnPress);
         m_CUI.EditButtonLinkFunction("ruby_image007", "EH_btn_PressItemDetail", UIButtonMessage.Trigger.OnPress);
-        m_CUI.SetUIData("ruby_image007", (int)899999, UIButtonMessage.Trigger.OnPress);
+        m_CUI.SetUIData("ruby_image007", 899999, UIButtonMessage.Trigger.OnPress);
 
         m_CUI.EditButtonLinkScript("ruby_image007", m_CUI, UIButtonMessage.Trigger.OnRelease);
         m_CUI.EditButtonLinkFunction("ruby_image007", "EH_btn_ReleaseItemDetail", UIButtonMessage.Trigger.OnRelease);

@@ -804,22 +804,22 @@ public class CChildSelectMissionUI : CChildUI
 		m_CUI.EditButtonLinkScript("Btt_normal_reward_1", this, UIButtonMessage.Trigger.OnClick );
 		m_CUI.EditButtonLinkFunction("Btt_normal_reward_1", "EH_btn_reward_area", UIButtonMessage.Trigger.OnClick );
 		m_CUI.SetUIData( "Btt_normal_reward_1", stMapInfo.e_Type.normal, UIButtonMessage.Trigger.OnClick ); 
-		m_CUI.SetUIData2( "Btt_normal_reward_1", (int)1, UIButtonMessage.Trigger.OnClick ); 
+		m_CUI.SetUIData2( "Btt_normal_reward_1", 1, UIButtonMessage.Trigger.OnClick ); 
 
 		m_CUI.EditButtonLinkScript("Btt_normal_reward_2", this, UIButtonMessage.Trigger.OnClick );
 		m_CUI.EditButtonLinkFunction("Btt_normal_reward_2", "EH_btn_reward_area", UIButtonMessage.Trigger.OnClick );
 		m_CUI.SetUIData( "Btt_normal_reward_2", stMapInfo.e_Type.normal, UIButtonMessage.Trigger.OnClick ); 
-		m_CUI.SetUIData2( "Btt_normal_reward_2", (int)2, UIButtonMessage.Trigger.OnClick ); 
+		m_CUI.SetUIData2( "Btt_normal_reward_2", 2, UIButtonMessage.Trigger.OnClick ); 
 		
 		m_CUI.EditButtonLinkScript("Btt_normal_reward_3", this, UIButtonMessage.Trigger.OnClick );
 		m_CUI.EditButtonLinkFunction("Btt_normal_reward_3", "EH_btn_reward_area", UIButtonMessage.Trigger.OnClick );
 		m_CUI.SetUIData( "Btt_normal_reward_3", stMapInfo.e_Type.normal, UIButtonMessage.Trigger.OnClick ); 
-		m_CUI.SetUIData2( "Btt_normal_reward_3", (int)3, UIButtonMessage.Trigger.OnClick ); 
+		m_CUI.SetUIData2( "Btt_normal_reward_3", 3, UIButtonMessage.Trigger.OnClick ); 
 
 		m_CUI.EditButtonLinkScript("Btt_hard_reward_1", this, UIButtonMessage.Trigger.OnClick );
 		m_CUI.EditButtonLinkFunction("Btt_hard_reward_1", "EH_btn_reward_area", UIButtonMessage.Trigger.OnClick );
 		m_CUI.SetUIData( "Btt_hard_reward_1", stMapInfo.e_Type.hard, UIButtonMessage.Trigger.OnClick ); 
-		m_CUI.SetUIData2( "Btt_hard_reward_1", (int)1, UIButtonMessage.Trigger.OnClick ); 
+		m_CUI.SetUIData2( "Btt_hard_reward_1", 1, UIButtonMessage.Trigger.OnClick ); 
 
 		CSingleton<CGlobalUI>.Instance.SetMainUI( m_CUI );
 
