@@ -273,13 +273,13 @@ public class CGlobalUI
         // Every popup built here tags its instance with a fixed suffix and checks GetUI first.
         // That means a second request for the same popup type, while one is still open, is dropped
         // and never queued. The message of the later call is lost.
-        int num = 9999;
-        string strChildName = "popup_set_empty(Clone)" + num;
+        int iSuffix = 9999;
+        string strChildName = "popup_set_empty(Clone)" + iSuffix;
         if (pUI.GetUI(strChildName) == null)
         {
             GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(ResourceSwitcher.Load("GlobalPrefabs/popup_set_empty"));
-            pUI.AddDynamicUI(gameObject.transform, "Anchor", num.ToString());
-            pUI.EditUILabelText("txt_popup_set_empty_contents" + num, strMessage);
+            pUI.AddDynamicUI(gameObject.transform, "Anchor", iSuffix.ToString());
+            pUI.EditUILabelText("txt_popup_set_empty_contents" + iSuffix, strMessage);
             pUI.AddPopupUI(strChildName, CChildUI.EChildID.none);
         }
     }
@@ -290,13 +290,13 @@ public class CGlobalUI
         {
             return;
         }
-        int num = 9999;
-        string strChildName = "popup_set_empty_cha(Clone)" + num;
+        int iSuffix = 9999;
+        string strChildName = "popup_set_empty_cha(Clone)" + iSuffix;
         if (pUI.GetUI(strChildName) == null)
         {
             GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(ResourceSwitcher.Load("GlobalPrefabs/popup_set_empty_cha"));
-            pUI.AddDynamicUI(gameObject.transform, "Anchor", num.ToString());
-            pUI.EditUILabelText("txt_popup_set_empty_contents" + num, strMessage);
+            pUI.AddDynamicUI(gameObject.transform, "Anchor", iSuffix.ToString());
+            pUI.EditUILabelText("txt_popup_set_empty_contents" + iSuffix, strMessage);
             pUI.AddPopupUI(strChildName, CChildUI.EChildID.none);
         }
     }
@@ -307,16 +307,16 @@ public class CGlobalUI
         {
             return string.Empty;
         }
-        int num = 9999;
-        string strChildName = "popup_set_ok(Clone)" + num;
+        int iSuffix = 9999;
+        string strChildName = "popup_set_ok(Clone)" + iSuffix;
         if (pUI.GetUI(strChildName) == null)
         {
             GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(ResourceSwitcher.Load("GlobalPrefabs/popup_set_ok"));
-            pUI.AddDynamicUI(gameObject.transform, "Anchor", num.ToString());
-            pUI.EditUILabelText("txt_popup_set_ok_contents" + num, strMessage);
-            pUI.SetUIData("Btt_popup_set_ok" + num, ob, UIButtonMessage.Trigger.OnClick);
-            pUI.EditButtonLinkScript("Btt_popup_set_ok" + num, pUI, UIButtonMessage.Trigger.OnClick);
-            pUI.EditButtonLinkFunction("Btt_popup_set_ok" + num, strFunc, UIButtonMessage.Trigger.OnClick);
+            pUI.AddDynamicUI(gameObject.transform, "Anchor", iSuffix.ToString());
+            pUI.EditUILabelText("txt_popup_set_ok_contents" + iSuffix, strMessage);
+            pUI.SetUIData("Btt_popup_set_ok" + iSuffix, ob, UIButtonMessage.Trigger.OnClick);
+            pUI.EditButtonLinkScript("Btt_popup_set_ok" + iSuffix, pUI, UIButtonMessage.Trigger.OnClick);
+            pUI.EditButtonLinkFunction("Btt_popup_set_ok" + iSuffix, strFunc, UIButtonMessage.Trigger.OnClick);
             pUI.AddPopupUI(strChildName, CChildUI.EChildID.none);
         }
         // The child name is returned even when the popup already existed, so callers can close it
@@ -340,16 +340,16 @@ public class CGlobalUI
         }
         // Notice and error popups use their own suffixes, distinct from 9999, so their label and
         // button names never collide with an OK popup open at the same time.
-        int num = 99995556;
-        string strChildName = "popup_serverset(Clone)" + num;
+        int iSuffix = 99995556;
+        string strChildName = "popup_serverset(Clone)" + iSuffix;
         if (pUI.GetUI(strChildName) == null)
         {
             GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(ResourceSwitcher.Load("GlobalPrefabs/popup_serverset"));
-            pUI.AddDynamicUI(gameObject.transform, "Anchor", num.ToString());
+            pUI.AddDynamicUI(gameObject.transform, "Anchor", iSuffix.ToString());
             // The notice prefab reuses the label names of the OK popup, with this popup's own
             // suffix appended.
-            pUI.EditUILabelText("txt_popup_set_ok_contents" + num, strMessage);
-            pUI.EditUILabelText("txt_popup_set_ok_title" + num, strTitle);
+            pUI.EditUILabelText("txt_popup_set_ok_contents" + iSuffix, strMessage);
+            pUI.EditUILabelText("txt_popup_set_ok_title" + iSuffix, strTitle);
             pUI.AddPopupUI(strChildName, CChildUI.EChildID.none);
         }
         return strChildName;
@@ -361,24 +361,24 @@ public class CGlobalUI
         {
             return string.Empty;
         }
-        int num = 99995555;
-        string strChildName = "popup_set_ok_error(Clone)" + num;
+        int iSuffix = 99995555;
+        string strChildName = "popup_set_ok_error(Clone)" + iSuffix;
         if (pUI.GetUI(strChildName) == null)
         {
             GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(ResourceSwitcher.Load("GlobalPrefabs/popup_set_ok_error"));
-            pUI.AddDynamicUI(gameObject.transform, "Anchor", num.ToString());
-            pUI.EditUILabelText("txt_popup_set_ok_contents" + num, strMessage);
-            pUI.SetUIData("Btt_popup_set_ok" + num, ob, UIButtonMessage.Trigger.OnClick);
+            pUI.AddDynamicUI(gameObject.transform, "Anchor", iSuffix.ToString());
+            pUI.EditUILabelText("txt_popup_set_ok_contents" + iSuffix, strMessage);
+            pUI.SetUIData("Btt_popup_set_ok" + iSuffix, ob, UIButtonMessage.Trigger.OnClick);
             // When link is given, the OK button calls strFunc on that script instead of on pUI.
             if (link != null)
             {
-                pUI.EditButtonLinkScript("Btt_popup_set_ok" + num, link, UIButtonMessage.Trigger.OnClick);
+                pUI.EditButtonLinkScript("Btt_popup_set_ok" + iSuffix, link, UIButtonMessage.Trigger.OnClick);
             }
             else
             {
-                pUI.EditButtonLinkScript("Btt_popup_set_ok" + num, pUI, UIButtonMessage.Trigger.OnClick);
+                pUI.EditButtonLinkScript("Btt_popup_set_ok" + iSuffix, pUI, UIButtonMessage.Trigger.OnClick);
             }
-            pUI.EditButtonLinkFunction("Btt_popup_set_ok" + num, strFunc, UIButtonMessage.Trigger.OnClick);
+            pUI.EditButtonLinkFunction("Btt_popup_set_ok" + iSuffix, strFunc, UIButtonMessage.Trigger.OnClick);
             pUI.AddPopupUI(strChildName, CChildUI.EChildID.none);
         }
         return strChildName;
@@ -396,23 +396,23 @@ public class CGlobalUI
         {
             return string.Empty;
         }
-        int num = 9999;
-        string strChildName = "popup_set_ok_no(Clone)" + num;
+        int iSuffix = 9999;
+        string strChildName = "popup_set_ok_no(Clone)" + iSuffix;
         if (pUI.GetUI(strChildName) == null)
         {
             GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(ResourceSwitcher.Load("GlobalPrefabs/popup_set_ok_no"));
-            pUI.AddDynamicUI(gameObject.transform, "Anchor", num.ToString());
-            pUI.EditUILabelText("txt_popup_set_ok_no_contents" + num, strMessage);
-            pUI.SetUIData("Btt_popup_set_ok_no_ok" + num, ob, UIButtonMessage.Trigger.OnClick);
-            pUI.SetUIData2("Btt_popup_set_ok_no_ok" + num, ob2, UIButtonMessage.Trigger.OnClick);
-            pUI.EditButtonLinkScript("Btt_popup_set_ok_no_ok" + num, linkOK, UIButtonMessage.Trigger.OnClick);
-            pUI.EditButtonLinkFunction("Btt_popup_set_ok_no_ok" + num, strFunc, UIButtonMessage.Trigger.OnClick);
+            pUI.AddDynamicUI(gameObject.transform, "Anchor", iSuffix.ToString());
+            pUI.EditUILabelText("txt_popup_set_ok_no_contents" + iSuffix, strMessage);
+            pUI.SetUIData("Btt_popup_set_ok_no_ok" + iSuffix, ob, UIButtonMessage.Trigger.OnClick);
+            pUI.SetUIData2("Btt_popup_set_ok_no_ok" + iSuffix, ob2, UIButtonMessage.Trigger.OnClick);
+            pUI.EditButtonLinkScript("Btt_popup_set_ok_no_ok" + iSuffix, linkOK, UIButtonMessage.Trigger.OnClick);
+            pUI.EditButtonLinkFunction("Btt_popup_set_ok_no_ok" + iSuffix, strFunc, UIButtonMessage.Trigger.OnClick);
             // Both buttons carry the same ob and ob2 payloads, so the cancel handler receives the
             // same data as the OK handler.
-            pUI.SetUIData("Btt_popup_set_ok_no_no" + num, ob, UIButtonMessage.Trigger.OnClick);
-            pUI.SetUIData2("Btt_popup_set_ok_no_no" + num, ob2, UIButtonMessage.Trigger.OnClick);
-            pUI.EditButtonLinkScript("Btt_popup_set_ok_no_no" + num, linkNO, UIButtonMessage.Trigger.OnClick);
-            pUI.EditButtonLinkFunction("Btt_popup_set_ok_no_no" + num, strFuncCancel, UIButtonMessage.Trigger.OnClick);
+            pUI.SetUIData("Btt_popup_set_ok_no_no" + iSuffix, ob, UIButtonMessage.Trigger.OnClick);
+            pUI.SetUIData2("Btt_popup_set_ok_no_no" + iSuffix, ob2, UIButtonMessage.Trigger.OnClick);
+            pUI.EditButtonLinkScript("Btt_popup_set_ok_no_no" + iSuffix, linkNO, UIButtonMessage.Trigger.OnClick);
+            pUI.EditButtonLinkFunction("Btt_popup_set_ok_no_no" + iSuffix, strFuncCancel, UIButtonMessage.Trigger.OnClick);
             pUI.AddPopupUI(strChildName, CChildUI.EChildID.none);
         }
         return strChildName;
@@ -608,12 +608,12 @@ public class CGlobalUI
     /// </summary>
     public static CUnit MakeNpcUnit(CUI pUI, stCardInfo sCardInfo, Vector3 v3Position, float fScale = 1f, bool bLayer = true, bool bForce = false)
     {
-        GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(ResourceSwitcher.Load(sCardInfo.strModelFile, typeof(GameObject)), Vector3.zero, Quaternion.identity);
-        pUI.SetLocalRotation(gameObject.name, new Vector3(0f, -170f, 0f), gameObject);
+        GameObject pModel = (GameObject)UnityEngine.Object.Instantiate(ResourceSwitcher.Load(sCardInfo.strModelFile, typeof(GameObject)), Vector3.zero, Quaternion.identity);
+        pUI.SetLocalRotation(pModel.name, new Vector3(0f, -170f, 0f), pModel);
         CCardControl cCardControl = (CCardControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_CARD_CONTROL);
         CMonsterInfo cMonsterInfo = new CMonsterInfo();
         cCardControl.FillCard(0, sCardInfo, cMonsterInfo);
-        GameObject gameObject2 = (GameObject)UnityEngine.Object.Instantiate(ResourceSwitcher.Load("Prefabs/FX/FX_blackshadow"));
+        GameObject pShadow = (GameObject)UnityEngine.Object.Instantiate(ResourceSwitcher.Load("Prefabs/FX/FX_blackshadow"));
         CUnit cUnit = new CUnit();
         cUnit.iIndex = sCardInfo.iIndex;
         // A monster preview has no owning user, so the card index is reused as the user sequence.
@@ -622,7 +622,7 @@ public class CGlobalUI
         cUnit.pUnitInfo = cMonsterInfo;
         cUnit.InitUnit(true);
         cUnit.pVisual = new CVisual();
-        cUnit.pVisual.pGameObject = gameObject;
+        cUnit.pVisual.pGameObject = pModel;
         cUnit.pVisual.Init(sCardInfo.strModelFile, true, false);
         // Textures already cached on the visual are applied to the matching renderer materials
         // first, and the cache is then emptied. It is rebuilt below from the card's own texture
@@ -686,16 +686,16 @@ public class CGlobalUI
                                 string name2 = renderer2.name;
                                 for (int l = 0; l < renderer2.materials.Length; l++)
                                 {
-                                    string text = string.Empty;
+                                    string strTexturePath = string.Empty;
                                     if (l < cUnit.sCardInfo.dicTexturePart[name2].Count)
                                     {
-                                        text = cUnit.sCardInfo.dicTexturePart[name2][l];
+                                        strTexturePath = cUnit.sCardInfo.dicTexturePart[name2][l];
                                     }
                                     // An empty path or a texture that fails to load leaves that
                                     // material unchanged.
-                                    if (!(text == string.Empty))
+                                    if (!(strTexturePath == string.Empty))
                                     {
-                                        Texture2D texture2D = (Texture2D)ResourceSwitcher.Load(text, typeof(Texture2D));
+                                        Texture2D texture2D = (Texture2D)ResourceSwitcher.Load(strTexturePath, typeof(Texture2D));
                                         if (texture2D != null)
                                         {
                                             if (!cUnit.pVisual.dicTexturePart.ContainsKey(name2))
@@ -717,14 +717,14 @@ public class CGlobalUI
             }
         }
         cUnit.pObjectShadowVisual = new CVisual();
-        cUnit.pObjectShadowVisual.pGameObject = gameObject2;
-        cUnit.pObjectShadowVisual.pTransform = gameObject2.transform;
+        cUnit.pObjectShadowVisual.pGameObject = pShadow;
+        cUnit.pObjectShadowVisual.pTransform = pShadow.transform;
         // The shadow is parented to the model and zeroed locally, so it follows the unit. It is
         // scaled along with the model on the next line.
-        gameObject2.transform.parent = gameObject.transform;
-        pUI.SetLocalPosition(gameObject2.name, Vector3.zero, gameObject2);
-        pUI.SetLocalScale(gameObject.name, new Vector3(fScale, fScale, fScale), gameObject);
-        cUnit.pAnimatorController = gameObject.GetComponentInChildren<CAnimatorMonster>();
+        pShadow.transform.parent = pModel.transform;
+        pUI.SetLocalPosition(pShadow.name, Vector3.zero, pShadow);
+        pUI.SetLocalScale(pModel.name, new Vector3(fScale, fScale, fScale), pModel);
+        cUnit.pAnimatorController = pModel.GetComponentInChildren<CAnimatorMonster>();
         cUnit.GetAnimatorMonster().SetUnit(cUnit);
         Quaternion identity = Quaternion.identity;
         cUnit.pMonsterInfo.bCreatePosition = true;
@@ -733,7 +733,7 @@ public class CGlobalUI
         cUnit.pMonsterInfo.v3CreatePosition = v3Position;
         cUnit.pMonsterInfo.v3CreateRotation = identity.eulerAngles;
         cUnit.AnimatorMonsterStart();
-        cUnit.pAnimatorController.pNavMeshAgent = gameObject.GetComponentInChildren<UnityEngine.AI.NavMeshAgent>();
+        cUnit.pAnimatorController.pNavMeshAgent = pModel.GetComponentInChildren<UnityEngine.AI.NavMeshAgent>();
         // The agent is fetched without a null check, so the model prefab must contain a
         // NavMeshAgent.
         cUnit.pAnimatorController.pNavMeshAgent.enabled = true;
@@ -877,20 +877,20 @@ public class CGlobalUI
         byte b = 0;
         // Hit rate and critical rate are percentages of iShootCount. For example, 60 hits out of
         // 100 shots is 60, and 20 criticals out of 100 shots is 20.
-        float num = (float)mainPlayer.iHitCount / (float)mainPlayer.iShootCount * 100f;
-        float num2 = (float)mainPlayer.iHitCriticalCount / (float)mainPlayer.iShootCount * 100f;
+        float fHitRate = (float)mainPlayer.iHitCount / (float)mainPlayer.iShootCount * 100f;
+        float fCriticalRate = (float)mainPlayer.iHitCriticalCount / (float)mainPlayer.iShootCount * 100f;
         // The branches are checked in order and the first match wins. A death with a hit rate of
         // at least 50 and below 80 picks case 1, even on the map indices listed in the next
         // branch.
-        if (mainPlayer.bDied && 50f <= num && num < 80f)
+        if (mainPlayer.bDied && 50f <= fHitRate && fHitRate < 80f)
         {
             b = 1;
         }
-        else if (mainPlayer.bDied && num < 50f || mapInfo.iIndex == 10015 || mapInfo.iIndex == 20015 || mapInfo.iIndex == 30015 || mapInfo.iIndex == 30002 || (!CSingleton<CClient>.Instance.pGameMode.bTimeOver && mapInfo.iIndex == 30006))
+        else if (mainPlayer.bDied && fHitRate < 50f || mapInfo.iIndex == 10015 || mapInfo.iIndex == 20015 || mapInfo.iIndex == 30015 || mapInfo.iIndex == 30002 || (!CSingleton<CClient>.Instance.pGameMode.bTimeOver && mapInfo.iIndex == 30006))
         {
             b = 2;
         }
-        else if (mainPlayer.bDied && 80f <= num && num2 < 50f)
+        else if (mainPlayer.bDied && 80f <= fHitRate && fCriticalRate < 50f)
         {
             b = 3;
         }
@@ -958,8 +958,8 @@ public class CGlobalUI
     /// </summary>
     public void UseItemPanel(CUI pUI)
     {
-        bool flag = CSingleton<CClient>.Instance.pUser.pUserInfo.IsLiveItem(false);
-        if (flag)
+        bool bLiveItem = CSingleton<CClient>.Instance.pUser.pUserInfo.IsLiveItem(false);
+        if (bLiveItem)
         {
             if (pUI.strThisScene == CDefine.strSceneCharacter)
             {
@@ -973,14 +973,14 @@ public class CGlobalUI
             {
                 if (pUI.GetUI("use_item_panel(Clone)") == null)
                 {
-                    GameObject gameObject2 = (GameObject)UnityEngine.Object.Instantiate(ResourceSwitcher.Load("Prefabs/UI/use_item_panel"));
-                    pUI.AddDynamicUI(gameObject2.transform, "Anchor", string.Empty);
+                    GameObject pMainPanel = (GameObject)UnityEngine.Object.Instantiate(ResourceSwitcher.Load("Prefabs/UI/use_item_panel"));
+                    pUI.AddDynamicUI(pMainPanel.transform, "Anchor", string.Empty);
                 }
             }
             else if (pUI.GetUI("use_item02_panel(Clone)") == null)
             {
-                GameObject gameObject3 = (GameObject)UnityEngine.Object.Instantiate(ResourceSwitcher.Load("Prefabs/UI/use_item02_panel"));
-                pUI.AddDynamicUI(gameObject3.transform, "Anchor", string.Empty);
+                GameObject pOtherPanel = (GameObject)UnityEngine.Object.Instantiate(ResourceSwitcher.Load("Prefabs/UI/use_item02_panel"));
+                pUI.AddDynamicUI(pOtherPanel.transform, "Anchor", string.Empty);
             }
         }
         CItemControl cItemControl = (CItemControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_ITEM_CONTROL);
@@ -1134,16 +1134,16 @@ public class CGlobalUI
         this.m_fAdUpdateTime = Time.time + 1f;
         // The remaining ad wait in seconds is split into zero-padded minutes and seconds. 125
         // shows as "02:05".
-        int num = CSingleton<CClient>.Instance.pUser.pUserInfo.LimitAdTime();
-        string text = (num / 60).ToString();
-        if (text.Length == 1)
+        int iAdWaitSeconds = CSingleton<CClient>.Instance.pUser.pUserInfo.LimitAdTime();
+        string strAdMinutes = (iAdWaitSeconds / 60).ToString();
+        if (strAdMinutes.Length == 1)
         {
-            text = "0" + text;
+            strAdMinutes = "0" + strAdMinutes;
         }
-        string text2 = (num % 60).ToString();
-        if (text2.Length == 1)
+        string strAdSeconds = (iAdWaitSeconds % 60).ToString();
+        if (strAdSeconds.Length == 1)
         {
-            text2 = "0" + text2;
+            strAdSeconds = "0" + strAdSeconds;
         }
         // The counter shows the ads left today out of a cap of 5. Having used 2 shows "(3/5)".
         pUI.EditUILabelText("txt_show_ADpop_num", pUI.SbString(new object[]
@@ -1158,7 +1158,7 @@ public class CGlobalUI
         // label depends on the wait alone.
         if (pUI.GetPopupUI(CChildUI.EChildID.buyCash) != null)
         {
-            pUI.ActiveUI("txt_show_AD_time3", num > 0, false);
+            pUI.ActiveUI("txt_show_AD_time3", iAdWaitSeconds > 0, false);
         }
         else
         {
@@ -1166,7 +1166,7 @@ public class CGlobalUI
         }
         if (pUI.GetPopupUI(CChildUI.EChildID.buyPoint) != null)
         {
-            pUI.ActiveUI("txt_show_AD_time4", num > 0, false);
+            pUI.ActiveUI("txt_show_AD_time4", iAdWaitSeconds > 0, false);
         }
         else
         {
@@ -1174,7 +1174,7 @@ public class CGlobalUI
         }
         if (pUI.GetPopupUI(CChildUI.EChildID.buyGold) != null)
         {
-            pUI.ActiveUI("txt_show_AD_time5", num > 0, false);
+            pUI.ActiveUI("txt_show_AD_time5", iAdWaitSeconds > 0, false);
         }
         else
         {
@@ -1184,28 +1184,28 @@ public class CGlobalUI
         {
             "txt_show_AD_time3",
             "side"
-        }), num > 0, false);
+        }), iAdWaitSeconds > 0, false);
         // While a wait remains, the ad buttons are disabled. Each is toggled only when its state
         // differs, so the buttons are not reset every second.
-        if (num > 0)
+        if (iAdWaitSeconds > 0)
         {
             pUI.EditUILabelText("txt_show_AD_time3", pUI.SbString(new object[]
             {
-                text,
+                strAdMinutes,
                 ":",
-                text2
+                strAdSeconds
             }));
             pUI.EditUILabelText("txt_show_AD_time4", pUI.SbString(new object[]
             {
-                text,
+                strAdMinutes,
                 ":",
-                text2
+                strAdSeconds
             }));
             pUI.EditUILabelText("txt_show_AD_time5", pUI.SbString(new object[]
             {
-                text,
+                strAdMinutes,
                 ":",
-                text2
+                strAdSeconds
             }));
             pUI.EditUILabelText(pUI.SbString(new object[]
             {
@@ -1213,9 +1213,9 @@ public class CGlobalUI
                 "side"
             }), pUI.SbString(new object[]
             {
-                text,
+                strAdMinutes,
                 ":",
-                text2
+                strAdSeconds
             }));
             if (pUI.GetUIButtonEnabled("Btt_show_ADpop_menu03"))
             {
@@ -1289,19 +1289,19 @@ public class CGlobalUI
         // The life countdown runs over a fixed 300-second cycle that starts at lLifeDateKey. With
         // 75 seconds gone since that key, 225 remain, so this gives 3 minutes and line 1172 gives
         // 45 seconds.
-        int num2 = (300 - (int)timeSpan.TotalSeconds) / 60;
+        int iLifeMinutes = (300 - (int)timeSpan.TotalSeconds) / 60;
         // Only the seconds part is zero-padded. 3 minutes and 5 seconds shows as "3:05", and the
         // minutes are never padded.
-        int num3 = (300 - (int)timeSpan.TotalSeconds) % 60;
-        string str = num3.ToString();
-        if (num3 < 10)
+        int iLifeSeconds = (300 - (int)timeSpan.TotalSeconds) % 60;
+        string strLifeSeconds = iLifeSeconds.ToString();
+        if (iLifeSeconds < 10)
         {
-            str = "0" + num3.ToString();
+            strLifeSeconds = "0" + iLifeSeconds.ToString();
         }
         pUI.EditUILabelText("txt_show_life_add_time3", pUI.SbString(new object[]
         {
             "[",
-            num2.ToString() + ":" + str,
+            iLifeMinutes.ToString() + ":" + strLifeSeconds,
             "] +1"
         }));
     }
