@@ -32,16 +32,16 @@ public class CChildPlayReadyUI : CChildUI
 		CAdvanceControl advanceCtrl = (CAdvanceControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_ADVANCE_CONTROL);
 		int iSelectMap = CSingleton<CClient>.Instance.pGameMode.iSelectMap;
 		stMapInfo info = mapCtrl.GetMapInfo(iSelectMap);
-		bool flag = false;
+		bool bJoypadFocused = false;
 		int iIndex = info.iIndex;
-		GameObject gameObject;
+		GameObject pPanel;
 		// The panel prefab is instantiated only when no clone already exists. A repeat call to
 		// Start therefore reuses the open popup instead of stacking a second one.
 		if (m_CUI.GetUI(m_CUI.SbString((object)"demong_map_stage_detail(Clone)")) == null)
 		{
-			gameObject = (GameObject)Object.Instantiate(ResourceSwitcher.Load("Prefabs/demong_ui/demong_map_stage_detail"));
-			m_CUI.AddDynamicUI(gameObject.transform, "Anchor");
-			m_CUI.AddPopupUI(((Object)gameObject).name, CChildUI.EChildID.playReady);
+			pPanel = (GameObject)Object.Instantiate(ResourceSwitcher.Load("Prefabs/demong_ui/demong_map_stage_detail"));
+			m_CUI.AddDynamicUI(pPanel.transform, "Anchor");
+			m_CUI.AddPopupUI(((Object)pPanel).name, CChildUI.EChildID.playReady);
 		}
 		m_CUI.SetLocalPosition("demong_map_stage_detail", Vector3.zero);
 		int lastClearMapInfo = mapCtrl.GetLastClearMapInfo(stMapInfo.e_Type.normal);
@@ -54,12 +54,12 @@ public class CChildPlayReadyUI : CChildUI
 		}
 		// If the area text is empty, only the stage name is shown, which avoids a label like "
 		// (Name)" with a leading space.
-		string text = m_CUI.SbString(lang.GetText(info.iCodeArea), " (", lang.GetText(info.iCodeName), ")");
+		string strStageName = m_CUI.SbString(lang.GetText(info.iCodeArea), " (", lang.GetText(info.iCodeName), ")");
 		if (string.IsNullOrEmpty(lang.GetText(info.iCodeArea)))
 		{
-			text = lang.GetText(info.iCodeName);
+			strStageName = lang.GetText(info.iCodeName);
 		}
-		m_CUI.EditUILabelText("txt_stage_name", text);
+		m_CUI.EditUILabelText("txt_stage_name", strStageName);
 		m_CUI.EditUILabelText("txt_explain", info.iCodeExplain);
 		m_CUI.EditUILabelText("txt_round_num", m_CUI.SbString("Round ", info.usRound));
 		m_CUI.EditUILabelText("txt_hart_num", info.btWinEnergy.ToString());
@@ -76,12 +76,12 @@ public class CChildPlayReadyUI : CChildUI
 		// This is the event bonus to daily tries for this stage type, floored to a whole number.
 		// It is added to both the remaining count and the maximum. For example, btTryCount 5,
 		// bonus 2 and 3 used shows "4/7".
-		int num = Mathf.FloorToInt(dailyControl.GetSpecialEventValue(e_EventSpecial.mappluscount, (byte)info.eType));
-		if (num > 0)
+		int iBonusTries = Mathf.FloorToInt(dailyControl.GetSpecialEventValue(e_EventSpecial.mappluscount, (byte)info.eType));
+		if (iBonusTries > 0)
 		{
 			m_CUI.ActiveUI("event_group", true);
 			int specialEventIndex = dailyControl.GetSpecialEventIndex(e_EventSpecial.mappluscount, (byte)info.eType);
-			string value = lang.GetText(dailyControl.dicSpecialEvent[specialEventIndex][0].iCodeSub).Replace("[value]", num.ToString());
+			string value = lang.GetText(dailyControl.dicSpecialEvent[specialEventIndex][0].iCodeSub).Replace("[value]", iBonusTries.ToString());
 			m_CUI.EditUILabelText("event_text", value);
 		}
 		else
@@ -92,34 +92,34 @@ public class CChildPlayReadyUI : CChildUI
 		// of the same type.
 		if (info.eType == stMapInfo.e_Type.hard)
 		{
-			m_CUI.EditUILabelText("txt_Clear_nm", m_CUI.SbString(num + info.btTryCount - mapCtrl.GetDayTryCount(iIndex), "/", info.btTryCount + num));
+			m_CUI.EditUILabelText("txt_Clear_nm", m_CUI.SbString(iBonusTries + info.btTryCount - mapCtrl.GetDayTryCount(iIndex), "/", info.btTryCount + iBonusTries));
 		}
 		else
 		{
-			m_CUI.EditUILabelText("txt_Clear_nm", m_CUI.SbString(num + info.btTryCount - mapCtrl.GetDayTypeTryCount(info.eType), "/", info.btTryCount + num));
+			m_CUI.EditUILabelText("txt_Clear_nm", m_CUI.SbString(iBonusTries + info.btTryCount - mapCtrl.GetDayTypeTryCount(info.eType), "/", info.btTryCount + iBonusTries));
 		}
 		m_CUI.EditButtonLinkScript("Btt_close", m_CUI, UIButtonMessage.Trigger.OnClick);
 		m_CUI.EditButtonLinkFunction("Btt_close", "RemovePopupUI", UIButtonMessage.Trigger.OnClick);
-		bool flag2 = mapCtrl.CheckStageClear(iIndex);
-		m_CUI.ActiveUI("txt_Cleared", flag2);
-		m_CUI.ActiveUI("txt_new_land", !flag2);
+		bool bCleared = mapCtrl.CheckStageClear(iIndex);
+		m_CUI.ActiveUI("txt_Cleared", bCleared);
+		m_CUI.ActiveUI("txt_new_land", !bCleared);
 		m_CUI.EditUILabelText("txt_select_auto_clear_stage", 10000199);
 		CShopControl cShopControl = (CShopControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_SHOP_CONTROL);
 		stShopItem stShopItem = cShopControl.GetShopItemInfo(706);
-		bool flag3 = false;
+		bool bLiftAutoClearLock = false;
 		// Hard stages whose daily tries are used up disable play, rotation and the paid auto-clear
 		// buttons. The auto-clear button stays usable, but its label changes and its lock is
-		// lifted (see flag3).
-		bool flag4 = info.eType == stMapInfo.e_Type.hard && num + info.btTryCount <= mapCtrl.GetDayTryCount(info.iIndex);
-		if (info.eType == stMapInfo.e_Type.hard && num + info.btTryCount <= mapCtrl.GetDayTryCount(info.iIndex))
+		// lifted (see bLiftAutoClearLock).
+		bool bOutOfTries = info.eType == stMapInfo.e_Type.hard && iBonusTries + info.btTryCount <= mapCtrl.GetDayTryCount(info.iIndex);
+		if (info.eType == stMapInfo.e_Type.hard && iBonusTries + info.btTryCount <= mapCtrl.GetDayTryCount(info.iIndex))
 		{
-			flag3 = true;
+			bLiftAutoClearLock = true;
 			m_CUI.EditUILabelText("txt_select_auto_clear_stage", 20000698);
 		}
-		m_CUI.SetUIButtonEnabled("Btt_select_stage", !flag4);
-		m_CUI.SetUIButtonEnabled("Btt_stage_rotation", !flag4);
-		m_CUI.SetUIButtonEnabled("Btt_select_auto_10clear_stage", !flag4);
-		m_CUI.SetUIButtonEnabled("Btt_select_auto_30clear_stage", !flag4);
+		m_CUI.SetUIButtonEnabled("Btt_select_stage", !bOutOfTries);
+		m_CUI.SetUIButtonEnabled("Btt_stage_rotation", !bOutOfTries);
+		m_CUI.SetUIButtonEnabled("Btt_select_auto_10clear_stage", !bOutOfTries);
+		m_CUI.SetUIButtonEnabled("Btt_select_auto_30clear_stage", !bOutOfTries);
 		stClearMapInfo clearMap = mapCtrl.GetClearMap(info.iIndex);
 		CUserInfo.e_MapResult eMapResult = CUserInfo.e_MapResult.F;
 		if (clearMap != null)
@@ -287,7 +287,7 @@ public class CChildPlayReadyUI : CChildUI
 		m_CUI.SetUIData2("Btt_select_auto_clear_stage", 1, UIButtonMessage.Trigger.OnClick);
 		// Auto-clear is unlocked by an S rank. It is also unlocked on a hard stage whose daily
 		// tries are used up.
-		m_CUI.ActiveUI("auto_clear_stage_lock", eMapResult != CUserInfo.e_MapResult.S && !flag3);
+		m_CUI.ActiveUI("auto_clear_stage_lock", eMapResult != CUserInfo.e_MapResult.S && !bLiftAutoClearLock);
 		cShopSaveInfo pShopSaveInfo = CSingleton<CClient>.Instance.pUser.pUserInfo.pShopSaveInfo;
 		// By default the 10-clear button opens the purchase of shop item 1001. For S-ranked stages
 		// it is rewired below to run ten auto-clears directly, so the order of these two wirings
@@ -323,12 +323,12 @@ public class CChildPlayReadyUI : CChildUI
 			m_CUI.SetUIData("Btt_select_auto_30clear_stage", iIndex, UIButtonMessage.Trigger.OnClick);
 			m_CUI.SetUIData2("Btt_select_auto_30clear_stage", 30, UIButtonMessage.Trigger.OnClick);
 		}
-		// flag is a local that starts false on every call, so this block always runs. It cancels
+		// bJoypadFocused is a local that starts false on every call, so this block always runs. It cancels
 		// earlier coroutines, including any monster-list build still pending, and then focuses the
 		// play button for joypad input.
-		if (!flag)
+		if (!bJoypadFocused)
 		{
-			flag = true;
+			bJoypadFocused = true;
 			StopAllCoroutines();
 			StartCoroutine(CSingletonMono<JoypadManager>.newInstance.InputJoyPadSelectForce(0.1f, m_CUI.SbString("Btt_select_stage")));
 		}
@@ -378,15 +378,15 @@ public class CChildPlayReadyUI : CChildUI
 		}
 		for (int i = 0; i < sMapInfo.lstMonsterNormal.Count; i++)
 		{
-			int num = sMapInfo.lstMonsterBoss.Count + i;
-			if (m_CUI.GetUI(m_CUI.SbString("monster_list_element(Clone)", num)) == null)
+			int iSlot = sMapInfo.lstMonsterBoss.Count + i;
+			if (m_CUI.GetUI(m_CUI.SbString("monster_list_element(Clone)", iSlot)) == null)
 			{
 				newColume = Object.Instantiate(go);
-				m_CUI.AddDynamicUI(newColume.transform, "monster_list_grid", num.ToString());
+				m_CUI.AddDynamicUI(newColume.transform, "monster_list_grid", iSlot.ToString());
 			}
-			m_CUI.ActiveUI(m_CUI.SbString("mon_text", num), false);
-			m_CUI.EditUISprite(m_CUI.SbString("mon_image", num), sMapInfo.lstMonsterNormal[i]);
-			m_CUI.SetColor(m_CUI.SbString("mon_boss_line", num), Color.white, false);
+			m_CUI.ActiveUI(m_CUI.SbString("mon_text", iSlot), false);
+			m_CUI.EditUISprite(m_CUI.SbString("mon_image", iSlot), sMapInfo.lstMonsterNormal[i]);
+			m_CUI.SetColor(m_CUI.SbString("mon_boss_line", iSlot), Color.white, false);
 		}
 		// Bounds are restricted and the grid repositioned after all elements are added, so the
 		// scroll view fits the final element count.
@@ -404,19 +404,19 @@ public class CChildPlayReadyUI : CChildUI
 		{
 			return;
 		}
-		int num = (int)m_CUI.GetUIData(((Object)(GameObject)data).name);
+		int iMapIndex = (int)m_CUI.GetUIData(((Object)(GameObject)data).name);
 		CSingleton<CClient>.Instance.pGameMode.bAutoFire = false;
 		CMapControl cMapControl = (CMapControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_START_INIT);
-		stMapInfo mapInfo = cMapControl.GetMapInfo(num);
+		stMapInfo mapInfo = cMapControl.GetMapInfo(iMapIndex);
 		if (mapInfo.iIndex == 0)
 		{
 			return;
 		}
 		CDailyControl cDailyControl = (CDailyControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_DAILY_CONTROL);
-		int num2 = Mathf.FloorToInt(cDailyControl.GetSpecialEventValue(e_EventSpecial.mappluscount, (byte)mapInfo.eType));
+		int iBonusTries = Mathf.FloorToInt(cDailyControl.GetSpecialEventValue(e_EventSpecial.mappluscount, (byte)mapInfo.eType));
 		// Out of tries: a hard stage has used its per-stage tries, or another type with a nonzero
 		// limit has used its shared tries. A limit of zero never blocks a non-hard stage.
-		if (mapInfo.eType == stMapInfo.e_Type.hard && num2 + mapInfo.btTryCount <= cMapControl.GetDayTryCount(mapInfo.iIndex) || (mapInfo.eType != stMapInfo.e_Type.hard && num2 + mapInfo.btTryCount != 0 && num2 + mapInfo.btTryCount <= cMapControl.GetDayTypeTryCount(mapInfo.eType)))
+		if (mapInfo.eType == stMapInfo.e_Type.hard && iBonusTries + mapInfo.btTryCount <= cMapControl.GetDayTryCount(mapInfo.iIndex) || (mapInfo.eType != stMapInfo.e_Type.hard && iBonusTries + mapInfo.btTryCount != 0 && iBonusTries + mapInfo.btTryCount <= cMapControl.GetDayTypeTryCount(mapInfo.eType)))
 		{
 			CShopControl cShopControl = (CShopControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_SHOP_CONTROL);
 			stShopItem shopItemInfo = cShopControl.GetShopItemInfo(706);
@@ -452,7 +452,7 @@ public class CChildPlayReadyUI : CChildUI
 			CSingleton<CClient>.Instance.pGameMode.fStartTime = Time.time;
 			CSingleton<CClient>.Instance.pUser.pUserInfo.ResetExperience();
 			CSingleton<CClient>.Instance.pUser.pUserInfo.SetLastSelectMap(mapInfo);
-			CSingleton<CGlobalUI>.Instance.iSelectMap = (CSingleton<CClient>.Instance.pGameMode.iSelectMap = num);
+			CSingleton<CGlobalUI>.Instance.iSelectMap = (CSingleton<CClient>.Instance.pGameMode.iSelectMap = iMapIndex);
 			CSingleton<CGlobalUI>.Instance.dicHuntMonster.Clear();
 			CSingleton<CGlobalUI>.Instance.SetMainUI(m_CUI);
 			CSingleton<CFileControl>.Instance.SaveFile(false);
@@ -470,19 +470,19 @@ public class CChildPlayReadyUI : CChildUI
 		{
 			return;
 		}
-		int num = (int)m_CUI.GetUIData(((Object)(GameObject)data).name);
+		int iMapIndex = (int)m_CUI.GetUIData(((Object)(GameObject)data).name);
 		// bAutoFire is set before any of the checks, so it stays true even when the method returns
 		// early.
 		CSingleton<CClient>.Instance.pGameMode.bAutoFire = true;
 		CMapControl cMapControl = (CMapControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_START_INIT);
-		stMapInfo mapInfo = cMapControl.GetMapInfo(num);
+		stMapInfo mapInfo = cMapControl.GetMapInfo(iMapIndex);
 		if (mapInfo.iIndex == 0)
 		{
 			return;
 		}
 		CDailyControl cDailyControl = (CDailyControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_DAILY_CONTROL);
-		int num2 = Mathf.FloorToInt(cDailyControl.GetSpecialEventValue(e_EventSpecial.mappluscount, (byte)mapInfo.eType));
-		if (mapInfo.eType == stMapInfo.e_Type.hard && num2 + mapInfo.btTryCount <= cMapControl.GetDayTryCount(mapInfo.iIndex) || (mapInfo.eType != stMapInfo.e_Type.hard && num2 + mapInfo.btTryCount != 0 && num2 + mapInfo.btTryCount <= cMapControl.GetDayTypeTryCount(mapInfo.eType)))
+		int iBonusTries = Mathf.FloorToInt(cDailyControl.GetSpecialEventValue(e_EventSpecial.mappluscount, (byte)mapInfo.eType));
+		if (mapInfo.eType == stMapInfo.e_Type.hard && iBonusTries + mapInfo.btTryCount <= cMapControl.GetDayTryCount(mapInfo.iIndex) || (mapInfo.eType != stMapInfo.e_Type.hard && iBonusTries + mapInfo.btTryCount != 0 && iBonusTries + mapInfo.btTryCount <= cMapControl.GetDayTypeTryCount(mapInfo.eType)))
 		{
 			CShopControl cShopControl = (CShopControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_SHOP_CONTROL);
 			stShopItem shopItemInfo = cShopControl.GetShopItemInfo(706);
@@ -525,7 +525,7 @@ public class CChildPlayReadyUI : CChildUI
 				CSingleton<CClient>.Instance.pGameMode.fStartTime = Time.time;
 				CSingleton<CClient>.Instance.pUser.pUserInfo.ResetExperience();
 				CSingleton<CClient>.Instance.pUser.pUserInfo.SetLastSelectMap(mapInfo);
-				CSingleton<CGlobalUI>.Instance.iSelectMap = (CSingleton<CClient>.Instance.pGameMode.iSelectMap = num);
+				CSingleton<CGlobalUI>.Instance.iSelectMap = (CSingleton<CClient>.Instance.pGameMode.iSelectMap = iMapIndex);
 				CSingleton<CGlobalUI>.Instance.dicHuntMonster.Clear();
 				CSingleton<CGlobalUI>.Instance.SetMainUI(m_CUI);
 				CSingleton<CFileControl>.Instance.SaveFile(false);
@@ -557,10 +557,10 @@ public class CChildPlayReadyUI : CChildUI
 		// currency icon.
 		int iPriceCash = shopItemInfo.iPriceCash;
 		CLanguageControl cLanguageControl = (CLanguageControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_LANG_CONTROL);
-		GameObject obj = (GameObject)Object.Instantiate(ResourceSwitcher.Load("Prefabs/UI/popup_buy_item_Panel"));
+		GameObject pPopup = (GameObject)Object.Instantiate(ResourceSwitcher.Load("Prefabs/UI/popup_buy_item_Panel"));
 		string tag = "_item";
-		m_CUI.AddDynamicUI(obj.transform, "Anchor", tag);
-		m_CUI.AddPopupUI(((Object)obj).name, CChildUI.EChildID.none);
+		m_CUI.AddDynamicUI(pPopup.transform, "Anchor", tag);
+		m_CUI.AddPopupUI(((Object)pPopup).name, CChildUI.EChildID.none);
 		m_CUI.EditButtonLinkScript(m_CUI.SbString("Btt_shop_buy_item", tag), this, UIButtonMessage.Trigger.OnClick);
 		m_CUI.EditButtonLinkFunction(m_CUI.SbString("Btt_shop_buy_item", tag), "EH_btn_BuyExchangeOK", UIButtonMessage.Trigger.OnClick);
 		m_CUI.SetUIData(m_CUI.SbString("Btt_shop_buy_item", tag), shopItemInfo.iIndex, UIButtonMessage.Trigger.OnClick);
@@ -729,11 +729,11 @@ public class CChildPlayReadyUI : CChildUI
 		{
 			return;
 		}
-		int num = (int)m_CUI.GetUIData(((Object)(GameObject)data).name);
-		string text = "_item";
-		m_CUI.RemovePopupUI(m_CUI.SbString("popup_buy_item_Panel(Clone)", text));
+		int iShopItemIndex = (int)m_CUI.GetUIData(((Object)(GameObject)data).name);
+		string strTag = "_item";
+		m_CUI.RemovePopupUI(m_CUI.SbString("popup_buy_item_Panel(Clone)", strTag));
 		CShopControl cShopControl = (CShopControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_SHOP_CONTROL);
-		stShopItem shopItemInfo = cShopControl.GetShopItemInfo(num);
+		stShopItem shopItemInfo = cShopControl.GetShopItemInfo(iShopItemIndex);
 		if (shopItemInfo.iIndex == 0)
 		{
 			return;
@@ -762,7 +762,7 @@ public class CChildPlayReadyUI : CChildUI
 		Start();
 		// Quest progress, the save and analytics run after the UI refresh. The save keeps the
 		// deduction and the pass count together.
-		CSingleton<CClient>.Instance.pUser.pUserInfo.QuestProcess(CQuestControl.e_Action.buyItem, 1, 0, num);
+		CSingleton<CClient>.Instance.pUser.pUserInfo.QuestProcess(CQuestControl.e_Action.buyItem, 1, 0, iShopItemIndex);
 		CSingleton<CClient>.Instance.pUser.pUserInfo.QuestProcess(CQuestControl.e_Action.useRuby, iPriceCash);
 		CSingleton<CFileControl>.Instance.SaveFile(false);
 		CSingleton<CGlobalUI>.Instance.SetMainUI(m_CUI);
