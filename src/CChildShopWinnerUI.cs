@@ -26,9 +26,9 @@ public class CChildShopWinnerUI : CChildUI
 		// with this tab's child ID instead of being created a second time.
 		if (m_CUI.GetUI(CDefine.DEMONG_SHOP_SET + "(Clone)") == null)
 		{
-			GameObject gameObject = (GameObject)Object.Instantiate(ResourceSwitcher.Load("Prefabs/demong_ui/" + CDefine.DEMONG_SHOP_SET));
-			m_CUI.AddDynamicUI(gameObject.transform, "Anchor", string.Empty);
-			m_CUI.AddPopupUI(gameObject.name, CChildUI.EChildID.shopWinner);
+			GameObject pPanel = (GameObject)Object.Instantiate(ResourceSwitcher.Load("Prefabs/demong_ui/" + CDefine.DEMONG_SHOP_SET));
+			m_CUI.AddDynamicUI(pPanel.transform, "Anchor", string.Empty);
+			m_CUI.AddPopupUI(pPanel.name, CChildUI.EChildID.shopWinner);
 			// The Tapjoy store content is requested only when the shop set is first created, not
 			// when switching between tabs that share it.
 			CSingletonMono<TapjoyManager>.newInstance.ShowContent(TapjoyManager.e_TapjoyMenu.Store);
@@ -129,13 +129,13 @@ public class CChildShopWinnerUI : CChildUI
 				CTutorialControl cTutorialControl = (CTutorialControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_TUTORIAL_CONTROL);
 				// A pending tutorial step 20006 keeps the gacha mark lit, even if no free draw is
 				// available.
-				bool flag = cTutorialControl.CheckTutorialOrder(20006);
+				bool bTutorialPending = cTutorialControl.CheckTutorialOrder(20006);
 				if (m_CUI.GetParentActiveUI("new_mark_shop_gacha"))
 				{
 					// The gacha mark is hidden only when every condition holds. There must be no
 					// ready gold draw (count 0 or its time still in the future), no ruby draws
 					// left, and no pending tutorial. Any one of these lights the mark.
-					if ((pShopSaveInfo.btFreeGachaGold <= 0 || DateTime.Compare(pShopSaveInfo.dtFreeGachaGold, serverTime) > 0) && pShopSaveInfo.btFreeGachaRuby <= 0 && !flag)
+					if ((pShopSaveInfo.btFreeGachaGold <= 0 || DateTime.Compare(pShopSaveInfo.dtFreeGachaGold, serverTime) > 0) && pShopSaveInfo.btFreeGachaRuby <= 0 && !bTutorialPending)
 					{
 						m_CUI.ActiveUI("new_mark_shop_gacha", false);
 					}
@@ -198,8 +198,8 @@ public class CChildShopWinnerUI : CChildUI
 		// Server time is used rather than the device clock, so the countdown matches the key
 		// issued by the shop control.
 		TimeSpan ts = dateTime - CSingletonMono<CWebManager>.newInstance.GetServerTime();
-		string str = m_CUI.TimeSpanToString(ts);
-		m_CUI.EditUILabelText("txt_reset", m_CUI.SbString("RESET (", str, ")"));
+		string strTimeLeft = m_CUI.TimeSpanToString(ts);
+		m_CUI.EditUILabelText("txt_reset", m_CUI.SbString("RESET (", strTimeLeft, ")"));
 	}
 
 	public void InitScroll()
@@ -246,135 +246,135 @@ public class CChildShopWinnerUI : CChildUI
 		CAdvanceControl cAdvanceControl = (CAdvanceControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_ADVANCE_CONTROL);
 		cShopSaveInfo pShopSaveInfo = CSingleton<CClient>.Instance.pUser.pUserInfo.pShopSaveInfo;
 		long shopTabKey = cShopControl.GetShopTabKey();
-		List<stShopTab> list = new List<stShopTab>();
+		List<stShopTab> lstShopTab = new List<stShopTab>();
 		// Key 3 is this tab's entry in dicShopResetTime, dicShopTab and dicShopResetcount.
 		// EH_btn_reset_shop uses the same key and must stay equal to it.
 		byte key = 3;
 		// Set whenever save data changes here, so the file is written once at the end and only
 		// when needed.
-		bool flag = false;
+		bool bSaveNeeded = false;
 		if (!pShopSaveInfo.dicShopResetTime.ContainsKey(key))
 		{
 			// On first visit, the reset time is seeded with the current key. The empty list added
 			// below then forces a fresh roll in the next check.
 			pShopSaveInfo.dicShopResetTime.Add(key, shopTabKey);
-			flag = true;
+			bSaveNeeded = true;
 		}
 		if (!pShopSaveInfo.dicShopTab.ContainsKey(key))
 		{
-			pShopSaveInfo.dicShopTab.Add(key, list);
-			flag = true;
+			pShopSaveInfo.dicShopTab.Add(key, lstShopTab);
+			bSaveNeeded = true;
 		}
 		// The offers are rerolled when the stored period differs from the current shop tab key, or
 		// when the stored list is empty. Otherwise the saved offers are shown unchanged, so they
 		// stay fixed for the whole period.
 		if (pShopSaveInfo.dicShopResetTime[key] != shopTabKey || pShopSaveInfo.dicShopTab[key].Count == 0)
 		{
-			list = cShopControl.GetShopTabItems(e_PriceType.winner);
+			lstShopTab = cShopControl.GetShopTabItems(e_PriceType.winner);
 			pShopSaveInfo.dicShopResetTime[key] = shopTabKey;
-			pShopSaveInfo.dicShopTab[key] = list;
-			flag = true;
+			pShopSaveInfo.dicShopTab[key] = lstShopTab;
+			bSaveNeeded = true;
 		}
 		else
 		{
 			// Same entry as dicShopTab[key], since key is 3.
-			list = pShopSaveInfo.dicShopTab[3];
+			lstShopTab = pShopSaveInfo.dicShopTab[3];
 		}
 		CDailyControl cDailyControl = (CDailyControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_DAILY_CONTROL);
 		// The event value is floored to a whole number. Zero or below means no sale, which also
 		// guards the division below.
-		int num = Mathf.FloorToInt(cDailyControl.GetSpecialEventValue(e_EventSpecial.shopsale, 4));
-		for (int i = 0; i < list.Count; i++)
+		int iSalePercent = Mathf.FloorToInt(cDailyControl.GetSpecialEventValue(e_EventSpecial.shopsale, 4));
+		for (int i = 0; i < lstShopTab.Count; i++)
 		{
-			CItem.e_Type itemType = cItemControl.GetItemType(list[i].iItemIndex);
+			CItem.e_Type itemType = cItemControl.GetItemType(lstShopTab[i].iItemIndex);
 			// Slots are addressed by btSlot, not by list position. Slots missing from the list
 			// keep whatever the prefab or a previous pass left.
-			m_CUI.ActiveUI(m_CUI.SbString("sprite_item_rune0", list[i].btSlot), itemType == CItem.e_Type.rune);
-			m_CUI.ActiveUI(m_CUI.SbString("sprite_item_grade0", list[i].btSlot), itemType == CItem.e_Type.rune);
-			m_CUI.ActiveUI(m_CUI.SbString("sprite_item_material0", list[i].btSlot), itemType == CItem.e_Type.material);
-			m_CUI.ActiveUI(m_CUI.SbString("sprite_item_etc0", list[i].btSlot), itemType == CItem.e_Type.etc);
-			m_CUI.ActiveUI(m_CUI.SbString("sprite_item_part0", list[i].btSlot), itemType == CItem.e_Type.part);
-			m_CUI.ActiveUI(m_CUI.SbString("sprite_item_relic0", list[i].btSlot), itemType == CItem.e_Type.relic);
-			m_CUI.ActiveUI(m_CUI.SbString("txt_event_shop0", list[i].btSlot), num > 0);
-			int num2 = list[i].iPrice;
-			if (num > 0)
+			m_CUI.ActiveUI(m_CUI.SbString("sprite_item_rune0", lstShopTab[i].btSlot), itemType == CItem.e_Type.rune);
+			m_CUI.ActiveUI(m_CUI.SbString("sprite_item_grade0", lstShopTab[i].btSlot), itemType == CItem.e_Type.rune);
+			m_CUI.ActiveUI(m_CUI.SbString("sprite_item_material0", lstShopTab[i].btSlot), itemType == CItem.e_Type.material);
+			m_CUI.ActiveUI(m_CUI.SbString("sprite_item_etc0", lstShopTab[i].btSlot), itemType == CItem.e_Type.etc);
+			m_CUI.ActiveUI(m_CUI.SbString("sprite_item_part0", lstShopTab[i].btSlot), itemType == CItem.e_Type.part);
+			m_CUI.ActiveUI(m_CUI.SbString("sprite_item_relic0", lstShopTab[i].btSlot), itemType == CItem.e_Type.relic);
+			m_CUI.ActiveUI(m_CUI.SbString("txt_event_shop0", lstShopTab[i].btSlot), iSalePercent > 0);
+			int iPrice = lstShopTab[i].iPrice;
+			if (iSalePercent > 0)
 			{
-				m_CUI.EditUILabelText(m_CUI.SbString("txt_event_shop0", list[i].btSlot), m_CUI.SbString("EVENT SALE\n", num, "%"));
-				// The shown price is reduced by num percent of price, rounded down. With price 1000
+				m_CUI.EditUILabelText(m_CUI.SbString("txt_event_shop0", lstShopTab[i].btSlot), m_CUI.SbString("EVENT SALE\n", iSalePercent, "%"));
+				// The shown price is reduced by iSalePercent percent of price, rounded down. With price 1000
 				// and value 20 this gives 1000 - 200 = 800. The same formula is repeated in
 				// EH_btn_BuyExChange and EH_btn_BuyExchangeOK, so the popup, the label and the
 				// amount charged agree.
-				num2 -= (int)((long)num2 * num / 100);
+				iPrice -= (int)((long)iPrice * iSalePercent / 100);
 			}
-			m_CUI.EditUILabelText(m_CUI.SbString("txt_item_price0", list[i].btSlot), m_CUI.InsertComma(num2.ToString()));
-			m_CUI.EditUILabelText(m_CUI.SbString("txt_item_count0", list[i].btSlot), m_CUI.SbString("x", m_CUI.InsertComma(list[i].iItemCount.ToString())));
-			m_CUI.EditButtonLinkScript(m_CUI.SbString("Btt_item0", list[i].btSlot), this, UIButtonMessage.Trigger.OnClick);
-			m_CUI.EditButtonLinkFunction(m_CUI.SbString("Btt_item0", list[i].btSlot), "EH_btn_buy_item", UIButtonMessage.Trigger.OnClick);
+			m_CUI.EditUILabelText(m_CUI.SbString("txt_item_price0", lstShopTab[i].btSlot), m_CUI.InsertComma(iPrice.ToString()));
+			m_CUI.EditUILabelText(m_CUI.SbString("txt_item_count0", lstShopTab[i].btSlot), m_CUI.SbString("x", m_CUI.InsertComma(lstShopTab[i].iItemCount.ToString())));
+			m_CUI.EditButtonLinkScript(m_CUI.SbString("Btt_item0", lstShopTab[i].btSlot), this, UIButtonMessage.Trigger.OnClick);
+			m_CUI.EditButtonLinkFunction(m_CUI.SbString("Btt_item0", lstShopTab[i].btSlot), "EH_btn_buy_item", UIButtonMessage.Trigger.OnClick);
 			// dicShopWinner holds, per slot, the shop tab key of the period in which it was
 			// bought. A slot is sold out while that stored key is at or after the current one, and
 			// becomes buyable again once the key moves on.
-			if (pShopSaveInfo.dicShopWinner.ContainsKey(list[i].btSlot))
+			if (pShopSaveInfo.dicShopWinner.ContainsKey(lstShopTab[i].btSlot))
 			{
-				m_CUI.SetUIButtonEnabled(m_CUI.SbString("Btt_item0", list[i].btSlot), pShopSaveInfo.dicShopWinner[list[i].btSlot] < shopTabKey);
-				m_CUI.ActiveUI(m_CUI.SbString("txt_item_sell_ok0", list[i].btSlot), pShopSaveInfo.dicShopWinner[list[i].btSlot] >= shopTabKey);
+				m_CUI.SetUIButtonEnabled(m_CUI.SbString("Btt_item0", lstShopTab[i].btSlot), pShopSaveInfo.dicShopWinner[lstShopTab[i].btSlot] < shopTabKey);
+				m_CUI.ActiveUI(m_CUI.SbString("txt_item_sell_ok0", lstShopTab[i].btSlot), pShopSaveInfo.dicShopWinner[lstShopTab[i].btSlot] >= shopTabKey);
 			}
 			else
 			{
-				m_CUI.SetUIButtonEnabled(m_CUI.SbString("Btt_item0", list[i].btSlot));
-				m_CUI.ActiveUI(m_CUI.SbString("txt_item_sell_ok0", list[i].btSlot), false);
+				m_CUI.SetUIButtonEnabled(m_CUI.SbString("Btt_item0", lstShopTab[i].btSlot));
+				m_CUI.ActiveUI(m_CUI.SbString("txt_item_sell_ok0", lstShopTab[i].btSlot), false);
 			}
 			// The whole offer struct is stored on the button, and EH_btn_buy_item reads it back.
-			m_CUI.SetUIData(m_CUI.SbString("Btt_item0", list[i].btSlot), list[i], UIButtonMessage.Trigger.OnClick);
+			m_CUI.SetUIData(m_CUI.SbString("Btt_item0", lstShopTab[i].btSlot), lstShopTab[i], UIButtonMessage.Trigger.OnClick);
 			// Types with no case here, such as character or group, get no icon, name or rarity
 			// colour in the list.
 			switch (itemType)
 			{
 			case CItem.e_Type.rune:
 			{
-				stRuneInfo runeInfo = cItemControl.GetRuneInfo(list[i].iItemIndex);
-				m_CUI.EditUISprite(m_CUI.SbString("sprite_item_rune0", list[i].btSlot), runeInfo.strIcon);
-				m_CUI.EditUILabelText(m_CUI.SbString("txt_item_name0", list[i].btSlot), runeInfo.iCodeName);
-				m_CUI.EditUISprite(m_CUI.SbString("sprite_item_grade0", list[i].btSlot), m_CUI.SbString("rarity_", (byte)runeInfo.eGrade));
-				m_CUI.SetColor(m_CUI.SbString("sprite_item_rarity0", list[i].btSlot), cAdvanceControl.GetMasteryColor((byte)runeInfo.eGrade));
+				stRuneInfo runeInfo = cItemControl.GetRuneInfo(lstShopTab[i].iItemIndex);
+				m_CUI.EditUISprite(m_CUI.SbString("sprite_item_rune0", lstShopTab[i].btSlot), runeInfo.strIcon);
+				m_CUI.EditUILabelText(m_CUI.SbString("txt_item_name0", lstShopTab[i].btSlot), runeInfo.iCodeName);
+				m_CUI.EditUISprite(m_CUI.SbString("sprite_item_grade0", lstShopTab[i].btSlot), m_CUI.SbString("rarity_", (byte)runeInfo.eGrade));
+				m_CUI.SetColor(m_CUI.SbString("sprite_item_rarity0", lstShopTab[i].btSlot), cAdvanceControl.GetMasteryColor((byte)runeInfo.eGrade));
 				break;
 			}
 			case CItem.e_Type.material:
 			{
-				stMaterialInfo materialInfo = cItemControl.GetMaterialInfo(list[i].iItemIndex);
-				m_CUI.EditUISprite(m_CUI.SbString("sprite_item_material0", list[i].btSlot), materialInfo.strIcon);
-				m_CUI.EditUILabelText(m_CUI.SbString("txt_item_name0", list[i].btSlot), materialInfo.iCodeName);
-				m_CUI.SetColor(m_CUI.SbString("sprite_item_rarity0", list[i].btSlot), cAdvanceControl.GetMasteryColor(materialInfo.btGrade));
+				stMaterialInfo materialInfo = cItemControl.GetMaterialInfo(lstShopTab[i].iItemIndex);
+				m_CUI.EditUISprite(m_CUI.SbString("sprite_item_material0", lstShopTab[i].btSlot), materialInfo.strIcon);
+				m_CUI.EditUILabelText(m_CUI.SbString("txt_item_name0", lstShopTab[i].btSlot), materialInfo.iCodeName);
+				m_CUI.SetColor(m_CUI.SbString("sprite_item_rarity0", lstShopTab[i].btSlot), cAdvanceControl.GetMasteryColor(materialInfo.btGrade));
 				break;
 			}
 			case CItem.e_Type.etc:
 			{
-				stEtcInfo etcInfo = cItemControl.GetEtcInfo(list[i].iItemIndex);
-				m_CUI.EditUISprite(m_CUI.SbString("sprite_item_etc0", list[i].btSlot), etcInfo.strIcon);
-				m_CUI.EditUILabelText(m_CUI.SbString("txt_item_name0", list[i].btSlot), etcInfo.iCodeName);
-				m_CUI.SetColor(m_CUI.SbString("sprite_item_rarity0", list[i].btSlot), cAdvanceControl.GetMasteryColor(etcInfo.btGrade));
+				stEtcInfo etcInfo = cItemControl.GetEtcInfo(lstShopTab[i].iItemIndex);
+				m_CUI.EditUISprite(m_CUI.SbString("sprite_item_etc0", lstShopTab[i].btSlot), etcInfo.strIcon);
+				m_CUI.EditUILabelText(m_CUI.SbString("txt_item_name0", lstShopTab[i].btSlot), etcInfo.iCodeName);
+				m_CUI.SetColor(m_CUI.SbString("sprite_item_rarity0", lstShopTab[i].btSlot), cAdvanceControl.GetMasteryColor(etcInfo.btGrade));
 				break;
 			}
 			case CItem.e_Type.part:
 			{
-				stPartInfo partInfo = cItemControl.GetPartInfo(list[i].iItemIndex);
-				m_CUI.EditUISprite(m_CUI.SbString("sprite_item_part0", list[i].btSlot), partInfo.strIcon);
-				m_CUI.EditUILabelText(m_CUI.SbString("txt_item_name0", list[i].btSlot), partInfo.iCodeName);
-				m_CUI.SetColor(m_CUI.SbString("sprite_item_rarity0", list[i].btSlot), cAdvanceControl.GetMasteryColor(partInfo.btGrade));
+				stPartInfo partInfo = cItemControl.GetPartInfo(lstShopTab[i].iItemIndex);
+				m_CUI.EditUISprite(m_CUI.SbString("sprite_item_part0", lstShopTab[i].btSlot), partInfo.strIcon);
+				m_CUI.EditUILabelText(m_CUI.SbString("txt_item_name0", lstShopTab[i].btSlot), partInfo.iCodeName);
+				m_CUI.SetColor(m_CUI.SbString("sprite_item_rarity0", lstShopTab[i].btSlot), cAdvanceControl.GetMasteryColor(partInfo.btGrade));
 				break;
 			}
 			case CItem.e_Type.relic:
 			{
-				stRelicInfo relicInfo = cItemControl.GetRelicInfo(list[i].iItemIndex);
-				m_CUI.EditUISprite(m_CUI.SbString("sprite_item_relic0", list[i].btSlot), relicInfo.strIcon);
-				m_CUI.EditUILabelText(m_CUI.SbString("txt_item_name0", list[i].btSlot), relicInfo.iCodeName);
-				m_CUI.SetColor(m_CUI.SbString("sprite_item_rarity0", list[i].btSlot), cAdvanceControl.GetMasteryColor(relicInfo.btGrade));
+				stRelicInfo relicInfo = cItemControl.GetRelicInfo(lstShopTab[i].iItemIndex);
+				m_CUI.EditUISprite(m_CUI.SbString("sprite_item_relic0", lstShopTab[i].btSlot), relicInfo.strIcon);
+				m_CUI.EditUILabelText(m_CUI.SbString("txt_item_name0", lstShopTab[i].btSlot), relicInfo.iCodeName);
+				m_CUI.SetColor(m_CUI.SbString("sprite_item_rarity0", lstShopTab[i].btSlot), cAdvanceControl.GetMasteryColor(relicInfo.btGrade));
 				break;
 			}
 			}
 		}
 		// Saving happens after the list is drawn, so a newly rolled offer set persists even if the
 		// player leaves without buying.
-		if (flag)
+		if (bSaveNeeded)
 		{
 			CSingleton<CFileControl>.Instance.SaveFile();
 		}
@@ -396,15 +396,15 @@ public class CChildShopWinnerUI : CChildUI
 	private void EH_btn_BuyExChange(stShopTab sShopTab)
 	{
 		CLanguageControl cLanguageControl = (CLanguageControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_LANG_CONTROL);
-		GameObject obj = (GameObject)Object.Instantiate(ResourceSwitcher.Load("Prefabs/UI/popup_buy_item_Panel"));
+		GameObject pPopup = (GameObject)Object.Instantiate(ResourceSwitcher.Load("Prefabs/UI/popup_buy_item_Panel"));
 		// "_item" is appended to the names of the popup's widgets so they can be found without
 		// clashing with the shop's own names. The purchase confirm and the reset popup reuse the
 		// same suffix.
 		string strName = "_item";
-		m_CUI.AddDynamicUI(obj.transform, "Anchor", strName);
-		m_CUI.AddPopupUI(obj.name);
+		m_CUI.AddDynamicUI(pPopup.transform, "Anchor", strName);
+		m_CUI.AddPopupUI(pPopup.name);
 		CDailyControl cDailyControl = (CDailyControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_DAILY_CONTROL);
-		int num = Mathf.FloorToInt(cDailyControl.GetSpecialEventValue(e_EventSpecial.shopsale, 4));
+		int iSalePercent = Mathf.FloorToInt(cDailyControl.GetSpecialEventValue(e_EventSpecial.shopsale, 4));
 		m_CUI.EditButtonLinkScript(m_CUI.SbString("Btt_shop_buy_item", strName), this, UIButtonMessage.Trigger.OnClick);
 		m_CUI.EditButtonLinkFunction(m_CUI.SbString("Btt_shop_buy_item", strName), "EH_btn_BuyExchangeOK", UIButtonMessage.Trigger.OnClick);
 		// The offer travels on the buy button to EH_btn_BuyExchangeOK, which recomputes the price
@@ -412,14 +412,14 @@ public class CChildShopWinnerUI : CChildUI
 		m_CUI.SetUIData(m_CUI.SbString("Btt_shop_buy_item", strName), sShopTab, UIButtonMessage.Trigger.OnClick);
 		m_CUI.EditButtonLinkScript(m_CUI.SbString("Btt_close", strName), m_CUI, UIButtonMessage.Trigger.OnClick);
 		m_CUI.EditButtonLinkFunction(m_CUI.SbString("Btt_close", strName), "RemovePopupUI", UIButtonMessage.Trigger.OnClick);
-		m_CUI.ActiveUI(m_CUI.SbString("txt_event_sale", strName), num > 0);
-		int num2 = sShopTab.iPrice;
-		if (num > 0)
+		m_CUI.ActiveUI(m_CUI.SbString("txt_event_sale", strName), iSalePercent > 0);
+		int iPrice = sShopTab.iPrice;
+		if (iSalePercent > 0)
 		{
-			m_CUI.EditUILabelText(m_CUI.SbString("txt_event_sale", strName), m_CUI.SbString("EVENT SALE ", num, "%"));
-			num2 -= (int)((long)num2 * num / 100);
+			m_CUI.EditUILabelText(m_CUI.SbString("txt_event_sale", strName), m_CUI.SbString("EVENT SALE ", iSalePercent, "%"));
+			iPrice -= (int)((long)iPrice * iSalePercent / 100);
 		}
-		m_CUI.EditUILabelText(m_CUI.SbString("popup_txt_cost_buy_item_num", strName), m_CUI.InsertComma(num2.ToString()));
+		m_CUI.EditUILabelText(m_CUI.SbString("popup_txt_cost_buy_item_num", strName), m_CUI.InsertComma(iPrice.ToString()));
 		CAdvanceControl cAdvanceControl = (CAdvanceControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_ADVANCE_CONTROL);
 		CItemControl cItemControl = (CItemControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_ITEM_CONTROL);
 		CItem.e_Type itemType = cItemControl.GetItemType(sShopTab.iItemIndex);
@@ -586,15 +586,15 @@ public class CChildShopWinnerUI : CChildUI
 		// opened.
 		int itemCount = CSingleton<CClient>.Instance.pUser.pUserInfo.GetItemCount(400006);
 		CDailyControl cDailyControl = (CDailyControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_DAILY_CONTROL);
-		int num = Mathf.FloorToInt(cDailyControl.GetSpecialEventValue(e_EventSpecial.shopsale, 4));
-		int num2 = sShopTab.iPrice;
-		if (num > 0)
+		int iSalePercent = Mathf.FloorToInt(cDailyControl.GetSpecialEventValue(e_EventSpecial.shopsale, 4));
+		int iPrice = sShopTab.iPrice;
+		if (iSalePercent > 0)
 		{
-			num2 -= (int)((long)num2 * num / 100);
+			iPrice -= (int)((long)iPrice * iSalePercent / 100);
 		}
 		// If the player cannot afford the item, a message is shown and the popup stays open, so
 		// nothing is granted or charged.
-		if (num2 > itemCount)
+		if (iPrice > itemCount)
 		{
 			CSystemMessageControl cSystemMessageControl = (CSystemMessageControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_SYSTEM_MESSAGE_CONTROL);
 			CLanguageControl cLanguageControl = (CLanguageControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_LANG_CONTROL);
@@ -621,15 +621,15 @@ public class CChildShopWinnerUI : CChildUI
 		// The item is granted before the currency is spent. Both are in memory only until SaveFile
 		// below.
 		CSingleton<CClient>.Instance.pUser.pUserInfo.AddItem(sShopTab.iItemIndex, sShopTab.iItemCount);
-		CSingleton<CClient>.Instance.pUser.pUserInfo.UseItem(400006, num2);
+		CSingleton<CClient>.Instance.pUser.pUserInfo.UseItem(400006, iPrice);
 		// Queued index and count feed the shared gacha reveal effect that GachaEffectInvoke plays.
 		m_CUI.m_lstGachaIndex.Add(sShopTab.iItemIndex);
 		m_CUI.m_lstGachaCount.Add(sShopTab.iItemCount);
 		m_CUI.GachaEffectInvoke();
 		// 4 is passed to the quest as this tab's identifier, matching the tab number used for the
 		// sale lookups.
-		int num3 = 4;
-		CSingleton<CClient>.Instance.pUser.pUserInfo.QuestProcess(CQuestControl.e_Action.buyItem, 1, 0, sShopTab.iItemIndex, num3);
+		int iTabNumber = 4;
+		CSingleton<CClient>.Instance.pUser.pUserInfo.QuestProcess(CQuestControl.e_Action.buyItem, 1, 0, sShopTab.iItemIndex, iTabNumber);
 		CSingleton<CFileControl>.Instance.SaveFile();
 		CSingleton<CGlobalUI>.Instance.SetMainUI(m_CUI);
 		// InitScroll redraws the list so the bought slot shows as sold out and the currency labels
@@ -661,9 +661,9 @@ public class CChildShopWinnerUI : CChildUI
 					m_CUI.OpenNeedCashPopup();
 					return;
 				}
-				GameObject obj = (GameObject)Object.Instantiate(ResourceSwitcher.Load("Prefabs/UI/popup_buy_item_Q_Panel"));
+				GameObject pPopup = (GameObject)Object.Instantiate(ResourceSwitcher.Load("Prefabs/UI/popup_buy_item_Q_Panel"));
 				string strName = "_item";
-				m_CUI.AddDynamicUI(obj.transform, "Anchor", strName);
+				m_CUI.AddDynamicUI(pPopup.transform, "Anchor", strName);
 				m_CUI.AddPopupUI(m_CUI.SbString("popup_buy_item_Q_Panel(Clone)", strName));
 				m_CUI.EditButtonLinkScript(m_CUI.SbString("Btt_buy_item_Q_ok", strName), this, UIButtonMessage.Trigger.OnClick);
 				m_CUI.EditButtonLinkFunction(m_CUI.SbString("Btt_buy_item_Q_ok", strName), "EH_btn_reset_shop", UIButtonMessage.Trigger.OnClick);
