@@ -14,15 +14,15 @@ namespace CommonNet
 		/// Copies the object's marshaled layout into a new byte array through unmanaged memory. The
 		/// type must have a fixed layout that Marshal.SizeOf accepts.
 		/// </summary>
-		public static byte[] StructureToByte(object obj)
+		public static byte[] StructureToByte(object structure)
 		{
-			int num = Marshal.SizeOf(obj);
-			IntPtr intPtr = Marshal.AllocHGlobal(num);
-			Marshal.StructureToPtr(obj, intPtr, false);
-			byte[] array = new byte[num];
-			Marshal.Copy(intPtr, array, 0, num);
+			int size = Marshal.SizeOf(structure);
+			IntPtr intPtr = Marshal.AllocHGlobal(size);
+			Marshal.StructureToPtr(structure, intPtr, false);
+			byte[] bytes = new byte[size];
+			Marshal.Copy(intPtr, bytes, 0, size);
 			Marshal.FreeHGlobal(intPtr);
-			return array;
+			return bytes;
 		}
 
 		/// <summary>
@@ -50,14 +50,14 @@ namespace CommonNet
 		public static void ListToByte<T>(List<T> list, ref byte[] array)
 		{
 			int structSize = CEtc.GetStructSize(typeof(T));
-			int num = list.Count;
-			Array.Resize<byte>(ref array, num * structSize);
-			int num2 = 0;
-			for (int i = 0; i < num; i++)
+			int count = list.Count;
+			Array.Resize<byte>(ref array, count * structSize);
+			int offset = 0;
+			for (int i = 0; i < count; i++)
 			{
-				byte[] array2 = CEtc.StructureToByte(list[i]);
-				Buffer.BlockCopy(array2, 0, array, num2, structSize);
-				num2 += structSize;
+				byte[] recordBytes = CEtc.StructureToByte(list[i]);
+				Buffer.BlockCopy(recordBytes, 0, array, offset, structSize);
+				offset += structSize;
 			}
 		}
 
@@ -70,26 +70,26 @@ namespace CommonNet
 			int structSize = CEtc.GetStructSize(typeof(T2));
 			int count = dic.Count;
 			Array.Resize<byte>(ref array, count * structSize);
-			int num = 0;
+			int offset = 0;
 			foreach (KeyValuePair<T1, T2> current in dic)
 			{
-				byte[] array2 = CEtc.StructureToByte(current.Value);
-				Buffer.BlockCopy(array2, 0, array, num, structSize);
-				num += structSize;
+				byte[] recordBytes = CEtc.StructureToByte(current.Value);
+				Buffer.BlockCopy(recordBytes, 0, array, offset, structSize);
+				offset += structSize;
 			}
 		}
 
 		public static void ArrayToByte<T>(T[] arrSouce, ref byte[] array)
 		{
 			int structSize = CEtc.GetStructSize(typeof(T));
-			int num = arrSouce.Length;
-			Array.Resize<byte>(ref array, num * structSize);
-			int num2 = 0;
-			for (int i = 0; i < num; i++)
+			int count = arrSouce.Length;
+			Array.Resize<byte>(ref array, count * structSize);
+			int offset = 0;
+			for (int i = 0; i < count; i++)
 			{
-				byte[] array2 = CEtc.StructureToByte(arrSouce[i]);
-				Buffer.BlockCopy(array2, 0, array, num2, structSize);
-				num2 += structSize;
+				byte[] recordBytes = CEtc.StructureToByte(arrSouce[i]);
+				Buffer.BlockCopy(recordBytes, 0, array, offset, structSize);
+				offset += structSize;
 			}
 		}
 
@@ -99,14 +99,14 @@ namespace CommonNet
 		/// </summary>
 		public static void ByteToList<T>(byte[] array, int nCount, ref List<T> list)
 		{
-			int num = 0;
+			int offset = 0;
 			int structSize = CEtc.GetStructSize(typeof(T));
-			byte[] array2 = new byte[structSize];
+			byte[] recordBytes = new byte[structSize];
 			for (int i = 0; i < nCount; i++)
 			{
-				Buffer.BlockCopy(array, num, array2, 0, structSize);
-				num += structSize;
-				T t = (T)((object)CEtc.ByteToStructure(array2, typeof(T)));
+				Buffer.BlockCopy(array, offset, recordBytes, 0, structSize);
+				offset += structSize;
+				T t = (T)((object)CEtc.ByteToStructure(recordBytes, typeof(T)));
 				if (t == null)
 				{
 					break;
@@ -169,24 +169,24 @@ namespace CommonNet
 		/// </summary>
 		public List<int> GetRandomKeys(int nCount)
 		{
-			List<int> list = new List<int>();
+			List<int> keys = new List<int>();
 			for (int i = 0; i < nCount; i++)
 			{
-				list.Add(i);
+				keys.Add(i);
 			}
-			List<int> list2 = new List<int>();
+			List<int> shuffled = new List<int>();
 			// Creates a new Random on each call. Calls made very close together can be seeded
 			// alike and then return the same order.
 			Random random = new Random();
 			nCount--;
-			for (int j = 0; j < list.Count; j++)
+			for (int j = 0; j < keys.Count; j++)
 			{
 				int index = random.Next(nCount + 1);
-				list2.Add(list[index]);
-				list[index] = list[nCount];
+				shuffled.Add(keys[index]);
+				keys[index] = keys[nCount];
 				nCount--;
 			}
-			return list2;
+			return shuffled;
 		}
 	}
 }
