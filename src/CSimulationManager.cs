@@ -58,12 +58,12 @@ public class CSimulationManager : CManager
 		cuimanager.UpdateGold();
 		CUnitManager cunitManager = (CUnitManager)this.Manager(CManager.EManagerID.MI_UNIT_MANAGER);
 		CUser cuser = null;
-		// Running spawn slot shared by both PVP sides. GetRegenIndexPosition(num) therefore gives
+		// Running spawn slot shared by both PVP sides. GetRegenIndexPosition(iRegenSlot) therefore gives
 		// every unit from every user its own position.
-		int num = 0;
-		foreach (long num2 in cuserControl.dicUser.Keys)
+		int iRegenSlot = 0;
+		foreach (long lUserSeq in cuserControl.dicUser.Keys)
 		{
-			cuser = cuserControl.dicUser[num2];
+			cuser = cuserControl.dicUser[lUserSeq];
 			if (cuser != null)
 			{
 				cTeamInfo team = cuser.pUserInfo.GetTeam(0);
@@ -84,9 +84,9 @@ public class CSimulationManager : CManager
 						foreach (byte index in team.dicTeamCharacter.Keys)
 						{
 							CCharacter character = cuser.pUserInfo.GetCharacter(team.dicTeamCharacter[index].iCharacterIndex);
-							CUnit unit = cunitManager.CreateUser(cuser.lUserSeq, character, cmapManager.GetRegenIndexPosition(num), cmapManager.GetRegenCenterPosition());
+							CUnit unit = cunitManager.CreateUser(cuser.lUserSeq, character, cmapManager.GetRegenIndexPosition(iRegenSlot), cmapManager.GetRegenCenterPosition());
 							team.SetUnitIndex(index, unit.iIndex);
-							num++;
+							iRegenSlot++;
 							// Opponent units take attack, defence and HP from the ranked
 							// opponent's stored stats, picked by team slot index, instead of their
 							// own values.
@@ -98,20 +98,20 @@ public class CSimulationManager : CManager
 								unit.pUnitInfo.fDeffence = charPvpInfo.fDeffence;
 								CUnitInfo pUnitInfo = unit.pUnitInfo;
 								float fMaxHP;
-								float num3 = (float)(fMaxHP = charPvpInfo.fHP);
-								unit.pUnitInfo.fHP = num3;
+								float fHP = (float)(fMaxHP = charPvpInfo.fHP);
+								unit.pUnitInfo.fHP = fHP;
 								pUnitInfo.fMaxHP = fMaxHP;
 								// Upper bound for the random starting skill gauge percent. For
 								// example, level 9 gives round(4.5) + 1, so ToHalfAdjust
 								// presumably yields 5 and the bound is 6. Random.Range(0, 6) with
 								// ints returns 0..5, so the gauge starts at 0%..5% of its max.
-								int num4 = (int)CDefine.ToHalfAdjust((double)((float)unit.pCharacter.sLevel * 0.5f), 0.0) + 1;
+								int iGaugeBound = (int)CDefine.ToHalfAdjust((double)((float)unit.pCharacter.sLevel * 0.5f), 0.0) + 1;
 								for (byte b = 0; b < unit.pPlayerInfo.lstEquipSkill.Count; b += 1)
 								{
 									CPlayerInfo.cEquipSkill cequipSkill = unit.pPlayerInfo.lstEquipSkill[(int)b];
 									if (cequipSkill != null)
 									{
-										cequipSkill.fSkillGage = cequipSkill.fMaxSkillGage * ((float)UnityEngine.Random.Range(0, num4) * 0.01f);
+										cequipSkill.fSkillGage = cequipSkill.fMaxSkillGage * ((float)UnityEngine.Random.Range(0, iGaugeBound) * 0.01f);
 									}
 								}
 							}
@@ -219,10 +219,10 @@ public class CSimulationManager : CManager
 		CSingleton<CClient>.Instance.pUser.pUserInfo.ResetSkillUseCount();
 		CSingleton<CClient>.Instance.pUser.pUserInfo.ResetHittedCount();
 		CCameraManager ccameraManager = (CCameraManager)this.Manager(CManager.EManagerID.MI_CAMERA_MANAGER);
-		GameObject gameObject = GameObject.Find("CameraTarget");
+		GameObject pCameraTarget = GameObject.Find("CameraTarget");
 		CMapControl cmapControl = (CMapControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_START_INIT);
-		gameObject.transform.parent = cmapControl.GetGamePlayScene().transform;
-		ccameraManager.pSoldierCamera.target = (Transform)gameObject.GetComponent(typeof(Transform));
+		pCameraTarget.transform.parent = cmapControl.GetGamePlayScene().transform;
+		ccameraManager.pSoldierCamera.target = (Transform)pCameraTarget.GetComponent(typeof(Transform));
 		// Must come after unit creation because it reads the local user's unit.
 		ccameraManager.pSoldierCamera.soldier = cunitManager.GetUserUnit().pVisual.pTransform;
 		ccameraManager.pSoldierCamera.mainCamera = ccameraManager.GetCamera(CCameraManager.E_CAMERA.CAMERA_MAIN);
@@ -237,9 +237,9 @@ public class CSimulationManager : CManager
 		CSoundControl csoundControl = (CSoundControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_SOUND_CONTROL);
 		// Only the keys matter here. Each sound is fetched once so its audio source is loaded
 		// before play starts.
-		foreach (string text in this.m_dicTotalSoundCount.Keys)
+		foreach (string strSound in this.m_dicTotalSoundCount.Keys)
 		{
-			csoundControl.GetAudioSource(text);
+			csoundControl.GetAudioSource(strSound);
 		}
 		this.m_dicTotalSoundCount.Clear();
 		cunitManager.lackProcess();
@@ -383,22 +383,22 @@ public class CSimulationManager : CManager
 			{
 				if (unit.pUnitInfo.bDied == false)
 				{
-					Vector3 vector = Vector3.zero;
-					vector.z += 10f;
+					Vector3 v3Offset = Vector3.zero;
+					v3Offset.z += 10f;
 					if (key > 0)
 					{
 						if (key % 2 == 0)
 						{
-							vector.x += (float)(key / 2);
+							v3Offset.x += (float)(key / 2);
 						}
 						else
 						{
-							vector.x -= (float)((int)key / 2 + 1);
+							v3Offset.x -= (float)((int)key / 2 + 1);
 						}
 					}
 					ctriggerManager.RemoveTrigger(unit.iIndex, typeof(CTriggerFollowTarget));
 					ctriggerManager.CreateTrigger(new CTriggerAnimStateChange(Time.time + fDelay, 0f, unit.iIndex, 0, false));
-					ctriggerManager.CreateTrigger(new CTriggerFollowTarget(Time.time + fDelay, fTime, unit.iIndex, cmapManager.GetStartPosition() + vector, 0f, false));
+					ctriggerManager.CreateTrigger(new CTriggerFollowTarget(Time.time + fDelay, fTime, unit.iIndex, cmapManager.GetStartPosition() + v3Offset, 0f, false));
 				}
 			}
 		}
@@ -460,16 +460,16 @@ public class CSimulationManager : CManager
 			{
 				if (unit3.pUnitInfo.bDied == false)
 				{
-					Vector3 vector = Vector3.zero;
+					Vector3 v3Offset = Vector3.zero;
 					if (key > 0)
 					{
 						if (key % 2 == 0)
 						{
-							vector.x += (float)(key / 2);
+							v3Offset.x += (float)(key / 2);
 						}
 						else
 						{
-							vector.x -= (float)((int)key / 2 + 1);
+							v3Offset.x -= (float)((int)key / 2 + 1);
 						}
 					}
 					unit3.pPlayerInfo.ClearPlayerSKill(true, false);
@@ -479,7 +479,7 @@ public class CSimulationManager : CManager
 					ctriggerManager.RemoveTrigger(unit3.iIndex);
 					ctriggerManager.RemoveTrigger(unit3.sVisualIndex);
 					unit3.pUnitInfo.bMotionStop = false;
-					ctriggerManager.CreateTrigger(new CTriggerFollowTarget(Time.time + fDelay, fTime, unit3.iIndex, cmapManager.GetStartPosition() + vector, 0f, true));
+					ctriggerManager.CreateTrigger(new CTriggerFollowTarget(Time.time + fDelay, fTime, unit3.iIndex, cmapManager.GetStartPosition() + v3Offset, 0f, true));
 					ctriggerManager.CreateTrigger(new CTriggerAnimatorSpeed(Time.time + fDelay, fTime, unit3.iIndex, 2f));
 				}
 			}
