@@ -129,11 +129,11 @@ public partial class CCharacterUI : CUI
 	/// </summary>
 	void EH_btn_PopupArtifact(object data)
 	{
-		var obj = (GameObject)data;
+		var pButton = (GameObject)data;
 		// 유물을 선택할수 없는 상태 그럴일은 없다.
-		if (GetUIData(obj.name) == null)
+		if (GetUIData(pButton.name) == null)
 			return;
-		byte btSlot = (byte)GetUIData(obj.name);
+		byte btSlot = (byte)GetUIData(pButton.name);
 
 		// 팝업창
 		string strChildObjName = "_arti";
@@ -164,7 +164,7 @@ public partial class CCharacterUI : CUI
 	{
 		string strChildObjName = "_arti";
 		GameObject resource_gamobj = (GameObject)ResourceSwitcher.Load("Prefabs/demong_ui/demong3_relic_item");
-		GameObject obj = null;
+		GameObject pInstance = null;
 		CAdvanceControl pAdvanceControl = (CAdvanceControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_ADVANCE_CONTROL);
 
 		List<CItem> lstRelic = CSingleton<CClient>.Instance.pUser.pUserInfo.GetItemList(CItem.e_Type.relic);
@@ -206,8 +206,8 @@ public partial class CCharacterUI : CUI
 				iRow = 0;
 				if( GetUI("demong3_select_relic_slot(Clone)" + iLine + strChildObjName) == null)
 				{
-					obj = (GameObject)Instantiate( ResourceSwitcher.Load("Prefabs/demong_ui/demong3_select_relic_slot"));
-					AddDynamicUI(obj.transform, "scrollview_artifact_inven_grid" + strChildObjName, iLine + strChildObjName);
+					pInstance = (GameObject)Instantiate( ResourceSwitcher.Load("Prefabs/demong_ui/demong3_select_relic_slot"));
+					AddDynamicUI(pInstance.transform, "scrollview_artifact_inven_grid" + strChildObjName, iLine + strChildObjName);
 				}
 			}
 			++iSlotChild;
@@ -215,10 +215,10 @@ public partial class CCharacterUI : CUI
 
 			if( GetUI("demong3_relic_item(Clone)" + i + strChildObjName) == null)
 			{
-				obj = (GameObject)Instantiate( resource_gamobj);
+				pInstance = (GameObject)Instantiate( resource_gamobj);
 				// The parent name joins the column index (0 to 3) and the row number, so the third
 				// cell of row 2 goes under relic_slot22.
-				AddDynamicUI(obj.transform, "relic_slot" + (iRow - 1) + iLine + strChildObjName, i + strChildObjName);
+				AddDynamicUI(pInstance.transform, "relic_slot" + (iRow - 1) + iLine + strChildObjName, i + strChildObjName);
 			}
 
 			if (i < lstRelic.Count)
@@ -284,10 +284,10 @@ public partial class CCharacterUI : CUI
 	/// </summary>
 	void Disp_RelicInfo_Press(object data)
 	{
-		var obj = (GameObject)data;
-		if (GetUIData(obj.name, UIButtonMessage.Trigger.OnPress) == null)
+		var pButton = (GameObject)data;
+		if (GetUIData(pButton.name, UIButtonMessage.Trigger.OnPress) == null)
 			return;
-		int iRelicIndex = (int)GetUIData(obj.name,UIButtonMessage.Trigger.OnPress);
+		int iRelicIndex = (int)GetUIData(pButton.name,UIButtonMessage.Trigger.OnPress);
 
 		// 팝업창
 		GameObject objPopup;
@@ -314,10 +314,10 @@ public partial class CCharacterUI : CUI
 	/// </summary>
 	void EH_btn_select_Relic(object data)
 	{
-		var obj = (GameObject)data;
-		if (GetUIData(obj.name, UIButtonMessage.Trigger.OnClick) == null)
+		var pButton = (GameObject)data;
+		if (GetUIData(pButton.name, UIButtonMessage.Trigger.OnClick) == null)
 			return;
-		int iIndex = (int)GetUIData(obj.name, UIButtonMessage.Trigger.OnClick);
+		int iIndex = (int)GetUIData(pButton.name, UIButtonMessage.Trigger.OnClick);
 
 		string strChildObjName = "_arti";
 		// 활성화 처리
@@ -352,14 +352,14 @@ public partial class CCharacterUI : CUI
 	/// </summary>
 	void EH_btn_setting_relic(object data)
 	{
-		var obj = (GameObject)data;
-		if (GetUIData(obj.name, UIButtonMessage.Trigger.OnClick) == null)
+		var pButton = (GameObject)data;
+		if (GetUIData(pButton.name, UIButtonMessage.Trigger.OnClick) == null)
 			return;
-		byte btSlot = (byte)GetUIData(obj.name);
+		byte btSlot = (byte)GetUIData(pButton.name);
 
-		if (GetUIData2(obj.name, UIButtonMessage.Trigger.OnClick) == null)
+		if (GetUIData2(pButton.name, UIButtonMessage.Trigger.OnClick) == null)
 			return;
-		CItem pItem = (CItem)GetUIData2(obj.name);
+		CItem pItem = (CItem)GetUIData2(pButton.name);
 
 		CCharacterControl pCharacterControl = (CCharacterControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_CHARACTER_CONTROL);
 		CItemControl pItemControl = (CItemControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_ITEM_CONTROL);
@@ -513,14 +513,14 @@ public partial class CCharacterUI : CUI
 	/// </summary>
 	void EH_btn_change_relic(object data)
 	{
-		var obj = (GameObject)data;
-		if (GetUIData(obj.name, UIButtonMessage.Trigger.OnClick) == null)
+		var pButton = (GameObject)data;
+		if (GetUIData(pButton.name, UIButtonMessage.Trigger.OnClick) == null)
 			return;
-		byte btSlot = (byte)GetUIData(obj.name);
+		byte btSlot = (byte)GetUIData(pButton.name);
 
-		if (GetUIData2(obj.name, UIButtonMessage.Trigger.OnClick) == null)
+		if (GetUIData2(pButton.name, UIButtonMessage.Trigger.OnClick) == null)
 			return;
-		CItem pItem = (CItem)GetUIData2(obj.name);
+		CItem pItem = (CItem)GetUIData2(pButton.name);
 
 		CCharacterControl pCharacterControl = (CCharacterControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_CHARACTER_CONTROL);
 		CItemControl pItemControl = (CItemControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_ITEM_CONTROL);
