@@ -94,14 +94,14 @@ public partial class CCharacterUI : CUI
 		{
 			this.ActiveUI("UI_mastery_resource", true, false);
 			this.ActiveUI("mastery_max_set", false, false);
-			bool flag = this.disp_mastery_slot(masteryInfo2.iItemIndex1, masteryInfo2.iItemCount1, 1, string.Empty);
-			bool flag2 = this.disp_mastery_slot(masteryInfo2.iItemIndex2, masteryInfo2.iItemCount2, 2, string.Empty);
-			bool flag3 = this.disp_mastery_slot(masteryInfo2.iItemIndex3, masteryInfo2.iItemCount3, 3, string.Empty);
-			bool flag4 = this.disp_mastery_slot(masteryInfo2.iItemIndex4, masteryInfo2.iItemCount4, 4, string.Empty);
-			bool flag5 = this.disp_mastery_slot(masteryInfo2.iItemIndex5, masteryInfo2.iItemCount5, 5, string.Empty);
+			bool bSlot1Met = this.disp_mastery_slot(masteryInfo2.iItemIndex1, masteryInfo2.iItemCount1, 1, string.Empty);
+			bool bSlot2Met = this.disp_mastery_slot(masteryInfo2.iItemIndex2, masteryInfo2.iItemCount2, 2, string.Empty);
+			bool bSlot3Met = this.disp_mastery_slot(masteryInfo2.iItemIndex3, masteryInfo2.iItemCount3, 3, string.Empty);
+			bool bSlot4Met = this.disp_mastery_slot(masteryInfo2.iItemIndex4, masteryInfo2.iItemCount4, 4, string.Empty);
+			bool bSlot5Met = this.disp_mastery_slot(masteryInfo2.iItemIndex5, masteryInfo2.iItemCount5, 5, string.Empty);
 			// An unused slot reports true, so only the slots that are in use can block the
 			// upgrade.
-			if (flag && flag2 && flag3 && flag4 && flag5 && masteryInfo2.sLimitLevel <= pHaveCharacter.sLevel)
+			if (bSlot1Met && bSlot2Met && bSlot3Met && bSlot4Met && bSlot5Met && masteryInfo2.sLimitLevel <= pHaveCharacter.sLevel)
 			{
 				this.SetUIButtonEnabled("Btt_mastery_up", true, false);
 			}
@@ -508,44 +508,44 @@ public partial class CCharacterUI : CUI
 		// The quest progress gets the same amount that was just spent. For example, a 5,000 gold
 		// cost advances the useGold action by 5,000.
 		CSingleton<CClient>.Instance.pUser.pUserInfo.QuestProcess(CQuestControl.e_Action.useGold, masteryNext.iGold, 0, 0, 0, 0, 0, 0, 0, 0, false);
-		string str = "_mastery";
+		string strTag = "_mastery";
 		// The popup is created only once and then reused. The "_mastery" suffix is appended to
 		// every child name, so all lookups below have to carry the same suffix.
-		if (base.GetUI("popup_mastery_upgrade_result_Panel(Clone)" + str) == null)
+		if (base.GetUI("popup_mastery_upgrade_result_Panel(Clone)" + strTag) == null)
 		{
-			GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(ResourceSwitcher.Load("Prefabs/UI/popup_mastery_upgrade_result_Panel"));
-			this.AddDynamicUI(gameObject.transform, "Anchor", str);
-			this.AddPopupUI(gameObject.name, CChildUI.EChildID.none);
+			GameObject pPopup = (GameObject)UnityEngine.Object.Instantiate(ResourceSwitcher.Load("Prefabs/UI/popup_mastery_upgrade_result_Panel"));
+			this.AddDynamicUI(pPopup.transform, "Anchor", strTag);
+			this.AddPopupUI(pPopup.name, CChildUI.EChildID.none);
 		}
 		this.EditButtonLinkScript(this.SbString(new object[]
 		{
 			"Btt_close",
-			str
+			strTag
 		}), this, UIButtonMessage.Trigger.OnClick);
 		this.EditButtonLinkFunction(this.SbString(new object[]
 		{
 			"Btt_close",
-			str
+			strTag
 		}), "RemovePopupUI", UIButtonMessage.Trigger.OnClick);
 		this.EditButtonLinkScript(this.SbString(new object[]
 		{
 			"Btt_mastery_upgrade_result",
-			str
+			strTag
 		}), this, UIButtonMessage.Trigger.OnClick);
 		this.EditButtonLinkFunction(this.SbString(new object[]
 		{
 			"Btt_mastery_upgrade_result",
-			str
+			strTag
 		}), "RemovePopupUI", UIButtonMessage.Trigger.OnClick);
 		this.EditUISprite(this.SbString(new object[]
 		{
 			"cha01_item_image",
-			str
+			strTag
 		}), characterInfo.strIcon);
 		this.EditUISprite(this.SbString(new object[]
 		{
 			"cha02_item_image",
-			str
+			strTag
 		}), characterInfo.strIcon);
 		// The "before" name is derived from the target tier. A target rank of 3 shows "+2". A
 		// target rank of 0 at a mastery above 2 means the step crossed into a new tier, so the old
@@ -555,7 +555,7 @@ public partial class CCharacterUI : CUI
 			this.EditUILabelText(this.SbString(new object[]
 			{
 				"cha01_change_name",
-				str
+				strTag
 			}), this.SbString(new object[]
 			{
 				cLanguageControl.GetText(characterInfo.iCodeName),
@@ -568,7 +568,7 @@ public partial class CCharacterUI : CUI
 			this.EditUILabelText(this.SbString(new object[]
 			{
 				"cha01_change_name",
-				str
+				strTag
 			}), this.SbString(new object[]
 			{
 				cLanguageControl.GetText(characterInfo.iCodeName),
@@ -581,7 +581,7 @@ public partial class CCharacterUI : CUI
 			this.EditUILabelText(this.SbString(new object[]
 			{
 				"cha01_change_name",
-				str
+				strTag
 			}), characterInfo.iCodeName);
 		}
 		// A target rank of 0 means the mastery byte just went up, so the "before" colour uses
@@ -591,7 +591,7 @@ public partial class CCharacterUI : CUI
 			this.SetColor(this.SbString(new object[]
 			{
 				"cha01_change_name",
-				str
+				strTag
 			}), cAdvanceControl.GetMasteryColor((byte)(masteryNext.btMastery - 1)), false);
 		}
 		else
@@ -599,7 +599,7 @@ public partial class CCharacterUI : CUI
 			this.SetColor(this.SbString(new object[]
 			{
 				"cha01_change_name",
-				str
+				strTag
 			}), cAdvanceControl.GetMasteryColor(masteryNext.btMastery), false);
 		}
 		if (masteryNext.btMasterRank > 0)
@@ -607,7 +607,7 @@ public partial class CCharacterUI : CUI
 			this.EditUILabelText(this.SbString(new object[]
 			{
 				"cha02_change_name",
-				str
+				strTag
 			}), this.SbString(new object[]
 			{
 				cLanguageControl.GetText(characterInfo.iCodeName),
@@ -620,19 +620,19 @@ public partial class CCharacterUI : CUI
 			this.EditUILabelText(this.SbString(new object[]
 			{
 				"cha02_change_name",
-				str
+				strTag
 			}), characterInfo.iCodeName);
 		}
 		this.SetColor(this.SbString(new object[]
 		{
 			"cha02_change_name",
-			str
+			strTag
 		}), cAdvanceControl.GetMasteryColor(masteryNext.btMastery), false);
 		CPlayerInfo mainPlayer = character.GetMainPlayer();
 		this.EditUILabelText(this.SbString(new object[]
 		{
 			"cha01_change_offense",
-			str
+			strTag
 		}), this.SbString(new object[]
 		{
 			"+ ",
@@ -641,7 +641,7 @@ public partial class CCharacterUI : CUI
 		this.EditUILabelText(this.SbString(new object[]
 		{
 			"cha01_change_defence",
-			str
+			strTag
 		}), this.SbString(new object[]
 		{
 			"+ ",
@@ -650,7 +650,7 @@ public partial class CCharacterUI : CUI
 		this.EditUILabelText(this.SbString(new object[]
 		{
 			"cha01_change_HP",
-			str
+			strTag
 		}), this.SbString(new object[]
 		{
 			"+ ",
@@ -659,7 +659,7 @@ public partial class CCharacterUI : CUI
 		this.EditUILabelText(this.SbString(new object[]
 		{
 			"cha01_item_txt_lv",
-			str
+			strTag
 		}), this.SbString(new object[]
 		{
 			"Lv.",
@@ -668,12 +668,12 @@ public partial class CCharacterUI : CUI
 		this.SetColor(this.SbString(new object[]
 		{
 			"cha01_rarity_line",
-			str
+			strTag
 		}), cAdvanceControl.GetMasteryColor(character.btMastery), false);
 		this.SetColor(this.SbString(new object[]
 		{
 			"cha02_rarity_line",
-			str
+			strTag
 		}), cAdvanceControl.GetMasteryColor(masteryNext.btMastery), false);
 		for (byte b = 1; b < 8; b += 1)
 		{
@@ -681,13 +681,13 @@ public partial class CCharacterUI : CUI
 			{
 				"cha01_item_star",
 				b,
-				str
+				strTag
 			}), character.btGrade >= b, false);
 			this.ActiveUI(this.SbString(new object[]
 			{
 				"cha02_item_star",
 				b,
-				str
+				strTag
 			}), character.btGrade >= b, false);
 		}
 		// The character's mastery fields are overwritten only after every "before" label in the
@@ -702,7 +702,7 @@ public partial class CCharacterUI : CUI
 		this.EditUILabelText(this.SbString(new object[]
 		{
 			"cha02_change_offense",
-			str
+			strTag
 		}), this.SbString(new object[]
 		{
 			"+ ",
@@ -711,7 +711,7 @@ public partial class CCharacterUI : CUI
 		this.EditUILabelText(this.SbString(new object[]
 		{
 			"cha02_change_defence",
-			str
+			strTag
 		}), this.SbString(new object[]
 		{
 			"+ ",
@@ -720,7 +720,7 @@ public partial class CCharacterUI : CUI
 		this.EditUILabelText(this.SbString(new object[]
 		{
 			"cha02_change_HP",
-			str
+			strTag
 		}), this.SbString(new object[]
 		{
 			"+ ",
@@ -729,7 +729,7 @@ public partial class CCharacterUI : CUI
 		this.EditUILabelText(this.SbString(new object[]
 		{
 			"cha02_item_txt_lv",
-			str
+			strTag
 		}), this.SbString(new object[]
 		{
 			"Lv.",
@@ -738,7 +738,7 @@ public partial class CCharacterUI : CUI
 		this.ActiveUI(this.SbString(new object[]
 		{
 			"txt_add_artifact",
-			str
+			strTag
 		}), false, false);
 		CSoundControl cSoundControl = (CSoundControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_SOUND_CONTROL);
 		cSoundControl.Play("fx_Get_item");
@@ -885,9 +885,9 @@ public partial class CCharacterUI : CUI
 			this.SetUIButtonEnabled("Btt_star_rank_up", false, false);
 			// Each grade part fills a tenth of the bar. For example, 4 parts give a fill of 0.4
 			// and the label "40/100".
-			float num = (float)pHaveCharacter.btGradePart * 0.1f;
-			this.EditUISpriteFillAmount("uisprite_star_rank_up_exp_bar", num);
-			this.EditUISpriteFillAmount("uisprite_star_rank_up_exp_bar02", num);
+			float fGradeProgress = (float)pHaveCharacter.btGradePart * 0.1f;
+			this.EditUISpriteFillAmount("uisprite_star_rank_up_exp_bar", fGradeProgress);
+			this.EditUISpriteFillAmount("uisprite_star_rank_up_exp_bar02", fGradeProgress);
 			this.EditUILabelText("uisprite_star_rank_up_exp_count", this.SbString(new object[]
 			{
 				pHaveCharacter.btGradePart * 10,
