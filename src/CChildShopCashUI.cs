@@ -24,9 +24,9 @@ public class CChildShopCashUI : CChildUI
 		// cash tab instead of being instantiated a second time.
 		if ((UnityEngine.Object)this.m_CUI.GetUI(CDefine.DEMONG_SHOP_SET + "(Clone)") == (UnityEngine.Object)null)
 		{
-			UnityEngine.GameObject gameObject = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(ResourceSwitcher.Load("Prefabs/demong_ui/" + CDefine.DEMONG_SHOP_SET));
-			this.m_CUI.AddDynamicUI(gameObject.transform, "Anchor", string.Empty);
-			this.m_CUI.AddPopupUI(gameObject.name, CChildUI.EChildID.shopCash);
+			UnityEngine.GameObject pPanel = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(ResourceSwitcher.Load("Prefabs/demong_ui/" + CDefine.DEMONG_SHOP_SET));
+			this.m_CUI.AddDynamicUI(pPanel.transform, "Anchor", string.Empty);
+			this.m_CUI.AddPopupUI(pPanel.name, CChildUI.EChildID.shopCash);
 			// The result of ShowContent is not used. The store placement is only requested when
 			// the frame is first created.
 			if (false == CSingletonMono<TapjoyManager>.newInstance.ShowContent(TapjoyManager.e_TapjoyMenu.Store))
@@ -187,11 +187,11 @@ public class CChildShopCashUI : CChildUI
 		// to 12:00 server time.
 		dateTime = dateTime.AddHours(3.0);
 		TimeSpan timeSpan = dateTime - CSingletonMono<CWebManager>.newInstance.GetServerTime();
-		string str = this.m_CUI.TimeSpanToString(timeSpan);
+		string strTimeLeft = this.m_CUI.TimeSpanToString(timeSpan);
 		this.m_CUI.EditUILabelText("txt_reset", this.m_CUI.SbString(new object[]
 		{
 			"RESET (",
-			str,
+			strTimeLeft,
 			")"
 		}));
 	}
@@ -239,153 +239,153 @@ public class CChildShopCashUI : CChildUI
 		CAdvanceControl cAdvanceControl = (CAdvanceControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_ADVANCE_CONTROL);
 		cShopSaveInfo pShopSaveInfo = CSingleton<CClient>.Instance.pUser.pUserInfo.pShopSaveInfo;
 		long shopTabKey = cShopControl.GetShopTabKey();
-		List<stShopTab> list = new List<stShopTab>();
-		byte b = 1;
-		bool flag = false;
+		List<stShopTab> lstShopTab = new List<stShopTab>();
+		byte key = 1;
+		bool bSaveNeeded = false;
 		// Both dictionaries must hold key 1 before the indexer reads below. Otherwise a first run
 		// on a fresh save would throw KeyNotFoundException at the comparison.
-		if (!pShopSaveInfo.dicShopResetTime.ContainsKey(b))
+		if (!pShopSaveInfo.dicShopResetTime.ContainsKey(key))
 		{
-			pShopSaveInfo.dicShopResetTime.Add(b, shopTabKey);
-			flag = true;
+			pShopSaveInfo.dicShopResetTime.Add(key, shopTabKey);
+			bSaveNeeded = true;
 		}
-		if (!pShopSaveInfo.dicShopTab.ContainsKey(b))
+		if (!pShopSaveInfo.dicShopTab.ContainsKey(key))
 		{
 			// This stores the empty list as a placeholder. Its Count of zero forces the reroll
 			// branch straight away.
-			pShopSaveInfo.dicShopTab.Add(b, list);
-			flag = true;
+			pShopSaveInfo.dicShopTab.Add(key, lstShopTab);
+			bSaveNeeded = true;
 		}
 		// Reroll when the stored key differs from the current rotation key or the saved list is
 		// empty. An empty list is treated as "not rolled yet", so a rotation that really has no
 		// offers is requested again on every call.
-		if (pShopSaveInfo.dicShopResetTime[b] != shopTabKey || pShopSaveInfo.dicShopTab[b].Count == 0)
+		if (pShopSaveInfo.dicShopResetTime[key] != shopTabKey || pShopSaveInfo.dicShopTab[key].Count == 0)
 		{
-			list = cShopControl.GetShopTabItems(e_PriceType.cash);
-			pShopSaveInfo.dicShopResetTime[b] = shopTabKey;
-			pShopSaveInfo.dicShopTab[b] = list;
-			flag = true;
+			lstShopTab = cShopControl.GetShopTabItems(e_PriceType.cash);
+			pShopSaveInfo.dicShopResetTime[key] = shopTabKey;
+			pShopSaveInfo.dicShopTab[key] = lstShopTab;
+			bSaveNeeded = true;
 		}
 		else
 		{
 			// Reuses the saved offers for this rotation, so slot contents stay fixed until the key
 			// changes or a paid restock replaces them.
-			list = pShopSaveInfo.dicShopTab[1];
+			lstShopTab = pShopSaveInfo.dicShopTab[1];
 		}
 		CDailyControl cDailyControl = (CDailyControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_DAILY_CONTROL);
 		// The event value is floored to a whole percent. Zero or less means no discount and hides
 		// the sale labels.
 		int tiltFloorToInt = UnityEngine.Mathf.FloorToInt(cDailyControl.GetSpecialEventValue(e_EventSpecial.shopsale, 2));
-		for (int i = 0; i < list.Count; i++)
+		for (int i = 0; i < lstShopTab.Count; i++)
 		{
 			// The item type decides which icon sprite is visible. A type with no case below keeps
 			// the previous icon and name text in that slot.
-			CItem.e_Type itemType = cItemControl.GetItemType(list[i].iItemIndex);
+			CItem.e_Type itemType = cItemControl.GetItemType(lstShopTab[i].iItemIndex);
 			this.m_CUI.ActiveUI(this.m_CUI.SbString(new object[]
 			{
 				"sprite_item_rune0",
-				list[i].btSlot
+				lstShopTab[i].btSlot
 			}), itemType == CItem.e_Type.rune, false);
 			this.m_CUI.ActiveUI(this.m_CUI.SbString(new object[]
 			{
 				"sprite_item_grade0",
-				list[i].btSlot
+				lstShopTab[i].btSlot
 			}), itemType == CItem.e_Type.rune, false);
 			this.m_CUI.ActiveUI(this.m_CUI.SbString(new object[]
 			{
 				"sprite_item_material0",
-				list[i].btSlot
+				lstShopTab[i].btSlot
 			}), itemType == CItem.e_Type.material, false);
 			this.m_CUI.ActiveUI(this.m_CUI.SbString(new object[]
 			{
 				"sprite_item_etc0",
-				list[i].btSlot
+				lstShopTab[i].btSlot
 			}), itemType == CItem.e_Type.etc, false);
 			this.m_CUI.ActiveUI(this.m_CUI.SbString(new object[]
 			{
 				"sprite_item_part0",
-				list[i].btSlot
+				lstShopTab[i].btSlot
 			}), itemType == CItem.e_Type.part, false);
 			this.m_CUI.ActiveUI(this.m_CUI.SbString(new object[]
 			{
 				"sprite_item_relic0",
-				list[i].btSlot
+				lstShopTab[i].btSlot
 			}), itemType == CItem.e_Type.relic, false);
 			this.m_CUI.ActiveUI(this.m_CUI.SbString(new object[]
 			{
 				"txt_event_shop0",
-				list[i].btSlot
+				lstShopTab[i].btSlot
 			}), tiltFloorToInt > 0, false);
-			int num = list[i].iPrice;
+			int iPrice = lstShopTab[i].iPrice;
 			if (tiltFloorToInt > 0)
 			{
 				this.m_CUI.EditUILabelText(this.m_CUI.SbString(new object[]
 				{
 					"txt_event_shop0",
-					list[i].btSlot
+					lstShopTab[i].btSlot
 				}), this.m_CUI.SbString(new object[]
 				{
 					"EVENT SALE\n",
 					tiltFloorToInt,
 					"%"
 				}));
-				// The cut is tilt percent of num, rounded down. With price 300 and tilt 20:
+				// The cut is tilt percent of iPrice, rounded down. With price 300 and tilt 20:
 				// 300 * 20 / 100 = 60, shown price 240. With price 15 and tilt 20 the cut is 3
 				// and the price is 12.
-				num -= UnityEngine.Mathf.FloorToInt((float)num * tiltFloorToInt / 100f);
+				iPrice -= UnityEngine.Mathf.FloorToInt((float)iPrice * tiltFloorToInt / 100f);
 			}
 			this.m_CUI.EditUILabelText(this.m_CUI.SbString(new object[]
 			{
 				"txt_item_price0",
-				list[i].btSlot
-			}), this.m_CUI.InsertComma(num.ToString()));
+				lstShopTab[i].btSlot
+			}), this.m_CUI.InsertComma(iPrice.ToString()));
 			this.m_CUI.EditUILabelText(this.m_CUI.SbString(new object[]
 			{
 				"txt_item_count0",
-				list[i].btSlot
+				lstShopTab[i].btSlot
 			}), this.m_CUI.SbString(new object[]
 			{
 				"x",
-				this.m_CUI.InsertComma(list[i].iItemCount.ToString())
+				this.m_CUI.InsertComma(lstShopTab[i].iItemCount.ToString())
 			}));
 			this.m_CUI.EditButtonLinkScript(this.m_CUI.SbString(new object[]
 			{
 				"Btt_item0",
-				list[i].btSlot
+				lstShopTab[i].btSlot
 			}), this, UIButtonMessage.Trigger.OnClick);
 			this.m_CUI.EditButtonLinkFunction(this.m_CUI.SbString(new object[]
 			{
 				"Btt_item0",
-				list[i].btSlot
+				lstShopTab[i].btSlot
 			}), "EH_btn_buy_item", UIButtonMessage.Trigger.OnClick);
 			// dicShopRuby holds, per slot, the rotation key at which that slot was bought. A slot
 			// stays buyable only while that key is older than the current one. A purchase in this
 			// rotation disables the button and shows the sold label until the key advances or a
 			// restock clears the map.
-			if (pShopSaveInfo.dicShopRuby.ContainsKey(list[i].btSlot))
+			if (pShopSaveInfo.dicShopRuby.ContainsKey(lstShopTab[i].btSlot))
 			{
 				this.m_CUI.SetUIButtonEnabled(this.m_CUI.SbString(new object[]
 				{
 					"Btt_item0",
-					list[i].btSlot
-				}), pShopSaveInfo.dicShopRuby[list[i].btSlot] < shopTabKey, false);
+					lstShopTab[i].btSlot
+				}), pShopSaveInfo.dicShopRuby[lstShopTab[i].btSlot] < shopTabKey, false);
 				this.m_CUI.ActiveUI(this.m_CUI.SbString(new object[]
 				{
 					"txt_item_sell_ok0",
-					list[i].btSlot
-				}), pShopSaveInfo.dicShopRuby[list[i].btSlot] >= shopTabKey, false);
+					lstShopTab[i].btSlot
+				}), pShopSaveInfo.dicShopRuby[lstShopTab[i].btSlot] >= shopTabKey, false);
 			}
 			else
 			{
 				this.m_CUI.SetUIButtonEnabled(this.m_CUI.SbString(new object[]
 				{
 					"Btt_item0",
-					list[i].btSlot
+					lstShopTab[i].btSlot
 				}), true, false);
 				this.m_CUI.ActiveUI(this.m_CUI.SbString(new object[]
 				{
 					"txt_item_sell_ok0",
-					list[i].btSlot
+					lstShopTab[i].btSlot
 				}), false, false);
 			}
 			// The whole offer is stored on the button so the buy handler reads slot, item, count
@@ -393,107 +393,107 @@ public class CChildShopCashUI : CChildUI
 			this.m_CUI.SetUIData(this.m_CUI.SbString(new object[]
 			{
 				"Btt_item0",
-				list[i].btSlot
-			}), list[i], UIButtonMessage.Trigger.OnClick);
+				lstShopTab[i].btSlot
+			}), lstShopTab[i], UIButtonMessage.Trigger.OnClick);
 			switch (itemType)
 			{
 			case CItem.e_Type.material:
 			{
-				stMaterialInfo materialInfo = cItemControl.GetMaterialInfo(list[i].iItemIndex);
+				stMaterialInfo materialInfo = cItemControl.GetMaterialInfo(lstShopTab[i].iItemIndex);
 				this.m_CUI.EditUISprite(this.m_CUI.SbString(new object[]
 				{
 					"sprite_item_material0",
-					list[i].btSlot
+					lstShopTab[i].btSlot
 				}), materialInfo.strIcon);
 				this.m_CUI.EditUILabelText(this.m_CUI.SbString(new object[]
 				{
 					"txt_item_name0",
-					list[i].btSlot
+					lstShopTab[i].btSlot
 				}), materialInfo.iCodeName);
 				this.m_CUI.SetColor(this.m_CUI.SbString(new object[]
 				{
 					"sprite_item_rarity0",
-					list[i].btSlot
+					lstShopTab[i].btSlot
 				}), cAdvanceControl.GetMasteryColor(materialInfo.btGrade), false);
 				break;
 			}
 			case CItem.e_Type.etc:
 			{
-				stEtcInfo etcInfo = cItemControl.GetEtcInfo(list[i].iItemIndex);
+				stEtcInfo etcInfo = cItemControl.GetEtcInfo(lstShopTab[i].iItemIndex);
 				this.m_CUI.EditUISprite(this.m_CUI.SbString(new object[]
 				{
 					"sprite_item_etc0",
-					list[i].btSlot
+					lstShopTab[i].btSlot
 				}), etcInfo.strIcon);
 				this.m_CUI.EditUILabelText(this.m_CUI.SbString(new object[]
 				{
 					"txt_item_name0",
-					list[i].btSlot
+					lstShopTab[i].btSlot
 				}), etcInfo.iCodeName);
 				this.m_CUI.SetColor(this.m_CUI.SbString(new object[]
 				{
 					"sprite_item_rarity0",
-					list[i].btSlot
+					lstShopTab[i].btSlot
 				}), cAdvanceControl.GetMasteryColor(etcInfo.btGrade), false);
 				break;
 			}
 			case CItem.e_Type.part:
 			{
-				stPartInfo partInfo = cItemControl.GetPartInfo(list[i].iItemIndex);
+				stPartInfo partInfo = cItemControl.GetPartInfo(lstShopTab[i].iItemIndex);
 				this.m_CUI.EditUISprite(this.m_CUI.SbString(new object[]
 				{
 					"sprite_item_part0",
-					list[i].btSlot
+					lstShopTab[i].btSlot
 				}), partInfo.strIcon);
 				this.m_CUI.EditUILabelText(this.m_CUI.SbString(new object[]
 				{
 					"txt_item_name0",
-					list[i].btSlot
+					lstShopTab[i].btSlot
 				}), partInfo.iCodeName);
 				this.m_CUI.SetColor(this.m_CUI.SbString(new object[]
 				{
 					"sprite_item_rarity0",
-					list[i].btSlot
+					lstShopTab[i].btSlot
 				}), cAdvanceControl.GetMasteryColor(partInfo.btGrade), false);
 				break;
 			}
 			case CItem.e_Type.relic:
 			{
-				stRelicInfo relicInfo = cItemControl.GetRelicInfo(list[i].iItemIndex);
+				stRelicInfo relicInfo = cItemControl.GetRelicInfo(lstShopTab[i].iItemIndex);
 				this.m_CUI.EditUISprite(this.m_CUI.SbString(new object[]
 				{
 					"sprite_item_relic0",
-					list[i].btSlot
+					lstShopTab[i].btSlot
 				}), relicInfo.strIcon);
 				this.m_CUI.EditUILabelText(this.m_CUI.SbString(new object[]
 				{
 					"txt_item_name0",
-					list[i].btSlot
+					lstShopTab[i].btSlot
 				}), relicInfo.iCodeName);
 				this.m_CUI.SetColor(this.m_CUI.SbString(new object[]
 				{
 					"sprite_item_rarity0",
-					list[i].btSlot
+					lstShopTab[i].btSlot
 				}), cAdvanceControl.GetMasteryColor(relicInfo.btGrade), false);
 				break;
 			}
 			case CItem.e_Type.rune:
 			{
-				stRuneInfo runeInfo = cItemControl.GetRuneInfo(list[i].iItemIndex);
+				stRuneInfo runeInfo = cItemControl.GetRuneInfo(lstShopTab[i].iItemIndex);
 				this.m_CUI.EditUISprite(this.m_CUI.SbString(new object[]
 				{
 					"sprite_item_rune0",
-					list[i].btSlot
+					lstShopTab[i].btSlot
 				}), runeInfo.strIcon);
 				this.m_CUI.EditUILabelText(this.m_CUI.SbString(new object[]
 				{
 					"txt_item_name0",
-					list[i].btSlot
+					lstShopTab[i].btSlot
 				}), runeInfo.iCodeName);
 				this.m_CUI.EditUISprite(this.m_CUI.SbString(new object[]
 				{
 					"sprite_item_grade0",
-					list[i].btSlot
+					lstShopTab[i].btSlot
 				}), this.m_CUI.SbString(new object[]
 				{
 					"rarity_",
@@ -502,7 +502,7 @@ public class CChildShopCashUI : CChildUI
 				this.m_CUI.SetColor(this.m_CUI.SbString(new object[]
 				{
 					"sprite_item_rarity0",
-					list[i].btSlot
+					lstShopTab[i].btSlot
 				}), cAdvanceControl.GetMasteryColor((byte)runeInfo.eGrade), false);
 				break;
 			}
@@ -510,7 +510,7 @@ public class CChildShopCashUI : CChildUI
 		}
 		// Saves only when an entry was added or the offers were rerolled. Plain redraws do not
 		// write the file.
-		if (flag)
+		if (bSaveNeeded)
 		{
 			CSingleton<CFileControl>.Instance.SaveFile(false, false);
 		}
@@ -539,10 +539,10 @@ public class CChildShopCashUI : CChildUI
 	private void EH_btn_BuyExChange(stShopTab sShopTab)
 	{
 		CLanguageControl cLanguageControl = (CLanguageControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_LANG_CONTROL);
-		UnityEngine.GameObject gameObject = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(ResourceSwitcher.Load("Prefabs/UI/popup_buy_item_Panel"));
+		UnityEngine.GameObject pPopup = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(ResourceSwitcher.Load("Prefabs/UI/popup_buy_item_Panel"));
 		string appendix = "_item";
-		this.m_CUI.AddDynamicUI(gameObject.transform, "Anchor", appendix);
-		this.m_CUI.AddPopupUI(gameObject.name, CChildUI.EChildID.none);
+		this.m_CUI.AddDynamicUI(pPopup.transform, "Anchor", appendix);
+		this.m_CUI.AddPopupUI(pPopup.name, CChildUI.EChildID.none);
 		CDailyControl cDailyControl = (CDailyControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_DAILY_CONTROL);
 		int tiltFloorToInt = UnityEngine.Mathf.FloorToInt(cDailyControl.GetSpecialEventValue(e_EventSpecial.shopsale, 2));
 		this.m_CUI.EditButtonLinkScript(this.m_CUI.SbString(new object[]
@@ -575,7 +575,7 @@ public class CChildShopCashUI : CChildUI
 			"txt_event_sale",
 			appendix
 		}), tiltFloorToInt > 0, false);
-		int num = sShopTab.iPrice;
+		int iPrice = sShopTab.iPrice;
 		if (tiltFloorToInt > 0)
 		{
 			this.m_CUI.EditUILabelText(this.m_CUI.SbString(new object[]
@@ -590,13 +590,13 @@ public class CChildShopCashUI : CChildUI
 			}));
 			// Same reduction as the slot list, so the popup shows the same figure as the slot.
 			// Price 300 with tilt 20 gives 240.
-			num -= UnityEngine.Mathf.FloorToInt((float)num * tiltFloorToInt / 100f);
+			iPrice -= UnityEngine.Mathf.FloorToInt((float)iPrice * tiltFloorToInt / 100f);
 		}
 		this.m_CUI.EditUILabelText(this.m_CUI.SbString(new object[]
 		{
 			"popup_txt_cost_buy_item_num",
 			appendix
-		}), this.m_CUI.InsertComma(num.ToString()));
+		}), this.m_CUI.InsertComma(iPrice.ToString()));
 		CAdvanceControl cAdvanceControl = (CAdvanceControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_ADVANCE_CONTROL);
 		CItemControl cItemControl = (CItemControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_ITEM_CONTROL);
 		CItem.e_Type itemType = cItemControl.GetItemType(sShopTab.iItemIndex);
@@ -1090,15 +1090,15 @@ public class CChildShopCashUI : CChildUI
 		}), true);
 		CDailyControl cDailyControl = (CDailyControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_DAILY_CONTROL);
 		int tiltFloorToInt = UnityEngine.Mathf.FloorToInt(cDailyControl.GetSpecialEventValue(e_EventSpecial.shopsale, 2));
-		int num = stShopTab.iPrice;
+		int iPrice = stShopTab.iPrice;
 		if (tiltFloorToInt > 0)
 		{
 			// The charge is recomputed here from the current event value rather than taken from
 			// the label. If the event ends while the popup is open, the full price is charged.
-			num -= UnityEngine.Mathf.FloorToInt((float)num * tiltFloorToInt / 100f);
+			iPrice -= UnityEngine.Mathf.FloorToInt((float)iPrice * tiltFloorToInt / 100f);
 		}
 		// When cash is short, the need-cash popup opens and nothing is stamped, granted or saved.
-		if (num > CSingleton<CClient>.Instance.pUser.pUserInfo.iCash)
+		if (iPrice > CSingleton<CClient>.Instance.pUser.pUserInfo.iCash)
 		{
 			this.m_CUI.OpenNeedCashPopup(0);
 			return;
@@ -1118,7 +1118,7 @@ public class CChildShopCashUI : CChildUI
 			pShopSaveInfo.dicShopRuby.Add(stShopTab.btSlot, shopTabKey);
 		}
 		CSingleton<CClient>.Instance.pUser.pUserInfo.AddItem(stShopTab.iItemIndex, stShopTab.iItemCount);
-		CSingleton<CClient>.Instance.pUser.pUserInfo.iCash -= num;
+		CSingleton<CClient>.Instance.pUser.pUserInfo.iCash -= iPrice;
 		// The bought item is queued for the shared reward effect, in matching index and count
 		// lists that must stay the same length.
 		this.m_CUI.m_lstGachaIndex.Add(stShopTab.iItemIndex);
@@ -1160,9 +1160,9 @@ public class CChildShopCashUI : CChildUI
 		{
 			return;
 		}
-		UnityEngine.GameObject gameObject = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(ResourceSwitcher.Load("Prefabs/UI/popup_buy_item_Q_Panel"));
+		UnityEngine.GameObject pPopup = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(ResourceSwitcher.Load("Prefabs/UI/popup_buy_item_Q_Panel"));
 		string appendix = "_item";
-		this.m_CUI.AddDynamicUI(gameObject.transform, "Anchor", appendix);
+		this.m_CUI.AddDynamicUI(pPopup.transform, "Anchor", appendix);
 		this.m_CUI.AddPopupUI(this.m_CUI.SbString(new object[]
 		{
 			"popup_buy_item_Q_Panel(Clone)",
@@ -1252,28 +1252,28 @@ public class CChildShopCashUI : CChildUI
 		CSingleton<CClient>.Instance.pUser.pUserInfo.iCash -= item.iPriceCash;
 		CSingleton<CClient>.Instance.pUser.pUserInfo.QuestProcess(CQuestControl.e_Action.useRuby, item.iPriceCash, 0, 0, 0, 0, 0, 0, 0, 0, false);
 		long shopTabKey = cShopControl.GetShopTabKey();
-		byte b = 1;
+		byte key = 1;
 		// This counts paid restocks per tab. It is incremented on the save data only.
-		if (!pShopSaveInfo.dicShopResetcount.ContainsKey(b))
+		if (!pShopSaveInfo.dicShopResetcount.ContainsKey(key))
 		{
-			pShopSaveInfo.dicShopResetcount.Add(b, 1);
+			pShopSaveInfo.dicShopResetcount.Add(key, 1);
 		}
 		else
 		{
-			pShopSaveInfo.dicShopResetcount[b] = pShopSaveInfo.dicShopResetcount[b] + 1;
+			pShopSaveInfo.dicShopResetcount[key] = pShopSaveInfo.dicShopResetcount[key] + 1;
 		}
-		if (!pShopSaveInfo.dicShopResetTime.ContainsKey(b))
+		if (!pShopSaveInfo.dicShopResetTime.ContainsKey(key))
 		{
-			pShopSaveInfo.dicShopResetTime.Add(b, shopTabKey);
+			pShopSaveInfo.dicShopResetTime.Add(key, shopTabKey);
 		}
 		else
 		{
-			pShopSaveInfo.dicShopResetTime[b] = shopTabKey;
+			pShopSaveInfo.dicShopResetTime[key] = shopTabKey;
 		}
 		// This overwrites the offer list unconditionally, even when the rotation key has not
 		// changed. The key is re-stamped just above, so InitScroll then keeps this list instead of
 		// rolling again.
-		pShopSaveInfo.dicShopTab[b] = cShopControl.GetShopTabItems(e_PriceType.cash);
+		pShopSaveInfo.dicShopTab[key] = cShopControl.GetShopTabItems(e_PriceType.cash);
 		// Clearing the per-slot purchase stamps makes every slot of the new list buyable again.
 		pShopSaveInfo.dicShopRuby.Clear();
 		CSoundControl cSoundControl = (CSoundControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_SOUND_CONTROL);
