@@ -18,11 +18,11 @@ public class CChildCoreGachaUI : CChildUI
 		// The shared popup set is created only once. A later Start reuses the existing clone.
 		if (m_CUI.GetUI("demong_core_gacha_set(Clone)") == null)
 		{
-			GameObject gameObject = Instantiate(ResourceSwitcher.Load("Prefabs/demong_ui/demong_core_gacha_set")) as GameObject;
-			m_CUI.AddDynamicUI(gameObject.transform, "Anchor", string.Empty);
+			GameObject pPanel = Instantiate(ResourceSwitcher.Load("Prefabs/demong_ui/demong_core_gacha_set")) as GameObject;
+			m_CUI.AddDynamicUI(pPanel.transform, "Anchor", string.Empty);
 			// Registering it as a popup with the coreGacha id lets RemovePopupUI on the close
 			// button dismiss it.
-			m_CUI.AddPopupUI(gameObject.name, CChildUI.EChildID.coreGacha);
+			m_CUI.AddPopupUI(pPanel.name, CChildUI.EChildID.coreGacha);
 		}
 		m_CUI.EditButtonLinkScript("Btt_close_core_gacha_set", m_CUI, UIButtonMessage.Trigger.OnClick);
 		m_CUI.EditButtonLinkFunction("Btt_close_core_gacha_set", "RemovePopupUI", UIButtonMessage.Trigger.OnClick);
@@ -52,10 +52,10 @@ public class CChildCoreGachaUI : CChildUI
 			// Once the free time has passed, the TimeSpan is negative. The flag itself is not
 			// reset here.
 			TimeSpan time = pShopSaveInfo.dtFreeCoreGold - CSingletonMono<CWebManager>.newInstance.GetServerTime();
-			string str = this.m_CUI.TimeSpanToString(time);
+			string strGoldTimeLeft = this.m_CUI.TimeSpanToString(time);
 			m_CUI.EditUILabelText("core_gacha_gold_get_time01", m_CUI.SbString(new object[]
 			{
-				str,
+				strGoldTimeLeft,
 				" ",
 				pLanguageControl.GetText(20000628),
 				" (",
@@ -66,10 +66,10 @@ public class CChildCoreGachaUI : CChildUI
 		if (pShopSaveInfo.btFreeCoreRuby == 0)
 		{
 			TimeSpan time2 = pShopSaveInfo.dtFreeCoreRuby - CSingletonMono<CWebManager>.newInstance.GetServerTime();
-			string str2 = this.m_CUI.TimeSpanToString(time2);
+			string strRubyTimeLeft = this.m_CUI.TimeSpanToString(time2);
 			m_CUI.EditUILabelText("core_gacha_cash_get_time01", m_CUI.SbString(new object[]
 			{
-				str2,
+				strRubyTimeLeft,
 				" ",
 				pLanguageControl.GetText(20000628),
 				" (",
@@ -95,10 +95,10 @@ public class CChildCoreGachaUI : CChildUI
 		DateTime serverTime = CSingletonMono<CWebManager>.newInstance.GetServerTime();
 		CUserInfo pUserInfo = CSingleton<CClient>.Instance.pUser.pUserInfo;
 		cShopSaveInfo pShopSaveInfo = pUserInfo.pShopSaveInfo;
-		int num = pMapControl.GetLastClearMapInfo(stMapInfo.e_Type.normal);
+		int iLastClearMap = pMapControl.GetLastClearMapInfo(stMapInfo.e_Type.normal);
 		// With 1010 as the last cleared normal map, both badges are hidden whatever the free state
 		// is.
-		if (num == 1010)
+		if (iLastClearMap == 1010)
 		{
 			if (this.m_CUI.GetParentActiveUI("new_mark_core_gacha_gold"))
 			{
@@ -226,8 +226,8 @@ public class CChildCoreGachaUI : CChildUI
 			// always need the full price.
 			if (CSingleton<CClient>.Instance.pUser.pUserInfo.iGold < sShopItem.iPriceGold)
 			{
-				int num = DateTime.Compare(pShopSaveInfo.dtFreeCoreGold, CSingletonMono<CWebManager>.newInstance.GetServerTime());
-				if (pShopSaveInfo.btFreeCoreGold == 0 || num > 0 || sShopItem.iItemCount > 1)
+				int iGoldFreeCompare = DateTime.Compare(pShopSaveInfo.dtFreeCoreGold, CSingletonMono<CWebManager>.newInstance.GetServerTime());
+				if (pShopSaveInfo.btFreeCoreGold == 0 || iGoldFreeCompare > 0 || sShopItem.iItemCount > 1)
 				{
 					m_CUI.OpenNeedGoldPopup();
 					return;
@@ -249,8 +249,8 @@ public class CChildCoreGachaUI : CChildUI
 			// them again after the player confirms.
 			if (CSingleton<CClient>.Instance.pUser.pUserInfo.iCash < sShopItem.iPriceCash)
 			{
-				int num2 = DateTime.Compare(pShopSaveInfo.dtFreeCoreRuby, CSingletonMono<CWebManager>.newInstance.GetServerTime());
-				if (pShopSaveInfo.btFreeCoreRuby == 0 || num2 > 0)
+				int iRubyFreeCompare = DateTime.Compare(pShopSaveInfo.dtFreeCoreRuby, CSingletonMono<CWebManager>.newInstance.GetServerTime());
+				if (pShopSaveInfo.btFreeCoreRuby == 0 || iRubyFreeCompare > 0)
 				{
 					m_CUI.OpenNeedCashPopup(0);
 					return;
@@ -269,47 +269,47 @@ public class CChildCoreGachaUI : CChildUI
 	{
 		CAdvanceControl pAdvanceControl = (CAdvanceControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_ADVANCE_CONTROL);
 		CLanguageControl pLanguageControl = (CLanguageControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_LANG_CONTROL);
-		GameObject gameObject = Instantiate(ResourceSwitcher.Load("Prefabs/UI/popup_buy_item_Panel")) as GameObject;
-		string str = "_item";
-		m_CUI.AddDynamicUI(gameObject.transform, "Anchor", str);
-		m_CUI.AddPopupUI(gameObject.name, CChildUI.EChildID.none);
+		GameObject pPopup = Instantiate(ResourceSwitcher.Load("Prefabs/UI/popup_buy_item_Panel")) as GameObject;
+		string strTag = "_item";
+		m_CUI.AddDynamicUI(pPopup.transform, "Anchor", strTag);
+		m_CUI.AddPopupUI(pPopup.name, CChildUI.EChildID.none);
 		m_CUI.EditButtonLinkScript(m_CUI.SbString(new object[]
 		{
 			"Btt_shop_buy_item",
-			str
+			strTag
 		}), this, UIButtonMessage.Trigger.OnClick);
 		m_CUI.EditButtonLinkFunction(m_CUI.SbString(new object[]
 		{
 			"Btt_shop_buy_item",
-			str
+			strTag
 		}), "EH_btn_BuyExchangeOK", UIButtonMessage.Trigger.OnClick);
 		// Only the shop index is bound to the OK button. The item is looked up again on confirm,
 		// so the price shown here and the price charged both come from shop data.
 		m_CUI.SetUIData(m_CUI.SbString(new object[]
 		{
 			"Btt_shop_buy_item",
-			str
+			strTag
 		}), sShopItem.iIndex, UIButtonMessage.Trigger.OnClick);
 		m_CUI.EditButtonLinkScript(m_CUI.SbString(new object[]
 		{
 			"Btt_close",
-			str
+			strTag
 		}), m_CUI, UIButtonMessage.Trigger.OnClick);
 		m_CUI.EditButtonLinkFunction(m_CUI.SbString(new object[]
 		{
 			"Btt_close",
-			str
+			strTag
 		}), "RemovePopupUI", UIButtonMessage.Trigger.OnClick);
 		int iPriceCash = sShopItem.iPriceCash;
 		m_CUI.EditUILabelText(m_CUI.SbString(new object[]
 		{
 			"popup_txt_cost_buy_item_num",
-			str
+			strTag
 		}), m_CUI.InsertComma(iPriceCash.ToString()));
 		m_CUI.ActiveUI(m_CUI.SbString(new object[]
 		{
 			"txt_event_sale",
-			str
+			strTag
 		}), false, false);
 		CItemControl pItemControl = (CItemControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_ITEM_CONTROL);
 		// The item type decides which of the slot sprites below is visible. Exactly one matches a
@@ -319,49 +319,49 @@ public class CChildCoreGachaUI : CChildUI
 		m_CUI.ActiveUI(m_CUI.SbString(new object[]
 		{
 			"sprite_rune_slot",
-			str
+			strTag
 		}), itemType == CItem.e_Type.rune, false);
 		m_CUI.ActiveUI(m_CUI.SbString(new object[]
 		{
 			"sprite_material_slot",
-			str
+			strTag
 		}), itemType == CItem.e_Type.material, false);
 		m_CUI.ActiveUI(m_CUI.SbString(new object[]
 		{
 			"sprite_etc_slot",
-			str
+			strTag
 		}), itemType == CItem.e_Type.etc, false);
 		m_CUI.ActiveUI(m_CUI.SbString(new object[]
 		{
 			"sprite_part_slot",
-			str
+			strTag
 		}), itemType == CItem.e_Type.part, false);
 		m_CUI.ActiveUI(m_CUI.SbString(new object[]
 		{
 			"sprite_relic_slot",
-			str
+			strTag
 		}), itemType == CItem.e_Type.relic, false);
 		m_CUI.ActiveUI(m_CUI.SbString(new object[]
 		{
 			"sprite_char_slot",
-			str
+			strTag
 		}), itemType == CItem.e_Type.character, false);
 		m_CUI.ActiveUI(m_CUI.SbString(new object[]
 		{
 			"sprite_item_grade",
-			str
+			strTag
 		}), itemType == CItem.e_Type.rune, false);
 		// The base status line starts visible only for none and relic. The rune case fills it in
 		// text, and etc group 12 turns it on below.
 		m_CUI.ActiveUI(m_CUI.SbString(new object[]
 		{
 			"txt_item_base_Status",
-			str
+			strTag
 		}), itemType == CItem.e_Type.rune || itemType == CItem.e_Type.relic, false);
 		m_CUI.EditUILabelText(m_CUI.SbString(new object[]
 		{
 			"txt_slot_num",
-			str
+			strTag
 		}), m_CUI.SbString(new object[]
 		{
 			"x",
@@ -372,39 +372,39 @@ public class CChildCoreGachaUI : CChildUI
 		m_CUI.EditUISprite(m_CUI.SbString(new object[]
 		{
 			"popup_image_gold",
-			str
+			strTag
 		}), "cash02");
 		// Press and release are bound separately so the item detail shows while held and hides on
 		// release.
 		m_CUI.EditButtonLinkScript(m_CUI.SbString(new object[]
 		{
 			"Btt_buy_item_element",
-			str
+			strTag
 		}), m_CUI, UIButtonMessage.Trigger.OnPress);
 		m_CUI.EditButtonLinkFunction(m_CUI.SbString(new object[]
 		{
 			"Btt_buy_item_element",
-			str
+			strTag
 		}), "EH_btn_PressItemDetail", UIButtonMessage.Trigger.OnPress);
 		m_CUI.SetUIData(m_CUI.SbString(new object[]
 		{
 			"Btt_buy_item_element",
-			str
+			strTag
 		}), iItemIndex, UIButtonMessage.Trigger.OnPress);
 		m_CUI.EditButtonLinkScript(m_CUI.SbString(new object[]
 		{
 			"Btt_buy_item_element",
-			str
+			strTag
 		}), m_CUI, UIButtonMessage.Trigger.OnRelease);
 		m_CUI.EditButtonLinkFunction(m_CUI.SbString(new object[]
 		{
 			"Btt_buy_item_element",
-			str
+			strTag
 		}), "EH_btn_ReleaseItemDetail", UIButtonMessage.Trigger.OnRelease);
 		m_CUI.SetUIData(m_CUI.SbString(new object[]
 		{
 			"Btt_buy_item_element",
-			str
+			strTag
 		}), iItemIndex, UIButtonMessage.Trigger.OnRelease);
 		switch (itemType)
 		{
@@ -414,12 +414,12 @@ public class CChildCoreGachaUI : CChildUI
 			m_CUI.EditUISprite(m_CUI.SbString(new object[]
 			{
 				"sprite_rune_slot",
-				str
+				strTag
 			}), runeInfo.strIcon);
 			m_CUI.EditUISprite(m_CUI.SbString(new object[]
 			{
 				"sprite_item_grade",
-				str
+				strTag
 			}), m_CUI.SbString(new object[]
 			{
 				"rarity_",
@@ -428,27 +428,27 @@ public class CChildCoreGachaUI : CChildUI
 			m_CUI.EditUILabelText(m_CUI.SbString(new object[]
 			{
 				"txt_item_name",
-				str
+				strTag
 			}), runeInfo.iCodeName);
 			m_CUI.EditUILabelText(m_CUI.SbString(new object[]
 			{
 				"txt_item_type",
-				str
+				strTag
 			}), runeInfo.iCodeOption);
 			m_CUI.EditUILabelText(m_CUI.SbString(new object[]
 			{
 				"txt_item_ex",
-				str
+				strTag
 			}), runeInfo.iCodeExplain);
 			m_CUI.EditUILabelText(m_CUI.SbString(new object[]
 			{
 				"txt_item_base_Status",
-				str
+				strTag
 			}), this.m_CUI.strRuneOption(null, runeInfo));
 			m_CUI.SetColor(m_CUI.SbString(new object[]
 			{
 				"sprite_slot_rarity",
-				str
+				strTag
 			}), pAdvanceControl.GetMasteryColor((byte)runeInfo.eGrade), false);
 			return;
 		}
@@ -458,27 +458,27 @@ public class CChildCoreGachaUI : CChildUI
 			m_CUI.EditUISprite(m_CUI.SbString(new object[]
 			{
 				"sprite_material_slot",
-				str
+				strTag
 			}), materialInfo.strIcon);
 			m_CUI.EditUILabelText(m_CUI.SbString(new object[]
 			{
 				"txt_item_name",
-				str
+				strTag
 			}), materialInfo.iCodeName);
 			m_CUI.EditUILabelText(m_CUI.SbString(new object[]
 			{
 				"txt_item_type",
-				str
+				strTag
 			}), materialInfo.iCodeOption);
 			m_CUI.EditUILabelText(m_CUI.SbString(new object[]
 			{
 				"txt_item_ex",
-				str
+				strTag
 			}), materialInfo.iCodeExplain);
 			m_CUI.SetColor(m_CUI.SbString(new object[]
 			{
 				"sprite_slot_rarity",
-				str
+				strTag
 			}), pAdvanceControl.GetMasteryColor(materialInfo.btGrade), false);
 			return;
 		}
@@ -488,27 +488,27 @@ public class CChildCoreGachaUI : CChildUI
 			m_CUI.EditUISprite(m_CUI.SbString(new object[]
 			{
 				"sprite_etc_slot",
-				str
+				strTag
 			}), etcInfo.strIcon);
 			m_CUI.EditUILabelText(m_CUI.SbString(new object[]
 			{
 				"txt_item_name",
-				str
+				strTag
 			}), etcInfo.iCodeName);
 			m_CUI.EditUILabelText(m_CUI.SbString(new object[]
 			{
 				"txt_item_type",
-				str
+				strTag
 			}), etcInfo.iCodeOption);
 			m_CUI.EditUILabelText(m_CUI.SbString(new object[]
 			{
 				"txt_item_ex",
-				str
+				strTag
 			}), etcInfo.iCodeExplain);
 			m_CUI.SetColor(m_CUI.SbString(new object[]
 			{
 				"sprite_slot_rarity",
-				str
+				strTag
 			}), pAdvanceControl.GetMasteryColor(etcInfo.btGrade), false);
 			// Etc items in group 12 show a bonus line with the value floored. For example, an
 			// fEtcValue of 12.7 shows as "+12".
@@ -517,12 +517,12 @@ public class CChildCoreGachaUI : CChildUI
 				m_CUI.ActiveUI(m_CUI.SbString(new object[]
 				{
 					"txt_item_base_Status",
-					str
+					strTag
 				}), true, false);
 				m_CUI.EditUILabelText(m_CUI.SbString(new object[]
 				{
 					"txt_item_base_Status",
-					str
+					strTag
 				}), m_CUI.SbString(new object[]
 				{
 					pLanguageControl.GetText(10000003),
@@ -539,27 +539,27 @@ public class CChildCoreGachaUI : CChildUI
 			m_CUI.EditUISprite(m_CUI.SbString(new object[]
 			{
 				"sprite_part_slot",
-				str
+				strTag
 			}), partInfo.strIcon);
 			m_CUI.EditUILabelText(m_CUI.SbString(new object[]
 			{
 				"txt_item_name",
-				str
+				strTag
 			}), partInfo.iCodeName);
 			m_CUI.EditUILabelText(m_CUI.SbString(new object[]
 			{
 				"txt_item_type",
-				str
+				strTag
 			}), partInfo.iCodeOption);
 			m_CUI.EditUILabelText(m_CUI.SbString(new object[]
 			{
 				"txt_item_ex",
-				str
+				strTag
 			}), partInfo.iCodeExplain);
 			m_CUI.SetColor(m_CUI.SbString(new object[]
 			{
 				"sprite_slot_rarity",
-				str
+				strTag
 			}), pAdvanceControl.GetMasteryColor(partInfo.btGrade), false);
 			return;
 		}
@@ -569,32 +569,32 @@ public class CChildCoreGachaUI : CChildUI
 			m_CUI.EditUISprite(m_CUI.SbString(new object[]
 			{
 				"sprite_relic_slot",
-				str
+				strTag
 			}), relicInfo.strIcon);
 			m_CUI.EditUILabelText(m_CUI.SbString(new object[]
 			{
 				"txt_item_name",
-				str
+				strTag
 			}), relicInfo.iCodeName);
 			m_CUI.EditUILabelText(m_CUI.SbString(new object[]
 			{
 				"txt_item_type",
-				str
+				strTag
 			}), relicInfo.iCodeOption);
 			m_CUI.EditUILabelText(m_CUI.SbString(new object[]
 			{
 				"txt_item_ex",
-				str
+				strTag
 			}), relicInfo.iCodeExplain);
 			m_CUI.EditUILabelText(m_CUI.SbString(new object[]
 			{
 				"txt_item_base_Status",
-				str
+				strTag
 			}), this.m_CUI.strRelricOption(relicInfo));
 			m_CUI.SetColor(m_CUI.SbString(new object[]
 			{
 				"sprite_slot_rarity",
-				str
+				strTag
 			}), pAdvanceControl.GetMasteryColor(relicInfo.btGrade), false);
 			return;
 		}
@@ -604,27 +604,27 @@ public class CChildCoreGachaUI : CChildUI
 			m_CUI.EditUISprite(m_CUI.SbString(new object[]
 			{
 				"sprite_char_slot",
-				str
+				strTag
 			}), itemChaInfo.strIcon);
 			m_CUI.EditUILabelText(m_CUI.SbString(new object[]
 			{
 				"txt_item_name",
-				str
+				strTag
 			}), itemChaInfo.iCodeName);
 			m_CUI.EditUILabelText(m_CUI.SbString(new object[]
 			{
 				"txt_item_type",
-				str
+				strTag
 			}), itemChaInfo.iCodeOption);
 			m_CUI.EditUILabelText(m_CUI.SbString(new object[]
 			{
 				"txt_item_ex",
-				str
+				strTag
 			}), itemChaInfo.iCodeExplain);
 			m_CUI.SetColor(m_CUI.SbString(new object[]
 			{
 				"sprite_slot_rarity",
-				str
+				strTag
 			}), pAdvanceControl.GetMasteryColor(itemChaInfo.btGrade), false);
 			return;
 		}
@@ -637,125 +637,125 @@ public class CChildCoreGachaUI : CChildUI
 			m_CUI.SetColor(m_CUI.SbString(new object[]
 			{
 				"sprite_slot_rarity",
-				str
+				strTag
 			}), pAdvanceControl.GetMasteryColor(groupInfo.btGrade), false);
 			if (m_CUI.GetUISpriteDataAtlas(m_CUI.SbString(new object[]
 			{
 				"sprite_rune_slot",
-				str
+				strTag
 			}), groupInfo.strIcon) != null)
 			{
 				m_CUI.ActiveUI(m_CUI.SbString(new object[]
 				{
 					"sprite_rune_slot",
-					str
+					strTag
 				}), true, false);
 				m_CUI.EditUISprite(m_CUI.SbString(new object[]
 				{
 					"sprite_rune_slot",
-					str
+					strTag
 				}), groupInfo.strIcon);
 			}
 			else if (m_CUI.GetUISpriteDataAtlas(m_CUI.SbString(new object[]
 			{
 				"sprite_material_slot",
-				str
+				strTag
 			}), groupInfo.strIcon) != null)
 			{
 				m_CUI.ActiveUI(m_CUI.SbString(new object[]
 				{
 					"sprite_material_slot",
-					str
+					strTag
 				}), true, false);
 				m_CUI.EditUISprite(m_CUI.SbString(new object[]
 				{
 					"sprite_material_slot",
-					str
+					strTag
 				}), groupInfo.strIcon);
 			}
 			else if (m_CUI.GetUISpriteDataAtlas(m_CUI.SbString(new object[]
 			{
 				"sprite_etc_slot",
-				str
+				strTag
 			}), groupInfo.strIcon) != null)
 			{
 				m_CUI.ActiveUI(m_CUI.SbString(new object[]
 				{
 					"sprite_etc_slot",
-					str
+					strTag
 				}), true, false);
 				m_CUI.EditUISprite(m_CUI.SbString(new object[]
 				{
 					"sprite_etc_slot",
-					str
+					strTag
 				}), groupInfo.strIcon);
 			}
 			else if (m_CUI.GetUISpriteDataAtlas(m_CUI.SbString(new object[]
 			{
 				"sprite_part_slot",
-				str
+				strTag
 			}), groupInfo.strIcon) != null)
 			{
 				m_CUI.ActiveUI(m_CUI.SbString(new object[]
 				{
 					"sprite_part_slot",
-					str
+					strTag
 				}), true, false);
 				m_CUI.EditUISprite(m_CUI.SbString(new object[]
 				{
 					"sprite_part_slot",
-					str
+					strTag
 				}), groupInfo.strIcon);
 			}
 			else if (m_CUI.GetUISpriteDataAtlas(m_CUI.SbString(new object[]
 			{
 				"sprite_relic_slot",
-				str
+				strTag
 			}), groupInfo.strIcon) != null)
 			{
 				m_CUI.ActiveUI(m_CUI.SbString(new object[]
 				{
 					"sprite_relic_slot",
-					str
+					strTag
 				}), true, false);
 				m_CUI.EditUISprite(m_CUI.SbString(new object[]
 				{
 					"sprite_relic_slot",
-					str
+					strTag
 				}), groupInfo.strIcon);
 			}
 			else if (m_CUI.GetUISpriteDataAtlas(m_CUI.SbString(new object[]
 			{
 				"sprite_char_slot",
-				str
+				strTag
 			}), groupInfo.strIcon) != null)
 			{
 				m_CUI.ActiveUI(m_CUI.SbString(new object[]
 				{
 					"sprite_char_slot",
-					str
+					strTag
 				}), true, false);
 				m_CUI.EditUISprite(m_CUI.SbString(new object[]
 				{
 					"sprite_char_slot",
-					str
+					strTag
 				}), groupInfo.strIcon);
 			}
 			m_CUI.EditUILabelText(m_CUI.SbString(new object[]
 			{
 				"txt_item_name",
-				str
+				strTag
 			}), groupInfo.iCodeName);
 			m_CUI.EditUILabelText(m_CUI.SbString(new object[]
 			{
 				"txt_item_ex",
-				str
+				strTag
 			}), groupInfo.iCodeExplain);
 			// For groups the option text fills the base status line instead of txt_item_type.
 			m_CUI.EditUILabelText(m_CUI.SbString(new object[]
 			{
 				"txt_item_base_Status",
-				str
+				strTag
 			}), groupInfo.iCodeOption);
 			break;
 		}
@@ -774,12 +774,12 @@ public class CChildCoreGachaUI : CChildUI
 			return;
 		}
 		int pItemIndex = (int)m_CUI.GetUIData(((GameObject)data).name, UIButtonMessage.Trigger.OnClick);
-		string str = "_item";
+		string strTag = "_item";
 		// The popup is closed before any checks, so a failed check still dismisses it.
 		m_CUI.RemovePopupUI(m_CUI.SbString(new object[]
 		{
 			"popup_buy_item_Panel(Clone)",
-			str
+			strTag
 		}), true);
 		CShopControl pShopControl = (CShopControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_SHOP_CONTROL);
 		stShopItem shopItemInfo = pShopControl.GetShopItemInfo(pItemIndex);
@@ -826,18 +826,18 @@ public class CChildCoreGachaUI : CChildUI
 		}
 		CItemControl pItemControl = (CItemControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_ITEM_CONTROL);
 		CShopControl pShopControl = (CShopControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_SHOP_CONTROL);
-		List<stGachaItem> list = new List<stGachaItem>();
+		List<stGachaItem> lstGachaItem = new List<stGachaItem>();
 		// One roll per item in the shop entry. Each roll draws from the save info's random source
 		// keyed by the shop index, so the results depend on the saved state.
 		for (int i = 0; i < sShopItem.iItemCount; i++)
 		{
 			int random = pShopSaveInfo.GetRandom(sShopItem.iIndex);
 			stGachaItem gachaItem = pShopControl.GetGachaItem((int)b, random);
-			list.Add(gachaItem);
+			lstGachaItem.Add(gachaItem);
 		}
 		// The granting step requires exactly iItemCount results. Otherwise the method returns
 		// before charging.
-		if (list.Count != sShopItem.iItemCount)
+		if (lstGachaItem.Count != sShopItem.iItemCount)
 		{
 			return;
 		}
@@ -891,17 +891,17 @@ public class CChildCoreGachaUI : CChildUI
 				CSingleton<CClient>.Instance.pUser.pUserInfo.QuestProcess(CQuestControl.e_Action.useRuby, sShopItem.iPriceCash, 0, 0, 0, 0, 0, 0, 0, 0, false);
 			}
 		}
-		List<cGachaRewardItem> list2 = new List<cGachaRewardItem>();
-		for (int j = 0; j < list.Count; j++)
+		List<cGachaRewardItem> lstRewardItem = new List<cGachaRewardItem>();
+		for (int j = 0; j < lstGachaItem.Count; j++)
 		{
-			list2.Add(new cGachaRewardItem(list[j].iItemIndex, list[j].iItemCount));
+			lstRewardItem.Add(new cGachaRewardItem(lstGachaItem[j].iItemIndex, lstGachaItem[j].iItemCount));
 			// Items are granted immediately. The popup below only displays them after a delay.
-			CSingleton<CClient>.Instance.pUser.pUserInfo.AddItem(list[j].iItemIndex, list[j].iItemCount);
+			CSingleton<CClient>.Instance.pUser.pUserInfo.AddItem(lstGachaItem[j].iItemIndex, lstGachaItem[j].iItemCount);
 		}
 		this.m_CUI.GachaEffectStart();
 		// The coroutine runs on m_CUI rather than on this component, so the result popup still
 		// appears if this child is torn down during the delay.
-		this.m_CUI.StartCoroutine(this.PopupItemResult(1f, sShopItem, list2));
+		this.m_CUI.StartCoroutine(this.PopupItemResult(1f, sShopItem, lstRewardItem));
 		CSingleton<CGlobalUI>.Instance.SetMainUI(this.m_CUI);
 		// Progress is saved right after granting and charging, so the new balances and free draw
 		// state persist.
@@ -1219,15 +1219,15 @@ public class CChildCoreGachaUI : CChildUI
 			// lstGachaRewardItem each pass. The index changes cancel out, so the loop ends when
 			// the copy is empty. Only the caller's list order changes, and the items granted are
 			// unaffected.
-			List<cGachaRewardItem> list = new List<cGachaRewardItem>();
-			list.AddRange(lstGachaRewardItem.ToArray());
+			List<cGachaRewardItem> lstRemaining = new List<cGachaRewardItem>();
+			lstRemaining.AddRange(lstGachaRewardItem.ToArray());
 			lstGachaRewardItem.Clear();
 			int index = 0;
-			while (index < list.Count)
+			while (index < lstRemaining.Count)
 			{
-				int index2 = UnityEngine.Random.Range(0, list.Count);
-				lstGachaRewardItem.Add(list[index2]);
-				list.RemoveAt(index2);
+				int iPick = UnityEngine.Random.Range(0, lstRemaining.Count);
+				lstGachaRewardItem.Add(lstRemaining[iPick]);
+				lstRemaining.RemoveAt(iPick);
 				index--;
 				index++;
 			}
@@ -1235,12 +1235,12 @@ public class CChildCoreGachaUI : CChildUI
 			// and unused slots are hidden.
 			for (int i = 0; i < 10; i++)
 			{
-				string str = string.Empty;
+				string strSlot = string.Empty;
 				// Slot numbers below 10 are zero-padded to match the widget names. For example, i
 				// = 0 gives "01" and i = 9 gives "10".
 				if (i + 1 < 10)
 				{
-					str = this.m_CUI.SbString(new object[]
+					strSlot = this.m_CUI.SbString(new object[]
 					{
 						"0",
 						i + 1
@@ -1248,93 +1248,93 @@ public class CChildCoreGachaUI : CChildUI
 				}
 				else
 				{
-					str = "10";
+					strSlot = "10";
 				}
 				if (i < lstGachaRewardItem.Count)
 				{
 					this.m_CUI.ActiveUI(this.m_CUI.SbString(new object[]
 					{
 						"buy_slot",
-						str,
+						strSlot,
 						strIndex
 					}), true, false);
 					CItem.e_Type itemType2 = pItemControl.GetItemType(lstGachaRewardItem[i].iItemIndex);
 					this.m_CUI.ActiveUI(this.m_CUI.SbString(new object[]
 					{
 						"sprite_item_rune",
-						str,
+						strSlot,
 						strIndex
 					}), itemType2 == CItem.e_Type.rune, false);
 					this.m_CUI.ActiveUI(this.m_CUI.SbString(new object[]
 					{
 						"sprite_item_grade",
-						str,
+						strSlot,
 						strIndex
 					}), itemType2 == CItem.e_Type.rune, false);
 					this.m_CUI.ActiveUI(this.m_CUI.SbString(new object[]
 					{
 						"sprite_item_material",
-						str,
+						strSlot,
 						strIndex
 					}), itemType2 == CItem.e_Type.material, false);
 					this.m_CUI.ActiveUI(this.m_CUI.SbString(new object[]
 					{
 						"sprite_item_etc",
-						str,
+						strSlot,
 						strIndex
 					}), itemType2 == CItem.e_Type.etc, false);
 					this.m_CUI.ActiveUI(this.m_CUI.SbString(new object[]
 					{
 						"sprite_item_part",
-						str,
+						strSlot,
 						strIndex
 					}), itemType2 == CItem.e_Type.part, false);
 					this.m_CUI.ActiveUI(this.m_CUI.SbString(new object[]
 					{
 						"sprite_item_relic",
-						str,
+						strSlot,
 						strIndex
 					}), itemType2 == CItem.e_Type.relic, false);
 					this.m_CUI.ActiveUI(this.m_CUI.SbString(new object[]
 					{
 						"sprite_item_cha",
-						str,
+						strSlot,
 						strIndex
 					}), itemType2 == CItem.e_Type.character, false);
 					this.m_CUI.EditButtonLinkScript(this.m_CUI.SbString(new object[]
 					{
 						"Btt_buy_slot",
-						str,
+						strSlot,
 						strIndex
 					}), this.m_CUI, UIButtonMessage.Trigger.OnPress);
 					this.m_CUI.EditButtonLinkFunction(this.m_CUI.SbString(new object[]
 					{
 						"Btt_buy_slot",
-						str,
+						strSlot,
 						strIndex
 					}), "EH_btn_PressItemDetail", UIButtonMessage.Trigger.OnPress);
 					this.m_CUI.SetUIData(this.m_CUI.SbString(new object[]
 					{
 						"Btt_buy_slot",
-						str,
+						strSlot,
 						strIndex
 					}), lstGachaRewardItem[i].iItemIndex, UIButtonMessage.Trigger.OnPress);
 					this.m_CUI.EditButtonLinkScript(this.m_CUI.SbString(new object[]
 					{
 						"Btt_buy_slot",
-						str,
+						strSlot,
 						strIndex
 					}), this.m_CUI, UIButtonMessage.Trigger.OnRelease);
 					this.m_CUI.EditButtonLinkFunction(this.m_CUI.SbString(new object[]
 					{
 						"Btt_buy_slot",
-						str,
+						strSlot,
 						strIndex
 					}), "EH_btn_ReleaseItemDetail", UIButtonMessage.Trigger.OnRelease);
 					this.m_CUI.SetUIData(this.m_CUI.SbString(new object[]
 					{
 						"Btt_buy_slot",
-						str,
+						strSlot,
 						strIndex
 					}), lstGachaRewardItem[i].iItemIndex, UIButtonMessage.Trigger.OnRelease);
 					switch (itemType2)
@@ -1345,13 +1345,13 @@ public class CChildCoreGachaUI : CChildUI
 						this.m_CUI.EditUISprite(this.m_CUI.SbString(new object[]
 						{
 							"sprite_item_rune",
-							str,
+							strSlot,
 							strIndex
 						}), runeInfo2.strIcon);
 						this.m_CUI.EditUISprite(this.m_CUI.SbString(new object[]
 						{
 							"sprite_item_grade",
-							str,
+							strSlot,
 							strIndex
 						}), this.m_CUI.SbString(new object[]
 						{
@@ -1361,7 +1361,7 @@ public class CChildCoreGachaUI : CChildUI
 						this.m_CUI.SetColor(this.m_CUI.SbString(new object[]
 						{
 							"sprite_item_rarity",
-							str,
+							strSlot,
 							strIndex
 						}), pAdvanceControl.GetMasteryColor((byte)runeInfo2.eGrade), false);
 						break;
@@ -1372,13 +1372,13 @@ public class CChildCoreGachaUI : CChildUI
 						this.m_CUI.EditUISprite(this.m_CUI.SbString(new object[]
 						{
 							"sprite_item_material",
-							str,
+							strSlot,
 							strIndex
 						}), materialInfo2.strIcon);
 						this.m_CUI.SetColor(this.m_CUI.SbString(new object[]
 						{
 							"sprite_item_rarity",
-							str,
+							strSlot,
 							strIndex
 						}), pAdvanceControl.GetMasteryColor(materialInfo2.btGrade), false);
 						break;
@@ -1389,13 +1389,13 @@ public class CChildCoreGachaUI : CChildUI
 						this.m_CUI.EditUISprite(this.m_CUI.SbString(new object[]
 						{
 							"sprite_item_etc",
-							str,
+							strSlot,
 							strIndex
 						}), etcInfo2.strIcon);
 						this.m_CUI.SetColor(this.m_CUI.SbString(new object[]
 						{
 							"sprite_item_rarity",
-							str,
+							strSlot,
 							strIndex
 						}), pAdvanceControl.GetMasteryColor(etcInfo2.btGrade), false);
 						break;
@@ -1406,13 +1406,13 @@ public class CChildCoreGachaUI : CChildUI
 						this.m_CUI.EditUISprite(this.m_CUI.SbString(new object[]
 						{
 							"sprite_item_part",
-							str,
+							strSlot,
 							strIndex
 						}), partInfo2.strIcon);
 						this.m_CUI.SetColor(this.m_CUI.SbString(new object[]
 						{
 							"sprite_item_rarity",
-							str,
+							strSlot,
 							strIndex
 						}), pAdvanceControl.GetMasteryColor(partInfo2.btGrade), false);
 						break;
@@ -1423,13 +1423,13 @@ public class CChildCoreGachaUI : CChildUI
 						this.m_CUI.EditUISprite(this.m_CUI.SbString(new object[]
 						{
 							"sprite_item_relic",
-							str,
+							strSlot,
 							strIndex
 						}), relicInfo2.strIcon);
 						this.m_CUI.SetColor(this.m_CUI.SbString(new object[]
 						{
 							"sprite_item_rarity",
-							str,
+							strSlot,
 							strIndex
 						}), pAdvanceControl.GetMasteryColor(relicInfo2.btGrade), false);
 						break;
@@ -1440,13 +1440,13 @@ public class CChildCoreGachaUI : CChildUI
 						this.m_CUI.EditUISprite(this.m_CUI.SbString(new object[]
 						{
 							"sprite_item_cha",
-							str,
+							strSlot,
 							strIndex
 						}), itemChaInfo2.strIcon);
 						this.m_CUI.SetColor(this.m_CUI.SbString(new object[]
 						{
 							"sprite_item_rarity",
-							str,
+							strSlot,
 							strIndex
 						}), pAdvanceControl.GetMasteryColor(itemChaInfo2.btGrade), false);
 						break;
@@ -1455,7 +1455,7 @@ public class CChildCoreGachaUI : CChildUI
 					this.m_CUI.EditUILabelText(this.m_CUI.SbString(new object[]
 					{
 						"text_item_count",
-						str,
+						strSlot,
 						strIndex
 					}), this.m_CUI.SbString(new object[]
 					{
@@ -1468,7 +1468,7 @@ public class CChildCoreGachaUI : CChildUI
 					this.m_CUI.ActiveUI(this.m_CUI.SbString(new object[]
 					{
 						"buy_slot",
-						str,
+						strSlot,
 						strIndex
 					}), false, false);
 				}
