@@ -620,8 +620,8 @@ public class COptionControl : CControl
     {
         if (string.IsNullOrEmpty(CSingleton<CGlobalUI>.Instance.m_strCountry))
             return false;
-        string str = "GR,NL,DK,DE,LV,RO,LU,LT,MT,BE,BG,SE,ES,SK,SI,IE,EE,GB,AT,IT,CZ,HR,CY,PT,PL,FR,FI,HU";
-        if (str.Contains(CSingleton<CGlobalUI>.Instance.m_strCountry))
+        string strEuCountries = "GR,NL,DK,DE,LV,RO,LU,LT,MT,BE,BG,SE,ES,SK,SI,IE,EE,GB,AT,IT,CZ,HR,CY,PT,PL,FR,FI,HU";
+        if (strEuCountries.Contains(CSingleton<CGlobalUI>.Instance.m_strCountry))
             return true;
         return false;
     }
@@ -688,12 +688,12 @@ public class COptionControl : CControl
     public COptionControl.e_SelectVideoAds GetSelectVideoAds()
     {
         COptionControl.e_SelectVideoAds eSelectVideoAds = COptionControl.e_SelectVideoAds.none;
-        int num = 0;
-        bool flag = false;
+        int iTry = 0;
+        bool bReady = false;
         // The counter starts at none (0), so the five passes give admob (1), unityAds (2),
         // adColony (3), appLovin (4), then total (5). total matches no branch, so every network is
         // checked exactly once.
-        for (; num < 5; ++num)
+        for (; iTry < 5; ++iTry)
         {
             ++eSelectVideoAds;
             // Wraps back to admob if the counter lands on none or past total.
@@ -703,33 +703,33 @@ public class COptionControl : CControl
             {
                 if (!Advertisement.IsReady("rewardedVideoZone"))
                     continue;
-                flag = true;
+                bReady = true;
                 break;
             }
             else if (eSelectVideoAds == COptionControl.e_SelectVideoAds.admob)
             {
                 if (!CSingletonMono<AdMobManager>.newInstance.IsReadyVideo())
                     continue;
-                flag = true;
+                bReady = true;
                 break;
             }
             else if (eSelectVideoAds == COptionControl.e_SelectVideoAds.adColony)
             {
                 if (!AdColony.IsVideoAvailable(CDefine.ADCOLONY_ZONE_ID))
                     continue;
-                flag = true;
+                bReady = true;
                 break;
             }
             else if (eSelectVideoAds == COptionControl.e_SelectVideoAds.appLovin)
             {
                 if (!AppLovin.HasPreloadedInterstitial(null))
                     continue;
-                flag = true;
+                bReady = true;
                 break;
             }
         }
         // Without a ready network the result is none, even if a network was stored before.
-        if (!flag)
+        if (!bReady)
             eSelectVideoAds = COptionControl.e_SelectVideoAds.none;
         // Saves the account only on a change, so calling this repeatedly with the same outcome
         // causes no extra writes.
