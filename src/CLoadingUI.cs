@@ -50,17 +50,17 @@ public class CLoadingUI : CUI
             AddDynamicUI(gobj.transform, "Anchor", string.Empty);
             m_LoadingBar = (UISlider)GetUI("Loading_set_Progress_Bar");
             m_LoadingBar.sliderValue = 0f;
-            int num =
+            int iLoadingCode =
                 ((CLoadingControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_LOADING_CONTROL)).
                 GetLoadingCode();
-            string text =
+            string strHint =
                 ((CLanguageControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_LANG_CONTROL)).GetText
-                    (num);
+                    (iLoadingCode);
             // An empty lookup keeps the previous strLoadingText, so the hint falls back to the
             // last text shown.
-            if (text != string.Empty)
+            if (strHint != string.Empty)
             {
-                CSingleton<CGlobalUI>.Instance.strLoadingText = text;
+                CSingleton<CGlobalUI>.Instance.strLoadingText = strHint;
             }
 
             EditUILabelText("Loading_set_txt_hint", "[Tip] " + CSingleton<CGlobalUI>.Instance.strLoadingText);
