@@ -133,10 +133,10 @@ public class CGachaControl : CControl
 		IEnumerable<XElement> enumerable = Xmldoc.Elements();
 		foreach (XElement current in enumerable)
 		{
-			string text = current.Name.ToString();
-			if (text != null)
+			string strGroupName = current.Name.ToString();
+			if (strGroupName != null)
 			{
-				switch (text)
+				switch (strGroupName)
 				{
 				case "등급업":
 					{
@@ -151,10 +151,10 @@ public class CGachaControl : CControl
 								// after the offset is removed.
 								if (!string.IsNullOrEmpty(current3.Value))
 								{
-									string text2 = current3.Name.ToString();
-									if (text2 != null)
+									string strAttrName = current3.Name.ToString();
+									if (strAttrName != null)
 									{
-										switch (text2)
+										switch (strAttrName)
 										{
 										case "룬등급":
 											stCoreMix.btGrade = byte.Parse(current3.Value);
