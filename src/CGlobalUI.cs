@@ -540,14 +540,14 @@ public class CGlobalUI
         pUI.EditUILabelText("txt_player_HP_num", pUI.InsertComma(CDefine.ToHalfAdjust((double)userInfo.GetMainPlayer().fMaxHP, 0.0).ToString()));
         pUI.EditUILabelText("txt_player_ATT_num", pUI.InsertComma(CDefine.ToHalfAdjust((double)userInfo.GetMainPlayer().fAttack, 0.0).ToString()));
         pUI.EditUILabelText("txt_player_DEF_num", pUI.InsertComma(CDefine.ToHalfAdjust((double)userInfo.GetMainPlayer().fDeffence, 0.0).ToString()));
-        int itemCount = CSingleton<CClient>.Instance.pUser.pUserInfo.GetItemCount(400007);
-        int itemCount2 = CSingleton<CClient>.Instance.pUser.pUserInfo.GetItemCount(400006);
-        int itemCount3 = CSingleton<CClient>.Instance.pUser.pUserInfo.GetItemCount(400008);
+        int iHonorCount = CSingleton<CClient>.Instance.pUser.pUserInfo.GetItemCount(400007);
+        int iWinnerCount = CSingleton<CClient>.Instance.pUser.pUserInfo.GetItemCount(400006);
+        int iChallengeCount = CSingleton<CClient>.Instance.pUser.pUserInfo.GetItemCount(400008);
         pUI.EditUILabelText("txt_gold_shop", pUI.InsertComma(CSingleton<CClient>.Instance.pUser.pUserInfo.iGold.ToString()));
         pUI.EditUILabelText("txt_ruby_shop", pUI.InsertComma(CSingleton<CClient>.Instance.pUser.pUserInfo.iCash.ToString()));
-        pUI.EditUILabelText("txt_honer_shop", pUI.InsertComma(itemCount.ToString()));
-        pUI.EditUILabelText("txt_winner_shop", pUI.InsertComma(itemCount2.ToString()));
-        pUI.EditUILabelText("txt_challenge_shop", pUI.InsertComma(itemCount3.ToString()));
+        pUI.EditUILabelText("txt_honer_shop", pUI.InsertComma(iHonorCount.ToString()));
+        pUI.EditUILabelText("txt_winner_shop", pUI.InsertComma(iWinnerCount.ToString()));
+        pUI.EditUILabelText("txt_challenge_shop", pUI.InsertComma(iChallengeCount.ToString()));
         // Stat points are reset on every main UI refresh outside play, but never during play.
         if (CSingleton<CState>.Instance.GameState != CState.GAME_STATE.GAME_STATE_PLAY)
         {
@@ -670,26 +670,26 @@ public class CGlobalUI
             // This happens only once per slot, so the value recorded is the original, not a later
             // override.
             cUnit.pVisual.dicTexturePart = new Dictionary<string, List<Texture>>();
-            Renderer renderer2 = null;
+            Renderer renderer = null;
             for (int k = 0; k < cUnit.pVisual.lstRenderer.Count; k++)
             {
-                renderer2 = cUnit.pVisual.lstRenderer[k];
-                if (renderer2 != null)
+                renderer = cUnit.pVisual.lstRenderer[k];
+                if (renderer != null)
                 {
                     // The shadow and goldcoin renderers are never retextured by card data.
-                    if (!(renderer2.name == "FX_blackshadow"))
+                    if (!(renderer.name == "FX_blackshadow"))
                     {
-                        if (!(renderer2.name == "goldcoin"))
+                        if (!(renderer.name == "goldcoin"))
                         {
-                            if (cUnit.sCardInfo.dicTexturePart.ContainsKey(renderer2.name))
+                            if (cUnit.sCardInfo.dicTexturePart.ContainsKey(renderer.name))
                             {
-                                string name2 = renderer2.name;
-                                for (int l = 0; l < renderer2.materials.Length; l++)
+                                string name = renderer.name;
+                                for (int l = 0; l < renderer.materials.Length; l++)
                                 {
                                     string strTexturePath = string.Empty;
-                                    if (l < cUnit.sCardInfo.dicTexturePart[name2].Count)
+                                    if (l < cUnit.sCardInfo.dicTexturePart[name].Count)
                                     {
-                                        strTexturePath = cUnit.sCardInfo.dicTexturePart[name2][l];
+                                        strTexturePath = cUnit.sCardInfo.dicTexturePart[name][l];
                                     }
                                     // An empty path or a texture that fails to load leaves that
                                     // material unchanged.
@@ -698,15 +698,15 @@ public class CGlobalUI
                                         Texture2D texture2D = (Texture2D)ResourceSwitcher.Load(strTexturePath, typeof(Texture2D));
                                         if (texture2D != null)
                                         {
-                                            if (!cUnit.pVisual.dicTexturePart.ContainsKey(name2))
+                                            if (!cUnit.pVisual.dicTexturePart.ContainsKey(name))
                                             {
-                                                cUnit.pVisual.dicTexturePart.Add(name2, new List<Texture>());
+                                                cUnit.pVisual.dicTexturePart.Add(name, new List<Texture>());
                                             }
-                                            if (cUnit.pVisual.dicTexturePart[name2].Count <= l)
+                                            if (cUnit.pVisual.dicTexturePart[name].Count <= l)
                                             {
-                                                cUnit.pVisual.dicTexturePart[name2].Add(renderer2.materials[l].GetTexture("_MainTex"));
+                                                cUnit.pVisual.dicTexturePart[name].Add(renderer.materials[l].GetTexture("_MainTex"));
                                             }
-                                            renderer2.materials[l].SetTexture("_MainTex", texture2D);
+                                            renderer.materials[l].SetTexture("_MainTex", texture2D);
                                         }
                                     }
                                 }
