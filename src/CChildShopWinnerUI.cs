@@ -206,14 +206,14 @@ public class CChildShopWinnerUI : CChildUI
 	{
 		// Item indices 400007, 400006 and 400008 are the honor, winner and challenge currency
 		// counts, in the same order as the labels below.
-		int itemCount = CSingleton<CClient>.Instance.pUser.pUserInfo.GetItemCount(400007);
-		int itemCount2 = CSingleton<CClient>.Instance.pUser.pUserInfo.GetItemCount(400006);
-		int itemCount3 = CSingleton<CClient>.Instance.pUser.pUserInfo.GetItemCount(400008);
+		int iHonorCount = CSingleton<CClient>.Instance.pUser.pUserInfo.GetItemCount(400007);
+		int iWinnerCount = CSingleton<CClient>.Instance.pUser.pUserInfo.GetItemCount(400006);
+		int iChallengeCount = CSingleton<CClient>.Instance.pUser.pUserInfo.GetItemCount(400008);
 		m_CUI.EditUILabelText("txt_gold_shop", m_CUI.InsertComma(CSingleton<CClient>.Instance.pUser.pUserInfo.iGold.ToString()));
 		m_CUI.EditUILabelText("txt_ruby_shop", m_CUI.InsertComma(CSingleton<CClient>.Instance.pUser.pUserInfo.iCash.ToString()));
-		m_CUI.EditUILabelText("txt_honer_shop", m_CUI.InsertComma(itemCount.ToString()));
-		m_CUI.EditUILabelText("txt_winner_shop", m_CUI.InsertComma(itemCount2.ToString()));
-		m_CUI.EditUILabelText("txt_challenge_shop", m_CUI.InsertComma(itemCount3.ToString()));
+		m_CUI.EditUILabelText("txt_honer_shop", m_CUI.InsertComma(iHonorCount.ToString()));
+		m_CUI.EditUILabelText("txt_winner_shop", m_CUI.InsertComma(iWinnerCount.ToString()));
+		m_CUI.EditUILabelText("txt_challenge_shop", m_CUI.InsertComma(iChallengeCount.ToString()));
 		m_CUI.EditButtonLinkScript("gold_image_shop", m_CUI, UIButtonMessage.Trigger.OnPress);
 		m_CUI.EditButtonLinkFunction("gold_image_shop", "EH_btn_PressItemDetail", UIButtonMessage.Trigger.OnPress);
 		// 899998 and 899999 are passed to the detail popup as item indices for gold and ruby,
