@@ -199,14 +199,14 @@ public class CChildShopCashUI : CChildUI
 	public void InitScroll()
 	{
 		// These three item ids are the token balances shown next to gold and cash.
-		int itemCount = CSingleton<CClient>.Instance.pUser.pUserInfo.GetItemCount(400007);
-		int itemCount2 = CSingleton<CClient>.Instance.pUser.pUserInfo.GetItemCount(400006);
-		int itemCount3 = CSingleton<CClient>.Instance.pUser.pUserInfo.GetItemCount(400008);
+		int iHonorCount = CSingleton<CClient>.Instance.pUser.pUserInfo.GetItemCount(400007);
+		int iWinnerCount = CSingleton<CClient>.Instance.pUser.pUserInfo.GetItemCount(400006);
+		int iChallengeCount = CSingleton<CClient>.Instance.pUser.pUserInfo.GetItemCount(400008);
 		this.m_CUI.EditUILabelText("txt_gold_shop", this.m_CUI.InsertComma(CSingleton<CClient>.Instance.pUser.pUserInfo.iGold.ToString()));
 		this.m_CUI.EditUILabelText("txt_ruby_shop", this.m_CUI.InsertComma(CSingleton<CClient>.Instance.pUser.pUserInfo.iCash.ToString()));
-		this.m_CUI.EditUILabelText("txt_honer_shop", this.m_CUI.InsertComma(itemCount.ToString()));
-		this.m_CUI.EditUILabelText("txt_winner_shop", this.m_CUI.InsertComma(itemCount2.ToString()));
-		this.m_CUI.EditUILabelText("txt_challenge_shop", this.m_CUI.InsertComma(itemCount3.ToString()));
+		this.m_CUI.EditUILabelText("txt_honer_shop", this.m_CUI.InsertComma(iHonorCount.ToString()));
+		this.m_CUI.EditUILabelText("txt_winner_shop", this.m_CUI.InsertComma(iWinnerCount.ToString()));
+		this.m_CUI.EditUILabelText("txt_challenge_shop", this.m_CUI.InsertComma(iChallengeCount.ToString()));
 		this.m_CUI.EditButtonLinkScript("gold_image_shop", this.m_CUI, UIButtonMessage.Trigger.OnPress);
 		this.m_CUI.EditButtonLinkFunction("gold_image_shop", "EH_btn_PressItemDetail", UIButtonMessage.Trigger.OnPress);
 		// These ids are passed as press data to the detail popup for the gold and ruby icons. The
