@@ -130,40 +130,40 @@ public class CGachaControl : CControl
 
 	private void LoadItemTable(XElement Xmldoc)
 	{
-		IEnumerable<XElement> enumerable = Xmldoc.Elements();
-		foreach (XElement current in enumerable)
+		IEnumerable<XElement> groups = Xmldoc.Elements();
+		foreach (XElement xGroup in groups)
 		{
-			string strGroupName = current.Name.ToString();
+			string strGroupName = xGroup.Name.ToString();
 			if (strGroupName != null)
 			{
 				switch (strGroupName)
 				{
 				case "등급업":
 					{
-						IEnumerable<XElement> enumerable2 = current.Elements();
-						foreach (XElement current2 in enumerable2)
+						IEnumerable<XElement> rows = xGroup.Elements();
+						foreach (XElement xRow in rows)
 						{
 							CGachaControl.stCoreMix stCoreMix = new CGachaControl.stCoreMix();
-							IEnumerable<XAttribute> enumerable3 = current2.Attributes();
-							foreach (XAttribute current3 in enumerable3)
+							IEnumerable<XAttribute> attributes = xRow.Attributes();
+							foreach (XAttribute xAttr in attributes)
 							{
 								// Empty attributes are skipped and keep their default of zero
 								// after the offset is removed.
-								if (!string.IsNullOrEmpty(current3.Value))
+								if (!string.IsNullOrEmpty(xAttr.Value))
 								{
-									string strAttrName = current3.Name.ToString();
+									string strAttrName = xAttr.Name.ToString();
 									if (strAttrName != null)
 									{
 										switch (strAttrName)
 										{
 										case "룬등급":
-											stCoreMix.btGrade = byte.Parse(current3.Value);
+											stCoreMix.btGrade = byte.Parse(xAttr.Value);
 											break;
 										case "등업시도율":
-											stCoreMix.fPercent = float.Parse(current3.Value, System.Globalization.CultureInfo.InvariantCulture);
+											stCoreMix.fPercent = float.Parse(xAttr.Value, System.Globalization.CultureInfo.InvariantCulture);
 											break;
 										case "룬합성비용골드":
-											stCoreMix.iPrice = int.Parse(current3.Value);
+											stCoreMix.iPrice = int.Parse(xAttr.Value);
 											break;
 										}
 									}
