@@ -73,13 +73,15 @@ public class BattleTests
 		Assert.DoesNotContain("popup_deal_progress", shows[4]);
 	}
 
+	// On 2026-12-30 the day's normal box falls on 1-3: randomTable[20261230 % 1000] = 1522, and 1522 % 8 normal stages = 2,
+	// 1-3's place (1-1 and 1-2 end before a box 3-9 s in would come).
+	static readonly System.DateTime BoxIn1_3Day = new System.DateTime(2026, 12, 30, 10, 0, 0, System.DateTimeKind.Utc);
+
 	[Fact]
 	public void OnItsDayTheRubyBoxIn1_3BreaksIntoFiftyRubiesOnce()
 	{
-		// On 2026-12-30 the day's normal box falls on 1-3: randomTable[20261230 % 1000] = 1522, and 1522 % 8 normal stages = 2,
-		// 1-3's place (1-1 and 1-2 end before a box 3-9 s in would come). Broken, its 50 rubies are picked up; the next 1-3
-		// that day has no box.
-		m_server.Server.ClockOffset = new System.DateTime(2026, 12, 30, 10, 0, 0, System.DateTimeKind.Utc) - System.DateTime.UtcNow;
+		// Broken, the box's 50 rubies are picked up; the next 1-3 that day has no box.
+		m_server.Server.ClockOffset = BoxIn1_3Day - System.DateTime.UtcNow;
 		try
 		{
 			var commands = new System.Collections.Generic.List<string>(FirstStage.Take(10));
@@ -101,7 +103,7 @@ public class BattleTests
 	{
 		// 1-1 played four times on a day whose box falls elsewhere: the fourth brings the goblin, and the heroes' hits
 		// break it into gold piles, picked up into the battle's gold label and the result's gold (1-1's own 100 besides).
-		m_server.Server.ClockOffset = new System.DateTime(2026, 12, 30, 10, 0, 0, System.DateTimeKind.Utc) - System.DateTime.UtcNow;
+		m_server.Server.ClockOffset = BoxIn1_3Day - System.DateTime.UtcNow;
 		try
 		{
 			var commands = new System.Collections.Generic.List<string>(FirstStage.Take(10));
