@@ -14,13 +14,11 @@ public static class CEncryptor
             System.IO.FileStream MyFile = System.IO.File.OpenRead(FileName);
             byte[] EscapeData = new byte[MyFile.Length];
             MyFile.Read(EscapeData, 0, (int)MyFile.Length);
-            UTF8Encoding temp = new UTF8Encoding(true);
-            string strIn = temp.GetString(EscapeData);
 
             MyFile.Close();
 
             var enc = new Rennevio.AESEncryptor(password, EncryptionOptions.AESBits.BITS256);
-            string pR_cipher = enc.Encrypt(strIn);
+            string pR_cipher = enc.Encrypt(EscapeData);
 
             byte[] strencoder = System.Text.UTF8Encoding.UTF8.GetBytes(pR_cipher);
 
@@ -36,11 +34,8 @@ public static class CEncryptor
 
     public static void EncryptByteToFile(byte[] byteArray, string target, string password)
     {
-        UTF8Encoding temp = new UTF8Encoding(true);
-        string strIn = temp.GetString(byteArray);
-
         var enc = new Rennevio.AESEncryptor(password, EncryptionOptions.AESBits.BITS256);
-        string pR_cipher = enc.Encrypt(strIn);
+        string pR_cipher = enc.Encrypt(byteArray);
 
         byte[] strencoder = System.Text.UTF8Encoding.UTF8.GetBytes(pR_cipher);
 
@@ -56,11 +51,8 @@ public static class CEncryptor
 
     public static byte[] EncryptByteToByte(byte[] byteArray, string target, string password)
     {
-        UTF8Encoding temp = new UTF8Encoding(true);
-        string strIn = temp.GetString(byteArray);
-
         var enc = new Rennevio.AESEncryptor(password, EncryptionOptions.AESBits.BITS256);
-        string pR_cipher = enc.Encrypt(strIn);
+        string pR_cipher = enc.Encrypt(byteArray);
 
         byte[] strencoder = System.Text.UTF8Encoding.UTF8.GetBytes(pR_cipher);
 
@@ -96,9 +88,7 @@ public static class CEncryptor
             #endregion
 
             var enc = new Rennevio.AESEncryptor(password, EncryptionOptions.AESBits.BITS256);
-            string pR_cipher = enc.Decrypt(FileName);
-
-            return System.Text.UTF8Encoding.UTF8.GetBytes(pR_cipher);
+            return enc.DecryptToBytes(FileName);
         }
         else
         {
@@ -116,9 +106,7 @@ public static class CEncryptor
             FileName = temp.GetString(byteArray);
 
             var enc = new Rennevio.AESEncryptor(password, EncryptionOptions.AESBits.BITS256);
-            string pR_cipher = enc.Decrypt(FileName);
-
-            return System.Text.UTF8Encoding.UTF8.GetBytes(pR_cipher);
+            return enc.DecryptToBytes(FileName);
    
         }
         else
@@ -147,12 +135,10 @@ public static class CEncryptor
             #endregion
 
             var enc = new Rennevio.AESEncryptor(password, EncryptionOptions.AESBits.BITS256);
-            string pR_cipher = enc.Decrypt(FileName);
+            byte[] byEncoder = enc.DecryptToBytes(FileName);
 
             #region 파일 쓰기(Write)
 			
-            byte[] byEncoder = System.Text.UTF8Encoding.UTF8.GetBytes(pR_cipher);
-
             using (FileStream fileStream = new FileStream(target, FileMode.Create, FileAccess.Write, FileShare.Read))
             {
                 fileStream.Write(byEncoder, 0, byEncoder.Length);

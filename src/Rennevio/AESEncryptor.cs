@@ -6,7 +6,7 @@ using System.IO;
 namespace Rennevio
 {
     /// <summary>
-    /// AES encryption of strings with a password.
+    /// AES encryption of strings and byte arrays with a password.
     /// </summary>
     public class AESEncryptor
     {
@@ -57,6 +57,26 @@ namespace Rennevio
         public string Encrypt(string data)
         {
             return Convert.ToBase64String(iCrypt(Encoding.UTF8.GetBytes(data), true));
+        }
+
+        /// <summary>
+        /// Encrypts a given byte array.
+        /// </summary>
+        /// <param name="data"></param>
+        /// <returns>Encrypted string (Base64)</returns>
+        public string Encrypt(byte[] data)
+        {
+            return Convert.ToBase64String(iCrypt(data, true));
+        }
+
+        /// <summary>
+        /// Decrypts a string to the bytes it was made from.
+        /// </summary>
+        /// <param name="data"></param>
+        /// <returns>Decrypted bytes</returns>
+        public byte[] DecryptToBytes(string data)
+        {
+            return iCrypt(Convert.FromBase64String(data), false);
         }
 
         /// <summary>
