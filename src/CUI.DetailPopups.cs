@@ -243,9 +243,8 @@ public partial class CUI : MonoBehaviour {
         // The upgrade badge is reset on every press because the popup is reused, and only a rune
         // with a level above 0 turns it back on.
         ActiveUI(SbString("Inven_item_info_upgrade", strFilter), false);
-        // The stat line is active only for relics and none, yet the rune case also writes to it.
-        // Whether it shows for runes depends on other code or on the prefab.
-        ActiveUI(SbString("txt_Inven_item_stat", strFilter), eType == CItem.e_Type.relic || eType == CItem.e_Type.max);
+        // The stat line is active only for runes and relics, the two cases that write to it.
+        ActiveUI(SbString("txt_Inven_item_stat", strFilter), eType == CItem.e_Type.relic || eType == CItem.e_Type.rune);
 
         switch (eType) {
             case CItem.e_Type.rune: {

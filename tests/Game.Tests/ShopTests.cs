@@ -188,6 +188,7 @@ public class ShopTests
 		"tap Btt_menu_Upgrade", "wait 1", "tap Btt_core_inven_open", "wait 1", "show",
 		"tap demong3_rune_item_reuse(Clone)0_coreList", "wait 1", "tap Btt_core_upgrade02_core", "wait 1",
 		"tap Btt_core_auto_set_upgrade", "wait 1", "show", "tap Btt_core_upgrade_upgrade", "wait 3", "show",
+		"press Btt_core_upgrade_item_upgrade", "show", "release Btt_core_upgrade_item_upgrade",
 	};
 
 	[Fact]
@@ -203,6 +204,9 @@ public class ShopTests
 		Assert.Contains("popup_txt_core_upgrade_stat01_pre_num_upgrade: 5", shows[3]);
 		Assert.Contains("popup_txt_core_upgrade_stat02_pre_num_upgrade: +15", shows[3]);
 		Assert.DoesNotContain("demong3_rune_item_reuse(Clone)3_coreList/slot_sprite3_coreList: icon_core", shows[3]);
+		// Held, the upgraded core's detail shows its level and its stat at that level.
+		Assert.Contains("Inven_item_info_upgradeItemDetail: +5", shows[4]);
+		Assert.Contains("txt_Inven_item_statItemDetail: Attack +15", shows[4]);
 	}
 
 	[Fact]
