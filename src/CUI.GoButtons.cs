@@ -312,7 +312,7 @@ public partial class CUI : MonoBehaviour
 		this.ActiveUI("sprite_char_slot" + str, itemType == CItem.e_Type.character, false);
 		// The grade sprite shows only for runes, because only runes set a rarity icon below.
 		this.ActiveUI("sprite_item_grade" + str, itemType == CItem.e_Type.rune, false);
-		this.ActiveUI("txt_item_base_Status" + str, itemType == CItem.e_Type.max || itemType == CItem.e_Type.relic, false);
+		this.ActiveUI("txt_item_base_Status" + str, itemType == CItem.e_Type.rune || itemType == CItem.e_Type.relic, false);
 		this.EditUILabelText("txt_slot_num" + str, "x" + shopItemInfo.iItemCount);
 		switch (shopItemInfo.ePriceType)
 		{
