@@ -418,8 +418,8 @@ public class CChildShopGachaUI : CChildUI
         m_CUI.ActiveUI(m_CUI.SbString("sprite_char_slot", strIndex), eType == CItem.e_Type.character);
         m_CUI.ActiveUI(m_CUI.SbString("sprite_item_grade", strIndex), eType == CItem.e_Type.rune);
 
-        // Group and relic items show the status line. Etc items of group 12 turn it on below.
-        m_CUI.ActiveUI(m_CUI.SbString("txt_item_base_Status", strIndex), eType == CItem.e_Type.group || eType == CItem.e_Type.relic);
+        // Rune, group and relic items show the status line. Etc items of group 12 turn it on below.
+        m_CUI.ActiveUI(m_CUI.SbString("txt_item_base_Status", strIndex), eType == CItem.e_Type.rune || eType == CItem.e_Type.group || eType == CItem.e_Type.relic);
 
         m_CUI.EditUILabelText(m_CUI.SbString("txt_slot_num", strIndex), m_CUI.SbString("x", sShopItem.iItemCount));
 
