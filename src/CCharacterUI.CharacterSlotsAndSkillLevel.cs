@@ -75,7 +75,7 @@ public partial class CCharacterUI : CUI
 					, "\n"
 					/*OTL*/
 					, pLang.GetText(10000006), " "
-					, InsertComma(CDefine.ToHalfAdjust(sSkillLevel.fAttackInterval, 1).ToString())
+					, InsertComma(CDefine.ToHalfAdjust(sSkillLevel.fAttackAddDamage, 1).ToString())
 					, "%"
 				);
 				break;
