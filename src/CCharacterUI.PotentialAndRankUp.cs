@@ -475,7 +475,7 @@ public partial class CCharacterUI : CUI
 		EditUILabelText("cha01_change_offenseup" + strIndex, InsertComma(Mathf.FloorToInt(pState01.fGradeIncAttack * 10000.0f).ToString()));
 		EditUILabelText("cha02_change_offenceup" + strIndex, InsertComma(pState01.iGradePlusAttack.ToString()));
 
-		EditUILabelText("cha01_change_defenseup" + strIndex, InsertComma(Mathf.FloorToInt(pState01.fGradeIncAttack * 10000.0f).ToString()));
+		EditUILabelText("cha01_change_defenseup" + strIndex, InsertComma(Mathf.FloorToInt(pState01.fGradeIncDeffenc * 10000.0f).ToString()));
 		EditUILabelText("cha02_change_defenceup" + strIndex, InsertComma(pState01.iGradePlusDeffence.ToString()));
 
 		EditUILabelText("cha01_change_HPup" + strIndex, InsertComma(Mathf.FloorToInt(pState01.fGradeIncHp * 10000.0f).ToString()));
