@@ -165,16 +165,14 @@ public partial class CCharacterUI : CUI
 			EditButtonLinkFunction("Btt_select_skill_slot0" + (i+1), "EH_btn_select_skill_slot");
 			SetUIData("Btt_select_skill_slot0" + (i+1), sSkillInfo.iIndex);
 			SetUIData2("Btt_select_skill_slot0" + (i+1), i+1);
-            // pHaveCharacter is dereferenced here before the null check below, so this loop needs
-            // an owned character.
-            CCharacter.cSkillInfo pInfo = pHaveCharacter.GetSkill(sSkillInfo.iIndex);
-            EditUILabelText("txt_skill_lv0" + (i + 1), "Lv." + pInfo.iSkillPower);
-            // Grade 7 alone shows the active-skill effect.
-            ActiveUI("active_skill0" + (i + 1) + "_fx", pInfo.btGrade == 7);
-            SetColor("skill0" + (i + 1) + "_grade", pAdvanceControl.GetMasteryColor(pInfo.btGrade));
-
 			if (pHaveCharacter != null)
 			{
+                CCharacter.cSkillInfo pInfo = pHaveCharacter.GetSkill(sSkillInfo.iIndex);
+                EditUILabelText("txt_skill_lv0" + (i + 1), "Lv." + pInfo.iSkillPower);
+                // Grade 7 alone shows the active-skill effect.
+                ActiveUI("active_skill0" + (i + 1) + "_fx", pInfo.btGrade == 7);
+                SetColor("skill0" + (i + 1) + "_grade", pAdvanceControl.GetMasteryColor(pInfo.btGrade));
+
                 bool bHaveSkill = pHaveCharacter.HaveSkill(sSkillInfo.iIndex);
                 // Fury skills unlock even when they are not owned.
                 if (bHaveSkill || sSkillInfo.eInvokeType == stSkillInfo.e_InvokeType.fury)
