@@ -173,10 +173,18 @@ public class CChildSummonUI : CChildUI
 			return;
 		}
 
+		if( CSingleton<CClient>.Instance.pUser.pUserInfo.iGold < rank.iGold )
+		{
+			m_CUI.OpenNeedGoldPopup();
+			return;
+		}
+
 		// Items are consumed and the character is added before the save, so the file holds the
 		// post-summon state.
 		CSingleton<CClient>.Instance.pUser.pUserInfo.UseItem( pMaterial.iIndex, (int)rank.iMaterialCount );
 		CSingleton<CClient>.Instance.pUser.pUserInfo.UseItem( PartItem.sPartInfo.iIndex, (int)rank.iPartCount );
+		CSingleton<CClient>.Instance.pUser.pUserInfo.iGold -= rank.iGold;
+		CSingleton<CClient>.Instance.pUser.pUserInfo.QuestProcess( CQuestControl.e_Action.useGold, rank.iGold, 0, 0, 0, 0, 0, 0, 0, 0 );
 		CSingleton<CClient>.Instance.pUser.pUserInfo.NewCharacter( pInfo.iIndex, false );
 		CSingleton<CGlobalUI>.Instance.SetMainUI( m_CUI );
 		CSingleton<CFileControl>.Instance.SaveFile();

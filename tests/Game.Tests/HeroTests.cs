@@ -139,9 +139,9 @@ public class HeroTests
 			"tap Btt_sumon_ok_sumon", "wait 2", "tap Btt_GoMain", "wait 1", "tap Btt_inventory", "wait 1",
 			"tap inven_element_all(Clone)1", "tap inven_element_all(Clone)0", "tap Btt_inven_item_info_use", "wait 1",
 			"tap Btt_food_element0foodUI", "wait 1", "show");
-		// Freyja summoned with ten parts and a stone (500 gold); her two parts left cannot rank her up, and are chosen
-		// before the food. Five foods for 500 gold; one fed to the strongest hero fills her first skill's gauge by 10%.
-		Assert.Contains("Main_Panel/txt_gold_image001: 9,000", output);
+		// Freyja summoned with ten parts, a stone (500 gold) and 2,000 gold; her two parts left cannot rank her up, and are
+		// chosen before the food. Five foods for 500 gold; one fed to the strongest hero fills her first skill's gauge by 10%.
+		Assert.Contains("Main_Panel/txt_gold_image001: 7,000", output);
 		Assert.Contains("txt_skill_name_num01foodUI: Triple Shock Wave", output);
 		Assert.Contains("txt_skill_exp_num01foodUI: 10%", output);
 		Assert.Contains("txt_food_num0foodUI: x4", output);

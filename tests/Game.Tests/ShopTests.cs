@@ -169,15 +169,18 @@ public class ShopTests
 		string all = RunWithMail("tap Btt_shop_gold", "wait 1", "tap Btt_shop_tab_Ruby", "wait 1", "tap Btt_item01", "tap Btt_shop_buy_item_item",
 			"wait 1", "tap Btt_shop_tab_gold", "wait 1", "tap Btt_item01", "tap Btt_shop_buy_item_item", "wait 2", "tap Btt_close_shop_set",
 			"wait 1", "tap Btt_new_hunter", "wait 2", "tap character_slot2", "wait 1", "tap Btt_cha_find", "wait 1", "show",
-			"tap Btt_sumon_ok_sumon", "wait 2", "show");
+			"tap Btt_sumon_ok_sumon", "wait 2", "show", "tap cha_get_bg02", "wait 1", "tap Btt_GoMain", "wait 3", "show");
 		string[] shows = all.Split("> show");
 		Assert.Contains("UI_character_buy/exp_cha_find_count: 10 / 10", shows[1]);
 		Assert.Contains("Btt_cha_find/label_cha_find: Summon", shows[1]);
 		Assert.Contains("txt_slot1_sumon: 10/10", shows[1]);
 		Assert.Contains("txt_slot2_sumon: 1/1", shows[1]);
+		Assert.Contains("txt_use_gold_num_sumon: 2,000", shows[1]);
 		Assert.Contains("cha_get_set(Clone)/txt_cha_get_name: Freyja", shows[2]);
 		Assert.Contains("Character_Panel/txt_power_value: 188", shows[2]);
 		Assert.DoesNotContain("popup_sumon_panel", shows[2]);
+		// The summon takes its 2,000 gold: 9,500 left after the stone, 7,500 after.
+		Assert.Contains("Main_Panel/txt_gold_image001: 7,500", shows[3]);
 	}
 
 	// Eight attack cores from the gold shop, the first upgraded with the cores auto chosen for it.
