@@ -1830,7 +1830,7 @@ public class CUIManager : CManager
         CUnitManager pUnitManager = Manager(EManagerID.MI_UNIT_MANAGER) as CUnitManager;
         // This applies only to the player's own unit, during play or continue, and not once the
         // result is pending.
-        if (pOther.eUnitType == CUnit.e_UnitType.user && pOther.lUserSeq == pUnitManager.GetUserUnit().iIndex)
+        if (pOther.eUnitType == CUnit.e_UnitType.user && pOther.iIndex == pUnitManager.GetUserUnit().iIndex)
         {
             // 전투중
             if (CSingleton<CState>.Instance.EventState == CState.E_EVENT_STATES.ESTATE_PLAYING ||
