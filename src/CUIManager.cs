@@ -1842,7 +1842,7 @@ public class CUIManager : CManager
 
                     if (pOther.pUnitInfo.fHP <= 0f)
                     {
-                        Remove2DInGameUI("Prefabs/UI/Fx_blood");
+                        Remove2DInGameUI("Fx_blood");
 
                         pSoundManager.StopMotionSound(pOther.sCharacterInfo.iIndex, "사망직전");
                     }
