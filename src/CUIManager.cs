@@ -508,7 +508,7 @@ public class CUIManager : CManager
                     if (iDropItem == 899998)
                     {
                         CSingleton<CClient>.Instance.pUser.pUserInfo.AddHunterGold(iDropItemCount);
-                        m_pGamePlayUI.AddEditUILabelTextNumber("txt_gold", 0f, 1f, targetUnit.pUser.pUserInfo.GetPrevHunterGold(), targetUnit.pUser.pUserInfo.GetHunterGold());
+                        m_pGamePlayUI.AddEditUILabelTextNumber("txt_gold", 0f, 1f, CSingleton<CClient>.Instance.pUser.pUserInfo.GetPrevHunterGold(), CSingleton<CClient>.Instance.pUser.pUserInfo.GetHunterGold());
                     }
                     else
                     {
