@@ -89,11 +89,15 @@ public class CMissileLaser : CMissile
         m_pMove.vPrePosition = m_v3StartPos;
         m_pMove.vPosition = vNewPosition;
 
-        // Scale is reset from the base scale each frame before the length is added; with a model
-        // size of zero it is not reset, so the length adds up over frames.
+        // Scale is reset from the base scale each frame before the length is added; a model size
+        // of zero keeps the base scale.
         if ( m_sMissileInfo.fModelSize != 0.0f )
         {
             m_pVisual.pTransform.localScale = m_pVisual.v3Scale * m_sMissileInfo.fModelSize;
+        }
+        else
+        {
+            m_pVisual.pTransform.localScale = m_pVisual.v3Scale;
         }
 
         // The Z scale grows by twice the beam length, so a 3 unit beam adds 6 to Z.
