@@ -508,7 +508,7 @@ public class CUIManager : CManager
                     if (iDropItem == 899998)
                     {
                         CSingleton<CClient>.Instance.pUser.pUserInfo.AddHunterGold(iDropItemCount);
-                        m_pGamePlayUI.AddEditUILabelTextNumber("txt_gold", 0f, 1f, targetUnit.pUser.pUserInfo.GetPrevHunterGold(), targetUnit.pUser.pUserInfo.GetHunterGold());
+                        m_pGamePlayUI.AddEditUILabelTextNumber("txt_gold", 0f, 1f, CSingleton<CClient>.Instance.pUser.pUserInfo.GetPrevHunterGold(), CSingleton<CClient>.Instance.pUser.pUserInfo.GetHunterGold());
                     }
                     else
                     {
@@ -1830,7 +1830,7 @@ public class CUIManager : CManager
         CUnitManager pUnitManager = Manager(EManagerID.MI_UNIT_MANAGER) as CUnitManager;
         // This applies only to the player's own unit, during play or continue, and not once the
         // result is pending.
-        if (pOther.eUnitType == CUnit.e_UnitType.user && pOther.lUserSeq == pUnitManager.GetUserUnit().iIndex)
+        if (pOther.eUnitType == CUnit.e_UnitType.user && pOther.iIndex == pUnitManager.GetUserUnit().iIndex)
         {
             // 전투중
             if (CSingleton<CState>.Instance.EventState == CState.E_EVENT_STATES.ESTATE_PLAYING ||
@@ -1842,7 +1842,7 @@ public class CUIManager : CManager
 
                     if (pOther.pUnitInfo.fHP <= 0f)
                     {
-                        Remove2DInGameUI("Prefabs/UI/Fx_blood");
+                        Remove2DInGameUI("Fx_blood");
 
                         pSoundManager.StopMotionSound(pOther.sCharacterInfo.iIndex, "사망직전");
                     }
