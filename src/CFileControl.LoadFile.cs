@@ -201,10 +201,10 @@ public partial class CFileControl
 		}
 
 		// The flag is true when no login time was saved, or when the number of whole weeks since
-		// that login is below DAY_DISPLAY_LOGINWEEK. The week count is the difference between
-		// today's yyMMdd integer and the stored one, divided by 7 with integer division. For
-		// example, a difference of 14 gives 2 and a difference of 13 gives 1.
-		CSingleton<CGlobalUI>.Instance.bLoginWeekComment = (string.Empty == strTimeBck) ? true : (int.Parse(DateTime.Now.ToString("yyMMdd")) - int.Parse(strTimeBck)) / 7 < (int)CDefine.eConstant.DAY_DISPLAY_LOGINWEEK ? true : false;
+		// that login is below DAY_DISPLAY_LOGINWEEK. The week count is the number of days between
+		// today and the stored date, divided by 7 with integer division. For example, 14 days
+		// give 2 and 13 days give 1.
+		CSingleton<CGlobalUI>.Instance.bLoginWeekComment = (string.Empty == strTimeBck) ? true : (DateTime.Now.Date - DateTime.ParseExact(strTimeBck, "yyMMdd", null)).Days / 7 < (int)CDefine.eConstant.DAY_DISPLAY_LOGINWEEK ? true : false;
 
 		// Used at the end: only saves with an id above 1 receive update compensation.
 		strKey = "iSaveID";
