@@ -63,19 +63,20 @@ public class cTeamInfo
     {
         dicTeamCharacter.Remove(btSlot);
 
-        List<int> listTemp = new List<int>();
+        List<cTeamCharacter> listTemp = new List<cTeamCharacter>();
         for (byte i = 0; i < 5; i++)
         {
             if (dicTeamCharacter.ContainsKey(i) == true)
             {
-                listTemp.Add(dicTeamCharacter[i].iCharacterIndex);
+                listTemp.Add(dicTeamCharacter[i]);
             }
         }
         dicTeamCharacter.Clear();
         for(byte i = 0; i < listTemp.Count; i++)
         {
             cTeamCharacter pTeamCharacter = new cTeamCharacter();
-            pTeamCharacter.iCharacterIndex = listTemp[i];
+            pTeamCharacter.iCharacterIndex = listTemp[i].iCharacterIndex;
+            pTeamCharacter.iUnitIndex = listTemp[i].iUnitIndex;
             pTeamCharacter.btSlot = i;
             dicTeamCharacter.Add(i, pTeamCharacter);
         }
