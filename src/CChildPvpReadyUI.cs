@@ -1003,14 +1003,13 @@ public class CChildPvpReadyUI : CChildUI {
             // The level is narrowed through byte, so values above 255 wrap before being stored as
             // short.
             pUser.pUserInfo.SetItemUpgrade(pCharacter.iCharacterIndex, pItemControl.GetEquipInfo(pCharacter.iCharacterIndex, pMainCharacter.lstItemUpgrade[i].eItemPart).iIndex, (short)(byte)iLevel, 0);
+        }
 
-            // This runs inside the item loop, so random relics are added again for every upgraded
-            // item, not once per character.
-            for (int k = 0; k < pMainCharacter.lstRelic.Count; ++k)
-            {
-                stRelicInfo sRelicInfo = pItemControl.GetRelicInfo(pMainCharacter.lstRelic[k]);
-                pCharacter.lstRelic.Add(pItemControl.GetRandomRelicGrade(sRelicInfo).iIndex);
-            }
+        // One random relic of the same grade for each relic of the player character.
+        for (int k = 0; k < pMainCharacter.lstRelic.Count; ++k)
+        {
+            stRelicInfo sRelicInfo = pItemControl.GetRelicInfo(pMainCharacter.lstRelic[k]);
+            pCharacter.lstRelic.Add(pItemControl.GetRandomRelicGrade(sRelicInfo).iIndex);
         }
     }
 }
