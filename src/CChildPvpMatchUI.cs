@@ -1098,7 +1098,7 @@ public class CChildPvpMatchUI : CChildUI
             strLevel = m_CUI.SbString(m_CUI.InsertComma(CSingleton<CClient>.Instance.pUser.pUserInfo.sPvpInfo.iRank.ToString()) + pConvert.GetText(iUnit));
         }
 
-        TimeSpan sSpan = m_dtResetDate - DateTime.Now;
+        TimeSpan sSpan = m_dtResetDate - CSingletonMono<CWebManager>.newInstance.GetServerTime();
 
         m_CUI.EditUILabelText("txt_title_pvp_rank" + strIndex, (int)e_Message.TEXT_PVP_D9);
         m_CUI.EditUILabelText("txt_pvp_rank_limit_count" + strIndex, m_CUI.SbString(m_dtResetDate.ToString("yyyy-MM-dd"), " (", pConvert.GetText((int)e_Message.TEXT_PVP_ONEMORE), " ", sSpan.Days * 24 + sSpan.Hours, pConvert.GetText((int)e_Message.USER_TIME_HOUR), " ", sSpan.Minutes, pConvert.GetText((int)e_Message.USER_TIME_MINUTE) + ")"));

@@ -57,7 +57,10 @@ public class DungeonPvpTests
 	[Fact]
 	public void PvpListRefreshRewardsChargeRankAndReady()
 	{
-		string[] shows = Shows(new Play().Run(NewPlayer.Concat(new[]
+		// The server's clock runs two days ahead of the phone's: the season's countdowns go by the server's.
+		m_server.Server.ClockOffset = System.TimeSpan.FromDays(2);
+		string[] shows;
+		try { shows = Shows(new Play().Run(NewPlayer.Concat(new[]
 		{
 			"tap Btt_select_Dungeon", "tap Btt_dungeon_type_arena", "wait 2", "show",
 			"tap Btt_refresh_pvp", "wait 1", "show",
@@ -67,7 +70,8 @@ public class DungeonPvpTests
 			"tap Btt_play_pvp0", "show",
 			"tap Btt_PvP_startpvp_ready", "wait 1", "show",
 			"tap Btt_fomation_settingpvp_ready", "tap team_slot1formation", "tap Btt_save_formationformation", "show",
-		}).ToArray()));
+		}).ToArray())); }
+		finally { m_server.Server.ClockOffset = System.TimeSpan.Zero; }
 		string list = shows[0], refreshed = shows[1];
 		Assert.Equal("1,000", Label(list, "fight_total_num_count"));
 		Assert.Equal("5/5", Label(list, "energy_count"));
@@ -87,6 +91,10 @@ public class DungeonPvpTests
 		Assert.Equal("Hunter", Label(shows[4], "name_pvp_player_rank"));
 		Assert.Equal("map_lucy", Label(shows[4], "slot1_pvp_player_rank"));
 		Assert.Equal("1st", Label(shows[4], "rank_pvp_ranker1"));
+		// The season resets at the server's next midnight, within a day, as the list's countdown shows too.
+		Assert.True(int.Parse(Regex.Match(Label(shows[4], "date_count"), @"^(\d+) hours").Groups[1].Value) < 24, Label(shows[4], "date_count"));
+		Assert.True(int.Parse(Regex.Match(Label(shows[4], "txt_pvp_rank_limit_count_rank"), @"\(ends in (\d+) hours").Groups[1].Value) < 24,
+			Label(shows[4], "txt_pvp_rank_limit_count_rank"));
 
 		Assert.Equal(Label(refreshed, "name_pvp0"), Label(shows[5], "txt_enemy_namepvp_ready"));
 		Assert.Equal("Hunter", Label(shows[5], "txt_team_namepvp_ready"));
