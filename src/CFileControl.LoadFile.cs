@@ -192,7 +192,7 @@ public partial class CFileControl
 
 		string strTimeBck = string.Empty;
 
-		// This value is parsed as a yyMMdd integer below, so it must be stored in that six-digit
+		// This value is parsed as a yyMMdd date below, so it must be stored in that six-digit
 		// form.
 		strKey = "LoginTime";
 		if(null != pAttributeCollection[strKey] && string.Empty != pAttributeCollection[strKey].Value)
