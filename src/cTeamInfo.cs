@@ -74,9 +74,7 @@ public class cTeamInfo
         dicTeamCharacter.Clear();
         for(byte i = 0; i < listTemp.Count; i++)
         {
-            cTeamCharacter pTeamCharacter = new cTeamCharacter();
-            pTeamCharacter.iCharacterIndex = listTemp[i].iCharacterIndex;
-            pTeamCharacter.iUnitIndex = listTemp[i].iUnitIndex;
+            cTeamCharacter pTeamCharacter = new cTeamCharacter(listTemp[i]);
             pTeamCharacter.btSlot = i;
             dicTeamCharacter.Add(i, pTeamCharacter);
         }
