@@ -56,7 +56,7 @@ namespace Rennevio
         /// <returns>Encrypted string (Base64)</returns>
         public string Encrypt(string data)
         {
-            return Convert.ToBase64String(iCrypt(Encoding.UTF8.GetBytes(data), true));
+            return Encrypt(Encoding.UTF8.GetBytes(data));
         }
 
         /// <summary>
@@ -86,7 +86,7 @@ namespace Rennevio
         /// <returns>Decrypted string</returns>
         public string Decrypt(string data)
         {
-            return Encoding.UTF8.GetString(iCrypt(Convert.FromBase64String(data), false));
+            return Encoding.UTF8.GetString(DecryptToBytes(data));
         }
     }
 }
